@@ -1,0 +1,5 @@
+namespace Brimeto.MGISSDK.Utilities {
+
+    public delegate void SettingsChangedEventHandler( object sender, SettingsChangedEventArgs e );
+
+}

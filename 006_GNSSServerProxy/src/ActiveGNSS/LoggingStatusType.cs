@@ -1,0 +1,17 @@
+using System;
+
+namespace GNSSServerProxy.ActiveGNSS
+{
+    /// <summary>
+    /// Type representing logging status enum
+    /// </summary>
+    public enum LoggingStatusType
+    {
+        /// <summary>
+        /// Started is 0 and is the default value.
+        /// </summary>
+        LoggingStatusType_Started,
+        LoggingStatusType_Stopped,
+        LoggingStatusType_FileWriteError
+    }
+}

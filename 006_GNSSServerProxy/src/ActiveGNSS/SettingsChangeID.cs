@@ -1,0 +1,13 @@
+namespace GNSSServerProxy.ActiveGNSS
+{
+    /// <summary>
+    /// Stored as a byte, so values must stay within 0 to 255.
+    /// </summary>
+    public enum SettingsChangeID : byte
+    {
+        None,
+        ReceiverSettings,
+        RealtimeSettings,
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brimeto.BRANELOR.PuckApp.Core.Common.Settings
+{
+	public interface IApplicationPaths
+	{
+		string LogDirectoryAbsolutePath { get; }
+	}
+}

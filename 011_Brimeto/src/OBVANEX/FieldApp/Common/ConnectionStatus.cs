@@ -1,0 +1,11 @@
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public enum ConnectionStatus
+  {
+    NotConnected,
+    NotConnectedWifiOnly,
+    ConnectedNotAuthorized,
+    ConnectedAuthorizationFailed,
+    ConnectedAuthorized
+  }
+}

@@ -1,0 +1,4 @@
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public delegate void GeometryChangedEventHandler(CollectedGeometry collectedGeometry, bool incremental);
+}

@@ -1,0 +1,8 @@
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public interface IBluetoothDeviceDiscovery
+  {
+    void AddDevice(DeviceInfo deviceReceiver);
+    bool IsDiscovering { get; set; }
+  }
+}

@@ -1,0 +1,7 @@
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public interface INetworkReporter
+  {
+    NetworkType Type { get; }
+  }
+}

@@ -1,0 +1,7 @@
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public interface IProgress
+  {
+    void SetMessage(string message);
+  }
+}

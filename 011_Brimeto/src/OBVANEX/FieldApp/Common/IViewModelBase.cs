@@ -1,0 +1,7 @@
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public interface IViewModelBase
+  {
+    string Key { get; }
+  }
+}

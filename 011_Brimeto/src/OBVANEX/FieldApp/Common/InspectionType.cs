@@ -1,0 +1,10 @@
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public enum InspectionType
+  {
+    Feature,
+    Inspection,
+    UnassignedInspection,
+    UnassignedInspectionDone
+  }
+}

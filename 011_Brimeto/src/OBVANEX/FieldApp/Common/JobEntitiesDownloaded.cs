@@ -1,0 +1,6 @@
+using System;
+
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public delegate void JobEntitiesDownloadedEventHandler(Guid jobID);
+}

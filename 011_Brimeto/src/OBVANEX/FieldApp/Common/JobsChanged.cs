@@ -1,0 +1,4 @@
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public delegate void JobsChangedEventHandler(bool jobsAdded);
+}

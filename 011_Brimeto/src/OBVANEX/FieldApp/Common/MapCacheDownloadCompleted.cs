@@ -1,0 +1,6 @@
+using Brimeto.MGISSDK.Data.Field;
+
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public delegate void MapCacheDownloadCompletedEventHandler(MapCache file);
+}

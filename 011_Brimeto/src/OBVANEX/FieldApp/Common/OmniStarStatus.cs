@@ -1,0 +1,10 @@
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public enum OmniStarStatus
+  {
+    None,
+    Off,
+    Searching,
+    Acquired
+  }
+}

@@ -1,0 +1,8 @@
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public enum OptionGroupType
+  {
+    Status,
+    Layer
+  }
+}

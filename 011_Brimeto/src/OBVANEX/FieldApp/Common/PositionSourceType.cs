@@ -1,0 +1,9 @@
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public enum PositionSourceType
+  {
+    Internal,
+    BRANELOR,
+    SSI
+  }
+}

@@ -1,0 +1,11 @@
+namespace Brimeto.OBVANEX.FieldApp.Common
+{
+  public enum SyncColorStates
+  {
+    Transparent,
+    Blue,
+    Green,
+    Orange,
+    Red
+  }
+}

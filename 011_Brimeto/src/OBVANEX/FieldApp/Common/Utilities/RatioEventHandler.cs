@@ -1,0 +1,4 @@
+namespace Brimeto.OBVANEX.FieldApp.Common.Utilities
+{
+  public delegate void RatioEventHandler<T>(Ratio<T> ratio);
+}

@@ -1,0 +1,4 @@
+namespace Brimeto.OBVANEX.FieldApp.Maps
+{
+  public delegate void JavaScriptCallbackEventHandler(string callback);
+}

@@ -1,0 +1,10 @@
+namespace Brimeto.OBVANEX.FieldApp.Maps
+{
+  public enum MapMode
+  {
+    View,
+    PointCapture,
+    LineCapture,
+    PolygonCapture
+  }
+}
