@@ -1,0 +1,14 @@
+// Stand-in for the receiver SDK's driver identity contract (Brimeto.Ssi), outside code not in the repository.
+using System;
+
+namespace Brimeto.Ssi
+{
+    public interface IDriverInformation
+    {
+        Guid UniqueId { get; }
+        string DisplayName { get; }
+        string Version { get; }
+        string Copyright { get; }
+        string LicenseName { get; }
+    }
+}
