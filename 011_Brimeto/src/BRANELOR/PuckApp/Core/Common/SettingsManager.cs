@@ -7,7 +7,7 @@ using Brimeto.BRANELOR.GalneNix.Oyster.Core;
 using Brimeto.BRANELOR.GalneNix.Oyster.GNSS.RTC;
 using Brimeto.BRANELOR.GalneNix.Oyster.NetworkUtilities;
 using Brimeto.BRANELOR.GalneNix.CoralReef.SettingsManager;
-using Brimeto.BRANELOR.GalneNix.Oyster.Core.GNSSConstants.OmniSTAR;
+using static Brimeto.BRANELOR.GalneNix.Oyster.Core.GNSSConstants.OmniSTAR;
 
 namespace Brimeto.BRANELOR.PuckApp.Core.Common
 {

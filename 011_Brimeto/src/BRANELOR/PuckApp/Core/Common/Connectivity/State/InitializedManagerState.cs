@@ -37,7 +37,7 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common.Connectivity.State
 
             // A disconnect after a timeout is reported as a timeout; any other disconnect is
             // reported as the device going away.
-            Context.ChangeTo<FailedManagerState, FailureReason>(_timeoutOccurred? FailureReason.GNSSTimeout: FailureReason.DeviceDisconnected);
+            Context.ChangeTo<FailedManagerState, FailureReason>(_timeoutOccurred? FailureReason.GNSSTimeout: FailureReason.UnexpectedReceiverDisconnect);
         }
 
         internal override void OnRelinquishControl()
