@@ -135,6 +135,9 @@ namespace Brimeto.OBVANEX.Elements
         /// Resolves its services from DependencyManager. Use the overload that takes them when
         /// injecting your own.
         /// </summary>
+        public EntryElement() : this(null, null)
+        { }
+
         public EntryElement(string tableName, string caption) :
            this(DependencyManager.Get<IFolderProvider>(), DependencyManager.Get<IPenmap>(), tableName, caption)
         { }
@@ -171,6 +174,24 @@ namespace Brimeto.OBVANEX.Elements
         }
 
         public List<string> PredictionList => predictionList;
+
+        /// <summary>
+        /// A newer call cancels the one before it, so only the latest text's predictions are kept.
+        /// </summary>
+        private async Task GetPredictions(string text)
+        {
+            predictionCancellation?.Cancel();
+            CancellationTokenSource cancellation = predictionCancellation = new CancellationTokenSource();
+            if (PredictionKey == null)
+                return;
+
+            List<string> predictions = await PredictionRepository.GetPredictions(PredictionSourceId, PredictionKey, text, cancellation.Token);
+            if (cancellation.IsCancellationRequested)
+                return;
+
+            predictionList = predictions;
+            RaisePredictionChanged();
+        }
 
         private readonly IFolderProvider folderProvider;
         private readonly IPenmap penmap;

@@ -38,5 +38,10 @@ namespace Brimeto.OBVANEX.Elements {
         }
         public ImageElementItem(object value, string fileName) : this(value, fileName, false) {
         }
+        public ImageElementItem(object value, string fileName, bool imageNeedsDownloading) {
+            itemValue = value;
+            itemFileName = fileName;
+            needsDownloading = imageNeedsDownloading;
+        }
     }
 }

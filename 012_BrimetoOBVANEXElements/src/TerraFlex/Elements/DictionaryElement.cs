@@ -42,7 +42,7 @@ namespace TerraFlex.Elements
             {
                 // For example, the key "A|B" with ShowAll gives "A - descA|B - descB".
                 List<string?> values = key.Split('|').Select(ParseKeyValue).ToList();
-                StringValue = string.Join('|', values);
+                StringValue = string.Join("|", values);
             }
 
             UpdateDisplayText(StringValue);
@@ -122,7 +122,7 @@ namespace TerraFlex.Elements
                                 stringValues.Add(matchedValue);
                             }
 
-                            StringValue = string.Join('|', stringValues);
+                            StringValue = string.Join("|", stringValues);
                         }
 
                         if (keyValues != null)
@@ -136,7 +136,7 @@ namespace TerraFlex.Elements
                                 keyValues.Add(matchedKey);
                             }
 
-                            Key = string.Join('|', keyValues);
+                            Key = string.Join("|", keyValues);
                         }
                     }
                     else
@@ -178,7 +178,7 @@ namespace TerraFlex.Elements
                                 stringValues.Add(selectedValue);
                             }
 
-                            StringValue = string.Join('|', stringValues);
+                            StringValue = string.Join("|", stringValues);
                         }
 
 
@@ -195,7 +195,7 @@ namespace TerraFlex.Elements
                             keyValues.Add(v);
                         }
 
-                        Key = string.Join('|', keyValues);
+                        Key = string.Join("|", keyValues);
                     }
                 }
             }
@@ -224,7 +224,7 @@ namespace TerraFlex.Elements
                 return null;
             }
 
-            var description = DictionaryChoices.GetValueOrDefault(key);
+            DictionaryChoices.TryGetValue(key, out var description);
             var showValueAndDescription = ShowValueAndDescription;
 
             // A key missing from the dictionary always shows the key and the unknown marker,
@@ -290,5 +290,15 @@ namespace TerraFlex.Elements
         public string OldSavedValue { get; set; }
 
         public Dictionary<string, string> DictionaryChoices { get; }
+
+        /// <summary>
+        /// The text shown for the selection: the '|'-joined display values read "A - descA | B - descB".
+        /// </summary>
+        public string DisplayText { get; private set; }
+
+        public void UpdateDisplayText(string value)
+        {
+            DisplayText = value?.Replace("|", " | ");
+        }
     }
 }

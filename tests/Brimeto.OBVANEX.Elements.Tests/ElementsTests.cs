@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using Brimeto.OBVANEX.Elements;
+using Brimeto.Penmap.Core.Model.Interfaces;
+using Brimeto.Penmap.Core.Utils;
+using Brimeto.Penmap.Core.Utils.Interfaces;
+using Brimeto.Penmap.DependencyInjection;
+using Brimeto.Penmap.IFolderProvider;
+using Brimeto.Penmap.Storage.Core.Types;
+using TerraFlex.Elements;
+using Xunit;
+
+namespace Brimeto.OBVANEX.Elements.Tests
+{
+    public class ElementsTests : IDisposable, IFolderProvider, IPenmap
+    {
+        private readonly string settingsFolder = Path.Combine(Path.GetTempPath(), "ElementsTests-" + Guid.NewGuid().ToString("N"));
+
+        public string Settings => settingsFolder;
+
+        public string LastTemplateName => "template.Roads.txt";
+
+        public ElementsTests()
+        {
+            DependencyManager.Register<ITranslationManager>(new TranslationManager());
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(settingsFolder))
+                Directory.Delete(settingsFolder, true);
+        }
+
+        [Fact]
+        public async Task EntryElementSavesTextToHistoryAndPredictsItBackForTheSameColumnOnly()
+        {
+            var saved = new EntryElement(this, this, "Poles", "Species", "Oak tree") { ColumnName = "Species" };
+            await saved.SaveValueToHistory();
+
+            Assert.Equal(new[] { "Oak tree" }, await Predict("Species", "oa"));
+            Assert.Empty(await Predict("Owner", "oa"));
+        }
+
+        private async Task<List<string>> Predict(string column, string text)
+        {
+            var entry = new EntryElement(this, this, "Poles", column) { ColumnName = column };
+            var predicted = new TaskCompletionSource<bool>();
+            entry.PredictionChanged += (sender, args) => predicted.TrySetResult(true);
+            entry.TemporaryValue = text;
+            Assert.Same(predicted.Task, await Task.WhenAny(predicted.Task, Task.Delay(10000)));
+            return entry.PredictionList;
+        }
+
+        [Fact]
+        public void ListElementMapsValuesToDisplayTextAndKeepsOtherText()
+        {
+            var choices = new List<string> { "Good", "Poor" };
+            var values = new List<object> { 1, 2 };
+            Assert.Equal("Poor", new ListElement("Condition", 2, choices, values).StringValue);
+
+            var multi = new ListElement("Condition", new List<object> { 1, "Leaning" }, choices, values, true, true, 20);
+            Assert.Equal("Good | Leaning", multi.StringValue);
+            Assert.Equal("Leaning", multi.OtherTextValue);
+        }
+
+        [Fact]
+        public void DictionaryElementShowsKeysWithDescriptionsAndTogglesSelections()
+        {
+            var choices = new Dictionary<string, string> { { "07", "Oak" }, { "12", "Ash" } };
+            var element = new DictionaryElement("Species", "07|99", choices, false, false, true, 50, ListExtDisplayValueType.SaveAndShowAll);
+            Assert.Equal("07 - Oak | 99 - <unknown>", element.DisplayText);
+
+            element.Value = "12";
+            element.Value = "07";
+            Assert.Equal("99|12", element.Key);
+            Assert.Equal("99 - <unknown>|12 - Ash", element.Value);
+        }
+
+        [Fact]
+        public void RequiredElementReportsItsErrorStateOnlyWhenItChanges()
+        {
+            var element = new StringElement("Name") { Required = true };
+            int raised = 0;
+            element.InErrorChanged += (sender, args) => raised++;
+            element.InError = true;
+            element.InError = true;
+            Assert.True(element.InError);
+            Assert.Equal(1, raised);
+        }
+    }
+}
