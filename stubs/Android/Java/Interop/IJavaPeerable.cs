@@ -1,0 +1,8 @@
+// Stand-in for Java.Interop's IJavaPeerable: a managed peer of a Java object.
+namespace Java.Interop
+{
+    public interface IJavaPeerable
+    {
+        JniObjectReference PeerReference { get; }
+    }
+}
