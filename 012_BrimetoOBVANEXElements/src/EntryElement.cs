@@ -131,13 +131,13 @@ namespace Brimeto.OBVANEX.Elements
         private readonly string tableName;
         public string TableName => tableName;
 
+        public EntryElement() : this(null, null)
+        { }
+
         /// <summary>
         /// Resolves its services from DependencyManager. Use the overload that takes them when
         /// injecting your own.
         /// </summary>
-        public EntryElement() : this(null, null)
-        { }
-
         public EntryElement(string tableName, string caption) :
            this(DependencyManager.Get<IFolderProvider>(), DependencyManager.Get<IPenmap>(), tableName, caption)
         { }
