@@ -302,12 +302,8 @@ namespace GNSSServerProxy
 
 		private int BytesAvailable(TcpClient socket)
 		{
-			// IOControl writes its int result into the 4-byte buffer, read back here as the size
-			// for the next Read.
-			const int FIONREAD = 1074030207;
-			byte[] bytesAvailable = BitConverter.GetBytes((int)0);
-			socket.Client.IOControl(FIONREAD, null, bytesAvailable);
-			return BitConverter.ToInt32(bytesAvailable, 0);
+			// The byte count waiting to be read, the size for the next Read.
+			return socket.Client.Available;
 		}
 
 		public void Dispose() //From IDisposable

@@ -48,14 +48,14 @@ namespace GNSSServerProxy
             // CSIDL 5 is My Documents.
             Native.SHGetSpecialFolderPath(IntPtr.Zero, path, 5, false);
             string strTPSFolderPath = "GNSSServer4";
-            string pathTPSFolder = path + @"\" + strTPSFolderPath;
+            string pathTPSFolder = Path.Combine(path.ToString(), strTPSFolderPath);
             if (!Directory.Exists(pathTPSFolder))
                 Directory.CreateDirectory(pathTPSFolder);
 
             // The log is named after the running executable, e.g. "Client.exe" logs to
             // "Client.log".
             string logFileName = Path.GetFileNameWithoutExtension(AppDomain.CurrentDomain.FriendlyName);
-            string logFile = pathTPSFolder + "\\" + logFileName + ".log";
+            string logFile = Path.Combine(pathTPSFolder, logFileName + ".log");
 
             // This replaces the process-wide logger, so the last instance created decides where
             // everything logs.
@@ -145,7 +145,7 @@ namespace GNSSServerProxy
                             started = true;
                             Process process = new Process();
                             string executablePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                            string executableFile = executablePath + @"\GNSSServer.exe";
+                            string executableFile = Path.Combine(executablePath, "GNSSServer.exe");
                             bool found = File.Exists(executableFile);
                             // Falls back to the GNSSServer4 folder under Program Files (CSIDL 38)
                             // when the server is not beside this assembly.
@@ -154,7 +154,7 @@ namespace GNSSServerProxy
                                 StringBuilder path = new StringBuilder(256);
                                 Native.SHGetSpecialFolderPath(IntPtr.Zero, path, 38, false);
                                 executablePath = path.ToString();
-                                executableFile = executablePath + @"\GNSSServer4\GNSSServer.exe";
+                                executableFile = Path.Combine(executablePath, "GNSSServer4", "GNSSServer.exe");
                                 found = File.Exists(executableFile);
                             }
                             if (false == found)

@@ -4,7 +4,8 @@ using System.Runtime.InteropServices;
 using System.IO;
 using Interop.ActiveGNSS;
 using GNSSServerProxy;
-using GNSSServerProxy.ActiveGNSS;
+using TestModeDebugLevel = GNSSServerProxy.ActiveGNSS.TestModeDebugLevel;
+using DeviceProtocolType = GNSSServerProxy.ActiveGNSS.DeviceProtocolType;
 using GNSSServerProxy.Operations;
 
 namespace GNSSServer
@@ -22,7 +23,8 @@ namespace GNSSServer
             RealtimeSettingsMask_Internet = 0x20,
             RealtimeSettingsMask_OmniSTAR = 0x40,
             RealtimeSettingsMask_SBAS = 0x80,
-            RealtimeSettingsMask_RTKRadio = 0x100
+            RealtimeSettingsMask_RTKRadio = 0x100,
+            RealtimeSettingsMask_ITRFEpoch = 0x200
         }
 
         #region ToPacket
@@ -75,7 +77,7 @@ namespace GNSSServer
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(status.HasInternalAntenna));
                 PacketFrame.Write(memoryStream, (Byte)status.AccuracyLevel);
 
-                packet = PacketFrame.CreatePacket(PacketID.CapabilitiesStatus, memoryStream.ToArray());
+                packet = PacketFrame.CreatePacket(PacketID.ReceiverCapabilities, memoryStream.ToArray());
             }
             catch (Exception ex)
             {
@@ -108,7 +110,7 @@ namespace GNSSServer
                 MemoryStream memoryStream = new MemoryStream();
                 PacketFrame.Write(memoryStream, (Byte)connectionStatus);
                 PacketFrame.Write(memoryStream, (Byte)deviceStatus);
-                packet = PacketFrame.CreatePacket(PacketID.ConnectionStatus, memoryStream.ToArray());
+                packet = PacketFrame.CreatePacket(PacketID.DeviceStatus, memoryStream.ToArray());
             }
             catch (Exception ex)
             {
@@ -280,7 +282,7 @@ namespace GNSSServer
                 PacketFrame.Write(memoryStream, (Byte)dataObject.EngineType);
                 PacketFrame.Write(memoryStream, (Byte)dataObject.RTXPositionType);
 
-                packet = PacketFrame.CreatePacket(PacketID.PositionVelocity, memoryStream.ToArray());
+                packet = PacketFrame.CreatePacket(PacketID.Position, memoryStream.ToArray());
             }
             catch (Exception ex)
             {
@@ -346,25 +348,21 @@ namespace GNSSServer
             try
             {
                 MemoryStream memoryStream = new MemoryStream();
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.InUseCount));
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.CorrectedInUseCount));
+                PacketFrame.Write(memoryStream, (Byte)dataObject.InUseCount);
+                PacketFrame.Write(memoryStream, (Byte)dataObject.CorrectedInUseCount);
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.PercentageCorrected));
-                // Count is written at its native width, and the loop below writes that many
-                // entries. Each entry is a two-byte satellite number followed by the correction
-                // and the age.
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.Count));
+                // The count is one byte, and the loop below writes that many entries. Each entry
+                // is a one-byte satellite number followed by the correction and the age.
+                PacketFrame.Write(memoryStream, (Byte)dataObject.Count);
 
                 for (int i = 0; i < dataObject.Count; i++)
                 {
-                    // The satellite number is narrowed to one byte first and then widened to
-                    // Int16. The field is therefore always two bytes wide and holds a value from 0
-                    // to 255. For example, number 300 is sent as 44.
-                    PacketFrame.Write(memoryStream, BitConverter.GetBytes((Int16)(Byte)dataObject[i].SatelliteNumber));
+                    PacketFrame.Write(memoryStream, (Byte)dataObject[i].SatelliteNumber);
                     PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject[i].PseudoRangeCorrection));
                     PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject[i].CorrectionAge));
                 }
 
-                packet = PacketFrame.CreatePacket(PacketID.RTCCorrectionEntry, memoryStream.ToArray());
+                packet = PacketFrame.CreatePacket(PacketID.RTCCorrectionCollection, memoryStream.ToArray());
             }
             catch (Exception ex)
             {
@@ -419,7 +417,7 @@ namespace GNSSServer
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.BytesReceived));
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.TimeConnected));
 
-                packet = PacketFrame.CreatePacket(PacketID.RTCStatusExternal, memoryStream.ToArray());
+                packet = PacketFrame.CreatePacket(PacketID.RTCExternalStatus, memoryStream.ToArray());
             }
             catch (Exception ex)
             {
@@ -444,7 +442,7 @@ namespace GNSSServer
                 PacketFrame.Write(memoryStream, (byte)dataObject.SatelliteNumber);
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SNR));
 
-                packet = PacketFrame.CreatePacket(PacketID.RTCStatusSBAS, memoryStream.ToArray());
+                packet = PacketFrame.CreatePacket(PacketID.RTCSBASStatus, memoryStream.ToArray());
             }
             catch (Exception ex)
             {
@@ -478,12 +476,12 @@ namespace GNSSServer
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.QualityFigure));
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.FirmwareVersion));
                 PacketFrame.Write(memoryStream, (byte)dataObject.ActivationType);
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.DeactivationDay));
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.DeactivationMonth));
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.DeactivationYear));
+                PacketFrame.Write(memoryStream, (byte)dataObject.DeactivationDay);
+                PacketFrame.Write(memoryStream, (byte)dataObject.DeactivationMonth);
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes((Int16)dataObject.DeactivationYear));
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.ElapsedActivationTime));
 
-                packet = PacketFrame.CreatePacket(PacketID.RTCStatusOmniSTAR, memoryStream.ToArray());
+                packet = PacketFrame.CreatePacket(PacketID.RTCSatelliteStatus, memoryStream.ToArray());
             }
             catch (Exception ex)
             {
@@ -513,7 +511,7 @@ namespace GNSSServer
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.CurrentInitCount));
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.RMS));
 
-                packet = PacketFrame.CreatePacket(PacketID.RTCStatusRTKRadio, memoryStream.ToArray());
+                packet = PacketFrame.CreatePacket(PacketID.RTCRTKStatus, memoryStream.ToArray());
             }
             catch (Exception ex)
             {
@@ -540,7 +538,7 @@ namespace GNSSServer
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.BadInit));
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.CurrentInitCount));
 
-                packet = PacketFrame.CreatePacket(PacketID.RTKRadioErrorInfo, memoryStream.ToArray());
+                packet = PacketFrame.CreatePacket(PacketID.RTCRTKErrorInfo, memoryStream.ToArray());
             }
             catch (Exception ex)
             {
@@ -566,7 +564,7 @@ namespace GNSSServer
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.Frequency));
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.IsSelected));
 
-                packet = PacketFrame.CreatePacket(PacketID.RTKRadioFrequency, memoryStream.ToArray());
+                packet = PacketFrame.CreatePacket(PacketID.RTCRTKRadioFrequency, memoryStream.ToArray());
             }
             catch (Exception ex)
             {
@@ -589,13 +587,13 @@ namespace GNSSServer
             {
                 MemoryStream memoryStream = new MemoryStream();
                 PacketFrame.Write(memoryStream, (byte)dataObject.FrameFlag);
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.Epoch));
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes((Int16)dataObject.Epoch));
                 PacketFrame.Write(memoryStream, (byte)dataObject.TectonicPlate);
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.VelocityX));
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.VelocityY));
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.VelocityZ));
 
-                packet = PacketFrame.CreatePacket(PacketID.RTCStatusITRFEpoch, memoryStream.ToArray());
+                packet = PacketFrame.CreatePacket(PacketID.RTCITRFEpochStatus, memoryStream.ToArray());
             }
             catch (Exception ex)
             {
@@ -638,10 +636,6 @@ namespace GNSSServer
             return packet;
         }
 
-        /// <summary>
-        /// The ConnectionSettings packet ID is used for receiver settings. Readers match on the ID,
-        /// not on the type name.
-        /// </summary>
         public static byte[] ToPacket(ReceiverSettings dataObject)
         {
             if (dataObject == null) return null;
@@ -654,7 +648,7 @@ namespace GNSSServer
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.MinimumSNRMask));
                 PacketFrame.Write(memoryStream, dataObject.ConnectionName);
 
-                packet = PacketFrame.CreatePacket(PacketID.ConnectionSettings, memoryStream.ToArray());
+                packet = PacketFrame.CreatePacket(PacketID.ReceiverSettings, memoryStream.ToArray());
             }
             catch (Exception ex)
             {
@@ -695,6 +689,8 @@ namespace GNSSServer
                     rtcType |= RealtimeSettingsMask.RealtimeSettingsMask_SBAS;
                 if (dataObject.RTKRadioSettings != null)
                     rtcType |= RealtimeSettingsMask.RealtimeSettingsMask_RTKRadio;
+                if (dataObject.ITRFEpochSettings != null)
+                    rtcType |= RealtimeSettingsMask.RealtimeSettingsMask_ITRFEpoch;
 
                 MemoryStream memoryStream = new MemoryStream();
                 // The mask is written first as two bytes from BitConverter, so the reader knows
@@ -714,6 +710,7 @@ namespace GNSSServer
                 PacketFrame.Write(memoryStream, ToPacket(dataObject.OmniSTARSettings));
                 PacketFrame.Write(memoryStream, ToPacket(dataObject.SBASSettings));
                 PacketFrame.Write(memoryStream, ToPacket(dataObject.RTKRadioSettings));
+                PacketFrame.Write(memoryStream, ToPacket(dataObject.ITRFEpochSettings));
 
                 packet = PacketFrame.CreatePacket(PacketID.RealtimeSettings, memoryStream.ToArray());
             }
@@ -877,7 +874,7 @@ namespace GNSSServer
             {
                 MemoryStream memoryStream = new MemoryStream();
                 PacketFrame.Write(memoryStream, dataObject.URL);
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.Port));
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes((UInt16)dataObject.Port));
                 PacketFrame.Write(memoryStream, dataObject.ServerDetails);
                 PacketFrame.Write(memoryStream, (byte)dataObject.ServerType);
                 PacketFrame.Write(memoryStream, dataObject.UserID);
@@ -905,6 +902,7 @@ namespace GNSSServer
             try
             {
                 MemoryStream memoryStream = new MemoryStream();
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes((Int16)(Byte)dataObject.ServiceType));
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.Frequency));
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.DataRate));
 
@@ -965,6 +963,33 @@ namespace GNSSServer
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.EnableRTKRadio));
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes((Int16)(Byte)dataObject.RTKRadioChannelID));
                 PacketFrame.Write(memoryStream, BitConverter.GetBytes((Int16)(Byte)dataObject.RTKRadioBaseMode));
+
+                packet = memoryStream.ToArray();
+            }
+            catch (Exception ex)
+            {
+                Logger.Instance.LogFatal(ex);
+            }
+            finally
+            {
+                Marshal.FinalReleaseComObject(dataObject);
+                dataObject = null;
+            }
+            return packet;
+        }
+
+        public static byte[] ToPacket(RTCSettingsITRFEpoch dataObject)
+        {
+            if (dataObject == null) return null;
+
+            byte[] packet = null;
+            try
+            {
+                MemoryStream memoryStream = new MemoryStream();
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes((Int16)(Byte)dataObject.FrameFlag));
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes((Int16)dataObject.Epoch));
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes((Int16)(Byte)dataObject.TectonicPlate));
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes((UInt16)dataObject.ApplyFlag));
 
                 packet = memoryStream.ToArray();
             }

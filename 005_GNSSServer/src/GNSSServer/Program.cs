@@ -29,12 +29,12 @@ namespace GNSSServer
 			}
 
 			// The log lives in a folder under the user's documents, named after the title.
-			string strFilePath = strFolder + "\\" + strName;
+			string strFilePath = Path.Combine(strFolder.ToString(), strName);
             if (!Directory.Exists(strFilePath))
             {
                 Directory.CreateDirectory(strFilePath);
             }
-            string strFile = strFilePath + "\\" + strName + ".log";
+            string strFile = Path.Combine(strFilePath, strName + ".log");
             Logger.Instance = new FileLogger(strFile);
 
             bool bNewMutex = false;

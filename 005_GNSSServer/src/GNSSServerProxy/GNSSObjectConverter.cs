@@ -120,8 +120,7 @@ namespace GNSSServerProxy {
 		}
 
 		/// <summary>
-		/// The three enum values are mapped one by one. Any value without a case falls back to the
-		/// default set in that mapper.
+		/// The three enum values are mapped one by one.
 		/// </summary>
 		public static Real.RTCSettings ToRTCSettings(Fake.RTCSettings fakeSettings) {
 			if (fakeSettings == null) return null;
@@ -191,8 +190,7 @@ namespace GNSSServerProxy {
 			return retval;
 		}
 		/// <summary>
-		/// The argument is released after copying. Enum values without a case come back as each
-		/// mapper's default.
+		/// The argument is released after copying.
 		/// </summary>
 		public static Fake.RTCSettingsReceiverPort ToFakeReceiverPortSettings(Real.RTCSettingsReceiverPort settings) {
 			if (settings == null) return new Fake.RTCSettingsReceiverPort();
@@ -351,7 +349,7 @@ namespace GNSSServerProxy {
 		}
 		/// <summary>
 		/// RTKRadioChannelID and StationID are copied unchanged. Five enum fields go through their
-		/// mappers, and each falls back to that mapper's default when a value has no case.
+		/// mappers.
 		/// </summary>
 		public static Real.RTCSettingsRTKRadio ToRTKRadioSettings(Fake.RTCSettingsRTKRadio fakeSettings) {
 			if (fakeSettings == null) return null;
@@ -394,10 +392,10 @@ namespace GNSSServerProxy {
 			if (fakeSettings == null) return null;
 
 			var retval         = new Real.RTCSettingsITRFEpochClass();
-			retval.FrameFlag   = retval.FrameFlag;
-			retval.Epoch       = retval.Epoch;
-			retval.TectonicPlate = retval.TectonicPlate;
-			retval.ApplyFlag   = retval.ApplyFlag;
+			retval.FrameFlag   = fakeSettings.FrameFlag;
+			retval.Epoch       = fakeSettings.Epoch;
+			retval.TectonicPlate = fakeSettings.TectonicPlate;
+			retval.ApplyFlag   = fakeSettings.ApplyFlag;
 			return retval;
 		}
 		/// <summary>
@@ -422,526 +420,98 @@ namespace GNSSServerProxy {
 		#region ConfigureGNSSObjects()
 
 		/// <summary>
-		/// Every mapper below starts from a default value. Any input without a case returns that
-		/// default instead of throwing.
+		/// The receiver library's enums and this library's copies hold the same values, so each
+		/// mapper passes the value across as it stands.
 		/// </summary>
 		public static Real.TestModeDebugLevel ToDebugLevelType(Fake.TestModeDebugLevel debugLevel) {
-			Real.TestModeDebugLevel retval = Real.TestModeDebugLevel.TestModeDebugLevelNone;
-			switch (debugLevel) {
-			case Fake.TestModeDebugLevel.TestModeDebugLevelNone:
-				retval = Real.TestModeDebugLevel.TestModeDebugLevelNone;
-				break;
-			case Fake.TestModeDebugLevel.TestModeDebugLevelOntoBoard:
-				retval = Real.TestModeDebugLevel.TestModeDebugLevelNone;
-				break;
-			case Fake.TestModeDebugLevel.TestModeDebugLevelValid:
-				retval = Real.TestModeDebugLevel.TestModeDebugLevelValid;
-				break;
-			}
-
-			return retval;
+			return (Real.TestModeDebugLevel)(int)debugLevel;
 		}
-
-		/// <summary>
-		/// Any protocol value without a case maps to None.
-		/// </summary>
 		public static Real.DeviceProtocolType ToDeviceProtocolType(Fake.DeviceProtocolType protocol) {
-			Real.DeviceProtocolType retval = Real.DeviceProtocolType.DeviceProtocolTypeNone;
-			switch (protocol) {
-			case (Fake.DeviceProtocolType.DeviceProtocolTypeNone): retval = Real.DeviceProtocolType.DeviceProtocolTypeNone; break;
-			case (Fake.DeviceProtocolType.DeviceProtocolTypeNMEA): retval = Real.DeviceProtocolType.DeviceProtocolTypeNMEA; break;
-			case (Fake.DeviceProtocolType.DeviceProtocolTypeSBF ): retval = Real.DeviceProtocolType.DeviceProtocolTypeSBF;  break;
-			case (Fake.DeviceProtocolType.DeviceProtocolTypeUBLOX): retval = Real.DeviceProtocolType.DeviceProtocolTypeUBLOX; break;
-			case (Fake.DeviceProtocolType.DeviceProtocolTypeNOV_B): retval = Real.DeviceProtocolType.DeviceProtocolTypeNOV_B; break;
-			case (Fake.DeviceProtocolType.DeviceProtocolTypeNOV_B43): retval = Real.DeviceProtocolType.DeviceProtocolTypeNOV_B43; break;
-			case (Fake.DeviceProtocolType.DeviceProtocolTypeRIS): retval     = Real.DeviceProtocolType.DeviceProtocolTypeRIS;  break;
+			return (Real.DeviceProtocolType)(int)protocol;
 		}
-
-			return retval;
-		}
-
-		/// <summary>
-		/// Any unmapped source maps to External.
-		/// </summary>
 		public static Real.RTCSourceType ToRTCSourceType(Fake.RTCSourceType sourceType) {
-			Real.RTCSourceType retval = Real.RTCSourceType.RTCSourceTypeExternal;
-			switch (sourceType) {
-			case Fake.RTCSourceType.RTCSourceTypeExternal:   retval = Real.RTCSourceType.RTCSourceTypeExternal;   break;
-			case Fake.RTCSourceType.RTCSourceTypeReceiver: retval = Real.RTCSourceType.RTCSourceTypeReceiver; break;
-			case Fake.RTCSourceType.RTCSourceTypeDirectDial: retval = Real.RTCSourceType.RTCSourceTypeDirectDial; break;
-			case Fake.RTCSourceType.RTCSourceTypeInternet: retval = Real.RTCSourceType.RTCSourceTypeInternet; break;
-			case Fake.RTCSourceType.RTCSourceTypeOmniSTAR: retval = Real.RTCSourceType.RTCSourceTypeOmniSTAR; break;
-			case Fake.RTCSourceType.RTCSourceTypeSBAS: retval = Real.RTCSourceType.RTCSourceTypeSBAS; break;
-			case Fake.RTCSourceType.RTCSourceTypeRTKRadio: retval = Real.RTCSourceType.RTCSourceTypeRTKRadio; break;
-			case Fake.RTCSourceType.RTCSourceTypeSerialPort: retval = Real.RTCSourceType.RTCSourceTypeSerialPort; break;
-			}
-
-			return retval;
+			return (Real.RTCSourceType)(int)sourceType;
 		}
-
-        /// <summary>
-        /// Any unmapped backup value maps to Disabled.
-        /// </summary>
-        public static Real.RTCBackupSourceType ToRTCBackupSourceType(Fake.RTCBackupSourceType backupSourceType) {
-			Real.RTCBackupSourceType retval = Real.RTCBackupSourceType.RTCBackupSourceTypeDisabled;
-			switch (backupSourceType) {
-			case Fake.RTCBackupSourceType.RTCBackupSourceTypeDisabled:   retval = Real.RTCBackupSourceType.RTCBackupSourceTypeDisabled;   break;
-			case Fake.RTCBackupSourceType.RTCBackupSourceTypeEnabled: retval = Real.RTCBackupSourceType.RTCBackupSourceTypeEnabled; break;
-			}
-
-			return retval;
+		public static Real.RTCBackupSourceType ToRTCBackupSourceType(Fake.RTCBackupSourceType backupSourceType) {
+			return (Real.RTCBackupSourceType)(int)backupSourceType;
 		}
-
-        /// <summary>
-        /// Any unmapped source maps to External.
-        /// </summary>
-        public static Fake.RTCSourceType ToFakeRTCSourceType(Real.RTCSourceType sourceType) {
-			Fake.RTCSourceType retval = Fake.RTCSourceType.RTCSourceTypeExternal;
-			switch (sourceType) {
-			case Real.RTCSourceType.RTCSourceTypeExternal: retval = Fake.RTCSourceType.RTCSourceTypeExternal; break;
-			case Real.RTCSourceType.RTCSourceTypeReceiver: retval = Fake.RTCSourceType.RTCSourceTypeReceiver; break;
-			case Real.RTCSourceType.RTCSourceTypeDirectDial: retval = Fake.RTCSourceType.RTCSourceTypeDirectDial; break;
-			case Real.RTCSourceType.RTCSourceTypeInternet: retval = Fake.RTCSourceType.RTCSourceTypeInternet; break;
-			case Real.RTCSourceType.RTCSourceTypeOmniSTAR: retval = Fake.RTCSourceType.RTCSourceTypeOmniSTAR; break;
-			case Real.RTCSourceType.RTCSourceTypeSBAS: retval = Fake.RTCSourceType.RTCSourceTypeSBAS; break;
-			case Real.RTCSourceType.RTCSourceTypeRTKRadio: retval = Fake.RTCSourceType.RTCSourceTypeRTKRadio; break;
-			case Real.RTCSourceType.RTCSourceTypeSerialPort: retval = Fake.RTCSourceType.RTCSourceTypeSerialPort; break;
-			}
-
-			return retval;
+		public static Fake.RTCSourceType ToFakeRTCSourceType(Real.RTCSourceType sourceType) {
+			return (Fake.RTCSourceType)(int)sourceType;
 		}
-
-        /// <summary>
-        /// Any unmapped backup value maps to Disabled.
-        /// </summary>
-        public static Fake.RTCBackupSourceType ToFakeRTCBackupSourceType(Real.RTCBackupSourceType backupSourceType) {
-			Fake.RTCBackupSourceType retval = Fake.RTCBackupSourceType.RTCBackupSourceTypeDisabled;
-			switch (backupSourceType) {
-			case Real.RTCBackupSourceType.RTCBackupSourceTypeDisabled: retval = Fake.RTCBackupSourceType.RTCBackupSourceTypeDisabled; break;
-			case Real.RTCBackupSourceType.RTCBackupSourceTypeEnabled: retval = Fake.RTCBackupSourceType.RTCBackupSourceTypeEnabled; break;
-			}
-
-			return retval;
+		public static Fake.RTCBackupSourceType ToFakeRTCBackupSourceType(Real.RTCBackupSourceType backupSourceType) {
+			return (Fake.RTCBackupSourceType)(int)backupSourceType;
 		}
-
-
-		/// <summary>
-		/// Any unmapped age limit maps to the 30 value.
-		/// </summary>
 		public static Real.RTCAgeLimit ToRTCAgeLimit(Fake.RTCAgeLimit ageLimit) {
-			Real.RTCAgeLimit retval = Real.RTCAgeLimit.RTCAgeLimit30;
-			switch (ageLimit) {
-			case Fake.RTCAgeLimit.RTCAgeLimit30:   retval = Real.RTCAgeLimit.RTCAgeLimit30;   break;
-			case Fake.RTCAgeLimit.RTCAgeLimit60: retval = Real.RTCAgeLimit.RTCAgeLimit60; break;
-			case Fake.RTCAgeLimit.RTCAgeLimit90: retval = Real.RTCAgeLimit.RTCAgeLimit90; break;
-			case Fake.RTCAgeLimit.RTCAgeLimit120: retval = Real.RTCAgeLimit.RTCAgeLimit120; break;
-			case Fake.RTCAgeLimit.RTCAgeLimit300: retval = Real.RTCAgeLimit.RTCAgeLimit300; break;
-			case Fake.RTCAgeLimit.RTCAgeLimitInfinite: retval = Real.RTCAgeLimit.RTCAgeLimitInfinite; break;
-			}
-
-			return retval;
+			return (Real.RTCAgeLimit)(int)ageLimit;
 		}
-		/// <summary>
-		/// Any unmapped age limit maps to the 30 value.
-		/// </summary>
 		public static Fake.RTCAgeLimit ToFakeRTCAgeLimit(Real.RTCAgeLimit ageLimit) {
-			Fake.RTCAgeLimit retval = Fake.RTCAgeLimit.RTCAgeLimit30;
-			switch (ageLimit) {
-			case Real.RTCAgeLimit.RTCAgeLimit30: retval = Fake.RTCAgeLimit.RTCAgeLimit30; break;
-			case Real.RTCAgeLimit.RTCAgeLimit60: retval = Fake.RTCAgeLimit.RTCAgeLimit60; break;
-			case Real.RTCAgeLimit.RTCAgeLimit90: retval = Fake.RTCAgeLimit.RTCAgeLimit90; break;
-			case Real.RTCAgeLimit.RTCAgeLimit120: retval = Fake.RTCAgeLimit.RTCAgeLimit120; break;
-			case Real.RTCAgeLimit.RTCAgeLimit300: retval = Fake.RTCAgeLimit.RTCAgeLimit300; break;
-			case Real.RTCAgeLimit.RTCAgeLimitInfinite: retval = Fake.RTCAgeLimit.RTCAgeLimitInfinite; break;
-			}
-
-			return retval;
+			return (Fake.RTCAgeLimit)(int)ageLimit;
 		}
-		/// <summary>
-		/// Any unmapped base type maps to the 99 value.
-		/// </summary>
 		public static Real.RTCSourceBaseType ToRTCSourceBase(Fake.RTCSourceBaseType sourceBase) {
-			Real.RTCSourceBaseType retval = Real.RTCSourceBaseType.RTCSourceBaseType99;
-			switch (sourceBase) {
-			case Fake.RTCSourceBaseType.RTCSourceBaseType99:   retval = Real.RTCSourceBaseType.RTCSourceBaseType99;   break;
-			case Fake.RTCSourceBaseType.RTCSourceBaseType199: retval = Real.RTCSourceBaseType.RTCSourceBaseType199; break;
-			case Fake.RTCSourceBaseType.RTCSourceBaseType1000: retval = Real.RTCSourceBaseType.RTCSourceBaseType1000; break;
-			}
-
-			return retval;
+			return (Real.RTCSourceBaseType)(int)sourceBase;
 		}
-
-		/// <summary>
-		/// Any unmapped base type maps to the 99 value.
-		/// </summary>
 		public static Fake.RTCSourceBaseType ToFakeRTCSourceBase(Real.RTCSourceBaseType sourceBase) {
-			Fake.RTCSourceBaseType retval = Fake.RTCSourceBaseType.RTCSourceBaseType99;
-			switch (sourceBase) {
-			case Real.RTCSourceBaseType.RTCSourceBaseType99:   retval = Fake.RTCSourceBaseType.RTCSourceBaseType99;   break;
-			case Real.RTCSourceBaseType.RTCSourceBaseType199: retval = Fake.RTCSourceBaseType.RTCSourceBaseType199; break;
-			case Real.RTCSourceBaseType.RTCSourceBaseType1000: retval = Fake.RTCSourceBaseType.RTCSourceBaseType1000; break;
-			}
-
-			return retval;
+			return (Fake.RTCSourceBaseType)(int)sourceBase;
 		}
-
-		/// <summary>
-		/// Any port without a case maps to None.
-		/// </summary>
 		public static Real.ReceiverPortType ToReceiverPort(Fake.ReceiverPortType port) {
-			Real.ReceiverPortType retval = Real.ReceiverPortType.ReceiverPortNone;
-			switch (port) {
-			case (Fake.ReceiverPortType.ReceiverPortNone): retval = Real.ReceiverPortType.ReceiverPortNone; break;
-			case (Fake.ReceiverPortType.ReceiverPortType1): retval = Real.ReceiverPortType.ReceiverPortType1; break;
-			case (Fake.ReceiverPortType.ReceiverPortType2): retval = Real.ReceiverPortType.ReceiverPortType3; break;
-			case (Fake.ReceiverPortType.ReceiverPortType3): retval = Real.ReceiverPortType.ReceiverPortType3; break;
-			case (Fake.ReceiverPortType.ReceiverPortType4): retval = Real.ReceiverPortType.ReceiverPortType3; break;
-			case (Fake.ReceiverPortType.ReceiverPortRS232_1): retval = Real.ReceiverPortType.ReceiverPortRS232_1; break;
-			case (Fake.ReceiverPortType.ReceiverPortRS232_2): retval = Real.ReceiverPortType.ReceiverPortRS232_2; break;
-			case (Fake.ReceiverPortType.ReceiverPortRS232_3): retval = Real.ReceiverPortType.ReceiverPortRS232_3; break;
-			case (Fake.ReceiverPortType.ReceiverPortRS232_4): retval = Real.ReceiverPortType.ReceiverPortRS232_4; break;
+			return (Real.ReceiverPortType)(int)port;
 		}
-
-			return retval;
-		}
-		/// <summary>
-		/// Any port without a case maps to None.
-		/// </summary>
 		public static Fake.ReceiverPortType ToFakeReceiverPort(Real.ReceiverPortType port) {
-			Fake.ReceiverPortType retval = Fake.ReceiverPortType.ReceiverPortNone;
-			switch (port) {
-			case (Real.ReceiverPortType.ReceiverPortNone):
-				retval = Fake.ReceiverPortType.ReceiverPortNone;
-				break;
-			case (Real.ReceiverPortType.ReceiverPortType1):
-				retval = Fake.ReceiverPortType.ReceiverPortType1;
-				break;
-			case (Real.ReceiverPortType.ReceiverPortType2):
-				retval = Fake.ReceiverPortType.ReceiverPortType3;
-				break;
-			case (Real.ReceiverPortType.ReceiverPortType3):
-				retval = Fake.ReceiverPortType.ReceiverPortType3;
-				break;
-			case (Real.ReceiverPortType.ReceiverPortType4):
-				retval = Fake.ReceiverPortType.ReceiverPortType3;
-				break;
-			case (Real.ReceiverPortType.ReceiverPortRS232_1):
-				retval = Fake.ReceiverPortType.ReceiverPortRS232_1;
-				break;
-			case (Real.ReceiverPortType.ReceiverPortRS232_2):
-				retval = Fake.ReceiverPortType.ReceiverPortRS232_2;
-				break;
-			case (Real.ReceiverPortType.ReceiverPortRS232_3):
-				retval = Fake.ReceiverPortType.ReceiverPortRS232_3;
-				break;
-			case (Real.ReceiverPortType.ReceiverPortRS232_4):
-				retval = Fake.ReceiverPortType.ReceiverPortRS232_4;
-				break;
-			}
-
-			return retval;
+			return (Fake.ReceiverPortType)(int)port;
 		}
-
-		/// <summary>
-		/// Any parity without a case maps to None.
-		/// </summary>
 		public static Real.ParityType ToParity(Fake.ParityType parity) {
-			Real.ParityType retval = Real.ParityType.ParityTypeNone;
-			switch (parity) {
-			case Fake.ParityType.ParityTypeNone: retval = Real.ParityType.ParityTypeNone; break;
-			case Fake.ParityType.ParityTypeEven: retval = Real.ParityType.ParityTypeEven; break;
-			case Fake.ParityType.ParityTypeOdd: retval = Real.ParityType.ParityTypeOdd; break;
-
-			}
-
-			return retval;
+			return (Real.ParityType)(int)parity;
 		}
-		/// <summary>
-		/// Any parity without a case maps to None.
-		/// </summary>
 		public static Fake.ParityType ToFakeParity(Real.ParityType parity) {
-			Fake.ParityType retval = Fake.ParityType.ParityTypeNone;
-			switch (parity) {
-			case Real.ParityType.ParityTypeNone: retval = Fake.ParityType.ParityTypeNone; break;
-			case Real.ParityType.ParityTypeEven: retval = Fake.ParityType.ParityTypeEven; break;
-			case Real.ParityType.ParityTypeOdd: retval = Fake.ParityType.ParityTypeOdd; break;
-			}
-
-			return retval;
+			return (Fake.ParityType)(int)parity;
 		}
-
-		/// <summary>
-		/// Any protocol without a case maps to None.
-		/// </summary>
 		public static Real.RTCProtocolType ToRTCProtocol(Fake.RTCProtocolType protocol) {
-			Real.RTCProtocolType retval = Real.RTCProtocolType.RTCProtocolTypeNone;
-			switch (protocol) {
-			case Fake.RTCProtocolType.RTCProtocolTypeNone: retval = Real.RTCProtocolType.RTCProtocolTypeNone; break;
-			case Fake.RTCProtocolType.RTCProtocolTypeGSOF: retval = Real.RTCProtocolType.RTCProtocolTypeGSOF; break;
-			case Fake.RTCProtocolType.RTCProtocolTypeRTCM: retval = Real.RTCProtocolType.RTCProtocolTypeRTCM; break;
-			
-			}
-
-			return retval;
+			return (Real.RTCProtocolType)(int)protocol;
 		}
-
-		/// <summary>
-		/// Any protocol without a case maps to None.
-		/// </summary>
 		public static Fake.RTCProtocolType ToFakeRTCProtocol(Real.RTCProtocolType protocol) {
-			Fake.RTCProtocolType retval = Fake.RTCProtocolType.RTCProtocolTypeNone;
-			switch (protocol) {
-			case Real.RTCProtocolType.RTCProtocolTypeNone: retval = Fake.RTCProtocolType.RTCProtocolTypeNone; break;
-			case Real.RTCProtocolType.RTCProtocolTypeGSOF: retval = Fake.RTCProtocolType.RTCProtocolTypeGSOF; break;
-			case Real.RTCProtocolType.RTCProtocolTypeRTCM: retval = Fake.RTCProtocolType.RTCProtocolTypeRTCM; break;
-			}
-
-			return retval;
+			return (Fake.RTCProtocolType)(int)protocol;
 		}
-
-		/// <summary>
-		/// Any server type without a case maps to NTRIP.
-		/// </summary>
 		public static Real.InternetSourceType ToInternetSourceType(Fake.InternetSourceType serverType) {
-			Real.InternetSourceType retval = Real.InternetSourceType.InternetSourceTypeNTRIP;
-			switch (serverType) {
-			case Fake.InternetSourceType.InternetSourceTypeNTRIP:   retval = Real.InternetSourceType.InternetSourceTypeNTRIP;   break;
-			case Fake.InternetSourceType.InternetSourceTypeRAW: retval = Real.InternetSourceType.InternetSourceTypeRAW; break;
-			case Fake.InternetSourceType.InternetSourceTypeSNIP: retval = Real.InternetSourceType.InternetSourceTypeSNIP; break;
-
-			}
-
-			return retval;
+			return (Real.InternetSourceType)(int)serverType;
 		}
-		/// <summary>
-		/// Any server type without a case maps to NTRIP.
-		/// </summary>
 		public static Fake.InternetSourceType ToFakeInternetSourceType(Real.InternetSourceType serverType) {
-			Fake.InternetSourceType retval = Fake.InternetSourceType.InternetSourceTypeNTRIP;
-			switch (serverType) {
-			case Real.InternetSourceType.InternetSourceTypeNTRIP: retval = Fake.InternetSourceType.InternetSourceTypeNTRIP; break;
-			case Real.InternetSourceType.InternetSourceTypeRAW: retval   = Fake.InternetSourceType.InternetSourceTypeRAW;   break;
-			case Real.InternetSourceType.InternetSourceTypeSNIP: retval  = Fake.InternetSourceType.InternetSourceTypeSNIP;  break;
-			}
-
-			return retval;
+			return (Fake.InternetSourceType)(int)serverType;
 		}
-
-		/// <summary>
-		/// Any service type without a case maps to None.
-		/// </summary>
 		public static Real.OmniSTARServiceType ToOmniSTARServiceType(Fake.OmniSTARServiceType serviceType) {
-			Real.OmniSTARServiceType retval = Real.OmniSTARServiceType.OmniSTARServiceTypeNone;
-			switch (serviceType) {
-			case Fake.OmniSTARServiceType.OmniSTARServiceTypeNone: retval = Real.OmniSTARServiceType.OmniSTARServiceTypeNone; break;
-			case Fake.OmniSTARServiceType.OmniSTARServiceTypeVBS: retval = Real.OmniSTARServiceType.OmniSTARServiceTypeVBS; break;
-			case Fake.OmniSTARServiceType.OmniSTARServiceTypeHP: retval = Real.OmniSTARServiceType.OmniSTARServiceTypeHP; break;
-			case Fake.OmniSTARServiceType.OmniSTARServiceTypeXP: retval = Real.OmniSTARServiceType.OmniSTARServiceTypeXP; break;
-			case Fake.OmniSTARServiceType.OmniSTARServiceTypeG2: retval = Real.OmniSTARServiceType.OmniSTARServiceTypeG2; break;
-			case Fake.OmniSTARServiceType.OmniSTARServiceTypeHPG2: retval = Real.OmniSTARServiceType.OmniSTARServiceTypeHPG2; break;
-			case Fake.OmniSTARServiceType.OmniSTARServiceTypeXPG2: retval = Real.OmniSTARServiceType.OmniSTARServiceTypeXPG2; break;
-			case Fake.OmniSTARServiceType.OmniSTARServiceTypeAuto: retval = Real.OmniSTARServiceType.OmniSTARServiceTypeAuto; break;
-			}
-
-			return retval;
+			return (Real.OmniSTARServiceType)(int)serviceType;
 		}
-		/// <summary>
-		/// Any service type without a case maps to None.
-		/// </summary>
 		public static Fake.OmniSTARServiceType ToFakeOmniSTARServiceType(Real.OmniSTARServiceType serviceType) {
-			Fake.OmniSTARServiceType retval = Fake.OmniSTARServiceType.OmniSTARServiceTypeNone;
-			switch (serviceType) {
-			case Real.OmniSTARServiceType.OmniSTARServiceTypeNone: retval = Fake.OmniSTARServiceType.OmniSTARServiceTypeNone; break;
-			case Real.OmniSTARServiceType.OmniSTARServiceTypeVBS: retval = Fake.OmniSTARServiceType.OmniSTARServiceTypeVBS; break;
-			case Real.OmniSTARServiceType.OmniSTARServiceTypeHP: retval = Fake.OmniSTARServiceType.OmniSTARServiceTypeHP; break;
-			case Real.OmniSTARServiceType.OmniSTARServiceTypeXP: retval = Fake.OmniSTARServiceType.OmniSTARServiceTypeXP; break;
-			case Real.OmniSTARServiceType.OmniSTARServiceTypeG2: retval = Fake.OmniSTARServiceType.OmniSTARServiceTypeG2; break;
-			case Real.OmniSTARServiceType.OmniSTARServiceTypeHPG2: retval = Fake.OmniSTARServiceType.OmniSTARServiceTypeHPG2; break;
-			case Real.OmniSTARServiceType.OmniSTARServiceTypeXPG2: retval = Fake.OmniSTARServiceType.OmniSTARServiceTypeXPG2; break;
-			case Real.OmniSTARServiceType.OmniSTARServiceTypeAuto: retval = Fake.OmniSTARServiceType.OmniSTARServiceTypeAuto; break;
-			}
-
-			return retval;
+			return (Fake.OmniSTARServiceType)(int)serviceType;
 		}
-
-		/// <summary>
-		/// Any mode without a case maps to Default.
-		/// </summary>
 		public static Real.RTKRadioINSModeType ToRTKINSMode(Fake.RTKRadioINSModeType insMode) {
-			Real.RTKRadioINSModeType retval = Real.RTKRadioINSModeType.RTKRadioINSModeTypeDefault;
-			switch (insMode) {
-			case Fake.RTKRadioINSModeType.RTKRadioINSModeTypeDefault: retval = Real.RTKRadioINSModeType.RTKRadioINSModeTypeDefault; break;
-			case Fake.RTKRadioINSModeType.RTKRadioINSModeNormalHe: retval = Real.RTKRadioINSModeType.RTKRadioINSModeNormalHe; break;
-			case Fake.RTKRadioINSModeType.RTKRadioINSModeNormalVeHe: retval = Real.RTKRadioINSModeType.RTKRadioINSModeNormalVeHe; break;
-			}
-
-			return retval;
+			return (Real.RTKRadioINSModeType)(int)insMode;
 		}
-		/// <summary>
-		/// Any mode without a case maps to Default.
-		/// </summary>
 		public static Fake.RTKRadioINSModeType ToFakeRTKINSMode(Real.RTKRadioINSModeType insMode) {
-			Fake.RTKRadioINSModeType retval = Fake.RTKRadioINSModeType.RTKRadioINSModeTypeDefault;
-			switch (insMode) {
-			case Real.RTKRadioINSModeType.RTKRadioINSModeTypeDefault: retval = Fake.RTKRadioINSModeType.RTKRadioINSModeTypeDefault; break;
-			case Real.RTKRadioINSModeType.RTKRadioINSModeNormalHe: retval = Fake.RTKRadioINSModeType.RTKRadioINSModeNormalHe; break;
-			case Real.RTKRadioINSModeType.RTKRadioINSModeNormalVeHe: retval = Fake.RTKRadioINSModeType.RTKRadioINSModeNormalVeHe; break;
-			}
-
-			return retval;
+			return (Fake.RTKRadioINSModeType)(int)insMode;
 		}
-
-		/// <summary>
-		/// Any application without a case maps to None.
-		/// </summary>
 		public static Real.RTKRadioApplicationType ToRTKApplication(Fake.RTKRadioApplicationType application) {
-			Real.RTKRadioApplicationType retval = Real.RTKRadioApplicationType.RTKRadioApplicationTypeNone;
-			switch (application) {
-			case Fake.RTKRadioApplicationType.RTKRadioApplicationTypeNone: retval = Real.RTKRadioApplicationType.RTKRadioApplicationTypeNone; break;
-			case Fake.RTKRadioApplicationType.RTKRadioApplicationTypeCorrections: retval = Real.RTKRadioApplicationType.RTKRadioApplicationTypeCorrections; break;
-			case Fake.RTKRadioApplicationType.RTKRadioApplicationTypeSerialData: retval = Real.RTKRadioApplicationType.RTKRadioApplicationTypeSerialData; break;
-			}
-
-			return retval;
+			return (Real.RTKRadioApplicationType)(int)application;
 		}
-		/// <summary>
-		/// Any application without a case maps to None.
-		/// </summary>
 		public static Fake.RTKRadioApplicationType ToFakeRTKApplication(Real.RTKRadioApplicationType application) {
-			Fake.RTKRadioApplicationType retval = Fake.RTKRadioApplicationType.RTKRadioApplicationTypeNone;
-			switch (application) {
-			case Real.RTKRadioApplicationType.RTKRadioApplicationTypeNone: retval = Fake.RTKRadioApplicationType.RTKRadioApplicationTypeNone; break;
-			case Real.RTKRadioApplicationType.RTKRadioApplicationTypeCorrections: retval = Fake.RTKRadioApplicationType.RTKRadioApplicationTypeCorrections; break;
-			case Real.RTKRadioApplicationType.RTKRadioApplicationTypeSerialData: retval = Fake.RTKRadioApplicationType.RTKRadioApplicationTypeSerialData; break;
-			}
-
-			return retval;
+			return (Fake.RTKRadioApplicationType)(int)application;
 		}
-
-		/// <summary>
-		/// Each value is matched as a whole, not bit by bit, so a combination of flags maps to
-		/// None.
-		/// </summary>
 		public static Real.RTKRadioFlagType ToRTKFlags(Fake.RTKRadioFlagType application) {
-			Real.RTKRadioFlagType retval = Real.RTKRadioFlagType.RTKRadioFlagTypeNone;
-			switch (application) {
-			case Fake.RTKRadioFlagType.RTKRadioFlagTypeNone: retval = Real.RTKRadioFlagType.RTKRadioFlagTypeNone; break;
-			case Fake.RTKRadioFlagType.RTKRadioFlagOvrHeight: retval = Real.RTKRadioFlagType.RTKRadioFlagOvrHeight; break;
-			
-			}
-
-			return retval;
+			return (Real.RTKRadioFlagType)(int)application;
 		}
-		/// <summary>
-		/// Each value is matched as a whole, so a combination of flags maps to None.
-		/// </summary>
 		public static Fake.RTKRadioFlagType ToFakeRTKFlags(Real.RTKRadioFlagType application) {
-			Fake.RTKRadioFlagType retval = Fake.RTKRadioFlagType.RTKRadioFlagTypeNone;
-			switch (application) {
-			case Real.RTKRadioFlagType.RTKRadioFlagTypeNone: retval = Fake.RTKRadioFlagType.RTKRadioFlagTypeNone; break;
-			case Real.RTKRadioFlagType.RTKRadioFlagOvrHeight: retval = Fake.RTKRadioFlagType.RTKRadioFlagOvrHeight; break;
-			}
-
-			return retval;
+			return (Fake.RTKRadioFlagType)(int)application;
 		}
-
-		/// <summary>
-		/// Any mode without a case maps to FixedPt.
-		/// </summary>
 		public static Real.RTKRadioModeType ToRTKMode(Fake.RTKRadioModeType mode) {
-			Real.RTKRadioModeType retval = Real.RTKRadioModeType.RTKRadioModeFixedPt;
-			switch (mode) {
-			case Fake.RTKRadioModeType.RTKRadioModeFixedPt: retval = Real.RTKRadioModeType.RTKRadioModeFixedPt; break;
-			case Fake.RTKRadioModeType.RTKRadioModeRover: retval = Real.RTKRadioModeType.RTKRadioModeRover; break;
-
-			}
-
-			return retval;
+			return (Real.RTKRadioModeType)(int)mode;
 		}
-		/// <summary>
-		/// Any mode without a case maps to FixedPt.
-		/// </summary>
 		public static Fake.RTKRadioModeType ToFakeRTKMode(Real.RTKRadioModeType mode) {
-			Fake.RTKRadioModeType retval = Fake.RTKRadioModeType.RTKRadioModeFixedPt;
-			switch (mode) {
-			case Real.RTKRadioModeType.RTKRadioModeFixedPt: retval = Fake.RTKRadioModeType.RTKRadioModeFixedPt; break;
-			case Real.RTKRadioModeType.RTKRadioModeRover: retval = Fake.RTKRadioModeType.RTKRadioModeRover; break;
-
-			}
-
-			return retval;
+			return (Fake.RTKRadioModeType)(int)mode;
 		}
-
-		/// <summary>
-		/// Any base mode without a case maps to Undefined.
-		/// </summary>
 		public static Real.RTKRadioBaseModeType ToRTKRadioBaseMode(Fake.RTKRadioBaseModeType radioBaseMode) {
-			Real.RTKRadioBaseModeType retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeUndefined;
-			switch (radioBaseMode) {
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeUndefined: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeUndefined; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMinWix910: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMinWix910; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMaxWix910: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMaxWix910; break;
-			//Weird ineveitable shifting
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_1: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_1; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_1: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_1; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_2: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_2; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_2: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_2; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_3: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_3; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_3: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_3; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_4: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_4; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_4: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_4; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_5: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_5; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_5: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_5; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_6: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_6; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_6: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_6; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_7: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_7; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_7: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_7; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_8: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_8; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_8: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_8; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_9: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_9; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_9: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_9; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_10: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_10; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_10: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_10; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_11: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_11; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_11: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_11; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_12: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_12; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_12: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_12; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_13: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_13; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_13: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_13; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_14: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_14; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_14: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_14; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_15: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_15; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_15: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_15; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_16: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_16; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_16: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_16; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_17: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_17; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_17: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_17; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_18: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_18; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_18: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_18; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_19: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_19; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_19: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_19; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_20: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_20; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_20: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_20; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_21: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_21; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMax450_21: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMax450_21; break;
-			case Fake.RTKRadioBaseModeType.RTKRadioBaseModeMin450_22: retval = Real.RTKRadioBaseModeType.RTKRadioBaseModeMin450_22; break;
-			}
-
-			return retval;
+			return (Real.RTKRadioBaseModeType)(int)radioBaseMode;
 		}
-		/// <summary>
-		/// Only Undefined and the two Wix910 values have cases here. Every other COM value,
-		/// including all the 450 entries, comes back as Undefined.
-		/// </summary>
 		public static Fake.RTKRadioBaseModeType ToFakeRTKRadioBaseMode(Real.RTKRadioBaseModeType radioBaseMode) {
-			Fake.RTKRadioBaseModeType retval = Fake.RTKRadioBaseModeType.RTKRadioBaseModeUndefined;
-			switch (radioBaseMode) {
-			case Real.RTKRadioBaseModeType.RTKRadioBaseModeUndefined: retval = Fake.RTKRadioBaseModeType.RTKRadioBaseModeUndefined; break;
-			case Real.RTKRadioBaseModeType.RTKRadioBaseModeMinWix910: retval = Fake.RTKRadioBaseModeType.RTKRadioBaseModeMinWix910; break;
-			case Real.RTKRadioBaseModeType.RTKRadioBaseModeMaxWix910: retval = Fake.RTKRadioBaseModeType.RTKRadioBaseModeMaxWix910; break;
-			}
-
-			return retval;
+			return (Fake.RTKRadioBaseModeType)(int)radioBaseMode;
 		}
 		#endregion
 

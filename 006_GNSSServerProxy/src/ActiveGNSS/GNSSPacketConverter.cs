@@ -2072,7 +2072,7 @@ namespace GNSSServerProxy.ActiveGNSS
             {
                 // The order is the service type, the frequency as a double, then a 32-bit data
                 // rate.
-                rtcSettings.ServiceType = (OmniSTARServiceType)PacketFrame.GetByte(data, ref frameIndex);
+                rtcSettings.ServiceType = (OmniSTARServiceType)PacketFrame.GetInt16(data, ref frameIndex);
                 rtcSettings.Frequency = PacketFrame.GetDouble(data, ref frameIndex);
                 rtcSettings.DataRate = PacketFrame.GetInt32(data, ref frameIndex);
             }
@@ -2121,15 +2121,15 @@ namespace GNSSServerProxy.ActiveGNSS
             {
                 // The field order must match ToPacket(Stream, RTCSettingsRTKRadio) entry for
                 // entry.
-                rtcSettings.RTKFlags = (RTKRadioFlagType)PacketFrame.GetByte(data, ref frameIndex);
-                rtcSettings.RTKMode = (RTKRadioModeType)PacketFrame.GetByte(data, ref frameIndex);
-                rtcSettings.RTKApplication = (RTKRadioApplicationType)PacketFrame.GetByte(data, ref frameIndex);
-                rtcSettings.INSMode = (RTKRadioINSModeType)PacketFrame.GetByte(data, ref frameIndex);
+                rtcSettings.RTKFlags = (RTKRadioFlagType)PacketFrame.GetInt16(data, ref frameIndex);
+                rtcSettings.RTKMode = (RTKRadioModeType)PacketFrame.GetInt16(data, ref frameIndex);
+                rtcSettings.RTKApplication = (RTKRadioApplicationType)PacketFrame.GetInt16(data, ref frameIndex);
+                rtcSettings.INSMode = (RTKRadioINSModeType)PacketFrame.GetInt16(data, ref frameIndex);
                 // StationID is read as two bytes, matching the (short) cast in the writer.
                 rtcSettings.StationID = PacketFrame.GetInt16(data, ref frameIndex);
                 rtcSettings.EnableRTKRadio = PacketFrame.GetBool(data, ref frameIndex);
-                rtcSettings.RTKRadioChannelID = PacketFrame.GetByte(data, ref frameIndex);
-                rtcSettings.RTKRadioBaseMode = (RTKRadioBaseModeType)PacketFrame.GetByte(data, ref frameIndex);
+                rtcSettings.RTKRadioChannelID = PacketFrame.GetInt16(data, ref frameIndex);
+                rtcSettings.RTKRadioBaseMode = (RTKRadioBaseModeType)PacketFrame.GetInt16(data, ref frameIndex);
             }
             catch (Exception exc)
             {
@@ -2151,9 +2151,9 @@ namespace GNSSServerProxy.ActiveGNSS
             {
                 // The order is the frame flag, the epoch, the plate, then the apply flag, matching
                 // the ITRFEpoch writer.
-                rtcSettings.FrameFlag = PacketFrame.GetByte(data, ref frameIndex);
+                rtcSettings.FrameFlag = PacketFrame.GetInt16(data, ref frameIndex);
                 rtcSettings.Epoch = PacketFrame.GetInt16(data, ref frameIndex);
-                rtcSettings.TectonicPlate = PacketFrame.GetByte(data, ref frameIndex);
+                rtcSettings.TectonicPlate = PacketFrame.GetInt16(data, ref frameIndex);
                 // ApplyFlag is read as an unsigned 16-bit value, matching the ushort cast in the
                 // writer.
                 rtcSettings.ApplyFlag = PacketFrame.GetUInt16(data, ref frameIndex);

@@ -12,6 +12,10 @@ namespace GNSSServerProxy.ActiveGNSS
         /// </summary>
         LoggingStatusType_Started,
         LoggingStatusType_Stopped,
-        LoggingStatusType_FileWriteError
+        LoggingStatusType_FileWriteError,
+        /// <summary>
+        /// Recording is logging that has started.
+        /// </summary>
+        LoggingStatusType_Recording = LoggingStatusType_Started
     }
 }

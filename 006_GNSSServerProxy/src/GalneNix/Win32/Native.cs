@@ -15,6 +15,11 @@ namespace GalneNix.Win32
 		public const Int32 CSIDL_FAVORITES = 0x0016; // \Windows\Favorites folder
 		public const Int32 CSIDL_PROGRAM_FILES = 0x0026; // Program Files folder
 
+		public enum CSIDL
+		{
+			CSIDL_PERSONAL = CSIDL_MY_DOCUMENTS
+		}
+
 		/// <summary>
 		/// SetLastError = true is required so GetLastWin32Error reports this call's error code.
 		/// </summary>

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace GNSSServerProxy.ActiveGNSS
+{
+	public class SVDetailCollection : List<SVDetails>
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace GNSSServerProxy
+{
+    /// <summary>
+    /// A settings change pushed by the server: ReceiverSettingsChange or RealtimeSettingsChange.
+    /// </summary>
+    public interface ISettingsChange
+    {
+    }
+}
