@@ -127,26 +127,5 @@ namespace GNSSServer.Tests
             Assert.Equal(2010, read.ITRFEpochSettings.Epoch);
             Assert.Equal(1, read.ITRFEpochSettings.ApplyFlag);
         }
-
-        /// <summary>
-        /// Settings from the client reach the receiver with their values, enums included.
-        /// </summary>
-        [Fact]
-        public void ClientRealtimeSettingsReachTheReceiver()
-        {
-            Fake.RealtimeSettings settings = new Fake.RealtimeSettings();
-            settings.RTCSettings.Source = Fake.RTCSourceType.RTCSourceType_DirectDial;
-            settings.ReceiverPortSettings = new Fake.RTCSettingsReceiverPort { ReceiverPort = Fake.ReceiverPortType.ReceiverPortType_BluetoothPort2, BaudRate = 38400 };
-            settings.ITRFEpochSettings = new Fake.RTCSettingsITRFEpoch(2, 2010, 0, 1);
-
-            Real.RealtimeSettings real = GNSSObjectConverter.ToRealtimeSettings(settings);
-
-            Assert.Equal(Real.RTCSourceType.RTCSourceType_DirectDial, real.RTCSettings.Source);
-            Assert.Equal(Real.ReceiverPortType.ReceiverPortType_BluetoothPort2, real.ReceiverPortSettings.ReceiverPort);
-            Assert.Equal(38400, real.ReceiverPortSettings.BaudRate);
-            Assert.Equal(2, real.ITRFEpochSettings.FrameFlag);
-            Assert.Equal(2010, real.ITRFEpochSettings.Epoch);
-            Assert.Equal(1, real.ITRFEpochSettings.ApplyFlag);
-        }
     }
 }

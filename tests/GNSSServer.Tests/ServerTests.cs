@@ -134,6 +134,39 @@ namespace GNSSServer.Tests
             Assert.True(first.SatelliteDetails.Single(sv => sv.SatelliteNumber == 3).IsUsed);
         }
 
+        /// <summary>
+        /// Settings sent by the client are applied to the receiver, and the client then holds what
+        /// the receiver holds.
+        /// </summary>
+        [Fact]
+        public void SettingsReachTheReceiverAndComeBack()
+        {
+            StartListeningServer();
+            using (GNSSReceiver receiver = new GNSSReceiver())
+            {
+                RealtimeSettings settings = new RealtimeSettings();
+                settings.RTCSettings.Source = RTCSourceType.RTCSourceType_DirectDial;
+                settings.ReceiverPortSettings = new RTCSettingsReceiverPort { ReceiverPort = ReceiverPortType.ReceiverPortType_BluetoothPort2, BaudRate = 38400 };
+                settings.InternetSettings = new RTCSettingsInternet("localhost", 40000, InternetSourceType.InternetSourceType_NTRIP, "MOUNT", "user", "secret");
+                settings.RTKRadioSettings = new RTCSettingsRTKRadio { StationID = 250, EnableRTKRadio = true, RTKRadioChannelID = 5 };
+                settings.ITRFEpochSettings = new RTCSettingsITRFEpoch(2, 2010, 0, 1);
+                receiver.RealtimeSettings = settings;
+                receiver.ReceiverSettings = new ReceiverSettings { ConnectionName = "field", MinimumElevationAngleMask = 10, MinimumSNRMask = 30 };
+
+                RealtimeSettings held = receiver.RealtimeSettings;
+                Assert.Equal(RTCSourceType.RTCSourceType_DirectDial, held.RTCSettings.Source);
+                Assert.Equal(ReceiverPortType.ReceiverPortType_BluetoothPort2, held.ReceiverPortSettings.ReceiverPort);
+                Assert.Equal(38400, held.ReceiverPortSettings.BaudRate);
+                Assert.Equal(40000, held.InternetSettings.Port);
+                Assert.Equal(250, held.RTKRadioSettings.StationID);
+                Assert.True(held.RTKRadioSettings.EnableRTKRadio);
+                Assert.Equal(2, held.ITRFEpochSettings.FrameFlag);
+                Assert.Equal(2010, held.ITRFEpochSettings.Epoch);
+                Assert.Equal("field", receiver.ReceiverSettings.ConnectionName);
+                Assert.Equal(10, receiver.ReceiverSettings.MinimumElevationAngleMask);
+            }
+        }
+
         [Fact]
         public void SecondServerExits()
         {

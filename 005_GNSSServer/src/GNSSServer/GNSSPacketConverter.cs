@@ -670,7 +670,7 @@ namespace GNSSServer
             try
             {
                 // The RTC bit is always set, even though RTCSettings itself may be null. Only the
-                // other eight bits depend on whether their sub-settings exist. For example, with
+                // other nine bits depend on whether their sub-settings exist. For example, with
                 // only External and SBAS present, the mask is 0x01 | 0x02 | 0x80 = 0x83.
                 RealtimeSettingsMask rtcType = RealtimeSettingsMask.RealtimeSettingsMask_RTC;
                 if (dataObject.ExternalSettings != null)
