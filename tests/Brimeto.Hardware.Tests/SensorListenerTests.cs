@@ -37,12 +37,12 @@ namespace Brimeto.Hardware.Tests
             string file = Path.Combine(Path.GetTempPath(), "brimeto-hardware-replay-" + Guid.NewGuid().ToString("N") + ".txt");
             File.WriteAllText(file,
                 "# type, timestamp (ms), values; the replay starts with the first listener, so the\n" +
-                "# readings under test come 300 ms later, once both listeners are registered.\n" +
+                "# readings under test come 2.3 s later, once both listeners are registered.\n" +
                 "MagneticField 700 20 -5 40\n" +
-                "Accelerometer 1000 0.5 -0.25 9.75\n" +
-                "Gyroscope 1005 0.125 0 -0.5\n" +
-                "Accelerometer 1010 0.75 -0.5 9.5\n" +
-                "Accelerometer 1020 1 -0.75 9.25\n");
+                "Accelerometer 3000 0.5 -0.25 9.75\n" +
+                "Gyroscope 3005 0.125 0 -0.5\n" +
+                "Accelerometer 3010 0.75 -0.5 9.5\n" +
+                "Accelerometer 3020 1 -0.75 9.25\n");
             Environment.SetEnvironmentVariable("SENSORSHARED_REPLAY", file);
             SensorManager manager = null;
             try
@@ -67,12 +67,12 @@ namespace Brimeto.Hardware.Tests
                 manager.UnregisterListener(gyroListener);
 
                 // Each listener gets only the readings of the sensor it registered.
-                Assert.Equal(new long[] { 1005 }, gyroListener.Events.ConvertAll(e => e.Timestamp));
+                Assert.Equal(new long[] { 3005 }, gyroListener.Events.ConvertAll(e => e.Timestamp));
                 Assert.Same(gyroscope, gyroListener.Events[0].Sensor);
 
                 Assert.Equal(3, listener.Events.Count);
                 Assert.All(listener.Events, e => Assert.Same(accelerometer, e.Sensor));
-                Assert.Equal(new long[] { 1000, 1010, 1020 }, listener.Events.ConvertAll(e => e.Timestamp));
+                Assert.Equal(new long[] { 3000, 3010, 3020 }, listener.Events.ConvertAll(e => e.Timestamp));
                 Assert.Equal(new[] { 0.5f, -0.25f, 9.75f }, listener.Events[0].Values);
                 Assert.Equal(new[] { 1f, -0.75f, 9.25f }, listener.Events[2].Values);
                 Assert.Equal(new List<int> { (int)SensorStatus.AccuracyHigh }, listener.Accuracies);
