@@ -54,19 +54,20 @@ namespace Brimeto.MGISSDK.Utilities
             // Make the new list
             List<AntennaDefinition> list = new List<AntennaDefinition>();
 
-            // Form paths
-            string astorePath = Path.Combine(ConfigurationFolder, _antennaIni);
-            string rastorePath = Path.Combine(ConfigurationFolder, _receiverantennaIni);
+            // Open the files
+            StreamReader astore = GetAntennaIniStreamReader();
+            StreamReader rastore = GetReceiverAntennaIniStreamReader();
 
             // Make sure they exist
-            if (!File.Exists(astorePath) || ! File.Exists(rastorePath))
+            if (astore == null || rastore == null)
             {
+                if (astore != null) astore.Dispose();
+                if (rastore != null) rastore.Dispose();
                 return list.AsReadOnly();
             }
 
-            // Open the files
-            using (StreamReader astore = new StreamReader(astorePath))
-            using (StreamReader rastore = new StreamReader(rastorePath))
+            using (astore)
+            using (rastore)
             {
                 // Get the list of available sections
                 List<string> antennaNames = null;
@@ -152,17 +153,17 @@ namespace Brimeto.MGISSDK.Utilities
             // Form strings for match
             string cc = string.Format("CharCode={0}", antennaCode);
 
-            // Path
-            string astTxt = Path.Combine(ConfigurationFolder, _antennaIni);
+            // Open the file
+            StreamReader astore = GetAntennaIniStreamReader();
 
             // Check file exists
-            if (!File.Exists(astTxt))
+            if (astore == null)
             {
                 return null;
             }
 
             // find what is required...
-            using (StreamReader astore = new StreamReader(astTxt))
+            using (astore)
             {
                 string line = null;
                 bool found = false;
@@ -235,11 +236,11 @@ namespace Brimeto.MGISSDK.Utilities
             // Form strings for match
             string section = string.Format("CharCode={0}",antennaCode);
 
-            // Path
-            string astTxt = Path.Combine(ConfigurationFolder, _antennaIni);
+            // Open the file
+            StreamReader file = GetAntennaIniStreamReader();
 
             // Check file exists
-            if (!File.Exists(astTxt))
+            if (file == null)
             {
                 return null;
             }
@@ -248,7 +249,7 @@ namespace Brimeto.MGISSDK.Utilities
             List<string> startLines = new List<string>();
 
             // Read from the top of the section looking for the receiver
-            using( StreamReader file = new StreamReader(astTxt))
+            using (file)
             {
                 string line = null;
                 bool found = false;
@@ -290,6 +291,24 @@ namespace Brimeto.MGISSDK.Utilities
                 // Convert to return struct
                 return ExtractAntennaInfo(name, startLines);
             }
+        }
+
+        /// <summary>
+        /// Opens antenna.ini from ConfigurationFolder, or gives null when it is missing.
+        /// </summary>
+        public virtual StreamReader GetAntennaIniStreamReader()
+        {
+            string path = Path.Combine(ConfigurationFolder, _antennaIni);
+            return File.Exists(path) ? new StreamReader(path) : null;
+        }
+
+        /// <summary>
+        /// Opens receiverantenna.ini from ConfigurationFolder, or gives null when it is missing.
+        /// </summary>
+        public virtual StreamReader GetReceiverAntennaIniStreamReader()
+        {
+            string path = Path.Combine(ConfigurationFolder, _receiverantennaIni);
+            return File.Exists(path) ? new StreamReader(path) : null;
         }
 
         #region Class Implementation

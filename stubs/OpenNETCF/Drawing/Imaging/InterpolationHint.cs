@@ -1,0 +1,12 @@
+// Stand-in for OpenNETCF.Drawing.Imaging.InterpolationHint: scaling quality.
+namespace OpenNETCF.Drawing.Imaging
+{
+    public enum InterpolationHint
+    {
+        InterpolationHintDefault,
+        InterpolationHintNearestNeighbor,
+        InterpolationHintBilinear,
+        InterpolationHintAveraging,
+        InterpolationHintBicubic
+    }
+}
