@@ -35,6 +35,14 @@ namespace Brimeto.MGISSDK.Geometries {
             /// Empty geometry.
             /// </summary>
             Null = 99,
+
+            Area = Polygon,
+
+            EnumPoint = Point,
+
+            EnumPolyline = Line,
+
+            EnumPolygon = Polygon,
     }
 
     #endregion GeometryType

@@ -19,7 +19,9 @@ namespace Brimeto.MGISSDK.Geometries {
             /// <summary>
             /// Plus shaped marker.
             /// </summary>
-            Plus
+            Plus,
+
+            NotDefined
     }
 
     #endregion MarkerType

@@ -21,6 +21,26 @@ namespace Brimeto.MGISSDK.Positions {
     /// </summary>
     /// <param name="antennaConnected">Value indicating if the antenna is connected.</param>
     public delegate void AntennaConnectionChangedEventHandler(bool antennaConnected);
+
+    /// <summary>
+    /// Represents the callback method for handling a change of the connection state.
+    /// </summary>
+    public delegate void ConnectionStateChangedEventHandler(ConnectionState connectionState);
+
+    /// <summary>
+    /// Represents the callback method for handling a new heading in radians.
+    /// </summary>
+    public delegate void NewHeadingEventHandler(double heading);
+
+    /// <summary>
+    /// Represents the callback method for handling a change of the receiver's hardware state.
+    /// </summary>
+    public delegate void HardwareStateChangedEventHandler(HardwareState hardwareState);
+
+    /// <summary>
+    /// Represents the callback method for handling a change of the solution state.
+    /// </summary>
+    public delegate void SolutionStateChangedEventHandler(SolutionState solutionState);
     #endregion
 
     /// <summary>
@@ -44,6 +64,26 @@ namespace Brimeto.MGISSDK.Positions {
         /// Event called when the antenna is connected or disconnected
         /// </summary>
         event AntennaConnectionChangedEventHandler AntennaConnectionChanged;
+
+        /// <summary>
+        /// Event called when the connection state changes.
+        /// </summary>
+        event ConnectionStateChangedEventHandler ConnectionStateChanged;
+
+        /// <summary>
+        /// Event called when a new heading is available.
+        /// </summary>
+        event NewHeadingEventHandler NewHeading;
+
+        /// <summary>
+        /// Event called when the receiver's hardware state changes.
+        /// </summary>
+        event HardwareStateChangedEventHandler HardwareStateChanged;
+
+        /// <summary>
+        /// Event called when the solution state changes.
+        /// </summary>
+        event SolutionStateChangedEventHandler SolutionStateChanged;
 
         #endregion
 
@@ -121,6 +161,36 @@ namespace Brimeto.MGISSDK.Positions {
         /// Gets a value indicating whether the receiver is a SiRF receiver.
         /// </summary>
         bool IsReceiverSiRF { get; }
+
+        /// <summary>
+        /// Gets the current connection state.
+        /// </summary>
+        ConnectionState ConnectionState { get; }
+
+        /// <summary>
+        /// Gets the last reported hardware state.
+        /// </summary>
+        HardwareState HardwareState { get; }
+
+        /// <summary>
+        /// Gets the last reported solution state.
+        /// </summary>
+        SolutionState SolutionState { get; }
+
+        /// <summary>
+        /// Gets the antenna settings applied to positions, or null when there are none.
+        /// </summary>
+        Brimeto.MGISSDK.Utilities.AntennaSettings AntennaSettings { get; }
+
+        /// <summary>
+        /// Gets the name of the connected receiver.
+        /// </summary>
+        string ReceiverIdentification { get; }
+
+        bool SupportsRealTimeCorrections { get; }
+        bool SupportsSatelliteCount { get; }
+        bool SupportsDops { get; }
+        bool SupportsBatteryLevel { get; }
         #endregion
     }
 }

@@ -547,6 +547,18 @@ namespace Brimeto.MGISSDK.Utilities
         }
 
         /// <summary>
+        /// Formats the supplied distance in meters to a distance string of the specified unit, with units.
+        /// </summary>
+        /// <param name="distance">The distance in meters.</param>
+        /// <param name="units">The distance unit to format to.</param>
+        /// <param name="digitsOfPrecision">The maximum number of digits after the decimal point.</param>
+        /// <returns>The formatted distance string.</returns>
+        public static string Format(double distance, DistanceUnits units, int digitsOfPrecision)
+        {
+            return Format(distance, units, digitsOfPrecision, true, true);
+        }
+
+        /// <summary>
         /// Formats the supplied distance in meters to a distance string of the specified unit.
         /// </summary>
         /// <param name="distance">The distance in meters.</param>

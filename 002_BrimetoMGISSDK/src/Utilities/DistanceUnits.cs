@@ -53,6 +53,14 @@ namespace Brimeto.MGISSDK.Utilities
 
         Links = 11,
 
-        Centimeters = 12
+        Centimeters = 12,
+
+        USFeet = Feet,
+
+        USFoot = Feet,
+
+        USSurveyFoot = USSurveyFeet,
+
+        MillimetersUS = Millimeters
     }
 }

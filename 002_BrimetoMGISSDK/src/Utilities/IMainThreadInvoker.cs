@@ -8,5 +8,10 @@ namespace Brimeto.MGISSDK.Utilities
         /// Performs an invoke on the main (UI) thread
         /// </summary>
         void InvokeOnMainThread(Action action);
+
+        /// <summary>
+        /// Queues an action to run on the main (UI) thread and returns at once
+        /// </summary>
+        void BeginInvokeOnMainThread(Action action);
     }
 }

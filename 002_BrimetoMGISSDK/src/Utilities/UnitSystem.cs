@@ -15,6 +15,12 @@ namespace Brimeto.MGISSDK.Utilities {
             /// <summary>
             /// US unit system.
             /// </summary>
-            US
+            US,
+
+            English = US,
+
+            Imperial = US,
+
+            UsFoot = US
     }
 }
