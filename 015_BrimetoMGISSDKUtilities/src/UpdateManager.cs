@@ -138,7 +138,7 @@ namespace Brimeto.MGISSDK.Utilities
         public void StartUpdaterApplication(ApplicationType appType)
         {
             // The updater is expected in the same folder as this assembly.
-            string appPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase), "OBVANEXFieldUpdater.exe");
+            string appPath = Path.Combine(Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath), "OBVANEXFieldUpdater.exe");
             Log.Instance.Info("Starting Updater utility");
             try
             {
