@@ -66,12 +66,13 @@ namespace Brimeto.MGISSDK.Utilities
         /// <returns>time in DateTime format relative to UTC</returns>
         static public DateTime ToUtc(double gpsTime)
         {
-            // Offsets are looked up by the uncorrected GPS-scale date, not the true UTC date.
-            // Within the offset's few seconds after a leap date, the table step is applied early.
+            // The table is by UTC date, so the offset found for the GPS-scale date gives a first
+            // UTC estimate, and the offset is then looked up again by that estimate; within the
+            // offset's few seconds after a leap date the old offset still applies.
             DateTime gpsDateTime = _midnight6Jan1980.AddSeconds(gpsTime);
             // GPS runs ahead of UTC, so the offset is subtracted. For example, the offset is 16 s
             // for dates from 1 July 2012 on, so GPS 12:00:16 becomes UTC 12:00:00.
-            DateTime utcDateTime = gpsDateTime.AddSeconds(-UtcCorrection(gpsDateTime));
+            DateTime utcDateTime = gpsDateTime.AddSeconds(-UtcCorrection(gpsDateTime.AddSeconds(-UtcCorrection(gpsDateTime))));
             // Only the Kind is set; the value is not shifted. ToLocalTime on the result then
             // treats it as UTC.
             return DateTime.SpecifyKind(utcDateTime, DateTimeKind.Utc);
