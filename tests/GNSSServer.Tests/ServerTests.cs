@@ -71,7 +71,7 @@ namespace GNSSServer.Tests
 
         Process StartServer()
         {
-            ProcessStartInfo info = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GNSSServer.exe"));
+            ProcessStartInfo info = new ProcessStartInfo("mono", Path.Combine(Path.GetDirectoryName(typeof(ServerTests).Assembly.Location), "GNSSServer.exe"));
             info.UseShellExecute = false;
             info.EnvironmentVariables["COREDLL_CSIDL_5"] = _folder;
             info.EnvironmentVariables["XDG_RUNTIME_DIR"] = _folder;
