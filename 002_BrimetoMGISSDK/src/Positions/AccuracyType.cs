@@ -30,7 +30,9 @@ namespace Brimeto.MGISSDK.Positions {
 		/// <summary>
 		/// depends on manner
 		/// </summary>
-		HorizontalBest
+		HorizontalBest,
+
+		RealTime
 	}
 
 	#endregion
