@@ -5,6 +5,8 @@
  * A resume of the device is signalled from outside by touching the power file
  * ($XDG_RUNTIME_DIR or /tmp)/coredll-<uid>-power-resume: every queue registered for PBT_RESUME
  * then receives one POWER_BROADCAST message per change of the file's modification time.
+ * Closing a queue while another thread waits on it wakes that thread with a failure; the small
+ * queue record itself is kept, so a late wait on the closed handle fails instead of crashing.
  */
 #define _GNU_SOURCE
 #include <pthread.h>
@@ -19,6 +21,7 @@
 
 #define WAIT_OBJECT_0 0
 #define WAIT_TIMEOUT 0x102
+#define WAIT_FAILED 0xFFFFFFFF
 #define INFINITE 0xFFFFFFFF
 #define PBT_RESUME 0x2
 
@@ -34,6 +37,7 @@ typedef struct {
     uint32_t count, head;
     uint32_t *lengths;
     unsigned char *data;          /* max_messages slots of max_message bytes */
+    int closed;
     uint32_t power_flags;         /* 0: no power notifications requested */
     struct timespec power_seen;   /* modification time of the power file last delivered */
 } msg_queue;
@@ -90,6 +94,8 @@ static uint32_t queue_wait_locked(msg_queue *q, uint32_t ms)
     clock_gettime(CLOCK_MONOTONIC, &start);
     for (;;) {
         long elapsed;
+        if (q->closed)
+            return WAIT_FAILED;
         poll_power(q);
         if (q->count > 0)
             return WAIT_OBJECT_0;
@@ -120,11 +126,16 @@ static uint32_t queue_wait(object *self, uint32_t ms)
 static void queue_close(object *self)
 {
     msg_queue *q = (msg_queue *)self;
-    pthread_mutex_destroy(&q->lock);
-    pthread_cond_destroy(&q->changed);
+    pthread_mutex_lock(&q->lock);
+    q->closed = 1;
+    q->count = 0;
+    q->power_flags = 0;
     free(q->lengths);
     free(q->data);
-    free(q);
+    q->lengths = NULL;
+    q->data = NULL;
+    pthread_cond_broadcast(&q->changed);
+    pthread_mutex_unlock(&q->lock);
 }
 
 /* The name is not shared with other processes: each queue belongs to the process that made it. */
