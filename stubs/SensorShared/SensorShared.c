@@ -157,10 +157,12 @@ static void init_once(void)
     pthread_cond_init(&changed, &ca);
 }
 
-/* Passes over readings of sensors outside the mask; returns whether one is left. Holds lock. */
+/* Passes over readings of sensors outside the mask once they are due (a listener registered
+ * before then still gets them); returns whether one is left. Holds lock. */
 static int next_wanted(void)
 {
-    while (cursor < reading_count && !(sensor_mask & (1u << readings[cursor].sensor_index)))
+    while (cursor < reading_count && !(sensor_mask & (1u << readings[cursor].sensor_index))
+           && started + due_ms(cursor) <= now_ms())
         cursor++;
     return sensor_mask != 0 && cursor < reading_count;
 }
