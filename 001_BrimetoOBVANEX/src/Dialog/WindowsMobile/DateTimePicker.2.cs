@@ -8,7 +8,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 	/// </summary>
 	public enum DateElementFormat
 	{
-		ShortDate,
+		Short,
 		LongDate
 	}
 

@@ -3,13 +3,6 @@ using System;
 namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 {
     /// <summary>
-    /// Delegate for a click on one of the date time picker buttons
-    /// </summary>
-    /// <param name="sender"></param>
-    /// <param name="e"></param>
-    public delegate void DateTimePickerClickedEventHandler(object sender, DateTimePickerClickedEventArgs e);
-
-    /// <summary>
     /// This class is used to return the selected date time value from the
     /// DateTime Picker Control
     /// </summary>

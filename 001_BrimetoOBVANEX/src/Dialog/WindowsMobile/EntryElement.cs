@@ -257,7 +257,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
         /// <summary>
         /// Counts wrapped lines with a hidden TextBox given the same width, font and word wrap,
-        /// since EM_GETLINECOUNT reports lines after wrapping. The box is created once, so it keeps
+        /// since the line of the last character counts lines after wrapping. The box is created once, so it keeps
         /// the width the value box had at first use.
         /// </summary>
         private int GetLineCount
@@ -273,7 +273,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                     _junkTextBox.Font = _valueTextBox.Font;
                 }
                 _junkTextBox.Text = _valueTextBox.Text;
-                return SendMessage(_junkTextBox.Handle, EM_GETLINECOUNT, 0, 0);
+                return _junkTextBox.GetLineFromCharIndex(_junkTextBox.Text.Length) + 1;
             }
         }
 
