@@ -145,6 +145,9 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
         void DateTimePicker_Clicked(object sender, DateTimePickerClickedEventArgs e)
         {
+            // A date outside the range is refused.
+            if (e.DateTimeValue < _minDate || e.DateTimeValue > _maxDate)
+                return;
             // Store the value before raising the change so handlers read the new date.
             DateTimeValue = e.DateTimeValue;
             OnValueChanged();

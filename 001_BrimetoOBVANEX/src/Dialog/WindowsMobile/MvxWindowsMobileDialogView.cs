@@ -172,9 +172,10 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
         public void ShowNotApplicableLabel(Element element)
         {
-            // Looks only at the panel at the page's index and toggles the first label carrying the
-            // not-applicable tag.
-            foreach (UIElement ctrl in this._pageStackPanels[element.PageIndex].Children)
+            // Looks only at the panel at the page's index (the one panel of a single-page dialog)
+            // and toggles the first label carrying the not-applicable tag.
+            UIStackPanel pagePanel = _pageStackPanels.Count > 0 ? _pageStackPanels[element.PageIndex] : _currentPageStackPanel;
+            foreach (UIElement ctrl in pagePanel.Children)
             {
                 if (ctrl is UILabel)
                 {
