@@ -20,6 +20,10 @@ namespace Brimeto.MGISSDK.Utilities
         public const byte VK_LEFT = 0x25;
         public const byte VK_RIGHT = 0x27;
 
+        private const int WM_KEYDOWN = 0x0100;
+        private const int WM_KEYUP = 0x0101;
+        private const int WM_CHAR = 0x0102;
+
         // Caps lock as set through this class: bit 0 of GetKeyState is the toggle.
         private static bool _capsLock;
 
@@ -85,42 +89,70 @@ namespace Brimeto.MGISSDK.Utilities
         }
 
         /// <summary>
-        /// The key as SendKeys text, or null for keys that only change state.
+        /// The character the key types, or null for keys that only move or change state.
         /// </summary>
-        internal static string KeyText(byte keyCode, bool shift)
+        internal static char? KeyChar(byte keyCode, bool shift)
         {
             switch (keyCode)
             {
-                case VK_BACK: return "{BACKSPACE}";
-                case VK_RETURN: return "{ENTER}";
-                case VK_LEFT: return "{LEFT}";
-                case VK_RIGHT: return "{RIGHT}";
-                case VK_SHIFT: return null;
-                case VK_CAPSLOCK: return null;
+                case VK_BACK: return '\b';
+                case VK_RETURN: return '\r';
             }
             if (keyCode >= 'A' && keyCode <= 'Z')
-            {
-                char letter = (char)keyCode;
-                return (shift != _capsLock ? letter : char.ToLowerInvariant(letter)).ToString();
-            }
-            string text;
+                return shift != _capsLock ? (char)keyCode : char.ToLowerInvariant((char)keyCode);
             if (keyCode >= '0' && keyCode <= '9')
-                text = shift ? _shiftedDigits[keyCode - '0'].ToString() : ((char)keyCode).ToString();
-            else if (_symbols.ContainsKey(keyCode))
-                text = _symbols[keyCode][shift ? 1 : 0];
-            else
-                return null;
-            // SendKeys gives these characters a meaning of their own; braces make them literal.
-            return "+^%~(){}[]".IndexOf(text[0]) >= 0 ? "{" + text + "}" : text;
+                return shift ? _shiftedDigits[keyCode - '0'] : (char)keyCode;
+            if (_symbols.ContainsKey(keyCode))
+                return _symbols[keyCode][shift ? 1 : 0][0];
+            return null;
         }
 
+        /// <summary>
+        /// Hands the focused control the messages a key press makes: key down, the typed
+        /// character if any, key up.
+        /// </summary>
         private static void Send(byte keyCode, bool shift)
         {
             if (keyCode == VK_CAPSLOCK)
                 _capsLock = !_capsLock;
-            string text = KeyText(keyCode, shift);
-            if (text != null)
-                SendKeys.SendWait(text);
+            Control control = FocusedControl();
+            if (control == null)
+                return;
+            Deliver(control, WM_KEYDOWN, keyCode);
+            char? keyChar = KeyChar(keyCode, shift);
+            if (keyChar != null)
+                Deliver(control, WM_CHAR, keyChar.Value);
+            Deliver(control, WM_KEYUP, keyCode);
+        }
+
+        private static Control FocusedControl()
+        {
+            foreach (Form form in Application.OpenForms)
+            {
+                if (!form.ContainsFocus)
+                    continue;
+                Control control = form;
+                while (!control.Focused)
+                {
+                    Control inner = null;
+                    foreach (Control child in control.Controls)
+                    {
+                        if (child.ContainsFocus)
+                            inner = child;
+                    }
+                    if (inner == null)
+                        break;
+                    control = inner;
+                }
+                return control;
+            }
+            return null;
+        }
+
+        private static void Deliver(Control control, int msg, int wParam)
+        {
+            object[] args = { Message.Create(control.Handle, msg, (IntPtr)wParam, IntPtr.Zero) };
+            typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, args);
         }
 
         private static Point ControlAt(Point screenPoint, out Control control)
