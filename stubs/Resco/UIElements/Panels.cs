@@ -89,8 +89,8 @@ namespace Resco.UIElements
     }
 
     /// <summary>
-    /// Places each child in the cell it was added to; pixel lines keep their size and percent
-    /// lines share what is left.
+    /// Places each child in the cell it was added to. Pixels lines keep their size; Percent and
+    /// Pixel lines share what is left in proportion to their values.
     /// </summary>
     public class UIGridPanel : UIPanel
     {
@@ -128,7 +128,7 @@ namespace Resco.UIElements
             {
                 if (!line.Visible)
                     continue;
-                if (line.ValueType == GridLineValueType.Percent)
+                if (line.ValueType != GridLineValueType.Pixels)
                     percent += line.Value;
                 else
                     pixels += line.Value;
@@ -141,7 +141,7 @@ namespace Resco.UIElements
             {
                 GridLinePosition line = lines[i];
                 if (line.Visible)
-                    position += line.ValueType == GridLineValueType.Percent ? rest * line.Value / percent : line.Value;
+                    position += line.ValueType != GridLineValueType.Pixels ? rest * line.Value / percent : line.Value;
                 result[i + 1] = (int)Math.Round(position);
             }
             return result;

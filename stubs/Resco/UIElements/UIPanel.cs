@@ -219,8 +219,10 @@ namespace Resco.UIElements
                 if (!EnableScroll)
                     return Size.Empty;
                 Rectangle view = ClientArea;
+                // Hidden children count too, so a child hidden for a moment (as when one is
+                // swapped for another) does not pull the scroll position back.
                 int right = 0, bottom = 0;
-                foreach (UIElement child in ShownChildren)
+                foreach (UIElement child in Children)
                 {
                     right = Math.Max(right, child.Bounds.Right + child.Margin.Right);
                     bottom = Math.Max(bottom, child.Bounds.Bottom + child.Margin.Bottom);
