@@ -14,7 +14,7 @@ namespace Brimeto.OBVANEX.Apps
         static void Main(string[] args)
         {
             // configure logging
-            string executingDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string executingDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             log4net.ILog logger = log4net.LogManager.GetLogger("Brimeto.OBVANEX");
             Log.Instance = new Log4netLogger(logger);
             string configPath = Path.Combine(executingDir, "ImageCapture.log4net.config.xml");
