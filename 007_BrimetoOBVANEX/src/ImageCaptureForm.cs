@@ -8,6 +8,7 @@ using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.Resources;
 using Brimeto.OBVANEX.StyleResources;
 using Brimeto.OBVANEX.Utilities;
+using MethodInvoker = Brimeto.MGISSDK.Utilities.MethodInvoker;
 
 
 namespace Brimeto.OBVANEX
