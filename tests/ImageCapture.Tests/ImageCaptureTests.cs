@@ -3,7 +3,13 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Brimeto.OBVANEX.Resources;
 using Microsoft.Win32;
+using Resco.UIElements;
+using Resco.UIElements.Controls;
 using Brimeto.MGISSDK.Utilities;
 using Xunit;
 
@@ -27,6 +33,7 @@ namespace ImageCapture.Tests
         private readonly NamedEvent _finished;
         private readonly NamedEvent _exit;
         private Process _exe;
+        private Thread _ui;
 
         public ImageCaptureTests()
         {
@@ -44,7 +51,13 @@ namespace ImageCapture.Tests
 
         public void Dispose()
         {
-            if (_exe != null && !_exe.HasExited)
+            // Ends the exe, or the form of this process, should a test have failed before.
+            _exit.Set();
+            if (_ui != null)
+            {
+                _ui.Join(15000);
+            }
+            if (_exe != null && !_exe.WaitForExit(15000))
             {
                 _exe.Kill();
             }
@@ -68,7 +81,7 @@ namespace ImageCapture.Tests
         [Fact]
         public void CaptureMovesThePhotoToTheNextFreeNumberAndReportsItsPath()
         {
-            string photo = WriteImage("camera.jpg");
+            string photo = WriteImage(Path.Combine(_folder, "camera.jpg"));
             File.WriteAllText(Path.Combine(_outputFolder, "IMG00001.jpg"), "taken");
             SetParameters("useDeviceReview", _outputFolder, "");
             StartImageCapture(photo);
@@ -83,9 +96,88 @@ namespace ImageCapture.Tests
             Assert.True(_exe.WaitForExit(15000));
         }
 
-        private string WriteImage(string name)
+        // The form of the exe in this process, made and run on a thread of its own, so that the
+        // test can tap its Remove button.
+        [Fact]
+        public void ReviewEndsInRemoveWhenRemoveIsTapped()
         {
-            string path = Path.Combine(_folder, name);
+            string existing = WriteImage(Path.Combine(_outputFolder, "IMG00007.jpg"));
+            SetParameters("useReview", _outputFolder, existing);
+            Brimeto.OBVANEX.ImageCaptureForm form = null;
+            ManualResetEvent shown = new ManualResetEvent(false);
+            _ui = new Thread(() =>
+            {
+                form = new Brimeto.OBVANEX.ImageCaptureForm();
+                form.Shown += (sender, e) => shown.Set();
+                Application.Run(form);
+            });
+            _ui.IsBackground = true;
+            _ui.Start();
+            Assert.True(shown.WaitOne(30000));
+
+            _finished.Reset();
+            _start.Set();
+            // The Start request has been served once Remove carries its text and is enabled.
+            UIElementPanelControl panel = null;
+            UIElement remove = null;
+            Stopwatch waited = Stopwatch.StartNew();
+            while (remove == null && waited.ElapsedMilliseconds < 30000)
+            {
+                Thread.Sleep(50);
+                OnFormThread(form, () =>
+                {
+                    panel = FindPanel(form);
+                    foreach (UIElement child in panel.Children)
+                    {
+                        if (child.Name == "removeButton" && child.Enabled && ((UIButton)child).Text == TerraFlexStrings.Remove)
+                        {
+                            remove = child;
+                        }
+                    }
+                });
+            }
+            Assert.NotNull(remove);
+
+            Point centre = new Point(remove.ActualLocation.X + remove.Size.Width / 2, remove.ActualLocation.Y + remove.Size.Height / 2);
+            OnFormThread(form, () => Tap(panel, centre));
+
+            Assert.True(_finished.Wait(30000));
+            Assert.Equal("Remove", ReadResult());
+            Assert.True(File.Exists(existing));
+
+            _exit.Set();
+            Assert.True(_ui.Join(15000));
+        }
+
+        private static void OnFormThread(Control form, Action action)
+        {
+            Assert.True(form.BeginInvoke(action).AsyncWaitHandle.WaitOne(10000));
+        }
+
+        private static UIElementPanelControl FindPanel(Control parent)
+        {
+            foreach (Control control in parent.Controls)
+            {
+                if (control is UIElementPanelControl)
+                {
+                    return (UIElementPanelControl)control;
+                }
+            }
+            return null;
+        }
+
+        // A press and release at a point of the control, as the mouse gives them.
+        private static void Tap(Control control, Point point)
+        {
+            MouseEventArgs args = new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0);
+            foreach (string name in new[] { "OnMouseDown", "OnMouseUp" })
+            {
+                typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { args });
+            }
+        }
+
+        private static string WriteImage(string path)
+        {
             using (Bitmap bitmap = new Bitmap(32, 24))
             {
                 bitmap.Save(path, ImageFormat.Jpeg);
