@@ -1,31 +1,46 @@
-// Stand-in for OpenNETCF.Threading.EventWaitHandle: Windows CE events through the coredll stand-in (stubs/coredll), so a named event is shared with other processes.
+// Stand-in for OpenNETCF.Threading.EventWaitHandle: an event over the coredll event calls, so named events are shared between processes.
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace OpenNETCF.Threading
 {
-    /// <summary>
-    /// An event in the coredll stand-in: unnamed ones live in this process, named ones are found
-    /// by every process that opens the same name.
-    /// </summary>
-    public class EventWaitHandle
+    public enum EventResetMode
+    {
+        AutoReset,
+        ManualReset
+    }
+
+    public class EventWaitHandle : IDisposable
     {
         private const int ERROR_ALREADY_EXISTS = 183;
-        private const uint EVENT_RESET = 2;
         private const uint EVENT_SET = 3;
+        private const uint EVENT_RESET = 2;
         private const uint WAIT_OBJECT_0 = 0;
+        private const int PollMilliseconds = 10;
 
-        private readonly IntPtr _handle;
+        private IntPtr _handle;
 
         public EventWaitHandle(bool initialState, EventResetMode mode)
         {
-            _handle = CreateEvent(IntPtr.Zero, mode == EventResetMode.ManualReset, initialState, null);
+            bool createdNew;
+            Open(initialState, mode, null, out createdNew);
         }
 
+        /// <summary>
+        /// Opens the event of that name, creating it in the given state when no process has it
+        /// open; createdNew tells which happened.
+        /// </summary>
         public EventWaitHandle(bool initialState, EventResetMode mode, string name, out bool createdNew)
         {
+            Open(initialState, mode, name, out createdNew);
+        }
+
+        private void Open(bool initialState, EventResetMode mode, string name, out bool createdNew)
+        {
             _handle = CreateEvent(IntPtr.Zero, mode == EventResetMode.ManualReset, initialState, name);
+            if (_handle == IntPtr.Zero)
+                throw new InvalidOperationException("Could not create the event " + name);
             createdNew = Marshal.GetLastWin32Error() != ERROR_ALREADY_EXISTS;
         }
 
@@ -40,8 +55,8 @@ namespace OpenNETCF.Threading
         }
 
         /// <summary>
-        /// Blocks until one of the events is signalled and returns its index (the lowest when
-        /// several are); an auto-reset event that is returned is cleared.
+        /// Waits until one of the events is signalled and returns its index; an auto-reset event
+        /// is reset by being taken.
         /// </summary>
         public static int WaitAny(EventWaitHandle[] waitHandles)
         {
@@ -50,23 +65,31 @@ namespace OpenNETCF.Threading
                 for (int i = 0; i < waitHandles.Length; i++)
                 {
                     if (WaitForSingleObject(waitHandles[i]._handle, 0) == WAIT_OBJECT_0)
-                    {
                         return i;
-                    }
                 }
-                Thread.Sleep(10);
+                Thread.Sleep(PollMilliseconds);
             }
         }
 
-        // libcoredll.so is found beside this assembly in the output of any project that
-        // references stubs/coredll.
-        [DllImport("libcoredll.so", SetLastError = true)]
-        private static extern IntPtr CreateEvent(IntPtr attributes, bool manualReset, bool initialState, string name);
+        public void Dispose()
+        {
+            if (_handle != IntPtr.Zero)
+            {
+                CloseHandle(_handle);
+                _handle = IntPtr.Zero;
+            }
+        }
 
-        [DllImport("libcoredll.so")]
+        [DllImport("coredll.dll", SetLastError = true)]
+        private static extern IntPtr CreateEvent(IntPtr eventAttributes, bool manualReset, bool initialState, string name);
+
+        [DllImport("coredll.dll")]
         private static extern bool EventModify(IntPtr handle, uint function);
 
-        [DllImport("libcoredll.so")]
+        [DllImport("coredll.dll")]
         private static extern uint WaitForSingleObject(IntPtr handle, uint milliseconds);
+
+        [DllImport("coredll.dll")]
+        private static extern bool CloseHandle(IntPtr handle);
     }
 }
