@@ -6,11 +6,11 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.Resources;
 using Microsoft.Win32;
 using Resco.UIElements;
 using Resco.UIElements.Controls;
-using Brimeto.MGISSDK.Utilities;
 using Xunit;
 
 namespace ImageCapture.Tests
