@@ -1,0 +1,224 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Brimeto.MGISSDK.Utilities;
+using Brimeto.OBVANEX.Resources;
+using Microsoft.Win32;
+using Resco.UIElements;
+using Resco.UIElements.Controls;
+using Xunit;
+
+namespace ImageCapture.Tests
+{
+    /// <summary>
+    /// The test plays the field app's side of ImageCapture.exe (ImageCaptureWrapper): registry
+    /// values under HKCU\Software\Brimeto\TerraFlex, then the Start event, then a wait on Finished.
+    /// The named events live in a folder of this test only (XDG_RUNTIME_DIR of the coredll
+    /// stand-in), which the exe inherits.
+    /// </summary>
+    public class ImageCaptureTests : IDisposable
+    {
+        private const string RegistryPath = @"Software\Brimeto\TerraFlex";
+        private static readonly string[] ValueNames = { "ReviewType", "OutputFolder", "ReviewFilename", "ImageCaptureResult" };
+
+        private readonly string _folder;
+        private readonly string _outputFolder;
+        private readonly string _previousRuntimeDir;
+        private readonly NamedEvent _start;
+        private readonly NamedEvent _finished;
+        private readonly NamedEvent _exit;
+        private Process _exe;
+        private Thread _ui;
+
+        public ImageCaptureTests()
+        {
+            _folder = Path.Combine(Path.GetTempPath(), "ImageCapture.Tests-" + Guid.NewGuid().ToString("N"));
+            _outputFolder = Path.Combine(_folder, "out");
+            Directory.CreateDirectory(_outputFolder);
+            _previousRuntimeDir = Environment.GetEnvironmentVariable("XDG_RUNTIME_DIR");
+            Environment.SetEnvironmentVariable("XDG_RUNTIME_DIR", _folder);
+
+            bool createdNew;
+            _start = new NamedEvent(true, false, "Brimeto.TerraFlex.ImageCapture.Start", out createdNew);
+            _finished = new NamedEvent(true, false, "Brimeto.TerraFlex.ImageCapture.Finished", out createdNew);
+            _exit = new NamedEvent(true, false, "Brimeto.TerraFlex.ImageCapture.Exit", out createdNew);
+        }
+
+        public void Dispose()
+        {
+            // Ends the exe, or the form of this process, should a test have failed before.
+            _exit.Set();
+            if (_ui != null)
+            {
+                _ui.Join(15000);
+            }
+            if (_exe != null && !_exe.WaitForExit(15000))
+            {
+                _exe.Kill();
+            }
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RegistryPath, true))
+            {
+                if (key != null)
+                {
+                    foreach (string name in ValueNames)
+                    {
+                        key.DeleteValue(name, false);
+                    }
+                }
+            }
+            _start.Dispose();
+            _finished.Dispose();
+            _exit.Dispose();
+            Environment.SetEnvironmentVariable("XDG_RUNTIME_DIR", _previousRuntimeDir);
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void CaptureMovesThePhotoToTheNextFreeNumberAndReportsItsPath()
+        {
+            string photo = WriteImage(Path.Combine(_folder, "camera.jpg"));
+            File.WriteAllText(Path.Combine(_outputFolder, "IMG00001.jpg"), "taken");
+            SetParameters("useDeviceReview", _outputFolder, "");
+            StartImageCapture(photo);
+
+            Assert.True(RequestAndWait());
+
+            string expected = Path.Combine(_outputFolder, "IMG00002.jpg");
+            Assert.Equal("Captured=" + expected, ReadResult());
+            Assert.Equal(File.ReadAllBytes(photo), File.ReadAllBytes(expected));
+
+            _exit.Set();
+            Assert.True(_exe.WaitForExit(15000));
+        }
+
+        // The form of the exe in this process, made and run on a thread of its own, so that the
+        // test can tap its Remove button.
+        [Fact]
+        public void ReviewEndsInRemoveWhenRemoveIsTapped()
+        {
+            string existing = WriteImage(Path.Combine(_outputFolder, "IMG00007.jpg"));
+            SetParameters("useReview", _outputFolder, existing);
+            Brimeto.OBVANEX.ImageCaptureForm form = null;
+            ManualResetEvent shown = new ManualResetEvent(false);
+            _ui = new Thread(() =>
+            {
+                form = new Brimeto.OBVANEX.ImageCaptureForm();
+                form.Shown += (sender, e) => shown.Set();
+                Application.Run(form);
+            });
+            _ui.IsBackground = true;
+            _ui.Start();
+            Assert.True(shown.WaitOne(30000));
+
+            _finished.Reset();
+            _start.Set();
+            // The Start request has been served once Remove carries its text and is enabled.
+            UIElementPanelControl panel = null;
+            UIElement remove = null;
+            Stopwatch waited = Stopwatch.StartNew();
+            while (remove == null && waited.ElapsedMilliseconds < 30000)
+            {
+                Thread.Sleep(50);
+                OnFormThread(form, () =>
+                {
+                    panel = FindPanel(form);
+                    foreach (UIElement child in panel.Children)
+                    {
+                        if (child.Name == "removeButton" && child.Enabled && ((UIButton)child).Text == TerraFlexStrings.Remove)
+                        {
+                            remove = child;
+                        }
+                    }
+                });
+            }
+            Assert.NotNull(remove);
+
+            Point centre = new Point(remove.ActualLocation.X + remove.Size.Width / 2, remove.ActualLocation.Y + remove.Size.Height / 2);
+            OnFormThread(form, () => Tap(panel, centre));
+
+            Assert.True(_finished.Wait(30000));
+            Assert.Equal("Remove", ReadResult());
+            Assert.True(File.Exists(existing));
+
+            _exit.Set();
+            Assert.True(_ui.Join(15000));
+        }
+
+        private static void OnFormThread(Control form, Action action)
+        {
+            Assert.True(form.BeginInvoke(action).AsyncWaitHandle.WaitOne(10000));
+        }
+
+        private static UIElementPanelControl FindPanel(Control parent)
+        {
+            foreach (Control control in parent.Controls)
+            {
+                if (control is UIElementPanelControl)
+                {
+                    return (UIElementPanelControl)control;
+                }
+            }
+            return null;
+        }
+
+        // A press and release at a point of the control, as the mouse gives them.
+        private static void Tap(Control control, Point point)
+        {
+            MouseEventArgs args = new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0);
+            foreach (string name in new[] { "OnMouseDown", "OnMouseUp" })
+            {
+                typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { args });
+            }
+        }
+
+        private static string WriteImage(string path)
+        {
+            using (Bitmap bitmap = new Bitmap(32, 24))
+            {
+                bitmap.Save(path, ImageFormat.Jpeg);
+            }
+            return path;
+        }
+
+        // Written through a key that is closed at once: Mono's registry reaches the file (and so
+        // the other process) when the key is closed.
+        private static void SetParameters(string reviewType, string outputFolder, string reviewFilename)
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RegistryPath))
+            {
+                key.SetValue("ReviewType", reviewType);
+                key.SetValue("OutputFolder", outputFolder);
+                key.SetValue("ReviewFilename", reviewFilename);
+            }
+        }
+
+        private static string ReadResult()
+        {
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RegistryPath))
+            {
+                return key.GetValue("ImageCaptureResult") as string;
+            }
+        }
+
+        private void StartImageCapture(string cameraFile)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ImageCapture.exe") + "\"");
+            info.UseShellExecute = false;
+            info.EnvironmentVariables["CAMERA_CAPTURE_FILE"] = cameraFile;
+            _exe = Process.Start(info);
+        }
+
+        // The caller's steps: clear Finished, set Start, wait for Finished (here at most 30 s).
+        private bool RequestAndWait()
+        {
+            _finished.Reset();
+            _start.Set();
+            return _finished.Wait(30000);
+        }
+    }
+}
