@@ -6,6 +6,8 @@ using System.IO;
 using System.Windows.Forms;
 using Brimeto.Hardware;
 using Brimeto.OBVANEX.Dialog.Common;
+using Brimeto.OBVANEX.Dialog.WindowsMobile;
+using Brimeto.OBVANEX.Utilities;
 using Brimeto.OBVANEX.WindowsMobile;
 
 namespace DialogScreen
@@ -31,6 +33,12 @@ namespace DialogScreen
             string folder = Path.Combine(Path.GetTempPath(), "DialogScreen");
             ThumbnailCache.Create(folder, folder, new PngThumbnails());
 
+            // The photo element takes its pictures through the capture program built beside this one.
+            ImageCaptureWrapper.ImageCaptureExeFileName = Path.Combine(Path.GetDirectoryName(typeof(Program).Assembly.Location), "ImageCapture.exe");
+            ImageCaptureWrapper.ImageCaptureRegistryKey = @"HKEY_CURRENT_USER\Software\Brimeto\" + ProductInfo.FieldFolderName;
+            ImageCaptureWrapper.ImageOutputFolder = Path.Combine(folder, "Photos");
+            Directory.CreateDirectory(ImageCaptureWrapper.ImageOutputFolder);
+
             MvxMainForm form = new MvxMainForm();
             FormScreenView view = new FormScreenView();
             form.Load += delegate
@@ -48,6 +56,7 @@ namespace DialogScreen
                 }
             };
             Application.Run(form);
+            ImageCaptureWrapper.ExitImageCapture();
             // The measurement entry asked for the range sensor, which runs a thread until disposed.
             SensorManager.Instance.Dispose();
             return 0;

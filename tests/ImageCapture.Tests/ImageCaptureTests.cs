@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Brimeto.MGISSDK.Utilities;
+using Brimeto.OBVANEX.Dialog.WindowsMobile;
 using Brimeto.OBVANEX.Resources;
 using Microsoft.Win32;
 using Resco.UIElements;
@@ -16,8 +17,9 @@ using Xunit;
 namespace ImageCapture.Tests
 {
     /// <summary>
-    /// The test plays the field app's side of ImageCapture.exe (ImageCaptureWrapper): registry
-    /// values under HKCU\Software\Brimeto\TerraFlex, then the Start event, then a wait on Finished.
+    /// The field app's side of ImageCapture.exe is 001's ImageCaptureWrapper, or the test itself:
+    /// registry values under HKCU\Software\Brimeto\TerraFlex, then the Start event, then a wait on
+    /// Finished.
     /// The named events live in a folder of this test only (XDG_RUNTIME_DIR of the coredll
     /// stand-in), which the exe inherits.
     /// </summary>
@@ -79,20 +81,30 @@ namespace ImageCapture.Tests
         }
 
         [Fact]
-        public void CaptureMovesThePhotoToTheNextFreeNumberAndReportsItsPath()
+        public void CaptureThroughTheWrapperMovesThePhotoToTheNextFreeNumberAndReportsItsPath()
         {
             string photo = WriteImage(Path.Combine(_folder, "camera.jpg"));
             File.WriteAllText(Path.Combine(_outputFolder, "IMG00001.jpg"), "taken");
-            SetParameters("useDeviceReview", _outputFolder, "");
             StartImageCapture(photo);
 
-            Assert.True(RequestAndWait());
+            // The field app's side: 001's wrapper writes the parameters, sets Start and waits for
+            // Finished (it has no time limit of its own, so it runs on a thread here).
+            ImageCaptureWrapper.ImageCaptureRegistryKey = @"HKEY_CURRENT_USER\" + RegistryPath;
+            ImageCaptureWrapper.ImageOutputFolder = _outputFolder;
+            ImageCaptureWrapper.UseDeviceReview = true;
+            string captured = null;
+            bool remove = true;
+            Thread caller = new Thread(() => ImageCaptureWrapper.DoImageCapture(null, out captured, out remove));
+            caller.IsBackground = true;
+            caller.Start();
+            Assert.True(caller.Join(30000));
 
             string expected = Path.Combine(_outputFolder, "IMG00002.jpg");
-            Assert.Equal("Captured=" + expected, ReadResult());
+            Assert.Equal(expected, captured);
+            Assert.False(remove);
             Assert.Equal(File.ReadAllBytes(photo), File.ReadAllBytes(expected));
 
-            _exit.Set();
+            ImageCaptureWrapper.ExitImageCapture();
             Assert.True(_exe.WaitForExit(15000));
         }
 
@@ -207,18 +219,10 @@ namespace ImageCapture.Tests
 
         private void StartImageCapture(string cameraFile)
         {
-            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ImageCapture.exe") + "\"");
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(Path.GetDirectoryName(typeof(ImageCaptureTests).Assembly.Location), "ImageCapture.exe") + "\"");
             info.UseShellExecute = false;
             info.EnvironmentVariables["CAMERA_CAPTURE_FILE"] = cameraFile;
             _exe = Process.Start(info);
-        }
-
-        // The caller's steps: clear Finished, set Start, wait for Finished (here at most 30 s).
-        private bool RequestAndWait()
-        {
-            _finished.Reset();
-            _start.Set();
-            return _finished.Wait(30000);
         }
     }
 }

@@ -45,9 +45,12 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                 string outputFolder = String.IsNullOrEmpty(ImageOutputFolder) ? "" : ImageOutputFolder;
                 string reviewFilename = String.IsNullOrEmpty(existingImageFileName) ? "" : existingImageFileName;
 
-                Registry.SetValue(ImageCaptureRegistryKey, "ReviewType", reviewType);
-                Registry.SetValue(ImageCaptureRegistryKey, "OutputFolder", outputFolder);
-                Registry.SetValue(ImageCaptureRegistryKey, "ReviewFilename", reviewFilename);
+                using (RegistryKey key = OpenImageCaptureKey())
+                {
+                    key.SetValue("ReviewType", reviewType);
+                    key.SetValue("OutputFolder", outputFolder);
+                    key.SetValue("ReviewFilename", reviewFilename);
+                }
 
                 // create events used to communicate with process
                 bool createdNew = false;
@@ -83,7 +86,9 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                 Application2.RemoveMessageFilter(filter);
 
                 // look at registry setting to determine if succeeded with a file
-                string imageCaptureResult = Registry.GetValue(ImageCaptureRegistryKey, "ImageCaptureResult", null) as string;
+                string imageCaptureResult;
+                using (RegistryKey key = OpenImageCaptureKey())
+                    imageCaptureResult = key.GetValue("ImageCaptureResult", null) as string;
                 // A result of "Remove" asks for the existing image to be dropped;
                 // "Captured=<path>" returns a new file; any other value leaves both outputs at
                 // their defaults.
@@ -100,6 +105,18 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
             {
                 Log.Instance.Error("Failed to start Image capture utility", ex);
             }
+        }
+
+        /// <summary>
+        /// Opens ImageCaptureRegistryKey ("HKEY_CURRENT_USER\Software\..."). The key is opened and
+        /// closed around each use: Mono writes values set through the static Registry calls to disk
+        /// only later, and does not reread them, so the capture program would not see them in time.
+        /// </summary>
+        private static RegistryKey OpenImageCaptureKey()
+        {
+            string[] parts = ImageCaptureRegistryKey.Split(new[] { '\\' }, 2);
+            RegistryHive hive = (RegistryHive)Enum.Parse(typeof(RegistryHive), parts[0].Substring("HKEY_".Length).Replace("_", ""), true);
+            return RegistryKey.OpenBaseKey(hive, RegistryView.Default).CreateSubKey(parts[1]);
         }
 
         /// <summary>
