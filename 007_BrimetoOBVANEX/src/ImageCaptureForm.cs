@@ -195,8 +195,9 @@ namespace Brimeto.OBVANEX
             StoreResult("");
             LoadParameters();
             // Monitoring starts only after parameters are loaded, so the first Start event sees
-            // current settings.
-            _ipcMonitor.Start();
+            // current settings. It starts from the message loop: during Load, Mono does not yet
+            // report InvokeRequired to other threads, and an early Start would run off the UI thread.
+            BeginInvoke(new MethodInvoker(_ipcMonitor.Start));
         } 
         /// <summary>
         /// Shows the proper image capture or review dialog

@@ -232,6 +232,9 @@ namespace Resco.UIElements.Controls
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
+            // The press is over: let go of the pointer before the click handlers run, as the device
+            // does, so that a handler that waits on another program's window leaves it the taps.
+            Capture = false;
             UIElement down = _down;
             _down = null;
             _scrollPanel = null;
