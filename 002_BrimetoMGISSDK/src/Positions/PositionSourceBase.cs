@@ -147,13 +147,6 @@ namespace Brimeto.MGISSDK.Positions
                 handler(receivingPositions);
         }
 
-        protected virtual void OnAntennaConnectionChanged(bool antennaConnected)
-        {
-            AntennaConnectionChangedEventHandler handler = AntennaConnectionChanged;
-            if (handler != null)
-                handler(antennaConnected);
-        }
-
         /// <summary>
         /// Records the new state and raises ConnectionStateChanged; entering Connected then calls
         /// OnConnected, leaving it calls OnDisconnected.
