@@ -257,20 +257,6 @@ namespace Resco.UIElements.Controls
             Invalidate();
         }
 
-        protected override void OnMouseWheel(MouseEventArgs e)
-        {
-            base.OnMouseWheel(e);
-            for (UIElement el = _root.HitTest(e.Location); el != null; el = el.Parent)
-            {
-                var panel = el as UIPanel;
-                if (panel != null && panel.MaxScroll != Size.Empty)
-                {
-                    panel.SetScrollPosition(new Point(panel.ScrollPosition.X, panel.ScrollPosition.Y - e.Delta / 4), 0);
-                    return;
-                }
-            }
-        }
-
         private UIMouseEventArgs Args(UIElement element, Point point)
         {
             return new UIMouseEventArgs(element) { HasTouchMove = _move, HostPoint = point };

@@ -71,11 +71,10 @@ namespace Resco.UIElements
         {
             if (index < 0 || index >= Children.Count || index == _selectedPageIndex)
                 return;
-            int old = _selectedPageIndex;
             _selectedPageIndex = index;
             PerformLayout();
             if (SelectedPageIndexChanged != null)
-                SelectedPageIndexChanged(this, new SelectedIndexChangedEventArgs(old, index));
+                SelectedPageIndexChanged(this, new SelectedIndexChangedEventArgs(index));
         }
 
         internal override bool IsChildShown(UIElement child)

@@ -127,13 +127,11 @@ namespace Resco.UIElements
 
     public class SelectedIndexChangedEventArgs : EventArgs
     {
-        public SelectedIndexChangedEventArgs(int oldIndex, int newIndex)
+        public SelectedIndexChangedEventArgs(int newIndex)
         {
-            OldIndex = oldIndex;
             NewIndex = newIndex;
         }
 
-        public int OldIndex { get; private set; }
         public int NewIndex { get; private set; }
     }
 

@@ -81,11 +81,6 @@ namespace Resco.UIElements
             _owner.PerformLayout();
         }
 
-        public bool Contains(UIElement element)
-        {
-            return _items.Contains(element);
-        }
-
         public int IndexOf(UIElement element)
         {
             return _items.IndexOf(element);
