@@ -216,7 +216,6 @@ namespace Interop.ActiveGNSS
         public RTKRadioModeType RTKMode { get; set; }
         public RTKRadioApplicationType RTKApplication { get; set; }
         public RTKRadioINSModeType INSMode { get; set; }
-        public int AntennaType { get; set; }
         public int StationID { get; set; }
         public bool EnableRTKRadio { get; set; }
         public int RTKRadioChannelID { get; set; }
@@ -341,11 +340,6 @@ namespace Interop.ActiveGNSS
 
     public class PortCapabilitiesEntry
     {
-        public ReceiverPortType Port { get; set; }
-        public string PortName { get; set; }
-        public int Capabilities { get; set; }
-        public int InputProtocols { get; set; }
-        public int OutputProtocols { get; set; }
     }
 
     public class DOPInfo

@@ -76,8 +76,6 @@ namespace Interop.ActiveGNSS
         public void SetPPAInfo(double BaselineLength, double ElevationMask, bool UseGLONASS) { }
         public void InstallRTXSubscription(string SubscriptionKey) { }
 
-        public ConnectionStatus ConnectionStatus { get { return _connectionStatus; } }
-        public DeviceStatus DeviceStatus { get { return _deviceStatus; } }
         public LoggingStatusType LoggingStatus { get { return _loggingStatus; } }
         public Array RTKRadioFrequencyList { get { return new double[0]; } }
         public string ReplayFile { get; set; }

@@ -17,8 +17,6 @@ namespace Interop.ActiveGNSS
         void StartLogging(string Filename);
         void StopLogging();
         void InstallRTXSubscription(string SubscriptionKey);
-        ConnectionStatus ConnectionStatus { get; }
-        DeviceStatus DeviceStatus { get; }
         LoggingStatusType LoggingStatus { get; }
         ReceiverSettings ReceiverSettings { get; set; }
         RealtimeSettings RealtimeSettings { get; set; }
