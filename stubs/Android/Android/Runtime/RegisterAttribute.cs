@@ -3,26 +3,20 @@ using System;
 
 namespace Android.Runtime
 {
+    /// <summary>
+    /// Nothing reads the Java name, signature and connector back here: with no JVM no Java class
+    /// is registered, so they stay in the attribute's metadata only.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
     public sealed class RegisterAttribute : Attribute
     {
         public RegisterAttribute(string name)
         {
-            Name = name;
         }
 
         public RegisterAttribute(string name, string signature, string connector)
-            : this(name)
         {
-            Signature = signature;
-            Connector = connector;
         }
-
-        public string Name { get; }
-
-        public string Signature { get; }
-
-        public string Connector { get; }
 
         public bool DoNotGenerateAcw { get; set; }
     }
