@@ -228,10 +228,6 @@ int EventModify(void *handle, uint32_t function)
     return 1;
 }
 
-int SetEvent(void *handle) { return EventModify(handle, EVENT_SET); }
-int ResetEvent(void *handle) { return EventModify(handle, EVENT_RESET); }
-int PulseEvent(void *handle) { return EventModify(handle, EVENT_PULSE); }
-
 /* ---- handles ---- */
 
 uint32_t WaitForSingleObject(void *handle, uint32_t ms)
