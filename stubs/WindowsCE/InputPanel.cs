@@ -1,6 +1,5 @@
 // Stand-in for Microsoft.WindowsCE.Forms.InputPanel: the soft keyboard, as a strip along the bottom of the primary screen.
 using System;
-using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -80,7 +79,7 @@ namespace Microsoft.WindowsCE.Forms
             }
         }
 
-        public class InputMethodCollection : IEnumerable
+        public class InputMethodCollection
         {
             private readonly InputMethod[] _methods;
 
@@ -89,18 +88,11 @@ namespace Microsoft.WindowsCE.Forms
                 _methods = methods;
             }
 
-            public int Count { get { return _methods.Length; } }
-
             public InputMethod this[int index] { get { return _methods[index]; } }
 
             internal bool Contains(InputMethod method)
             {
                 return Array.IndexOf(_methods, method) >= 0;
-            }
-
-            public IEnumerator GetEnumerator()
-            {
-                return _methods.GetEnumerator();
             }
         }
     }
