@@ -49,7 +49,7 @@ namespace Brimeto.BRANELOR.GalneNix.CoralReef
                 }
                 catch (Exception e)
                 {
-                    Log.Instance(typeof(ProtectedEventHandlerExtensions).FullName).Error("Event subscriber " + subscriber.Method + " threw", e);
+                    LogManager.GetLogger(typeof(ProtectedEventHandlerExtensions)).Error("Event subscriber " + subscriber.Method + " threw", e);
                 }
             }
         }
@@ -63,11 +63,6 @@ namespace Brimeto.BRANELOR.GalneNix.CoralReef
         public static ILog Instance<T>(T owner)
         {
             return LogManager.GetLogger(typeof(T));
-        }
-
-        public static ILog Instance(string name)
-        {
-            return LogManager.GetLogger(typeof(Log).Assembly, name);
         }
 
         extension(ILog log)
