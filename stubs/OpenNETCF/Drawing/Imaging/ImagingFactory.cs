@@ -33,7 +33,7 @@ namespace OpenNETCF.Drawing.Imaging
             var scaled = new Bitmap((int)width, (int)height, pixelFormat);
             using (Graphics g = Graphics.FromImage(scaled))
             {
-                g.InterpolationMode = hints == InterpolationHint.InterpolationHintNearestNeighbor ? InterpolationMode.NearestNeighbor : InterpolationMode.HighQualityBicubic;
+                g.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 g.DrawImage(((GdiImage)image).Image, 0, 0, (int)width, (int)height);
             }
             bitmap = new GdiImage(scaled);

@@ -3,10 +3,6 @@ namespace OpenNETCF.Drawing.Imaging
 {
     public enum InterpolationHint
     {
-        InterpolationHintDefault,
-        InterpolationHintNearestNeighbor,
-        InterpolationHintBilinear,
-        InterpolationHintAveraging,
-        InterpolationHintBicubic
+        InterpolationHintDefault
     }
 }
