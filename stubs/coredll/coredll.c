@@ -26,7 +26,6 @@
 #define WAIT_TIMEOUT 0x102
 #define WAIT_FAILED 0xFFFFFFFF
 #define INFINITE 0xFFFFFFFF
-#define EVENT_PULSE 1
 #define EVENT_RESET 2
 #define EVENT_SET 3
 
@@ -108,7 +107,6 @@ typedef struct {
     pthread_cond_t changed;
     int signaled;
     int manual_reset;
-    unsigned pulses;
 } event_state;
 
 typedef struct {
@@ -127,7 +125,6 @@ static uint32_t event_wait(object *self, uint32_t ms)
 {
     event_state *s = ((event_object *)self)->state;
     struct timespec until;
-    unsigned pulses;
     int rc = 0;
     clock_gettime(CLOCK_REALTIME, &until);
     until.tv_sec += ms / 1000;
@@ -137,8 +134,7 @@ static uint32_t event_wait(object *self, uint32_t ms)
         until.tv_nsec -= 1000000000L;
     }
     lock_state(s);
-    pulses = s->pulses;
-    while (!s->signaled && s->pulses == pulses && rc != ETIMEDOUT) {
+    while (!s->signaled && rc != ETIMEDOUT) {
         if (ms == INFINITE)
             rc = pthread_cond_wait(&s->changed, &s->lock);
         else
@@ -146,7 +142,7 @@ static uint32_t event_wait(object *self, uint32_t ms)
         if (rc == EOWNERDEAD)
             pthread_mutex_consistent(&s->lock);
     }
-    if (!s->signaled && s->pulses == pulses) {
+    if (!s->signaled) {
         pthread_mutex_unlock(&s->lock);
         return WAIT_TIMEOUT;
     }
@@ -178,7 +174,6 @@ static void init_state(event_state *s, int manualReset, int initialState)
     pthread_cond_init(&s->changed, &ca);
     s->signaled = initialState != 0;
     s->manual_reset = manualReset != 0;
-    s->pulses = 0;
 }
 
 void *CreateEvent(void *attributes, int manualReset, int initialState, const char *name)
@@ -219,10 +214,6 @@ int EventModify(void *handle, uint32_t function)
         s->signaled = 1;
     else if (function == EVENT_RESET)
         s->signaled = 0;
-    else if (function == EVENT_PULSE) {
-        s->signaled = 0;
-        s->pulses++;
-    }
     pthread_cond_broadcast(&s->changed);
     pthread_mutex_unlock(&s->lock);
     return 1;
