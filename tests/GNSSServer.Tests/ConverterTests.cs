@@ -8,8 +8,8 @@ using ClientConverter = GNSSServerProxy.ActiveGNSS.GNSSPacketConverter;
 namespace GNSSServer.Tests
 {
     /// <summary>
-    /// What the server writes (005's converter, from the receiver's objects) and what the client
-    /// library writes must read back the same in the client library's readers.
+    /// What the server writes (005's converter, from the receiver's objects) must read back the
+    /// same in the client library's readers (realtime settings go both ways in ServerTests).
     /// </summary>
     public class ConverterTests
     {
@@ -76,56 +76,6 @@ namespace GNSSServer.Tests
             Assert.Equal(0.01, read.VelocityX);
             Assert.Equal(-0.02, read.VelocityY);
             Assert.Equal(0.003, read.VelocityZ);
-        }
-
-        [Fact]
-        public void ServerRealtimeSettingsReadBack()
-        {
-            Real.RealtimeSettings settings = new Real.RealtimeSettingsClass();
-            settings.RTCSettings.Source = Real.RTCSourceType.RTCSourceType_SerialPort;
-            settings.InternetSettings = new Real.RTCSettingsInternetClass { URL = "localhost", Port = 40000, ServerDetails = "MOUNT", ServerType = Real.InternetSourceType.InternetSourceType_NTRIP, UserID = "user", Password = "secret" };
-            settings.OmniSTARSettings = new Real.RTCSettingsOmniSTARClass { ServiceType = Real.OmniSTARServiceType.OmniSTARServiceType_HP, Frequency = 1557.8615, DataRate = 1200 };
-            settings.SBASSettings = new Real.RTCSettingsSBASClass { AllowTestMode = true };
-            settings.RTKRadioSettings = new Real.RTCSettingsRTKRadioClass { RTKMode = Real.RTKRadioModeType.RTKRadioModeType_Roving, StationID = 17, EnableRTKRadio = true, RTKRadioChannelID = 3 };
-            settings.ITRFEpochSettings = new Real.RTCSettingsITRFEpochClass { FrameFlag = 1, Epoch = 2005, TectonicPlate = 0, ApplyFlag = 1 };
-
-            Fake.RealtimeSettings read = ClientConverter.ToRealtimeSettings(Unframe(ServerConverter.ToPacket(settings)));
-
-            Assert.Equal(Fake.RTCSourceType.RTCSourceType_SerialPort, read.RTCSettings.Source);
-            Assert.Equal("localhost", read.InternetSettings.URL);
-            Assert.Equal(40000, read.InternetSettings.Port);
-            Assert.Equal("secret", read.InternetSettings.Password);
-            Assert.Equal(Fake.OmniSTARServiceType.OmniSTARServiceType_HP, read.OmniSTARSettings.ServiceType);
-            Assert.Equal(1200, read.OmniSTARSettings.DataRate);
-            Assert.True(read.SBASSettings.AllowTestMode);
-            Assert.Equal(Fake.RTKRadioModeType.RTKRadioModeType_Roving, read.RTKRadioSettings.RTKMode);
-            Assert.Equal(17, read.RTKRadioSettings.StationID);
-            Assert.True(read.RTKRadioSettings.EnableRTKRadio);
-            Assert.Equal(3, read.RTKRadioSettings.RTKRadioChannelID);
-            Assert.Equal(2005, read.ITRFEpochSettings.Epoch);
-            Assert.Equal(1, read.ITRFEpochSettings.ApplyFlag);
-        }
-
-        [Fact]
-        public void ClientRealtimeSettingsRoundTrip()
-        {
-            Fake.RealtimeSettings settings = new Fake.RealtimeSettings();
-            settings.OmniSTARSettings = new Fake.RTCSettingsOmniSTAR { ServiceType = Fake.OmniSTARServiceType.OmniSTARServiceType_XP, Frequency = 1545.5, DataRate = 600 };
-            settings.RTKRadioSettings = new Fake.RTCSettingsRTKRadio { RTKFlags = Fake.RTKRadioFlagType.RTKRadioFlagType_UseCMRFromStationOnly, StationID = 250, EnableRTKRadio = true, RTKRadioChannelID = 5 };
-            settings.ITRFEpochSettings = new Fake.RTCSettingsITRFEpoch(2, 2010, 0, 1);
-
-            Fake.RealtimeSettings read = ClientConverter.ToRealtimeSettings(Unframe(ClientConverter.ToPacket(settings)));
-
-            Assert.Equal(Fake.OmniSTARServiceType.OmniSTARServiceType_XP, read.OmniSTARSettings.ServiceType);
-            Assert.Equal(1545.5, read.OmniSTARSettings.Frequency);
-            Assert.Equal(600, read.OmniSTARSettings.DataRate);
-            Assert.Equal(Fake.RTKRadioFlagType.RTKRadioFlagType_UseCMRFromStationOnly, read.RTKRadioSettings.RTKFlags);
-            Assert.Equal(250, read.RTKRadioSettings.StationID);
-            Assert.True(read.RTKRadioSettings.EnableRTKRadio);
-            Assert.Equal(5, read.RTKRadioSettings.RTKRadioChannelID);
-            Assert.Equal(2, read.ITRFEpochSettings.FrameFlag);
-            Assert.Equal(2010, read.ITRFEpochSettings.Epoch);
-            Assert.Equal(1, read.ITRFEpochSettings.ApplyFlag);
         }
     }
 }

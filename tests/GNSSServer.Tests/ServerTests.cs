@@ -148,7 +148,9 @@ namespace GNSSServer.Tests
                 settings.RTCSettings.Source = RTCSourceType.RTCSourceType_DirectDial;
                 settings.ReceiverPortSettings = new RTCSettingsReceiverPort { ReceiverPort = ReceiverPortType.ReceiverPortType_BluetoothPort2, BaudRate = 38400 };
                 settings.InternetSettings = new RTCSettingsInternet("localhost", 40000, InternetSourceType.InternetSourceType_NTRIP, "MOUNT", "user", "secret");
-                settings.RTKRadioSettings = new RTCSettingsRTKRadio { StationID = 250, EnableRTKRadio = true, RTKRadioChannelID = 5 };
+                settings.OmniSTARSettings = new RTCSettingsOmniSTAR { ServiceType = OmniSTARServiceType.OmniSTARServiceType_HP, Frequency = 1557.8615, DataRate = 1200 };
+                settings.SBASSettings = new RTCSettingsSBAS { AllowTestMode = true };
+                settings.RTKRadioSettings = new RTCSettingsRTKRadio { RTKFlags = RTKRadioFlagType.RTKRadioFlagType_UseCMRFromStationOnly, StationID = 250, EnableRTKRadio = true, RTKRadioChannelID = 5 };
                 settings.ITRFEpochSettings = new RTCSettingsITRFEpoch(2, 2010, 0, 1);
                 receiver.RealtimeSettings = settings;
                 receiver.ReceiverSettings = new ReceiverSettings { ConnectionName = "field", MinimumElevationAngleMask = 10, MinimumSNRMask = 30 };
@@ -158,6 +160,11 @@ namespace GNSSServer.Tests
                 Assert.Equal(ReceiverPortType.ReceiverPortType_BluetoothPort2, held.ReceiverPortSettings.ReceiverPort);
                 Assert.Equal(38400, held.ReceiverPortSettings.BaudRate);
                 Assert.Equal(40000, held.InternetSettings.Port);
+                Assert.Equal(OmniSTARServiceType.OmniSTARServiceType_HP, held.OmniSTARSettings.ServiceType);
+                Assert.Equal(1557.8615, held.OmniSTARSettings.Frequency);
+                Assert.Equal(1200, held.OmniSTARSettings.DataRate);
+                Assert.True(held.SBASSettings.AllowTestMode);
+                Assert.Equal(RTKRadioFlagType.RTKRadioFlagType_UseCMRFromStationOnly, held.RTKRadioSettings.RTKFlags);
                 Assert.Equal(250, held.RTKRadioSettings.StationID);
                 Assert.True(held.RTKRadioSettings.EnableRTKRadio);
                 Assert.Equal(2, held.ITRFEpochSettings.FrameFlag);
