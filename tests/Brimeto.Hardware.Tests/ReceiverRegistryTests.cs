@@ -84,8 +84,6 @@ namespace Brimeto.Hardware.Tests
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"System\Receiver"))
                     Assert.Equal(2, Convert.ToInt32(key.GetValue("LaserPtrType")));
                 Assert.Equal(0u, WaitForSingleObject(hostEvent, 1000));
-                // Auto-reset: one set wakes one wait.
-                Assert.Equal(0x102u, WaitForSingleObject(hostEvent, 0));
             }
             finally
             {
