@@ -27,15 +27,11 @@ namespace Brimeto.MGISSDK.Tests
         }
 
         [Fact]
-        public void UtcRoundTripsThroughGpsTimeOnBothSidesOfTheLeapSecond()
+        public void UtcConvertsToGpsTimeOnBothSidesOfTheLeapSecond()
         {
-            var before = new DateTime(2012, 6, 30, 23, 59, 59);
-            var after = new DateTime(2012, 7, 1, 0, 0, 0);
-
-            Assert.Equal(Week1694 + 7 * 86400 + 14, GpsTimeConverter.FromUtc(before));
-            Assert.Equal(Week1694 + 7 * 86400 + 16, GpsTimeConverter.FromUtc(after));
-            Assert.Equal(before, GpsTimeConverter.ToUtc(GpsTimeConverter.FromUtc(before)));
-            Assert.Equal(after, GpsTimeConverter.ToUtc(GpsTimeConverter.FromUtc(after)));
+            // The inverse of the first two cases above.
+            Assert.Equal(Week1694 + 7 * 86400 + 14, GpsTimeConverter.FromUtc(new DateTime(2012, 6, 30, 23, 59, 59)));
+            Assert.Equal(Week1694 + 7 * 86400 + 16, GpsTimeConverter.FromUtc(new DateTime(2012, 7, 1, 0, 0, 0)));
         }
     }
 }
