@@ -40,8 +40,12 @@ namespace GNSSServer.Tests
         {
             foreach (Process server in _servers)
             {
+                // The next test's server binds the same port: wait until this one has let go of it.
                 if (!server.HasExited)
+                {
                     server.Kill();
+                    server.WaitForExit(15000);
+                }
                 server.Dispose();
             }
             Directory.Delete(_folder, true);
