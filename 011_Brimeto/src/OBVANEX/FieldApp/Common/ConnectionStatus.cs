@@ -6,6 +6,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
     NotConnectedWifiOnly,
     ConnectedNotAuthorized,
     ConnectedAuthorizationFailed,
-    ConnectedAuthorized
+    ConnectedAuthorized,
+    Unknown
   }
 }

@@ -94,40 +94,43 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             // so new entries stop being queued behind it.
             _isDisabled = true;
 
-            lock (this)
+            try
             {
-                copyFileName = null;
-                copyFileName1 = null;
-
-                string simpleName = Path.GetFileName(LogFileName);
-
-                if (File.Exists(LogFileName))
+                lock (this)
                 {
-                    // Replace swaps every occurrence of the simple file name in the full path, so
-                    // the copy lands in the same directory as the log, for example "/logs/app.log"
-                    // with "share.txt" giving "/logs/share.txt".
-                    copyFileName = LogFileName.Replace(simpleName, destFileNameNoDirectory);
-                    // Any earlier copy with the same name is deleted first because File.Copy
-                    // without the overwrite flag throws when the target exists.
-                    File.Delete(copyFileName);
-                    File.Copy(LogFileName, copyFileName);
-                }
+                    copyFileName = null;
+                    copyFileName1 = null;
 
-                // Only the current log and the most recent backup are copied; older numbered
-                // backups are not included.
-                string fileName1 = LogFileName + ".1";
+                    string simpleName = Path.GetFileName(LogFileName);
 
-                if (File.Exists(fileName1))
-                {
-                    copyFileName1 = fileName1.Replace(simpleName, destFileNameNoDirectory);
-                    File.Delete(copyFileName1);
-                    File.Copy(fileName1, copyFileName1);
+                    if (File.Exists(LogFileName))
+                    {
+                        // Replace swaps every occurrence of the simple file name in the full path, so
+                        // the copy lands in the same directory as the log, for example "/logs/app.log"
+                        // with "share.txt" giving "/logs/share.txt".
+                        copyFileName = LogFileName.Replace(simpleName, destFileNameNoDirectory);
+                        // Any earlier copy with the same name is deleted first because File.Copy
+                        // without the overwrite flag throws when the target exists.
+                        File.Delete(copyFileName);
+                        File.Copy(LogFileName, copyFileName);
+                    }
+
+                    // Only the current log and the most recent backup are copied; older numbered
+                    // backups are not included.
+                    string fileName1 = LogFileName + ".1";
+
+                    if (File.Exists(fileName1))
+                    {
+                        copyFileName1 = fileName1.Replace(simpleName, destFileNameNoDirectory);
+                        File.Delete(copyFileName1);
+                        File.Copy(fileName1, copyFileName1);
+                    }
                 }
             }
-
-            // This line is not in a finally block, so if a delete or copy throws, _isDisabled
-            // stays true and all later logging is suppressed.
-            _isDisabled = false;
+            finally
+            {
+                _isDisabled = false;
+            }
         }
 
         #region ILogger implementation
@@ -431,9 +434,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                         if (reader.Name == "file")
                         {
                             // A "file" value from the configuration replaces the path given to the
-                            // constructor, but the directory for this new path is never created
-                            // here.
+                            // constructor; its folder is created here.
                             LogFileName = reader.GetAttribute("value");
+                            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(LogFileName)));
                         }
                         else if (reader.Name == "rollingStyle")
                         {

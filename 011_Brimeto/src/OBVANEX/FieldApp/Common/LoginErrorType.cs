@@ -6,7 +6,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
     /// None is 0, the default when no error has been set.
     /// </summary>
     None,
+    Warning,
     UsageLimitReached,
+    Error,
     Username,
     Password,
     NoConnectivity,
