@@ -25,12 +25,19 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
 		public Exception LastError { get; set; }
 
+		/// <summary>
+		/// https and port 443 unless the settings name others (SettingsManager.ServerScheme and
+		/// ServerPort).
+		/// </summary>
+		public string Scheme { get; set; } = "https";
+
+		public string Port { get; set; } = "443";
+
 	    public string InSphereBaseUri
 	    {
 		    get
 		    {
-			    var port = "443";
-				return "https" + "://" + Server + ":" + port + "/api";
+				return Scheme + "://" + Server + ":" + Port + "/api";
 		    }
 	    }
 

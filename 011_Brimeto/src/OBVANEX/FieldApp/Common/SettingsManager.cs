@@ -53,6 +53,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         public SettingsManager(ISettingsStore store) : base(store)
         {
             Defaults.Add("ServerPath", DefaultServerPath);
+            Defaults.Add("ServerScheme", "https");
+            Defaults.Add("ServerPort", "443");
             Defaults.Add("LoadLastUser", false);
             Defaults.Add("ConnectOnWifiOnly", false);
             Defaults.Add("TrialModeEnabled", true);
@@ -88,7 +90,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
             // Set before the store is built so the antenna store is created with configuration
             // caching already enabled.
-            AntennaStore.CacheConfigurationData = true;
+            Brimeto.MGISSDK.Utilities.AntennaStore.CacheConfigurationData = true;
             _antennaStore = new TerraFlexAntennaStore();
             _antennaSettings = new AntennaSettings(_antennaStore);
             // Antenna values are applied even when no antenna is reported as connected.
@@ -132,6 +134,21 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             get { return GetStringValue("ServerPath"); }
             set { SetStringValue("ServerPath", value); }
+        }
+
+        /// <summary>
+        /// The scheme and port the server is reached on, https and 443 unless set.
+        /// </summary>
+        public string ServerScheme
+        {
+            get { return GetStringValue("ServerScheme"); }
+            set { SetStringValue("ServerScheme", value); }
+        }
+
+        public string ServerPort
+        {
+            get { return GetStringValue("ServerPort"); }
+            set { SetStringValue("ServerPort", value); }
         }
 
         public string LastEnteredOrganizationName
