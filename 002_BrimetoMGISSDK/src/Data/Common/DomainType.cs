@@ -1,0 +1,9 @@
+namespace Brimeto.MGISSDK.Data.Common
+{
+    public enum DomainType
+    {
+        Range,
+        CodedValue,
+        ValueList
+    }
+}
