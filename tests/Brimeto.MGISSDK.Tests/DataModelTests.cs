@@ -262,6 +262,7 @@ namespace Brimeto.MGISSDK.Tests
             List<StepDefinition> steps = fieldAction.Views[0].Steps;
             Assert.Same(steps[1], Assert.Single(steps[0].UsageExpressionDependencies));
             Assert.Empty(steps[1].UsageExpressionDependencies);
+            Assert.Equal("EditOnly", steps[1].UsageExpression.Tree.Evaluate(new object[] { "P1" }));
         }
     }
 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using System.Xml.Serialization;
+using USP.Express.Pro;
 
 namespace Brimeto.MGISSDK.Data.FieldActions
 {
@@ -9,8 +9,6 @@ namespace Brimeto.MGISSDK.Data.FieldActions
     /// </summary>
     public class FieldActionDefinition
     {
-        private static readonly Regex _identifier = new Regex(@"[A-Za-z_][A-Za-z0-9_]*");
-
         public FieldActionDefinition()
         {
             Views = new List<FieldActionView>();
@@ -31,33 +29,47 @@ namespace Brimeto.MGISSDK.Data.FieldActions
         }
 
         /// <summary>
-        /// Links each step to the steps whose usage expressions read its attribute, by the
-        /// attribute names the expressions name. Always succeeds.
+        /// Compiles the rules of every step, and links each step to the steps whose usage
+        /// expressions read its attribute. False, with the messages, when a rule does not compile.
         /// </summary>
         public bool VerifyAndSetExpressions(out string error)
         {
-            error = null;
+            var errors = new List<string>();
             var steps = new List<StepDefinition>();
             foreach (FieldActionView view in Views)
                 AddSteps(view, steps);
             foreach (StepDefinition step in steps)
+            {
                 step.UsageExpressionDependencies.Clear();
+                Compile(step.UsageExpression, step, errors);
+                var attributeStep = step as AttributeStepDefinition;
+                if (attributeStep != null)
+                    Compile(attributeStep.ValueExpression, step, errors);
+            }
             foreach (StepDefinition dependent in steps)
             {
-                if (string.IsNullOrEmpty(dependent.UsageExpression.Text))
+                if (dependent.UsageExpression.Tree == null)
                     continue;
-                foreach (Match match in _identifier.Matches(dependent.UsageExpression.Text))
+                foreach (Variable variable in dependent.UsageExpression.Tree.Variables)
                 {
                     foreach (StepDefinition step in steps)
                     {
                         var attributeStep = step as AttributeStepDefinition;
-                        if (attributeStep != null && attributeStep.AttributeName == match.Value && step != dependent &&
+                        if (attributeStep != null && attributeStep.AttributeName == variable.Name && step != dependent &&
                             !step.UsageExpressionDependencies.Contains(dependent))
                             step.UsageExpressionDependencies.Add(dependent);
                     }
                 }
             }
-            return true;
+            error = errors.Count == 0 ? null : string.Join("; ", errors);
+            return errors.Count == 0;
+        }
+
+        private static void Compile(FieldActionExpression expression, StepDefinition step, List<string> errors)
+        {
+            string error;
+            if (expression != null && !expression.Compile(out error))
+                errors.Add(step.Name + ": " + error);
         }
 
         private static void AddSteps(StepDefinition step, List<StepDefinition> steps)
