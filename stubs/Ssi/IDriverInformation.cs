@@ -1,4 +1,4 @@
-// Stand-in for the receiver SDK's driver identity contract (Brimeto.Ssi), outside code not in the repository.
+// Stand-in for the receiver driver framework's driver identity contract (Brimeto.Ssi), outside code not in the repository.
 using System;
 
 namespace Brimeto.Ssi
