@@ -56,35 +56,6 @@ namespace Brimeto.BRANELOR.GalneNix.CoralReef
     }
 
     /// <summary>
-    /// Hands out log4net loggers named after the caller's type, with a Trace level on top.
-    /// </summary>
-    public static class Log
-    {
-        public static ILog Instance<T>(T owner)
-        {
-            return LogManager.GetLogger(typeof(T));
-        }
-
-        extension(ILog log)
-        {
-            public bool IsTraceEnabled => log.Logger.IsEnabledFor(Level.Trace);
-        }
-
-        public static void Trace(this ILog log, object message)
-        {
-            log.Logger.Log(typeof(Log), Level.Trace, message, null);
-        }
-
-        public static void TraceFormat(this ILog log, string format, params object[] args)
-        {
-            if (log.Logger.IsEnabledFor(Level.Trace))
-            {
-                log.Logger.Log(typeof(Log), Level.Trace, string.Format(format, args), null);
-            }
-        }
-    }
-
-    /// <summary>
     /// Runs queued actions one after another on its own thread; an action that throws is logged and
     /// the next one runs.
     /// </summary>
@@ -163,6 +134,43 @@ namespace Brimeto.BRANELOR.GalneNix.CoralReef
                 {
                     Log.Instance(this).Error("Queued action threw", e);
                 }
+            }
+        }
+    }
+}
+
+// Log stands in the namespace its callers (Brimeto.BRANELOR.PuckApp.*) reach by nesting, so a
+// file that imports CoralReef beside Brimeto.MGISSDK.Utilities (with its own Log) sees one Log.
+namespace Brimeto.BRANELOR
+{
+    using log4net;
+    using log4net.Core;
+
+    /// <summary>
+    /// Hands out log4net loggers named after the caller's type, with a Trace level on top.
+    /// </summary>
+    public static class Log
+    {
+        public static ILog Instance<T>(T owner)
+        {
+            return LogManager.GetLogger(typeof(T));
+        }
+
+        extension(ILog log)
+        {
+            public bool IsTraceEnabled => log.Logger.IsEnabledFor(Level.Trace);
+        }
+
+        public static void Trace(this ILog log, object message)
+        {
+            log.Logger.Log(typeof(Log), Level.Trace, message, null);
+        }
+
+        public static void TraceFormat(this ILog log, string format, params object[] args)
+        {
+            if (log.Logger.IsEnabledFor(Level.Trace))
+            {
+                log.Logger.Log(typeof(Log), Level.Trace, string.Format(format, args), null);
             }
         }
     }

@@ -26,3 +26,24 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.Utility
     {
     }
 }
+
+namespace Brimeto.BRANELOR.GalneNix.CoralReef.Facades
+{
+    internal static class NamespaceAnchor
+    {
+    }
+}
+
+namespace Brimeto.BRANELOR.GalneNix.CoralReef.Services.Devices.Metadata
+{
+    internal static class NamespaceAnchor
+    {
+    }
+}
+
+namespace Oyster.Core.Services
+{
+    internal static class NamespaceAnchor
+    {
+    }
+}

@@ -1,5 +1,6 @@
 // Stand-in for the GNSS engine contracts and data types of the receiver SDK (GalneNix Oyster).
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Brimeto.BRANELOR.GalneNix.CoralReef;
 using Brimeto.BRANELOR.GalneNix.CoralReef.Connections;
@@ -7,6 +8,7 @@ using Brimeto.BRANELOR.GalneNix.Oyster.GNSS;
 using Brimeto.BRANELOR.GalneNix.Oyster.GNSS.ReceivedData;
 using Brimeto.BRANELOR.GalneNix.Oyster.GNSS.RTC;
 using Brimeto.BRANELOR.GalneNix.Oyster.GNSS.RTC.SendData;
+using Brimeto.BRANELOR.GalneNix.Oyster.Receiver;
 
 namespace Brimeto.BRANELOR.GalneNix.Oyster
 {
@@ -88,10 +90,17 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS
         /// The model the receiver reports, or null when the engine does not support it.
         /// </summary>
         string DeviceID { get; }
+
+        /// <summary>
+        /// The protocol the receiver speaks.
+        /// </summary>
+        string Protocol { get; }
     }
 
     public interface IReceiverCapabilities
     {
+        bool RTXCapable { get; }
+        bool RTXLBandCapable { get; }
     }
 
     public interface IHardwareStatus : ICloneable
@@ -102,6 +111,32 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS
         double PowerPercent { get; set; }
         bool IsCharging { get; set; }
         bool HighAccuracyEnabled { get; }
+        bool AntennaConnected { get; }
+        bool ExternalAntenna { get; }
+
+        /// <summary>
+        /// The levels, as fractions, at and below which the battery counts as low and as dead.
+        /// </summary>
+        double BatteryLowPercent { get; }
+        double BatteryDeadPercent { get; }
+    }
+
+    public enum PositionSolutionModeType
+    {
+        None,
+        Autonomous
+    }
+
+    public enum InternetConnectionError
+    {
+        None,
+        Success,
+        AccessDenied,
+        DetailsInvalid,
+        InvalidCredentials,
+        Unreachable,
+        NoNetwork,
+        NoData
     }
 }
 
@@ -114,9 +149,69 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS.ReceivedData
         double Altitude { get; }
     }
 
+    /// <summary>
+    /// Velocity in m/s along north, east and up.
+    /// </summary>
+    public interface IVelocity3D
+    {
+        double North { get; }
+        double East { get; }
+        double Up { get; }
+    }
+
+    /// <summary>
+    /// Estimated accuracy in metres.
+    /// </summary>
+    public interface IEstimatedAccuracy
+    {
+        double Horizontal { get; }
+        double Vertical { get; }
+    }
+
+    public interface IDOPInfo
+    {
+        double HDOP { get; }
+        double PDOP { get; }
+    }
+
+    public interface ISatelliteID
+    {
+        int PRN { get; }
+    }
+
+    public interface ISignal
+    {
+        /// <summary>
+        /// Signal to noise, dBHz.
+        /// </summary>
+        double SNR { get; }
+    }
+
+    public interface ISatellite
+    {
+        ISatelliteID ID { get; }
+        bool IsUsed { get; }
+
+        /// <summary>
+        /// The signals tracked, by band name.
+        /// </summary>
+        IDictionary<string, ISignal> Bands { get; }
+    }
+
     public interface IPositionSolution
     {
         IPosition3D Position { get; }
+        IVelocity3D Velocity3D { get; }
+        IWeekTime WeekTime { get; }
+        IEstimatedAccuracy CEA { get; }
+        IDOPInfo DOPInfo { get; }
+
+        /// <summary>
+        /// The satellites used in the solution.
+        /// </summary>
+        ISatellite[] Satellites { get; }
+        PositionSolutionModeType SolutionMode { get; }
+        Augmentation Augmentation { get; }
     }
 
     public interface ITrackingState
@@ -147,20 +242,43 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS.RTC
         G2_San_Francisco_Study
     }
 
+    public enum OmniSTARStatusType
+    {
+        None,
+        Off,
+        Search,
+        Acquired
+    }
+
     public interface IRTCStatus
     {
+        /// <summary>
+        /// Age of the corrections, seconds.
+        /// </summary>
+        int RTCAge { get; }
+        int StationID { get; }
     }
 
     public interface IRTCStatusInternet
     {
+        bool IsConnected { get; }
+        InternetConnectionError ConnectionError { get; }
+        long BytesReceived { get; }
+
+        /// <summary>
+        /// Seconds since the link delivered its first corrections.
+        /// </summary>
+        long TimeConnected { get; }
     }
 
     public interface IRTCStatusOmniSTAR
     {
+        OmniSTARStatusType Status { get; }
     }
 
     public interface IRTCStatusSBAS
     {
+        ISatellite[] Satellites { get; }
     }
 
     public interface IRTCStatusITRFEpoch
@@ -169,6 +287,8 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS.RTC
 
     public interface IRTCStatusRTXSubscription
     {
+        DateTime? StartDate { get; }
+        DateTime? EndDate { get; }
     }
 }
 
@@ -176,6 +296,10 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS.RTC.SendData
 {
     public interface IRealtimeSettings
     {
+        RTCSettings RTCSettings { get; }
+        RTCSettingsInternet InternetSettings { get; }
+        RTCSettingsOmniSTAR OmniSTARSettings { get; }
+        RTCSettingsSBAS SBASSettings { get; }
     }
 }
 
