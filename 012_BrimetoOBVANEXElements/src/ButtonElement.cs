@@ -1,3 +1,5 @@
+using System;
+
 namespace Brimeto.OBVANEX.Elements
 {
     /// <summary>
@@ -93,6 +95,20 @@ namespace Brimeto.OBVANEX.Elements
             // The chained constructor has already applied the colours and CustomColors before
             // alignment is set.
             AlignmentValue = alignment;
+        }
+
+        /// <summary>
+        /// Constructor for the Button Class
+        /// </summary>
+        /// <param name="caption">Button Label</param>
+        /// <param name="clicked">Runs when the button is clicked</param>
+        /// <param name="background">Integer colour whose first two buts are alpha then R, G then B in hex</param>
+        /// <param name="textColor">Integer colour whose first two buts are alpha then R, G then B in hex</param>
+        /// <param name="alignment">Alignment of the button on screen</param>
+        public ButtonElement(string caption, EventHandler clicked, uint background, uint textColor, Alignment alignment)
+            : this(caption, background, textColor, alignment)
+        {
+            Clicked += clicked;
         }
 
         #endregion Public Constructors

@@ -27,6 +27,14 @@ namespace Brimeto.OBVANEX.Elements
             this.DateTimeValue = dateTime;
         }
 
+        /// <summary>
+        /// A date in the long format, with no limits.
+        /// </summary>
+        public DateElement(string caption, DateTime? dateTime)
+            : this(caption, dateTime, null, null, null)
+        {
+        }
+
         #endregion Public Constructors
 
         #region Protected Methods

@@ -3,7 +3,7 @@ using Brimeto.Penmap.Core.Utils;
 
 namespace Brimeto.OBVANEX.Elements
 {
-    public class Element
+    public class Element : IDisposable
     {
         #region Member Variables
 
@@ -78,6 +78,10 @@ namespace Brimeto.OBVANEX.Elements
 
         public event EventHandler ActiveChanged;
 
+        public event EventHandler Activated;
+
+        public event EventHandler Deactivated;
+
         public event EventHandler CaptionChanged;
 
         public event EventHandler Clicked;
@@ -145,8 +149,15 @@ namespace Brimeto.OBVANEX.Elements
         {
             get => _active;
             // The event delegate is read at the time of the set and passed in, so a handler added
-            // during this raise is not called until the next change.
-            set => SetValue(ActiveChanged, ref _active, value);
+            // during this raise is not called until the next change. Activated or Deactivated
+            // follows ActiveChanged, only when the state really changes.
+            set
+            {
+                if (_active == value)
+                    return;
+                SetValue(ActiveChanged, ref _active, value);
+                RaiseEvent(value ? Activated : Deactivated);
+            }
         }
 
         /// <summary>
@@ -232,9 +243,16 @@ namespace Brimeto.OBVANEX.Elements
         /// <summary>
         /// Only notifies listeners; scrolling is left to whichever view handles the event.
         /// </summary>
-        public void RaiseScrollIntoView()
+        public void ScrollElementIntoView()
         {
             RaiseEvent( ScrollIntoView);
+        }
+
+        /// <summary>
+        /// Elements hold no resources; EntryElement stops a pending prediction lookup.
+        /// </summary>
+        public virtual void Dispose()
+        {
         }
 
         #region Private Methods

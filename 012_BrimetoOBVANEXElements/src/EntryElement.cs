@@ -101,7 +101,11 @@ namespace Brimeto.OBVANEX.Elements
             General,
             Length,
             Angle,
-            Area            
+            Area,
+            Decimal,
+            Integer,
+            // The same format under the name distance fields use.
+            Distance = Length
         }
 
         private NumericFormat numberType;
@@ -132,6 +136,12 @@ namespace Brimeto.OBVANEX.Elements
         public string TableName => tableName;
 
         public EntryElement() : this(null, null)
+        { }
+
+        /// <summary>
+        /// An entry with no table keeps no history, so it needs no services.
+        /// </summary>
+        public EntryElement(string caption) : this(null, null, null, caption)
         { }
 
         /// <summary>
@@ -174,6 +184,16 @@ namespace Brimeto.OBVANEX.Elements
         }
 
         public List<string> PredictionList => predictionList;
+
+        /// <summary>
+        /// The text the entry shows: its value, empty when there is none.
+        /// </summary>
+        public string ControlText => StringValue ?? string.Empty;
+
+        public override void Dispose()
+        {
+            predictionCancellation?.Cancel();
+        }
 
         /// <summary>
         /// A newer call cancels the one before it, so only the latest text's predictions are kept.

@@ -140,6 +140,15 @@ namespace Brimeto.OBVANEX.Elements {
             return result;
         }
         /// <summary>
+        /// Replaces the choices, then selects the given value; without object choices each string
+        /// choice is its own value, as in the constructor.
+        /// </summary>
+        public void UpdateChoices(List<string> stringChoices, List<object> objectChoices, object value) {
+            StringChoices = stringChoices;
+            ObjectChoices = objectChoices ?? new List<object>(stringChoices);
+            Value = value;
+        }
+        /// <summary>
         /// Returns -1 when there are no choices or the value is not one of them; a multi-pick list
         /// value is compared as a whole.
         /// </summary>

@@ -1,3 +1,5 @@
+using System;
+
 namespace Brimeto.OBVANEX.Elements
 {
     public class StringElement : Element
@@ -8,6 +10,15 @@ namespace Brimeto.OBVANEX.Elements
         {
             // Writes the field directly, so building the element never raises ValueChanged.
             this._stringValue = value;
+        }
+
+        /// <summary>
+        /// A row that runs the handler when it is clicked.
+        /// </summary>
+        public StringElement (string caption, string value, EventHandler clicked)
+            : this(caption, value)
+        {
+            Clicked += clicked;
         }
         #endregion
 

@@ -63,6 +63,43 @@ namespace Brimeto.OBVANEX.Elements.Tests
             var multi = new ListElement("Condition", new List<object> { 1, "Leaning" }, choices, values, true, true, 20);
             Assert.Equal("Good | Leaning", multi.StringValue);
             Assert.Equal("Leaning", multi.OtherTextValue);
+
+            var methods = new ListElement("Method", "0", new List<string>());
+            methods.UpdateChoices(new List<string> { "Bottom of mount", "Center of bumper" }, new List<object> { "0", "1" }, "1");
+            Assert.Equal("Center of bumper", methods.StringValue);
+            Assert.Equal(1, methods.SelectedIndex);
+        }
+
+        [Fact]
+        public void SubInspectionElementShowsDoneEntriesThroughItsFormatAndResetsItsChoice()
+        {
+            var done = new SubInspectionElementItem("step", "relationship");
+            var create = new SubInspectionElementItem("step", null);
+            var element = new SubInspectionElement("Poles", "Done: {0}", new List<string> { "Pole 1", "New pole" }, new List<SubInspectionElementItem> { done, create });
+            Assert.Equal(new[] { "Done: Pole 1", "New pole" }, element.StringChoices);
+
+            object chosen = null;
+            element.ValueChanged += (sender, args) => chosen = element.Value;
+            element.Value = element.ObjectChoices[1];
+            Assert.Same(create, chosen);
+
+            element.ResetValues(new List<string> { "Pole 1", "Pole 2", "New pole" }, new List<SubInspectionElementItem> { done, new SubInspectionElementItem("step", "second"), create });
+            Assert.Null(element.Value);
+            Assert.Equal(new[] { "Done: Pole 1", "Done: Pole 2", "New pole" }, element.StringChoices);
+        }
+
+        [Fact]
+        public void ElementRaisesActivatedAndDeactivatedOnlyWhenItsActiveStateChanges()
+        {
+            var element = new StringElement("Name");
+            var raised = new List<string>();
+            element.Activated += (sender, args) => raised.Add("activated");
+            element.Deactivated += (sender, args) => raised.Add("deactivated");
+            element.Active = false;
+            element.Active = true;
+            element.Active = true;
+            element.Active = false;
+            Assert.Equal(new[] { "activated", "deactivated" }, raised);
         }
 
         [Fact]

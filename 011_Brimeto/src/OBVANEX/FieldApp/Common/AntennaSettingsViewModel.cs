@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Brimeto.MGISSDK.Utilities;
-using Brimeto.OBVANEX.Dialog.Droid;
+using Brimeto.OBVANEX.Elements;
 using Brimeto.OBVANEX.Resources;
 
 namespace Brimeto.OBVANEX.FieldApp.Common

@@ -6,9 +6,9 @@ using Brimeto.MGISSDK.DataCapture;
 using Brimeto.MGISSDK.Geometries;
 using Brimeto.MGISSDK.Positions;
 using Brimeto.MGISSDK.Utilities;
-using Brimeto.OBVANEX.Dialog.Droid;
+using Brimeto.OBVANEX.Elements;
 using Brimeto.OBVANEX.Resources;
-using Element = Brimeto.OBVANEX.Dialog.Droid.Element;
+using Element = Brimeto.OBVANEX.Elements.Element;
 
 namespace Brimeto.OBVANEX.FieldApp.Common
 {

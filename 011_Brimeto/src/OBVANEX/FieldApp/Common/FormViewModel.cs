@@ -11,8 +11,7 @@ using Brimeto.MGISSDK.Data.FieldActions;
 using Brimeto.MGISSDK.Geometries;
 using Brimeto.MGISSDK.Positions;
 using Brimeto.MGISSDK.Utilities;
-using Brimeto.OBVANEX.Dialog.Common;
-using Brimeto.OBVANEX.Dialog.Droid;
+using Brimeto.OBVANEX.Elements;
 using Brimeto.OBVANEX.Resources;
 
 namespace Brimeto.OBVANEX.FieldApp.Common

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Brimeto.MGISSDK.Geometries;
 using Brimeto.MGISSDK.Positions;
 using Brimeto.MGISSDK.Utilities;
-using Brimeto.OBVANEX.Dialog.Droid;
+using Brimeto.OBVANEX.Elements;
 
 namespace Brimeto.OBVANEX.FieldApp.Common
 {

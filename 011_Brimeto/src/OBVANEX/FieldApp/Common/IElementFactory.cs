@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Brimeto.OBVANEX.Dialog.Common;
-using Brimeto.OBVANEX.Dialog.Droid;
+using Brimeto.OBVANEX.Elements;
 
 namespace Brimeto.OBVANEX.FieldApp.Common
 {

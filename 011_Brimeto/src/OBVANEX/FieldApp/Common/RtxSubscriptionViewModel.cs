@@ -5,7 +5,7 @@ using GalaSoft.MvvmLight;
 using Brimeto.MGISSDK.Positions;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.GenericUtility;
-using Brimeto.OBVANEX.Dialog.Droid;
+using Brimeto.OBVANEX.Elements;
 using Brimeto.OBVANEX.Resources;
 
 namespace Brimeto.OBVANEX.FieldApp.Common

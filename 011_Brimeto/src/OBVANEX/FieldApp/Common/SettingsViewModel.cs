@@ -6,7 +6,7 @@ using Brimeto.MGISSDK.Data.Common;
 using Brimeto.MGISSDK.Data.Field;
 using Brimeto.MGISSDK.Positions;
 using Brimeto.MGISSDK.Utilities;
-using Brimeto.OBVANEX.Dialog.Droid;
+using Brimeto.OBVANEX.Elements;
 using Brimeto.OBVANEX.Resources;
 
 namespace Brimeto.OBVANEX.FieldApp.Common
