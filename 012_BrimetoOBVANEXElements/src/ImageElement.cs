@@ -41,11 +41,11 @@ namespace Brimeto.OBVANEX.Elements {
             Items = itemList;
         }
         /// <summary>
-        /// Clicking the element itself only fires when at least one image exists; adding images
-        /// uses RaiseAddButtonClick instead.
+        /// Clicking the element itself fires only while it holds no image, as on a barcode
+        /// element; once images exist, adding goes through RaiseAddButtonClick.
         /// </summary>
         public override void RaiseClick() {
-            if (HasItems) {
+            if (!HasItems) {
                 base.RaiseClick();
             }
         }
