@@ -143,6 +143,67 @@ namespace Brimeto.MGISSDK.Tests
         }
 
         [Fact]
+        public void NewStateOfAProjectFromTheServerKeepsItsEntitiesAndTheOpenJob()
+        {
+            var dataManager = new DataManager(_folder);
+            Project project = CreateProject();
+            dataManager.StoreProject(project);
+            Job job = AssignedJob(project);
+            Entity pole = job.CreateNewEntity(project.EntityDefinitions[0]);
+            job.StoreEntity(pole);
+            dataManager.OpenJob(job);
+
+            var document = new MemoryStream();
+            Project.Save(project, document);
+            document.Position = 0;
+            Project fromServer = Project.Load(document);
+            fromServer.Name = "Poles 2";
+            dataManager.StoreProject(fromServer);
+
+            Assert.Same(fromServer, Assert.Single(dataManager.Projects));
+            Assert.Same(fromServer, dataManager.CurrentProject);
+            Assert.Same(AssignedJob(fromServer), dataManager.CurrentJob);
+            Assert.Equal(pole.ID, Assert.Single(dataManager.CurrentJob.Entities).ID);
+            Assert.Equal("Poles 2", new DataManager(_folder).Projects[0].Name);
+        }
+
+        [Fact]
+        public void RemovedProjectIsGoneFromTheFolder()
+        {
+            var dataManager = new DataManager(_folder);
+            Project project = CreateProject();
+            dataManager.StoreProject(project);
+            dataManager.OpenProject(project);
+
+            dataManager.RemoveProject(project);
+
+            Assert.Null(dataManager.CurrentProject);
+            Assert.Empty(dataManager.Projects);
+            Assert.Empty(new DataManager(_folder).Projects);
+        }
+
+        [Fact]
+        public void DownloadedMapCacheIsKeptInEveryProjectThatHoldsIt()
+        {
+            var dataManager = new DataManager(_folder);
+            Project first = CreateProject();
+            Project second = CreateProject();
+            first.MapCaches.Add(new MapCache { GlobalId = "m1", Name = "Town", FileName = "town.zip", FileSize = 2048 });
+            second.MapCaches.Add(new MapCache { GlobalId = "m1", Name = "Town", FileName = "town.zip", FileSize = 2048 });
+            dataManager.StoreProject(first);
+            dataManager.StoreProject(second);
+
+            MapCache mapCache = Assert.Single(MapCache.GetMapCaches(dataManager));
+            mapCache.LocalFileName = "/maps/town.gpkg";
+            mapCache.Downloaded = true;
+            mapCache.UpdateInDatabase(dataManager);
+
+            var reread = new DataManager(_folder);
+            Assert.Equal(2, reread.Projects.Count);
+            Assert.All(reread.Projects, p => Assert.True(p.MapCaches[0].Downloaded && p.MapCaches[0].LocalFileName == "/maps/town.gpkg"));
+        }
+
+        [Fact]
         public void FieldSystemConfigurationIsStoredAndReadBackByID()
         {
             var dataManager = new DataManager(_folder);
