@@ -22,7 +22,6 @@ namespace Brimeto.MGISSDK.Data.Field
         /// </summary>
         public DataManager(string dataFolder)
         {
-            DataFolder = dataFolder;
             _projectsFolder = Path.Combine(dataFolder, "Projects");
             _configurationsFolder = Path.Combine(dataFolder, "FieldSystemConfigurations");
             Directory.CreateDirectory(_projectsFolder);
@@ -53,8 +52,6 @@ namespace Brimeto.MGISSDK.Data.Field
                 Projects.Add(project);
             }
         }
-
-        public string DataFolder { get; private set; }
 
         public List<Project> Projects { get; private set; }
 
