@@ -11,6 +11,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
         private const int HighMonitorRate = 5 * 1000; // ms
         private const int LowMonitorRate = 20 * 60 * 1000; // ms
+        private const int RefreshTimeout = 60 * 1000; // ms
 
         private DataExchange.DataExchange _dataExchange;
         private INetworkReporter _networkReporter;
@@ -197,9 +198,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         public bool RefreshAndWait()
         {
             Refresh();
-            // Waits with no timeout: while suspended or after Dispose the worker never sets the
-            // event, so this call blocks until some later pass completes.
-            return _updateCompleteWakeEvent.WaitOne();
+            // Waits at most one high-rate interval: while suspended or after Dispose no pass
+            // completes, and false tells so.
+            return _updateCompleteWakeEvent.WaitOne(RefreshTimeout);
         }
         #endregion
 
@@ -334,15 +335,13 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 {
                     if (!_suspended && !_exiting)
                         CheckNetworkStatus();
-                    
-                    // The wait sits inside the try, so an exception from CheckNetworkStatus skips
-                    // it and the loop checks again at once.
-                    _networkWorkerThreadWakeEvent.WaitOne(HighMonitorRate, false);
                 }
                 catch (Exception ex)
                 {
                     Log.Instance.Error("Error on Network Monitor thread", ex);
                 }
+
+                _networkWorkerThreadWakeEvent.WaitOne(HighMonitorRate, false);
             }
         }
 

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading;
@@ -149,11 +150,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                     _syncState.LargestFileSize = largestFileSize;
                     DeleteMapCaches();
                     DownloadAndUnzipMapCaches();
-                    // Cleared inside the loop, so a later AssignmentsChanged may start a second
-                    // thread while this one still checks the flag.
-                    _syncing = false;
                 }
-                
+                _syncing = false;
             }
             catch (ThreadAbortException)
             {
@@ -399,9 +397,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 using (System.IO.Compression.ZipArchive archive = new System.IO.Compression.ZipArchive(fs))
                 {
                     var file = archive.Entries.FirstOrDefault(p => p.Name.EndsWith(".gpkg"));
-                    // Only the first .gpkg entry is extracted; with none, nothing is written yet
-                    // the steps below still run.
-                    file?.ExtractToFile(newLocalFile, true);
+                    // Only the first .gpkg entry is extracted; a zip without one fails.
+                    if (file == null)
+                        throw new InvalidDataException("The map cache holds no .gpkg file.");
+                    file.ExtractToFile(newLocalFile, true);
                 }
 
                 _syncState.CurrentFile.LocalFileName = newLocalFile;

@@ -8,3 +8,5 @@ namespace Brimeto.OBVANEX.FieldApp.Views { }
 namespace Brimeto.OBVANEX.GenericUtility { }
 namespace Brimeto.OBVANEX.Welcome { }
 namespace GalaSoft.MvvmLight.CollectionHelpers { }
+namespace AtlasCore { }
+namespace CommonCore.ExtensionMethods { }

@@ -13,9 +13,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		private const string AboutViewKey = "AboutView";
 		private const string AntennaSettingsViewKey = "AntennaSettingsView";
 		private const string FI_HomeViewKey = "FIHomeView";
-		private const string FI_InspectionListViewKey = "FIInspectionListView";
 		private const string FI_SubInspectionViewKey = "FISubInspectionView";
 		private const string FeatureListViewKey = "FeatureListView";
+		private const string FeatureTypesListViewKey = "FeatureTypesListView";
 		private const string FormViewKey = "FormView";
 		private const string GnssStatusViewKey = "GnssView";
 		private const string HomeViewKey = "HomeView";
@@ -90,6 +90,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			NavigationService.NavigateTo(FeatureListViewKey);
 		}
 
+		public static void ShowFeatureTypesList()
+		{
+			NavigationService.NavigateTo(FeatureTypesListViewKey);
+		}
+
 		public static void ShowMap()
 		{
 			NavigationService.NavigateTo(LeafletMapViewKey);
@@ -106,11 +111,6 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		public static void ShowGnssStatus(string previousView)
 		{
 			NavigationService.NavigateTo(GnssStatusViewKey, previousView);
-		}
-
-		public static void ShowFIInspectionList(Guid featureId)
-		{
-			NavigationService.NavigateTo(FI_InspectionListViewKey, new FIInspectionListViewModelData { Guid = featureId });
 		}
 
 		public static void ShowFormCreate(Guid entityDefinitionId, Guid parentEntityId, Guid parentRelationshipDefId)
