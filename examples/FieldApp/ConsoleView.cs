@@ -1,0 +1,275 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Input;
+using Brimeto.OBVANEX.FieldApp.Common;
+using GalaSoft.MvvmLight.Ioc;
+using GalaSoft.MvvmLight.Views;
+
+namespace FieldApp
+{
+    /// <summary>
+    /// The one view of the console host, for every view key: it shows the key's view model and
+    /// takes typed or piped lines (see Usage).
+    /// </summary>
+    public class ConsoleView : INavigationService
+    {
+        public const string Usage =
+            "show | set <Property> <value> | do <Command> [text | number | <Collection>[i]] | back | wait <ms> | js <callback-url> | quit";
+
+        private readonly Dictionary<string, Type> _viewModels;
+        private readonly Stack<KeyValuePair<string, ViewModelBaseEx>> _views = new Stack<KeyValuePair<string, ViewModelBaseEx>>();
+        private readonly TextReader _input;
+        private ConsoleMainThread _mainThread;
+        private ConsoleJavaScriptHost _javaScriptHost;
+
+        /// <param name="viewModels">The view model of each view key.</param>
+        public ConsoleView(Dictionary<string, Type> viewModels, TextReader input)
+        {
+            _viewModels = viewModels;
+            _input = input;
+        }
+
+        public string CurrentPageKey
+        {
+            get { return _views.Count == 0 ? null : _views.Peek().Key; }
+        }
+
+        private ViewModelBaseEx Current
+        {
+            get { return _views.Count == 0 ? null : _views.Peek().Value; }
+        }
+
+        public void NavigateTo(string pageKey)
+        {
+            NavigateTo(pageKey, null);
+        }
+
+        public void NavigateTo(string pageKey, object parameter)
+        {
+            Type type;
+            if (!_viewModels.TryGetValue(pageKey, out type))
+            {
+                Console.WriteLine("VIEW " + pageKey + " (not in this build)");
+                return;
+            }
+            var viewModel = (ViewModelBaseEx)SimpleIoc.Default.GetInstance(type);
+            _views.Push(new KeyValuePair<string, ViewModelBaseEx>(pageKey, viewModel));
+            Console.WriteLine("VIEW " + pageKey);
+            viewModel.Initialize(parameter);
+        }
+
+        public void GoBack()
+        {
+            if (_views.Count == 0)
+                return;
+            _views.Pop().Value.Cleanup();
+            Console.WriteLine("VIEW " + (CurrentPageKey ?? "(none)"));
+        }
+
+        public string ReadLine()
+        {
+            return _input.ReadLine();
+        }
+
+        /// <summary>
+        /// Reads and runs lines until "quit" or the end of the input; queued work runs after each.
+        /// </summary>
+        public void Run(ConsoleMainThread mainThread, ConsoleJavaScriptHost javaScriptHost)
+        {
+            _mainThread = mainThread;
+            _javaScriptHost = javaScriptHost;
+            _mainThread.RunQueued(0);
+            string line;
+            while ((line = ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                    continue;
+                Console.WriteLine("> " + line);
+                if (line == "quit")
+                    break;
+                try
+                {
+                    Execute(line);
+                }
+                catch (Exception ex)
+                {
+                    Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
+                    Console.WriteLine("ERROR " + inner.GetType().Name + ": " + inner.Message);
+                }
+                _mainThread.RunQueued(0);
+            }
+            while (_views.Count > 0)
+                _views.Pop().Value.Cleanup();
+        }
+
+        private void Execute(string line)
+        {
+            string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            string verb = parts[0];
+            if (verb == "wait")
+            {
+                _mainThread.RunQueued(parts.Length > 1 ? int.Parse(parts[1]) : 1000);
+                return;
+            }
+            if (verb == "back")
+            {
+                GoBack();
+                return;
+            }
+            if (verb == "js")
+            {
+                _javaScriptHost.RaiseCallback(line.Substring(2).Trim());
+                return;
+            }
+
+            ViewModelBaseEx viewModel = Current;
+            if (viewModel == null)
+                throw new InvalidOperationException("No view is shown");
+            if (verb == "show")
+                Show(viewModel);
+            else if (verb == "set" && parts.Length >= 2)
+                Set(viewModel, parts[1], parts.Length > 2 ? parts[2] : string.Empty);
+            else if (verb == "do" && parts.Length >= 2)
+                Do(viewModel, parts[1], parts.Length > 2 ? parts[2] : null);
+            else
+                Console.WriteLine("Usage: " + Usage);
+        }
+
+        private void Show(ViewModelBaseEx viewModel)
+        {
+            Console.WriteLine("[" + CurrentPageKey + "]");
+            var commands = new List<string>();
+            foreach (PropertyInfo property in Properties(viewModel))
+            {
+                if (typeof(ICommand).IsAssignableFrom(property.PropertyType))
+                {
+                    commands.Add(property.Name);
+                    continue;
+                }
+                object value = Get(viewModel, property);
+                if (value is IEnumerable && !(value is string) && !(value is byte[]))
+                {
+                    Console.WriteLine("  " + property.Name + ":");
+                    int index = 0;
+                    foreach (object item in (IEnumerable)value)
+                        Console.WriteLine("    [" + index++ + "] " + Describe(item));
+                }
+                else
+                {
+                    Console.WriteLine("  " + property.Name + " = " + Format(value));
+                }
+            }
+            Console.WriteLine("  commands: " + string.Join(", ", commands));
+        }
+
+        private static void Set(ViewModelBaseEx viewModel, string name, string text)
+        {
+            PropertyInfo property = viewModel.GetType().GetProperty(name);
+            if (property == null || !property.CanWrite)
+                throw new ArgumentException("No settable property " + name);
+            property.SetValue(viewModel, Convert(text, property.PropertyType));
+        }
+
+        /// <summary>
+        /// Runs a command of the view model; a public method of that name stands for the view's
+        /// own calls into its view model.
+        /// </summary>
+        private void Do(ViewModelBaseEx viewModel, string name, string argument)
+        {
+            object value = argument == null ? null : Argument(viewModel, argument);
+            PropertyInfo property = viewModel.GetType().GetProperty(name) ?? viewModel.GetType().GetProperty(name + "Command");
+            if (property != null && typeof(ICommand).IsAssignableFrom(property.PropertyType))
+            {
+                var command = (ICommand)property.GetValue(viewModel);
+                if (!command.CanExecute(value))
+                    throw new InvalidOperationException(name + " can't run now");
+                command.Execute(value);
+                return;
+            }
+            MethodInfo method = viewModel.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (value == null ? 0 : 1));
+            if (method == null)
+                throw new ArgumentException("No command " + name);
+            method.Invoke(viewModel, value == null ? new object[0] : new[] { Convert(value, method.GetParameters()[0].ParameterType) });
+        }
+
+        private static object Argument(ViewModelBaseEx viewModel, string argument)
+        {
+            int open = argument.IndexOf('[');
+            if (open > 0 && argument.EndsWith("]"))
+            {
+                PropertyInfo collection = viewModel.GetType().GetProperty(argument.Substring(0, open));
+                if (collection != null)
+                {
+                    int index = int.Parse(argument.Substring(open + 1, argument.Length - open - 2));
+                    return ((IEnumerable)collection.GetValue(viewModel)).Cast<object>().ElementAt(index);
+                }
+            }
+            double number;
+            if (double.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                return argument.Contains(".") ? (object)number : (int)number;
+            return argument;
+        }
+
+        private static object Convert(object value, Type type)
+        {
+            if (value == null || type.IsInstanceOfType(value))
+                return value;
+            string text = value.ToString();
+            Type target = Nullable.GetUnderlyingType(type) ?? type;
+            if (target.IsEnum)
+                return Enum.Parse(target, text, true);
+            if (target == typeof(Guid))
+                return Guid.Parse(text);
+            return System.Convert.ChangeType(text, target, CultureInfo.InvariantCulture);
+        }
+
+        private static IEnumerable<PropertyInfo> Properties(object viewModel)
+        {
+            return viewModel.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(p => p.GetIndexParameters().Length == 0 && p.DeclaringType.Namespace != "GalaSoft.MvvmLight")
+                .OrderBy(p => p.Name);
+        }
+
+        private static object Get(object target, PropertyInfo property)
+        {
+            try
+            {
+                return property.GetValue(target);
+            }
+            catch (Exception ex)
+            {
+                return "(" + (ex.InnerException ?? ex).GetType().Name + ")";
+            }
+        }
+
+        /// <summary>
+        /// An item of a list: its text, number and flag properties.
+        /// </summary>
+        private static string Describe(object item)
+        {
+            if (item == null || item is string || item.GetType().IsPrimitive)
+                return Format(item);
+            IEnumerable<string> values = item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(p => p.GetIndexParameters().Length == 0 && (p.PropertyType == typeof(string) || p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(Guid)))
+                .OrderBy(p => p.Name)
+                .Select(p => p.Name + "=" + Format(Get(item, p)));
+            return string.Join("; ", values);
+        }
+
+        private static string Format(object value)
+        {
+            if (value == null)
+                return "(null)";
+            if (value is byte[])
+                return "(" + ((byte[])value).Length + " bytes)";
+            return System.Convert.ToString(value, CultureInfo.InvariantCulture).Replace("\r", "").Replace("\n", " / ");
+        }
+    }
+}

@@ -1,0 +1,123 @@
+// The start of the field app on a desktop: it does the Android host's part (settings store, host
+// services, the app's boot) and shows every view in one console view that reads typed or piped
+// lines. The screens' logic is the app's own, in its view models.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Brimeto.MGISSDK.Utilities;
+using Brimeto.OBVANEX.FieldApp.Common;
+using Brimeto.OBVANEX.FieldApp.Maps;
+using GalaSoft.MvvmLight.Ioc;
+using GalaSoft.MvvmLight.Views;
+
+namespace FieldApp
+{
+    public static class Program
+    {
+        /// <summary>
+        /// The view models of the views in this build, by view key; ViewModelLocator.Initialize
+        /// registers them all once every view model is in the build.
+        /// </summary>
+        internal static readonly Dictionary<string, Type> ViewModels = new Dictionary<string, Type>
+        {
+            { "LoginView", typeof(LoginViewModel) },
+            { "FILoginView", typeof(FILoginViewModel) },
+            { "HomeView", typeof(HomeViewModel) },
+            { "ProjectListView", typeof(ProjectListViewModel) },
+            { "JobListView", typeof(JobListViewModel) },
+            { "JobDetailView", typeof(JobDetailViewModel) },
+            { "AboutView", typeof(AboutViewModel) },
+        };
+
+        /// <summary>
+        /// FieldApp [--data FOLDER] [--server SCHEME://HOST:PORT] [--inspector]: the data, log and
+        /// settings live in FOLDER (default ~/FieldApp); --server sets the server in the settings;
+        /// --inspector starts at the inspector's sign-in.
+        /// </summary>
+        public static int Main(string[] args)
+        {
+            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "FieldApp");
+            string server = null;
+            bool inspector = false;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
+                else if (args[i] == "--inspector") inspector = true;
+            }
+            FieldAppHost host = FieldAppHost.Start(data, server, Console.In);
+            Console.WriteLine("Commands: " + ConsoleView.Usage);
+            if (inspector)
+                host.View.NavigateTo("FILoginView");
+            else
+                ViewNavigator.ShowLogin();
+            host.View.Run(host.MainThread, host.JavaScriptHost);
+            host.Stop();
+            return 0;
+        }
+    }
+
+    /// <summary>
+    /// The host's part of the app's boot: log, settings, host services, the ApplicationController
+    /// and the view models.
+    /// </summary>
+    public class FieldAppHost
+    {
+        public ConsoleMainThread MainThread { get; private set; }
+
+        public ConsoleView View { get; private set; }
+
+        public ConsoleJavaScriptHost JavaScriptHost { get; private set; }
+
+        public ApplicationController ApplicationController { get; private set; }
+
+        /// <param name="server">SCHEME://HOST:PORT of the server, written to the settings; null
+        /// keeps the settings' server.</param>
+        public static FieldAppHost Start(string data, string server, TextReader input)
+        {
+            Directory.CreateDirectory(data);
+
+            Log.Instance = new FileLogger(Path.Combine(data, "Logs", "FieldApp.log"), FileLogger.OutputOptions.InfoEnabled | FileLogger.OutputOptions.WarnEnabled | FileLogger.OutputOptions.ErrorEnabled | FileLogger.OutputOptions.FatalEnabled);
+            SettingsManager.Create(new FileSettingsStore(Path.Combine(data, "settings.txt")));
+            if (server != null)
+            {
+                var uri = new Uri(server);
+                SettingsManager.Instance.ServerScheme = uri.Scheme;
+                SettingsManager.Instance.ServerPath = uri.Host;
+                SettingsManager.Instance.ServerPort = uri.Port.ToString();
+            }
+
+            var mainThread = new ConsoleMainThread();
+            var view = new ConsoleView(Program.ViewModels, input);
+            var javaScriptHost = new ConsoleJavaScriptHost();
+            SimpleIoc ioc = SimpleIoc.Default;
+            ioc.Register<IMainThreadInvoker>(() => mainThread);
+            ioc.Register<IAlertService>(() => new ConsoleAlertService(view));
+            ioc.Register<ISystemInformation>(() => new ConsoleSystemInformation(data));
+            ioc.Register<ICompass>(() => new NoCompass());
+            ioc.Register<IHardwareIdentification>(() => new MachineIdentification());
+            ioc.Register<INavigationService>(() => view);
+            ioc.Register<IJavaScriptHost>(() => javaScriptHost);
+
+            var applicationController = new ApplicationController(data);
+            MethodInfo register = typeof(SimpleIoc).GetMethods()
+                .First(m => m.Name == "Register" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
+            foreach (Type viewModel in Program.ViewModels.Values)
+                register.MakeGenericMethod(viewModel).Invoke(ioc, null);
+
+            return new FieldAppHost { MainThread = mainThread, View = view, JavaScriptHost = javaScriptHost, ApplicationController = applicationController };
+        }
+
+        /// <summary>
+        /// Ends the app's threads.
+        /// </summary>
+        public void Stop()
+        {
+            ApplicationController.SyncManager.Dispose();
+            ApplicationController.ConnectionMonitor.Dispose();
+            ApplicationController.MapCacheDownloader.Dispose();
+        }
+    }
+}
