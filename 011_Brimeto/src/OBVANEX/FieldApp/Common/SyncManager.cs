@@ -33,6 +33,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		private bool _manualSyncRequested;
 		private bool _exiting;
 		private SystemSettings _systemSettings;
+		private Timer _completeShownTimer;
+		private const int CompleteShownMs = 3000;
 
 		public SyncManager(ApplicationController applicationController, DataExchange.DataExchange dataExchange)
 		{
@@ -254,6 +256,15 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			else
 				status = new SyncStatus(SyncStatusValue.Complete, TerraFlexStrings.SyncComplete, state.ErrorInfo.GetDetailedErrorMessage(), manualSync);
 			SetSyncStatus(status);
+			if (status.Status == SyncStatusValue.Complete)
+			{
+				// Complete shows for a moment, then the status is Idle again.
+				_completeShownTimer = new Timer(_ =>
+				{
+					if (SyncStatus == status)
+						SetSyncStatus(new SyncStatus());
+				}, null, CompleteShownMs, Timeout.Infinite);
+			}
 
 			if (SyncCompleted != null)
 				SyncCompleted(new SyncResult(state));
