@@ -34,10 +34,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             var usageExpression = _fieldActionStepDefinition.UsageExpression;
             var result = Evaluate(usageExpression.Tree, entity, editedValues, errors);
-            // A missing, DBNull or true result hides the step; any other result must be the name
-            // of an AttributeUse member, otherwise Enum.Parse throws to the caller. A false result
-            // is parsed as text and also throws unless the enum has a member named False.
-            return (result == null || result is DBNull || result is bool && (bool)result) ? AttributeUse.Hidden : (AttributeUse)Enum.Parse(typeof(AttributeUse), result.ToString());
+            // A missing or DBNull result hides the step, a boolean shows (true) or hides (false)
+            // it; any other result must be the name of an AttributeUse member, otherwise
+            // Enum.Parse throws to the caller.
+            if (result is bool)
+                return (bool)result ? AttributeUse.EditOnly : AttributeUse.Hidden;
+            return (result == null || result is DBNull) ? AttributeUse.Hidden : (AttributeUse)Enum.Parse(typeof(AttributeUse), result.ToString());
         }
 
         /// <summary>

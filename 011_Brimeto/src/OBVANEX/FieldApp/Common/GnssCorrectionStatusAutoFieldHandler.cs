@@ -48,7 +48,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 return;
             }
 
-            // Type flags not handled below leave index 0, which maps to Digitized.
+            // None leaves index 0, which maps to Digitized.
             int index = 0;
 
             switch (gnssPosition.CorrectionStatus.TypeFlag)
@@ -64,10 +64,24 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                                 : _gnssCorrectionStatus.IndexOf(TerraFlexStrings.CodeCorrected);
                     break;
 
+                case CorrectionStatus.Type.SingleBandCode:
+                case CorrectionStatus.Type.DualBandCode:
+                case CorrectionStatus.Type._1m:
+                    index = IsRTX(gnssPosition)
+                                ? _gnssCorrectionStatus.IndexOf(TerraFlexStrings.RtxCodeCorrected)
+                                : _gnssCorrectionStatus.IndexOf(TerraFlexStrings.CodeCorrected);
+                    break;
+
                 case CorrectionStatus.Type.CarrierPhaseRealtime:
                 case CorrectionStatus.Type.CarrierPhasePostprocessed:
                 case CorrectionStatus.Type.CarrierPhaseRealtimeFixedWl:
                 case CorrectionStatus.Type.CarrierPhasePostprocessedFixedWl:
+                case CorrectionStatus.Type.SingleBand:
+                case CorrectionStatus.Type.SingleBandFixed:
+                case CorrectionStatus.Type.DualBand:
+                case CorrectionStatus.Type.DualBandFixed:
+                case CorrectionStatus.Type.Rtk:
+                case CorrectionStatus.Type._30cm:
                     index = IsRTX(gnssPosition)
                               ? _gnssCorrectionStatus.IndexOf(TerraFlexStrings.RtxCarrierCorrected)
                               : _gnssCorrectionStatus.IndexOf(TerraFlexStrings.CarrierCorrected);

@@ -243,7 +243,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 							int bytesRead = this._stream.Read(buf, 0, 4096);
 						    this._stream.Flush();
 
-							if (-1 != bytesRead)
+							if (bytesRead > 0)
 							{
 								this._bytesReceived += bytesRead;
 								if (this.MessageReceived != null)
@@ -265,9 +265,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 								//remote host closed connection
 								if (!this._tcpListenerThreadCanceled)
 								{
-									// The state is set directly; ConnectionStateChanged is not
-									// raised here.
 									this.ConnectionState = ConnectionState.Error;
+									ConnectionStateChanged?.Invoke(this, new ConnectionStateChangedEventArgs(ConnectionState.Error));
 								}
 								break;
 							}
