@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -208,10 +209,17 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Job5_SyncFromHome_LosesTheServerAndRecovers_OldDataExchangeLogsOff()
+        public void Job5_SyncFromHome_FetchesMapCaches_LosesTheServerAndRecovers_OldDataExchangeLogsOff()
         {
+            Directory.CreateDirectory(Path.Combine(_serverData, "mapcaches"));
+            using (var zip = new ZipArchive(File.Create(Path.Combine(_serverData, "mapcaches", "Vienna.zip")), ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(zip.CreateEntry("Vienna.gpkg").Open()))
+                writer.Write("tiles");
             var home = SignInAndSync(Advanced, "advanced-pass");
             Assert.Equal(0, ApplicationController.Instance.SyncManager.SyncCounts.UnsentEntityCount);
+            string mapCache = Path.Combine(ApplicationController.Instance.MapCacheFolder, "Vienna.gpkg");
+            WaitFor(() => File.Exists(mapCache) && MapCache.GetMapCaches(ApplicationController.Instance.DataManager).All(m => m.Downloaded));
+            Assert.Equal("tiles", File.ReadAllText(mapCache));
 
             WaitFor(() => home.SyncState == SyncStates.Idle);
             _server.Dispose();

@@ -9,6 +9,7 @@ using Brimeto.MGISSDK.Data.Field;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.DataExchange;
 using Brimeto.OBVANEX.Resources;
+using FenraLor.API.ResponseDTOs;
 
 namespace Brimeto.OBVANEX.FieldApp.Common
 {
@@ -16,8 +17,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 	/// Keeps the device's projects, forms, jobs and features in step with the server through
 	/// DataExchange. A pass runs on the sync thread: it sends the completed jobs and the features
 	/// not yet sent, then receives the assignments, the assigned projects (forms and jobs) and
-	/// their features. A project or job the server no longer assigns is removed, or kept as a
-	/// pending delete while it holds features not yet sent.
+	/// their features, and the projects' map caches (InSphereApi), which MapCacheDownloader then
+	/// fetches. A project or job the server no longer assigns is removed, or kept as a pending
+	/// delete while it holds features not yet sent.
 	/// </summary>
 	public class SyncManager : IDisposable
 	{
@@ -374,6 +376,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 				ReceiveEntities(received);
 			}
 
+			foreach (Project project in dataManager.Projects.Where(p => assignedProjects.ContainsKey(p.ID)).ToList())
+				state.MapCachesUpdated |= ReceiveMapCaches(project);
+			if (state.MapCachesUpdated || MapCache.GetMapCaches(dataManager).Any(m => !m.Downloaded))
+				_applicationController.MapCacheDownloader.AssignmentsChanged(state.ManualSync);
+
 			InitialProjectDownload = false;
 			if (projectsChanged)
 				_applicationController.RaiseProjectsChanged(projectsAdded);
@@ -405,6 +412,36 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 				job.CompletionStatus = CompletionStatus.Downloaded;
 				_applicationController.RaiseJobEntitiesDownloaded(job.ID);
 			}
+		}
+
+		/// <summary>
+		/// Takes the project's map caches from the REST API; a cache already on the device keeps its
+		/// file while its content (MD5) is the same. True when the list changed.
+		/// </summary>
+		private bool ReceiveMapCaches(Project project)
+		{
+			SettingsManager settings = SettingsManager.Instance;
+			var api = new InSphereApi(settings.ServerPath) { Scheme = settings.ServerScheme, Port = settings.ServerPort };
+			GeoMapCaches geoMapCaches = api.GetMapCachesForProject(project.ID.ToString());
+			if (geoMapCaches == null)
+				throw api.LastError as WebException ?? new WebException(api.LastError.Message, api.LastError);
+
+			string baseUri = api.Scheme + "://" + api.Server + ":" + api.Port;
+			List<MapCache> received = (geoMapCaches.Items ?? Enumerable.Empty<GeoMapCache>()).Select(m => GeoConvert.ToModel(m, baseUri)).ToList();
+			bool changed = received.Count != project.MapCaches.Count;
+			foreach (MapCache mapCache in received)
+			{
+				MapCache kept = project.MapCaches.Find(m => m.GlobalId == mapCache.GlobalId && m.MD5 == mapCache.MD5);
+				changed |= kept == null;
+				mapCache.LocalFileName = kept != null ? kept.LocalFileName : Path.Combine(_applicationController.MapCacheFolder, mapCache.FileName);
+				mapCache.Downloaded = kept != null && kept.Downloaded;
+			}
+			if (changed)
+			{
+				project.MapCaches = received;
+				_applicationController.DataManager.StoreProject(project);
+			}
+			return changed;
 		}
 
 		private void UpdateSyncCounts()
