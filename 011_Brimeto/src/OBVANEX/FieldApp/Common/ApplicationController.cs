@@ -33,9 +33,13 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			DataExchange = new DataExchange.DataExchange();
 			ConnectionMonitor = new ConnectionMonitor(DataExchange);
 			ConnectionMonitor.ConnectOnWifiOnly = SettingsManager.Instance.ConnectOnWifiOnly;
+			if (SimpleIoc.Default.IsRegistered<INetworkReporter>())
+				ConnectionMonitor.NetworkReporter = Services.Get<INetworkReporter>();
+			SettingsManager.Instance.SettingsChanged += settingsManager_SettingsChanged;
 			SyncManager = new SyncManager(this, DataExchange);
 			MapCacheDownloader = new MapCacheDownloader();
 			_edition = new BasicEdition().Create(SettingsManager.Instance.LastEditionType);
+			Log.Instance.Info(SystemInfoLogger.GetSystemInfo());
 		}
 
 		public static ApplicationController Instance { get; private set; }
@@ -448,6 +452,15 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		#endregion
 
 		#region Private
+
+		/// <summary>
+		/// The Wi-Fi-only sync setting goes to the connection monitor as it changes.
+		/// </summary>
+		private void settingsManager_SettingsChanged(object sender, SettingsChangedEventArgs e)
+		{
+			if (e.ChangedKeys.Contains("ConnectOnWifiOnly"))
+				ConnectionMonitor.ConnectOnWifiOnly = SettingsManager.Instance.ConnectOnWifiOnly;
+		}
 
 		private void ConfigureDataExchange()
 		{
