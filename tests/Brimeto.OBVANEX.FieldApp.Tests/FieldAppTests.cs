@@ -215,6 +215,9 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             using (var zip = new ZipArchive(File.Create(Path.Combine(_serverData, "mapcaches", "Vienna.zip")), ZipArchiveMode.Create))
             using (var writer = new StreamWriter(zip.CreateEntry("Vienna.gpkg").Open()))
                 writer.Write("tiles");
+            // A download broken off earlier: the rest is asked for with a Range request.
+            byte[] zipBytes = File.ReadAllBytes(Path.Combine(_serverData, "mapcaches", "Vienna.zip"));
+            File.WriteAllBytes(Path.Combine(ApplicationController.Instance.MapCacheFolder, "Vienna.zip"), zipBytes.Take(zipBytes.Length / 2).ToArray());
             var home = SignInAndSync(Advanced, "advanced-pass");
             Assert.Equal(0, ApplicationController.Instance.SyncManager.SyncCounts.UnsentEntityCount);
             string mapCache = Path.Combine(ApplicationController.Instance.MapCacheFolder, "Vienna.gpkg");
