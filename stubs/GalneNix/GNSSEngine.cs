@@ -222,7 +222,7 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS
                 case "GSA":
                     _epoch.AddUsed(fields);
                     break;
-                case "GST":
+                case "GST" when fields.Length > 8 && fields[6].Length > 0:
                     _epoch.Horizontal = Math.Sqrt(Math.Pow(NmeaSentence.ToDouble(fields, 6), 2) + Math.Pow(NmeaSentence.ToDouble(fields, 7), 2));
                     _epoch.Vertical = NmeaSentence.ToDouble(fields, 8);
                     break;
@@ -539,8 +539,11 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS
                 }
             }
 
-            Pdop = NmeaSentence.ToDouble(f, 15);
-            Vdop = NmeaSentence.ToDouble(f, 17);
+            if (f.Length > 17 && f[15].Length > 0 && f[17].Length > 0)
+            {
+                Pdop = NmeaSentence.ToDouble(f, 15);
+                Vdop = NmeaSentence.ToDouble(f, 17);
+            }
         }
 
         public void AddInView(string[] f)
