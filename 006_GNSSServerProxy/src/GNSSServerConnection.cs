@@ -4,6 +4,7 @@ using System.Text;
 using System.Net;
 using System.Diagnostics;
 using System.Reflection;
+using System.Threading;
 using GalneNix.Win32;
 
 
@@ -188,7 +189,13 @@ namespace GNSSServerProxy
                         running = false;
                     }
                     else
+                    {
                         tryCounter++;
+                        // A refused connect returns at once: the launched server gets time to
+                        // listen, the tries spread over the 10 s limit.
+                        if (running && executableLaunched)
+                            Thread.Sleep(2000);
+                    }
                 }
             }
 

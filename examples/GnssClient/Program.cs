@@ -37,7 +37,9 @@ namespace GnssClient
                 Thread.Sleep(seconds * 1000);
                 receiver.Disconnect();
 
-                receiver.Connection.Send(PacketFrame.ToTerminatePacket(new Guid(PacketFrame.TERMINATE_SERVER_GUID)));
+                // The connection is gone when the server went away meanwhile.
+                if (receiver.Connection != null)
+                    receiver.Connection.Send(PacketFrame.ToTerminatePacket(new Guid(PacketFrame.TERMINATE_SERVER_GUID)));
             }
         }
     }

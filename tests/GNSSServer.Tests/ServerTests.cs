@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Threading;
 using GNSSServerProxy;
 using GNSSServerProxy.ActiveGNSS;
@@ -175,6 +176,25 @@ namespace GNSSServer.Tests
                 Assert.Equal(2010, held.ITRFEpochSettings.Epoch);
                 Assert.Equal("field", receiver.ReceiverSettings.ConnectionName);
                 Assert.Equal(10, receiver.ReceiverSettings.MinimumElevationAngleMask);
+            }
+        }
+
+        /// <summary>
+        /// A client that is killed leaves its socket closed without a word; the server notices at
+        /// its next pings and serves the next client.
+        /// </summary>
+        [Fact]
+        public void NextClientIsServedAfterAClientIsKilled()
+        {
+            StartListeningServer();
+            using (TcpClient killed = new TcpClient())
+                killed.Connect("127.0.0.1", 504);
+            WaitFor(() => ServerLog.Contains("Client: disconnected."), 30000);
+            using (GNSSReceiver receiver = new GNSSReceiver())
+            {
+                string message;
+                Assert.False(receiver.Authorize("AAAA", out message));
+                Assert.NotEqual("The connection to the server has timed out.", message);
             }
         }
 

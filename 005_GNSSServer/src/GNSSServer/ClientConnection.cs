@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading;
 
 using GNSSServerProxy;
 using GNSSServerProxy.Operations;
@@ -23,10 +24,20 @@ namespace GNSSServer
         private readonly object _sendAccess = new object();
         private readonly PacketFrame _packetFrame = new PacketFrame();
         private Real.GNSSReceiver _receiver = new Real.GNSSReceiver();
+        private Timer _pingTimer;
 
         public ClientConnection()
         {
             OnConnectionData += HandleConnectionData;
+            // A client that went away without a word is noticed only by writing to it: the idle
+            // client is pinged every 2 s until it sends again, and a failed ping ends the link, so
+            // the next client is served.
+            OnConnectionIdle += () =>
+            {
+                lock (_sendAccess)
+                    if (_pingTimer == null)
+                        _pingTimer = new Timer(state => SendPacket(PacketFrame.ToPingVersionPacket(Assembly.GetExecutingAssembly().GetName().Version)), null, 2000, 2000);
+            };
             OnConnectionClosed += (connection) =>
             {
                 if (ConnectionClosed != null)
@@ -62,6 +73,8 @@ namespace GNSSServer
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+                StopPing();
             if (disposing && _receiver != null)
             {
                 _receiver.Disconnect();
@@ -82,8 +95,19 @@ namespace GNSSServer
                 Send(packet);
         }
 
+        private void StopPing()
+        {
+            lock (_sendAccess)
+            {
+                if (_pingTimer != null)
+                    _pingTimer.Dispose();
+                _pingTimer = null;
+            }
+        }
+
         private void HandleConnectionData(byte[] streamData)
         {
+            StopPing();
             foreach (byte data in streamData)
             {
                 byte[] packet = _packetFrame.ReadPacket(data);
