@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Brimeto.MGISSDK.Utilities;
@@ -172,10 +173,43 @@ namespace Brimeto.MGISSDK.Utilities
 
 
         /// <summary>
-        /// Checks for available updates.
+        /// Checks for available updates. The field system leaves the update it offers in Update.txt
+        /// in its settings folder, one name=value a line: SoftwareUpdateLevel (the new software
+        /// level), AllowSoftwareUpdatesViaComms and ThereAreJobsOrDataToReturn (true or false). A
+        /// file that can't be read stays an update, one that could not be loaded.
         /// </summary>
         private void CheckForUpdates()
         {
+            string updateFile = Path.Combine(FieldSystemSettings.FieldSystemSettingsFolder, "Update.txt");
+            SettingsUpdateAvailable = File.Exists(updateFile);
+            SoftwareUpdateAvailable = SettingsUpdateAvailable;
+            IsValid = false;
+            NewUpdateLevel = null;
+            IsMajorMinorVersionUpgrade = false;
+            if (!SettingsUpdateAvailable)
+                return;
+
+            try
+            {
+                Dictionary<string, string> values = new Dictionary<string, string>();
+                foreach (string line in File.ReadAllLines(updateFile))
+                {
+                    int separator = line.IndexOf('=');
+                    if (separator > 0)
+                        values[line.Substring(0, separator).Trim()] = line.Substring(separator + 1).Trim();
+                }
+                NewUpdateLevel = new Version(values["SoftwareUpdateLevel"]);
+                AllowSoftwareUpdatesViaComms = bool.Parse(values["AllowSoftwareUpdatesViaComms"]);
+                ThereAreJobsOrDataToReturn = bool.Parse(values["ThereAreJobsOrDataToReturn"]);
+                IsValid = true;
+            }
+            catch (Exception x)
+            {
+                Log.Instance.Error("Failed to read the update information", x);
+                return;
+            }
+            SoftwareUpdateAvailable = NewUpdateLevel > _appVersion;
+            IsMajorMinorVersionUpgrade = new Version(NewUpdateLevel.Major, NewUpdateLevel.Minor) > new Version(_appVersion.Major, _appVersion.Minor);
         }
 
         #region Update properties
