@@ -7,7 +7,7 @@ using Java.Interop;
 
 namespace Java.Lang
 {
-    public class Object : IJavaObject, IJavaPeerable
+    public partial class Object : IJavaObject, IJavaPeerable
     {
         private static readonly JniPeerMembers members = new XAPeerMembers("java/lang/Object", typeof(Object));
         private static readonly Dictionary<IntPtr, Object> peers = new Dictionary<IntPtr, Object>();
