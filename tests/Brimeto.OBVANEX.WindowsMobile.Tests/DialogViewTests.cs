@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -121,6 +122,45 @@ namespace Brimeto.OBVANEX.WindowsMobile.Tests
 
             entry.NumberType = EntryElement.NumericFormat.General;
             Assert.Equal("1234.5", entry.FormatNumber(1234.5));
+        }
+
+        private static void Press(Control host, string method, Point point)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(host, new object[] { new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0) });
+        }
+
+        /// <summary>
+        /// A tap inside the text box (the entry moves the focus away and back) leaves its editor
+        /// open, and Save pressed while editing takes the typed value with its unit.
+        /// </summary>
+        [Fact]
+        public void ATapInAnEntrysTextBoxOpensItsEditorForTyping()
+        {
+            var form = new MvxMainForm();
+            var view = new MvxWindowsMobileDialogView();
+            var height = new EntryElement("Height", "1.50") { Numeric = true, NumberType = EntryElement.NumericFormat.Length, Hint = "m" };
+            view.AddElements(new Element[] { new PageElement("Feature"), height });
+            view.ShowView();
+            form.Show();
+            System.Windows.Forms.Application.DoEvents();
+            UIElementPanelControl host = view.Controls.OfType<UIElementPanelControl>().Single();
+            UITextBox box = Descendants(host.Children[0] as UIPanel).OfType<UITextBox>().Single();
+            Point inside = (Point)typeof(UIElement).GetProperty("HostLocation", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+            inside.Offset(box.Width / 2, box.Height / 2);
+
+            Press(host, "OnMouseDown", inside);
+            Press(host, "OnMouseUp", inside);
+            System.Windows.Forms.Application.DoEvents();
+            TextBox editor = host.Controls.OfType<TextBox>().Single();
+            Assert.True(editor.Visible && editor.Focused);
+            Assert.Equal("1.50", editor.Text);
+
+            editor.Text = "2.75";
+            // Save takes the focus before its click is handled.
+            form.MainActionBar.Focus();
+            Assert.Equal("2.75 m", height.Value);
+            form.Dispose();
         }
 
         private static DateTime? Pick(DateElement element, DateTime date)

@@ -152,9 +152,11 @@ namespace Resco.UIElements.Controls
 
         private void editor_LostFocus(object sender, EventArgs e)
         {
-            // Focus went to another control or window: the text box is no longer being edited.
+            // Focus went to another control or window: the text box is no longer being edited, at
+            // once, so that a focus taken away and given back opens a new edit, and a button that
+            // took the focus reads the value as the text box's LostFocus handlers leave it.
             if (_editing != null && !ContainsFocus && _focused == _editing)
-                BeginInvoke(new Action(() => { if (_editing != null && !ContainsFocus) SetFocusedElement(null); }));
+                SetFocusedElement(null);
         }
 
         private void PlaceEditor()

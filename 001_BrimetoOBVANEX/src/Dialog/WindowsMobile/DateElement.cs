@@ -107,6 +107,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
         {
             _valueDateTimeBox = new UILabel();
             ApplyValueFormatting(_valueDateTimeBox, width);
+            _valueDateTimeBox.IsHitTestVisible = false; // a tap on the date reaches the content panel, which opens the picker
             if (_dateTimeValue.HasValue)
             {
                 if (_format == DateElementFormat.Short)
