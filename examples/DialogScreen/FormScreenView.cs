@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.Dialog.Common;
 using Brimeto.OBVANEX.Dialog.WindowsMobile;
@@ -9,11 +12,13 @@ using Brimeto.OBVANEX.WindowsMobile;
 namespace DialogScreen
 {
     /// <summary>
-    /// A form screen of two pages with one element of each kind; Save prints the values.
+    /// A form screen of two pages with one element of each kind above a signature pad; Save prints
+    /// the values and saves the signature.
     /// </summary>
     class FormScreenView : MvxWindowsMobileDialogView
     {
         private readonly List<Element> _elements = new List<Element>();
+        private readonly DrawingControl _signature = new DrawingControl { Dock = DockStyle.Bottom, Height = 120 };
 
         protected override void OnViewLoaded()
         {
@@ -35,16 +40,29 @@ namespace DialogScreen
             location.ChildElements.Add(position);
             location.ChildElements.Add(new EntryElement("Notes", ""));
 
+            Bitmap header = new Bitmap(240, 36);
+            using (Graphics g = Graphics.FromImage(header))
+            {
+                g.Clear(Color.White);
+                g.DrawIcon(SystemIcons.Information, 2, 2);
+                g.DrawString("Gate inspection", Font, Brushes.Black, 40, 10);
+            }
+
             _elements.Add(new PageElement("Feature"));
+            _elements.Add(new IconHdrElement(header));
+            _elements.Add(new RootElement("Gate survey"));
             _elements.Add(new StringElement("Site", "North gate"));
             _elements.Add(height);
             _elements.Add(new DateElement("Surveyed", DateTime.Today, DateElementFormat.Short));
+            _elements.Add(new TimeElement("Time"));
             _elements.Add(new ListElement("Condition", "Good", new List<string> { "Good", "Fair", "Poor" }));
             _elements.Add(new PageElement("Details"));
             _elements.Add(location);
             _elements.Add(new ImageElement("Photos", new List<ImageElementItem>(), true));
             _elements.Add(new LinkElement("About this form"));
             AddElements(_elements);
+            // The signature pad sits below the pages.
+            Controls.Add(_signature);
         }
 
         protected override void OnViewWillAppear()
@@ -60,7 +78,14 @@ namespace DialogScreen
         protected override void OnSave()
         {
             foreach (Element element in _elements)
-                Print(element, "");
+            {
+                // The icon header has no caption and no value.
+                if (element.Caption.Length > 0)
+                    Print(element, "");
+            }
+            string signature = Path.Combine(Path.Combine(Path.GetTempPath(), "DialogScreen"), "Signature.jpg");
+            _signature.Save(signature);
+            Console.WriteLine("Signature: {0}", _signature.IsDrawing ? signature : "");
             base.OnSave();
         }
 
