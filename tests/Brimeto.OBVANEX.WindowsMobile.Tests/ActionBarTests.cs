@@ -44,8 +44,7 @@ namespace Brimeto.OBVANEX.WindowsMobile.Tests
                     Native.MouseUp(centre);
                 }
             }
-            // The back button is named "Close".
-            Assert.Equal(new[] { "Close", "Save", "New" }, clicked);
+            Assert.Equal(new[] { "Back", "Save", "New" }, clicked);
         }
     }
 }

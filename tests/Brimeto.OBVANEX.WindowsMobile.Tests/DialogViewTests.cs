@@ -99,10 +99,13 @@ namespace Brimeto.OBVANEX.WindowsMobile.Tests
             // A single page has no header and one panel, which holds its not-applicable row.
             var single = new MvxWindowsMobileDialogView();
             var only = new PageElement("Only");
-            single.AddElements(new Element[] { only, new StringElement("Site", "North") });
+            var ellipsis = new StringElement("Site", "North") { ShowEllipsis = true };
+            single.AddElements(new Element[] { only, ellipsis });
             UIPanel singlePage = Pages(single).Single();
             only.ReadOnly = true;
             Assert.True(NotApplicableLabel(singlePage).Visible);
+            ellipsis.StringValue = "South";
+            Assert.Equal("South", ellipsis.StringValue);
         }
 
         [Fact]
@@ -228,6 +231,15 @@ namespace Brimeto.OBVANEX.WindowsMobile.Tests
             press("Spinner|North");
             press("AppIcon");
             Assert.Equal(new[] { "Spinner North", "Button AppIcon" }, list.Calls);
+
+            // A covered view closes itself without closing the active one; Back closes the active one.
+            detail.ShowView();
+            list.Close();
+            Assert.Equal("Closed", list.Calls.Last());
+            Assert.True(detail.IsActive);
+            press("Back");
+            Assert.Equal("Closed", detail.Calls.Last());
+            Assert.Null(form.ActiveView);
         }
     }
 }

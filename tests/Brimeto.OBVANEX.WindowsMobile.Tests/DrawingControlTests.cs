@@ -61,6 +61,15 @@ namespace Brimeto.OBVANEX.WindowsMobile.Tests
                     pad.Save(file);
                 }
                 Assert.Equal(before, File.ReadAllBytes(file));
+
+                // A cleared signature saves as no file.
+                using (var pad = new Pad())
+                {
+                    pad.Load(file);
+                    pad.Clear();
+                    pad.Save(file);
+                }
+                Assert.False(File.Exists(file));
             }
             finally
             {

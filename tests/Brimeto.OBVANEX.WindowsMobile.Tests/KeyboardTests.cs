@@ -70,6 +70,9 @@ namespace Brimeto.OBVANEX.WindowsMobile.Tests
             Assert.Null(keyboard.KeysHitTest(Centre(keyboard, 34)));
             keyboard.KeyDown();
             Assert.False(keyboard.CurrentKey.Pressed);
+            // It is enabled again once the next keyboard is another one.
+            keyboard.NextKeyboardToggleText = "123";
+            Assert.NotNull(keyboard.KeysHitTest(Centre(keyboard, 34)));
         }
 
         [Fact]

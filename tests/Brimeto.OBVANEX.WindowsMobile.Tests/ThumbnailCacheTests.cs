@@ -57,9 +57,18 @@ namespace Brimeto.OBVANEX.WindowsMobile.Tests
             using (Bitmap thumbnail = ThumbnailCache.Instance.GetThumbnail(ThumbnailType.ImageElement, photo))
                 Assert.Equal(new Size(32, 24), thumbnail.Size);
             Assert.True(ThumbnailCache.Instance.ThumbnailExists(ThumbnailType.ImageElement, photo));
-            Assert.Equal(Path.Combine(_root, "user", "Thumbnails", "IMG01-32x24.png"),
+            Assert.Equal(Path.Combine(_root, "user", "Thumbnails", Path.Combine(_root, "IMG01").Replace(Path.DirectorySeparatorChar, '_') + "-32x24.png"),
                 ThumbnailCache.Instance.GetThumbnailFileName(ThumbnailType.ImageElement, photo));
             Assert.Equal(1, handler.Created);
+
+            // A same-named photo in another folder has its own thumbnail; a changed photo gets a new one.
+            string other = Path.Combine(_root, "user", "IMG01.jpg");
+            File.Copy(photo, other);
+            Assert.False(ThumbnailCache.Instance.ThumbnailExists(ThumbnailType.ImageElement, other));
+            File.SetLastWriteTime(photo, DateTime.Now.AddMinutes(1));
+            ThumbnailCache.Instance.GetThumbnail(ThumbnailType.ImageElement, photo).Dispose();
+            Assert.Equal(2, handler.Created);
+            Assert.NotEqual(ThumbnailCache.Instance.GetTempFileName("photo"), ThumbnailCache.Instance.GetTempFileName("photo"));
 
             // No source file: nothing to make a thumbnail of.
             Assert.Null(ThumbnailCache.Instance.GetThumbnail(ThumbnailType.ImageElement, Path.Combine(_root, "missing.jpg")));

@@ -201,14 +201,13 @@ namespace Brimeto.OBVANEX.Keyboard
         private Point[] RoundedBox(Rectangle r)
         {
             // This traces an octagon with 2-pixel corner cuts, ending on its start point so that
-            // DrawLines closes it. The bottom-right point uses ScaleY for an x offset, so it only
-            // matches the other corners when the X and Y scales are equal.
+            // DrawLines closes it.
             return new Point[] {
                     new Point(r.X + Brimeto.MGISSDK.Utilities.Display.ScaleX(2), r.Y),
                     new Point(r.X + r.Width - Brimeto.MGISSDK.Utilities.Display.ScaleX(2), r.Y),
                     new Point(r.X + r.Width, r.Y + Brimeto.MGISSDK.Utilities.Display.ScaleY(2)),
                     new Point(r.X + r.Width, r.Y + r.Height - Brimeto.MGISSDK.Utilities.Display.ScaleY(2)),
-                    new Point(r.X + r.Width - Brimeto.MGISSDK.Utilities.Display.ScaleY(2), r.Y + r.Height),
+                    new Point(r.X + r.Width - Brimeto.MGISSDK.Utilities.Display.ScaleX(2), r.Y + r.Height),
                     new Point(r.X + Brimeto.MGISSDK.Utilities.Display.ScaleX(2), r.Y + r.Height),
                     new Point(r.X, r.Y + r.Height - Brimeto.MGISSDK.Utilities.Display.ScaleY(2)),
                     new Point(r.X, r.Y + Brimeto.MGISSDK.Utilities.Display.ScaleY(2)),

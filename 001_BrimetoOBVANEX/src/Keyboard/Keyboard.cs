@@ -84,21 +84,18 @@ namespace Brimeto.OBVANEX.Keyboard
 			set
 			{
 				_nextKeyboardToggleText = value;
-				// Once the toggle text equals what ToggleText() returns, the key with code 34 is
-				// disabled; it is never re-enabled here, and Keys must already be set or Find
+				// While the toggle text equals what ToggleText() returns, the key with code 34 is
+				// disabled, and it is enabled again otherwise; Keys must already be set or Find
 				// throws.
-				if (_nextKeyboardToggleText == ToggleText())
-				{
-					Key key = Keys.Find(
-						delegate(Key k)
-						{
-							return k.KeyCode == 34;
-						}
-						);
-					if (key != null)
+				Key key = Keys.Find(
+					delegate(Key k)
 					{
-						key.Enabled = false;
+						return k.KeyCode == 34;
 					}
+					);
+				if (key != null)
+				{
+					key.Enabled = _nextKeyboardToggleText != ToggleText();
 				}
 			}
 		}

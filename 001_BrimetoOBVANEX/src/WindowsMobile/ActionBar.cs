@@ -120,9 +120,7 @@ namespace Brimeto.OBVANEX.WindowsMobile
         /// </summary>
         public void AddBackButton()
         {
-            // The back button is named "Close", so ButtonClick handlers receive "Close" for it as
-            // well.
-            _buttons.Add(CreateButton("Close", "ic_action_arrow_left.png", button_Click)); 
+            _buttons.Add(CreateButton("Back", "ic_action_arrow_left.png", button_Click)); 
         }
         /// <summary>
         /// Adds a cancel button.
@@ -302,16 +300,11 @@ namespace Brimeto.OBVANEX.WindowsMobile
             int left = 0;
             var right = Right;
             // One button takes the left slot, chosen in this order: Back, Save, Close, AppIcon.
-            // Save, Close and AppIcon are also left out of the right-hand loop below, so one that
-            // loses the left slot is not placed at all.
+            // Only that one is left out of the right-hand loop below.
+            if (leftButton == null)
+                leftButton = saveButton ?? closeButton ?? appIcon;
             if (leftButton != null)
-                AddButtonLeftAligned(leftButton, true, ref left);
-            else if (saveButton != null)
-                AddButtonLeftAligned(saveButton, true, ref left);
-            else if (closeButton != null)
-                AddButtonLeftAligned(closeButton, true, ref left);
-            else if (appIcon != null)
-                AddButtonLeftAligned(appIcon, false, ref left);
+                AddButtonLeftAligned(leftButton, leftButton != appIcon, ref left);
             // The title starts 4 scaled pixels past the left group and any separator after it.
             titleButton.Left = left + Display.ScaleX(4);
 
@@ -322,10 +315,7 @@ namespace Brimeto.OBVANEX.WindowsMobile
             foreach (var button in Enumerable.Reverse(_buttons))
             {
                 if (!ReferenceEquals(button, leftButton) && 
-                    !ReferenceEquals(button, saveButton) &&
-                    !ReferenceEquals(button, closeButton) &&
-                    !ReferenceEquals(button, optionsButton) &&
-                    !ReferenceEquals(button, appIcon))
+                    !ReferenceEquals(button, optionsButton))
                     AddButtonRightAligned(button, ref right);
             }
 

@@ -117,19 +117,23 @@ namespace Brimeto.OBVANEX.WindowsMobile
         }
 
         /// <summary>
-        /// Closes the active view and shows the one before it; closing the last view closes the
-        /// form.
+        /// Closes the view; when it was the active one the one before it is shown, and closing the
+        /// last view closes the form.
         /// </summary>
-        public void CloseActiveView()
+        public void CloseView(MvxWindowsMobileView view)
         {
-            MvxWindowsMobileView view = ActiveView;
-            if (view == null)
+            bool active = IsActiveView(view);
+            if (active)
+            {
+                view.RaiseViewWillDisappear();
+                view.Visible = false;
+            }
+            if (!_history.Remove(view))
                 return;
-            view.RaiseViewWillDisappear();
-            view.Visible = false;
-            _history.Remove(view);
             EndView(view);
 
+            if (!active)
+                return;
             if (ActiveView != null)
                 Appear(ActiveView);
             else
@@ -165,6 +169,9 @@ namespace Brimeto.OBVANEX.WindowsMobile
             const string spinnerPrefix = "Spinner|";
             switch (e.Name)
             {
+                case "Back":
+                    view.RaiseBack();
+                    break;
                 case "Close":
                     view.RaiseClose();
                     break;

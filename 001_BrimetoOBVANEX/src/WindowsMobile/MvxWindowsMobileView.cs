@@ -88,13 +88,9 @@ namespace Brimeto.OBVANEX.WindowsMobile
             MainForm.ShowView(this);
         }
 
-        /// <summary>
-        /// Closes whichever view is active, not necessarily this one; calling it from a background
-        /// view closes the wrong screen.
-        /// </summary>
         public void Close()
         {
-            MainForm.CloseActiveView();
+            MainForm.CloseView(this);
         }
 
         public virtual bool IsPopup

@@ -60,9 +60,8 @@ namespace Brimeto.OBVANEX.Dialog.Common
 		public string GetTempFileName(string prefix)
 		{
 			DateTime now = DateTime.Now;
-			// Names have one-second resolution, so two calls with the same prefix in the same
-			// second return the same path.
-			string fileName = Path.Combine(this._tempFolder, string.Format("{0}-{1}.jpg", prefix, now.ToString("yyyyMMdd-HHmmss")));
+			// A unique part follows the time, so two calls in the same second return different paths.
+			string fileName = Path.Combine(this._tempFolder, string.Format("{0}-{1}-{2:N}.jpg", prefix, now.ToString("yyyyMMdd-HHmmss"), Guid.NewGuid()));
 			return fileName;
 		}
 
@@ -73,8 +72,7 @@ namespace Brimeto.OBVANEX.Dialog.Common
 				if (imageFileName == null)
 					return false;
 
-				// The cache key is the source name without folder or extension plus the handler
-				// size, so same-named images in different folders share one thumbnail.
+				// The cache key is the source's full path without extension plus the handler size.
 				string thumbnailFileName = GetFileName(type, imageFileName);
 				return File.Exists(thumbnailFileName);
 			}
@@ -103,9 +101,8 @@ namespace Brimeto.OBVANEX.Dialog.Common
 					return null;
 
 				string thumbnailFileName = GetFileName(type, imageFileName);
-				// An existing thumbnail is returned even if the source file has since been deleted
-				// or changed.
-				if (File.Exists(thumbnailFileName))
+				// An existing thumbnail is returned unless the source file has changed since.
+				if (File.Exists(thumbnailFileName) && File.GetLastWriteTime(thumbnailFileName) >= File.GetLastWriteTime(imageFileName))
 				{
 					Bitmap img = _handler.FromFile(thumbnailFileName);
 					return img;
@@ -194,12 +191,12 @@ namespace Brimeto.OBVANEX.Dialog.Common
 
 		/// <summary>
 		/// Example: "C:\Photos\IMG01.jpg" at 64x48 with extension ".png" gives
-		/// "Thumbnails\IMG01-64x48.png".
+		/// "Thumbnails\C__Photos_IMG01-64x48.png".
 		/// </summary>
 		private string GetFileName(ThumbnailType type, string sourceFileName)
 		{
 			Size size = _handler.GetSize(type);
-			string name = Path.GetFileNameWithoutExtension(sourceFileName);
+			string name = Path.ChangeExtension(Path.GetFullPath(sourceFileName), null).Replace(Path.DirectorySeparatorChar, '_').Replace(':', '_');
 			return Path.Combine(_thumbnailFolder, name + "-" + size.Width.ToString() + "x" + size.Height.ToString() + _handler.FileExtension);
 		}
 	}

@@ -82,14 +82,19 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
         public void Save(string fileName)
         {
-            if (!_isEnabled || _pointPairs.Count <= 0)
+            if (!_isEnabled)
             {
                 return;
             }
 
             // The old file is removed first so that, if the stroke list is empty, no stale image
-            // survives; the early return skips this.
+            // survives.
             File.Delete( fileName );
+
+            if (_pointPairs.Count <= 0)
+            {
+                return;
+            }
 
             using( var bitmap = new Bitmap(Width, Height) )
             {

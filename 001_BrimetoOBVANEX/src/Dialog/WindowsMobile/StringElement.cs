@@ -122,11 +122,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                     return;
 
                 _stringValue = value;
-
-                // With ShowEllipsis on, the full text is kept as it was and not replaced by the
-                // value being set.
-                if (!ShowEllipsis)
-                    _fullControlText = value;
+                _fullControlText = value;
 
                 var control = ValueControl;
                 if (control != null)
@@ -229,9 +225,8 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
             var rowWidth = contentPanel.Width - (2 * 20);
 
             var valueDivision = (double)completeWidth / rowWidth;
-            // Adding 0.5 before rounding rounds the row count up, e.g. 2.1 rows becomes 3 and an
-            // exact 2.0 also becomes 3.
-            var rowCount = Math.Round(valueDivision + 0.5);
+            // The row count is rounded up, e.g. 2.1 rows becomes 3 and an exact 2.0 stays 2.
+            var rowCount = Math.Ceiling(valueDivision);
             return Convert.ToInt32(rowCount);
         }
 
