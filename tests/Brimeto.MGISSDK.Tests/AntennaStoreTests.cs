@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Brimeto.MGISSDK.Utilities;
 using Xunit;
 
@@ -14,18 +15,20 @@ namespace Brimeto.MGISSDK.Tests
             Directory.CreateDirectory(_folder);
             File.WriteAllLines(Path.Combine(_folder, "antenna.ini"), new[]
             {
-                "[Mapping]",
-                "Ant1=Zephyr",
                 "[Zephyr]",
                 "Name=Zephyr Model 2",
                 "CharCode=F0",
-                "MeasMethod0=0.1,0.05,0.02,\"Bottom of mount\"",
+                "MeasMethod1=0.1,0.05,0.02,\"Bottom of mount\"",
+                "MeasMethod2=0.1,0.0,0.0,\"Top of notch\"",
                 "[GeoXH]",
                 "Name=GeoXH internal",
                 "CharCode=F1",
                 "Internal=1",
+                "[Mapping]",
+                "Ant1=Zephyr,Z",
+                "Ant2=GeoXH,G",
             });
-            File.WriteAllLines(Path.Combine(_folder, "receiverantenna.ini"), new[] { "[R10]", "Ant1=Zephyr" });
+            File.WriteAllLines(Path.Combine(_folder, "receiverantenna.ini"), new[] { "; [R10] lists two antennas", "[R10]", "Ant1=Zephyr", "Ant2=GeoXH", "[R2]", "Ant1=GeoXH" });
             AntennaStore.ConfigurationFolder = _folder;
         }
 
@@ -42,12 +45,36 @@ namespace Brimeto.MGISSDK.Tests
 
             var antennas = store.GetAntennaDefinitionsForReceiver("R10");
 
-            Assert.Single(antennas);
+            Assert.Equal(2, antennas.Count);
             Assert.Equal("Zephyr Model 2", antennas[0].DisplayName);
             Assert.Equal("F0", antennas[0].CharCode);
             MeasurementMethod method = store.GetMeasurementMethod("F0", "0").Value;
             Assert.Equal("Bottom of mount", method.Name);
             Assert.True(store.GetAntennaDefinition("F1").Value.Internal);
+        }
+
+        [Fact]
+        public void MappingListCachedListsAndMethodCodesKeepToTheirOwnEntries()
+        {
+            // [Mapping] comes after the antenna sections and its names carry a comma.
+            Assert.Equal(new[] { "F0", "F1" }, new AntennaStore().GetAntennaDefinitionsForReceiver(null).Select(a => a.CharCode));
+            // Codes are matched whole, and a method code counts the antenna's methods from 0.
+            Assert.Null(new AntennaStore().GetAntennaDefinition("F"));
+            Assert.Null(new AntennaStore().GetMeasurementMethod("F", "0"));
+            Assert.Equal("Top of notch", new AntennaStore().GetMeasurementMethod("F0", "1").Value.Name);
+
+            AntennaStore.CacheConfigurationData = true;
+            try
+            {
+                var store = new AntennaStore();
+                Assert.Equal(2, store.GetAntennaDefinitionsForReceiver("R10").Count);
+                Assert.Equal("Top of notch", store.GetMeasurementMethod("F0", "1").Value.Name);
+                Assert.Equal("F1", store.GetAntennaDefinitionsForReceiver("R2").Single().CharCode);
+            }
+            finally
+            {
+                AntennaStore.CacheConfigurationData = false;
+            }
         }
 
         [Fact]

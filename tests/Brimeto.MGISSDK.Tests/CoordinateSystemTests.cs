@@ -138,6 +138,11 @@ namespace Brimeto.MGISSDK.Tests
                 Assert.Null(manager.GetCoordinateSystem("U:Nowhere", "Nowhere", null, null, null, null, false,
                     AngleUnits.Degrees, DistanceUnits.Meters, DistanceUnits.Meters));
                 Assert.Equal("", manager.GetDefinedZoneForSite("Nowhere"));
+                // A failed lookup after a found one gives nothing either, not the site or zone found before.
+                Assert.Equal("33 North", manager.GetDefinedZoneForSite("Vienna"));
+                Assert.Equal("", manager.GetDefinedZoneForSite("Nowhere"));
+                Assert.Equal("WGS 1984", manager.GetDefinedDatumForZone("UTM", "33 North"));
+                Assert.Equal("", manager.GetDefinedDatumForZone("UTM", "Nowhere"));
             }
         }
 

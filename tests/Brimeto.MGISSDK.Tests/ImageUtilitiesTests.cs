@@ -26,6 +26,11 @@ namespace Brimeto.MGISSDK.Tests
         public void JpegSizeIsReadFromTheHeaderAndThumbnailsKeepTheAspect()
         {
             Assert.Equal(new Size(400, 300), ImageUtilities.GetJpegImageSize(_file));
+            // A camera JPEG starts with an APP1 (Exif) segment instead of APP0 (JFIF).
+            byte[] bytes = File.ReadAllBytes(_file);
+            bytes[3] = 0xE1;
+            File.WriteAllBytes(_file, bytes);
+            Assert.Equal(new Size(400, 300), ImageUtilities.GetJpegImageSize(_file));
 
             // Fit scales the longer side to the target, Crop the shorter one.
             using (Bitmap fit = ImageUtilities.GetImageThumbnail(_file, new Size(100, 100), ImageUtilities.ScalingLogic.Fit))

@@ -29,6 +29,20 @@ namespace Brimeto.MGISSDK.Tests
             Point[] clipped = DrawingUtilities.ClipPolygon(triangle, new Rectangle(0, 0, 30, 30));
 
             Assert.Equal(new[] { new Point(0, 30), new Point(0, 0), new Point(30, 0), new Point(30, 10), new Point(10, 30) }, clipped);
+            // Wholly outside one edge: nothing is left.
+            Assert.Empty(DrawingUtilities.ClipPolygon(triangle, new Rectangle(50, 0, 30, 30)));
+        }
+
+        [Fact]
+        public void MenuItemRunsItsCommandAndRaisesClick()
+        {
+            var clicks = new System.Collections.Generic.List<string>();
+            var item = new CommandMenuItem(new Command("Log", () => clicks.Add("command")));
+            item.Click += (sender, e) => clicks.Add("click");
+
+            item.PerformClick();
+
+            Assert.Equal(new[] { "command", "click" }, clicks);
         }
 
         [Fact]

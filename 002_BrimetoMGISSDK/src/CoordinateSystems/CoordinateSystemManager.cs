@@ -777,14 +777,14 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 			{
 				zoneRecord = _lastZoneRecord;
 			}
-			return _lastZoneRecord != null;
+			return zoneRecord != null;
 		}
 		private bool LoadSite(string siteName)
 		{
 			if (!IsValid()) throw new Exception("Coordinate System is invalid");
 			CSDLib.IZoneBasedSiteRecord siteRecord = null;
 			// The last site is cached by name. A failed lookup keeps the previous cache and
-			// returns false only when nothing has been cached yet.
+			// returns false.
 			if (null == _lastSiteRecord || _lastSiteRecord.Name != siteName)
 			{
 				try
@@ -802,7 +802,7 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 			{
 				siteRecord = _lastSiteRecord;
 			}
-			return _lastSiteRecord != null;
+			return siteRecord != null;
 		}
 
 		#endregion

@@ -19,11 +19,12 @@ namespace Brimeto.MGISSDK.Utilities
 
         public static string ConfigurationFolder = string.Empty;
         /// <summary>
-        /// When true, the first GetAntennaDefinitionsForReceiver result is kept per instance. Later
-        /// lookups then use only that list, whatever receiver name is passed.
+        /// When true, the last GetAntennaDefinitionsForReceiver result is kept per instance with its
+        /// receiver name. Later lookups for that receiver, and antenna and method lookups, use it.
         /// </summary>
         public static bool CacheConfigurationData = false;
         private List<AntennaDefinition> _cache = null;
+        private string _cacheReceiverName = null;
 
         /// <summary>
         /// Only logs the state of the configuration folder and files; construction always succeeds.
@@ -48,7 +49,7 @@ namespace Brimeto.MGISSDK.Utilities
         public ReadOnlyCollection<AntennaDefinition> GetAntennaDefinitionsForReceiver(string receiverName)
         {
             // Check for the cache..
-            if (_cache != null)
+            if (_cache != null && _cacheReceiverName == receiverName)
                 return _cache.AsReadOnly();
 
             // Make the new list
@@ -76,24 +77,22 @@ namespace Brimeto.MGISSDK.Utilities
                 if (string.IsNullOrEmpty(receiverName))
                 {
                     // Both readers open at the start of their files. In the [Mapping] case astore
-                    // is read forward past that section, then ReadAntennaDefinitions continues
-                    // from where it stopped. Sections before the mapping section are never seen.
+                    // is read forward past that section, then rewound for ReadAntennaDefinitions.
                     antennaNames = GetAntennaNames(astore, "[Mapping]");
+                    astore.BaseStream.Seek(0, SeekOrigin.Begin);
+                    astore.DiscardBufferedData();
 
                     // need to strip off anything after the , in the name
                     for (int i = 0; i < antennaNames.Count; i++)
                     {
-                        // The cut keeps index - 1 characters, so the character just before the
-                        // comma is also dropped. For "AB,x" it keeps "A".
+                        // For "AB,x" it keeps "AB".
                         int index = antennaNames[i].IndexOf(',');
                         if (index > 0)
-                            antennaNames[i] = antennaNames[i].Substring(0, index - 1);
+                            antennaNames[i] = antennaNames[i].Substring(0, index);
                     }
                 }
                 else
                 {
-                    // Section match uses Contains, so a header that only contains "[name]" also
-                    // matches.
                     antennaNames = GetAntennaNames(rastore, string.Format("[{0}]", receiverName));
                 }
 
@@ -107,18 +106,29 @@ namespace Brimeto.MGISSDK.Utilities
 
             // Store new stuff
             if(CacheConfigurationData)
+            {
                 _cache = list;
+                _cacheReceiverName = receiverName;
+            }
 
             // Return result
             return list.AsReadOnly();
         }
 
         /// <summary>
-        /// methodCode is a zero-based index into the cached methods, but a suffix of the
-        /// "MeasMethod" key when reading the file.
+        /// methodCode is a zero-based index into the antenna's methods, in the cache or the file.
         /// </summary>
         public MeasurementMethod? GetMeasurementMethod(string antennaCode, string methodCode)
         {
+            // See if we can find the method
+            int index = -1;
+            try
+            {
+                // A code that is not a number leaves index at -1, which gives null below.
+                index = int.Parse(methodCode);
+            }
+            catch (Exception) { }
+
             // Do we have the cache
             if (_cache != null)
             {
@@ -126,16 +136,6 @@ namespace Brimeto.MGISSDK.Utilities
                 {
                     if (a.CharCode == antennaCode)
                     {
-                        // See if we can find the method
-                        int index = -1;
-                        try
-                        {
-                            // A code that is not a number leaves index at -1, which gives null
-                            // below.
-                            index = int.Parse(methodCode);
-                        }
-                        catch (Exception) { }
-
                         // Check index
                         if (index < 0 || index >= a.MeasurementMethods.Count())
                             return null;
@@ -171,9 +171,7 @@ namespace Brimeto.MGISSDK.Utilities
                 // read through to find antenna record
                 while ((line = astore.ReadLine()) != null)
                 {
-                    // Matches "CharCode=" lines by prefix, so code "F" also matches a line for
-                    // "F0" if that line comes first.
-                    if (line.StartsWith(cc))
+                    if (line.Trim() == cc)
                     {
                         found = true;
                         break;
@@ -183,9 +181,6 @@ namespace Brimeto.MGISSDK.Utilities
                 // If not found return null
                 if (!found)
                     return null;
-
-                // Form match string
-                cc = string.Format("MeasMethod{0}", methodCode);
 
                 // Read through file to see if we can find it
                 while ((line = astore.ReadLine()) != null)
@@ -198,15 +193,17 @@ namespace Brimeto.MGISSDK.Utilities
                     }
 
                     // See if this is the one
-                    if (line.StartsWith(cc))
+                    if (line.StartsWith("MeasMethod"))
                     {
                         // A value containing an extra '=' splits into more than two parts and is
                         // skipped.
                         string[] values = line.Split("=".ToCharArray());
                         if (values.Count() == 2)
                         {
-                            // Found so try to make a method
-                            return GetMethodFromString(values[1]);
+                            // Methods that do not parse are not counted, as in the cache
+                            MeasurementMethod? method = GetMethodFromString(values[1]);
+                            if (method.HasValue && index-- == 0)
+                                return method;
                         }
                     }
                 }
@@ -273,7 +270,7 @@ namespace Brimeto.MGISSDK.Utilities
                         startLines.Add(line);
 
                         // Check if we have match?
-                        if (line.StartsWith(section))
+                        if (line.Trim() == section)
                         {
                             found = true;
                             break;
@@ -330,7 +327,7 @@ namespace Brimeto.MGISSDK.Utilities
             while ((line = file.ReadLine()) != null)
             {
                 // Check if we have match?
-                if (line.Contains(section))
+                if (line.Trim() == section)
                 {
                     found = true;
                     break;
@@ -371,18 +368,18 @@ namespace Brimeto.MGISSDK.Utilities
         }
 
         /// <summary>
-        /// ReadLinesToNextSection consumes the next header line. A matching section that directly
-        /// follows another matching section is therefore skipped.
+        /// ReadLinesToNextSection hands back the next header line, which is looked at next.
         /// </summary>
         private List<AntennaDefinition> ReadAntennaDefinitions(StreamReader file, List<string> antennaNames)
         {
             List<AntennaDefinition> defs = new List<AntennaDefinition>();
 
-            string line = null;
+            string line = null, header = null;
 
             // Read through the file until we find the section
-            while ((line = file.ReadLine()) != null)
+            while ((line = header ?? file.ReadLine()) != null)
             {
+                header = null;
                 // Is this a new section
                 if (line.StartsWith("["))
                 {
@@ -395,7 +392,7 @@ namespace Brimeto.MGISSDK.Utilities
                         List<string> properties = new List<string>();
                         
                         // Read the rot of the properties for this section
-                        ReadLinesToNextSection(file, properties);
+                        header = ReadLinesToNextSection(file, properties);
 
                         // Extract out info
                         AntennaDefinition ad = ExtractAntennaInfo(line, properties);
@@ -407,8 +404,9 @@ namespace Brimeto.MGISSDK.Utilities
             return defs;
         }
 
-        // Updated the list to contain all the properties found in the current section
-        private void ReadLinesToNextSection(StreamReader file, List<string> properties)
+        // Updated the list to contain all the properties found in the current section, and gives the
+        // next section's header line, or null at the end of the file
+        private string ReadLinesToNextSection(StreamReader file, List<string> properties)
         {
             string line;
             while ((line = file.ReadLine()) != null)
@@ -416,13 +414,14 @@ namespace Brimeto.MGISSDK.Utilities
                 // Is this a new section
                 if (line.StartsWith("["))
                 {
-                    return;
+                    return line;
                 }
 
                 // not blank add to list
                 if(!string.IsNullOrEmpty(line.Trim()))
                     properties.Add(line);
             }
+            return null;
         }
 
         /// <summary>

@@ -45,9 +45,8 @@ namespace Brimeto.MGISSDK.Utilities
 
         protected override void OnClick(System.EventArgs e)
         {
-            // Only the command runs; base.OnClick is not called, so Click subscribers on this item
-            // are not raised.
             Command.Execute();
+            base.OnClick(e);
         }
 
         protected void OnEnabledChanged(Object sender, EventArgs e)

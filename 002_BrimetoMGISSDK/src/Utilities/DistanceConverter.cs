@@ -766,10 +766,8 @@ namespace Brimeto.MGISSDK.Utilities
                 _regexCulture = culture;
 
                 NumberFormatInfo numberFormat = culture.NumberFormat;
-                // The currency decimal separator is used, not NumberDecimalSeparator. The two
-                // match in most cultures, but the value is later parsed by Double.Parse using the
-                // number format.
-                string decimalSeparatorString = numberFormat.CurrencyDecimalSeparator;
+                // The number decimal separator, as Double.Parse later uses for the value.
+                string decimalSeparatorString = numberFormat.NumberDecimalSeparator;
 
                 // 12345              or      123.45
                 string value = @"(?<value>[\+\-]?\d+(" + Regex.Escape(decimalSeparatorString) + @"\d*)?)";

@@ -45,9 +45,8 @@ namespace Brimeto.MGISSDK.Utilities
 			// The clip works on a copy, so the caller's array is never changed.
 			Point[] clippedPolygon = (Point[]) polygonToClip.Clone();
 
-			// Each pass clips against one side, and its output feeds the next pass. If a pass
-			// leaves no points, the next pass indexes the last element of an empty array and
-			// throws.
+			// Each pass clips against one side, and its output feeds the next pass. A pass that
+			// gets no points leaves them empty.
 			ClipPlane(ref clippedPolygon, clippingRectangle, ClipSide.Left);
 			ClipPlane(ref clippedPolygon, clippingRectangle, ClipSide.Right);
 			ClipPlane(ref clippedPolygon, clippingRectangle, ClipSide.Top);
@@ -65,6 +64,8 @@ namespace Brimeto.MGISSDK.Utilities
 		private static void ClipPlane(ref Point[] polygonToClip, Rectangle clippingRectangle, ClipSide side)
 		{
 			List<Point> clippedPoints = new List<Point>();
+			if (polygonToClip.Length == 0)
+				return;
 
 			// Starting from the last vertex makes the first edge the closing edge, so the polygon
 			// is treated as closed.

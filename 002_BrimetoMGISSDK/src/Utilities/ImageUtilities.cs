@@ -32,19 +32,19 @@ namespace Brimeto.MGISSDK.Utilities
 
 				byte[] buffer = br.ReadBytes(4);
 
-				// These bytes are the JPEG start-of-image marker followed by an APP0 marker. Any
-				// other start leaves the size at 0 x 0.
-				if ((buffer.Count() == 4) && (buffer[0] == 0xFF) && (buffer[1] == 0xD8) && (buffer[2] == 0xFF) && (buffer[3] == 0xE0))
+				// These bytes are the JPEG start-of-image marker followed by an APPn marker (JFIF,
+				// Exif, ...). Any other start leaves the size at 0 x 0.
+				if ((buffer.Count() == 4) && (buffer[0] == 0xFF) && (buffer[1] == 0xD8) && (buffer[2] == 0xFF) && ((buffer[3] & 0xF0) == 0xE0))
 				{
-					buffer = br.ReadBytes(7);
+					buffer = br.ReadBytes(2);
 
-					if ((buffer.Count() == 7) && (buffer[2] == 0x4A) && (buffer[3] == 0x46) && (buffer[4] == 0x49) && (buffer[5] == 0x46) && (buffer[6] == 0x00))
+					if (buffer.Count() == 2)
 					{
 						// Read in the header block length and skip data
 						ushort length = (ushort)((buffer[0] * 256) + buffer[1]);
-						// The APP0 length counts its own two length bytes. Seven bytes have
-						// already been read, so the position skips the rest of the segment.
-						fs.Position += length - 7;
+						// The APPn length counts its own two length bytes, which have already
+						// been read, so the position skips the rest of the segment.
+						fs.Position += length - 2;
 
 						while (fs.Position < fs.Length)
 						{

@@ -52,9 +52,8 @@ namespace Brimeto.MGISSDK.Utilities
 					// gives (20 - 36/3) / 2 = 4.
 					result = (_sumOfSquaredDeltas - _sumOfDeltas * _sumOfDeltas / _count) / (_count - 1);
 					Debug.Assert(result >= 0);
-					// Rounding can push the result slightly negative. That case returns NaN rather
-					// than 0.
-					if( result < 0 ) result = double.NaN;	// get rid of floating point rounding errors
+					// Rounding can push the result slightly negative. That case returns 0.
+					if( result < 0 ) result = 0;	// get rid of floating point rounding errors
 				}
 				return result;
 			}

@@ -85,6 +85,7 @@ namespace Brimeto.MGISSDK.Utilities
 				{
 					_lastSearchTickCount = ticks;
 					_isStorageCardPresent = false;
+					_storageCardDirectory = String.Empty;
 
 					// Get the root path
 					DirectoryInfo info = new DirectoryInfo("\\");
@@ -97,9 +98,7 @@ namespace Brimeto.MGISSDK.Utilities
 					{ 
 						if ((systemInfo.Attributes & searchFlags) == searchFlags)
 						{
-							// There is no break, so the last matching folder wins. If none
-							// matches, the previous directory string stays even though the present
-							// flag is false.
+							// There is no break, so the last matching folder wins.
 							_storageCardDirectory = systemInfo.FullName.ToString();
 							_isStorageCardPresent = true;
 						}
