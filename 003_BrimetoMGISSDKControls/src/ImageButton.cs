@@ -277,8 +277,7 @@ namespace Brimeto.MGISSDK.Controls
 		}
 
 		/// <summary>
-		/// Setting a different value raises a click instead of assigning, so Click handlers run; on
-		/// a non-toggle button the click does not change _pressed and the value stays as it was.
+		/// Setting a different value raises a click, so Click handlers run, and then takes the value.
 		/// </summary>
 		public bool Pressed
 		{
@@ -286,7 +285,10 @@ namespace Brimeto.MGISSDK.Controls
 			set
 			{
 				if (_pressed != value)
+				{
 					OnClick(EventArgs.Empty);
+					_pressed = value;
+				}
 			}
 		}
 

@@ -604,11 +604,11 @@ namespace Brimeto.MGISSDK.Controls
 				// of the parent control.
 				if (r.Right > parentRect.Right)
 				{
-					// This compares the width with the screen X of the anchor. If the width fits,
+					// This compares the width with the parent-local X of the anchor. If the width fits,
 					// the tooltip flips to the left of the point. Otherwise it is shifted so its
 					// right edge meets the parent's right edge, but never past the parent's left
 					// edge.
-					if (r.Width <= _screenLocation.X)
+					if (r.Width <= localPoint.X)
 					{
 						r.X -= r.Width;
 					}

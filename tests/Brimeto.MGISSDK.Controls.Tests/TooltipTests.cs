@@ -67,6 +67,33 @@ namespace Brimeto.MGISSDK.Controls.Tests
             }
         }
 
+        [Fact]
+        public void ATooltipThatWouldHangOffTheRightStaysInsideItsParent()
+        {
+            using (var form = new Form { ClientSize = new Size(240, 240), StartPosition = FormStartPosition.Manual, Location = new Point(400, 0) })
+            {
+                form.Show();
+                var tip = new Tooltip { TitleText = "Point 12 on the north boundary", BodyText = "Collected" };
+                tip.ScreenLocation = form.PointToScreen(new Point(150, 20));
+                tip.Show(form);
+
+                Assert.True(tip.Left >= 0 && tip.Right <= 240, tip.Bounds.ToString());
+            }
+        }
+
+        [Fact]
+        public void SettingPressedRaisesClickAndKeepsTheValue()
+        {
+            int clicks = 0;
+            var button = new ImageButton();
+            button.Click += (s, e) => clicks++;
+
+            button.Pressed = true;
+
+            Assert.True(button.Pressed);
+            Assert.Equal(1, clicks);
+        }
+
         private static Rectangle FirstLinkRect(Tooltip tip)
         {
             // The links are internal; their rectangles are set when the tooltip paints.
