@@ -77,5 +77,13 @@ namespace GNSSServer.Tests
             Assert.Equal(-0.02, read.VelocityY);
             Assert.Equal(0.003, read.VelocityZ);
         }
+
+        [Fact]
+        public void EmptyFrequencyListReadsBackEmpty()
+        {
+            RTKRadioFrequencyListWrapper read = ClientConverter.ToFakeRTCRTKRadioFrequencyList(Unframe(ClientConverter.ToPacket(new RTKRadioFrequencyListWrapper(new double[0]))));
+
+            Assert.Empty(read.Frequencies);
+        }
     }
 }

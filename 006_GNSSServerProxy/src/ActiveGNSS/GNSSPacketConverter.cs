@@ -1235,10 +1235,6 @@ namespace GNSSServerProxy.ActiveGNSS
                 int frameIndex = 2;
 
                 int frequencyCount = PacketFrame.GetByte(data, ref frameIndex);
-                // A count of zero returns null rather than an empty wrapper. So a list that was
-                // written empty is read back as null.
-                if (frequencyCount == 0)
-                    return null;
                 // The array length comes straight from the one-byte count, so at most 255 doubles
                 // are read. If fewer are present, the read throws and the method returns null.
                 Array array = Array.CreateInstance(typeof(double), frequencyCount);

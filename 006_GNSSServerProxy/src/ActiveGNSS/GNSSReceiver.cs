@@ -2096,13 +2096,10 @@ namespace GNSSServerProxy.ActiveGNSS
 
       string message = "The connection to the server has timed out.";
 
-      // OnDeviceStatus is raised here only when OnErrorStatus also has a subscriber.
+      if (this.OnDeviceStatus != null)
+        this.OnDeviceStatus(ConnectionStatus.ConnectionStatus_Idle, DeviceStatus.DeviceStatus_Disconnected);
       if (this.OnErrorStatus != null)
-      {
-        if (this.OnDeviceStatus != null)
-          this.OnDeviceStatus(ConnectionStatus.ConnectionStatus_Idle, DeviceStatus.DeviceStatus_Disconnected);
         this.OnErrorStatus(ErrorStatus.ErrorStatus_ServerTimeout, message);
-      }
 
       Logger.Instance.LogDebug(message);
     }
