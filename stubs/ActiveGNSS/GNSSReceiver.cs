@@ -255,7 +255,16 @@ namespace Interop.ActiveGNSS
                 {
                     string[] fields = Sentence(line);
                     if (fields == null)
+                    {
+                        // A GGA line with a bad checksum still ends the epoch before it.
+                        if (epoch != null && line.Split(',')[0].EndsWith("GGA"))
+                        {
+                            if (!Raise(epoch, interval))
+                                return;
+                            epoch = null;
+                        }
                         continue;
+                    }
                     lock (_logAccess)
                         if (_logFile != null)
                             _logFile.WriteLine(line.Trim());

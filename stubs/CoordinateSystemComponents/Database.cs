@@ -104,7 +104,7 @@ namespace CSDLib
 		private static void CheckFieldCount(string[] fields, int count)
 		{
 			if (fields.Length != count)
-				throw new FormatException(string.Format("A {0} record has {1} fields, not {2}", fields[0], count, fields.Length));
+				throw new FormatException(string.Format("A {0} record has {1} fields, not {2}", fields[0], fields.Length, count));
 		}
 
 		private static double ParseDouble(string text)
