@@ -330,9 +330,13 @@ namespace Brimeto.OBVANEX
             }
             catch (Exception ex)
             {
-                // On failure the form may stay hidden and no result is written; the error is only
-                // logged.
+                // On failure the error is logged, the form hidden, the image captured in this request
+                // (if any) written as the result, and the caller signalled.
                 Log.Instance.ErrorFormat("Error opening image {0}.  Detail: {1}", imageFilePath, ex.Message);
+                this.Visible = false;
+                if (!string.IsNullOrEmpty(_lastCapturedImageFileName))
+                    StoreResult("Captured=" + _lastCapturedImageFileName);
+                _finishedEvent.Set();
             }
         }
 
@@ -437,9 +441,9 @@ namespace Brimeto.OBVANEX
             catch (Exception e)
             {
                 Log.Instance.Error("Exception in Image Capture application", e);
-                // The finished event is not set here, so the caller is not signalled after a
-                // camera failure.
                 MessageBox.Show(TerraFlexStrings.CouldNotOpenCamera);
+                this.Visible = false;
+                _finishedEvent.Set();
             }
 
             if (imageCaptured)

@@ -108,6 +108,21 @@ namespace ImageCapture.Tests
             Assert.True(_exe.WaitForExit(15000));
         }
 
+        [Fact]
+        public void AReviewThatFailsStillFinishes()
+        {
+            string broken = Path.Combine(_outputFolder, "IMG00003.jpg");
+            File.WriteAllText(broken, "not a photo");
+            SetParameters("useReview", _outputFolder, broken);
+            StartImageCapture(broken);
+
+            _finished.Reset();
+            _start.Set();
+
+            Assert.True(_finished.Wait(30000));
+            Assert.Equal("", ReadResult());
+        }
+
         // The form of the exe in this process, made and run on a thread of its own, so that the
         // test can tap its Remove button.
         [Fact]
