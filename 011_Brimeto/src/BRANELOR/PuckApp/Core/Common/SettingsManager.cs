@@ -408,9 +408,8 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common
 		#endregion
 
 		/// <summary>
-		/// Each stored entry is "key=value". Split('=') keeps only the text before the second '='
-		/// as the value, a key repeated in the array makes Add throw, and an entry with no '='
-		/// throws on components[1].
+		/// Each stored entry is "key=value", split at the first '='. A key repeated in the array
+		/// makes Add throw, and an entry with no '=' throws on components[1].
 		/// </summary>
 		public Dictionary<string, string> KnownDeviceCache
 		{
@@ -422,7 +421,7 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common
 
 				foreach (var entry in arrayCache)
 				{
-					string[] components = entry.Split('=');
+					string[] components = entry.Split(new[] { '=' }, 2);
 					cache.Add(components[0], components[1]);
 				}
 

@@ -68,8 +68,7 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common
 						_logger.Error(failure.DebugMessage(current), failure.Exception);
 				}
 
-				// Re-arms for the next deadline. When that deadline has already passed,
-				// ScheduleExpiryCheck leaves the timer as it is.
+				// Re-arms for the next deadline still to come.
 				ScheduleExpiryCheck();
 			}
 		}
@@ -133,10 +132,13 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common
 			if (!_actions.Any())
 				return;
 
-			// The earliest deadline uses the same rule as the expiry check, and the timer fires
-			// once with no repeat period.
-			TimeSpan firstExpires = _actions.Min(a => a.StartTime != null ? a.StartTime.Value + a.ExecutionTimeout : a.QueueTime + a.TimeToLive);
-			TimeSpan delay = (firstExpires - _watch.Elapsed);
+			// The earliest deadline still to come uses the same rule as the expiry check, and the
+			// timer fires once with no repeat period.
+			TimeSpan current = _watch.Elapsed;
+			TimeSpan[] deadlines = _actions.Select(a => a.StartTime != null ? a.StartTime.Value + a.ExecutionTimeout : a.QueueTime + a.TimeToLive).Where(d => d > current).ToArray();
+			if (deadlines.Length == 0)
+				return;
+			TimeSpan delay = (deadlines.Min() - current);
 
 			if (delay > TimeSpan.Zero)
 			{

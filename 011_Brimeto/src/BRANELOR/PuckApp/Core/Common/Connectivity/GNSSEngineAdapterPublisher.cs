@@ -96,8 +96,7 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common.Connectivity
         /// </summary>
         public GNSSEngineAdapterPublisher()
         {
-            // Filtering starts as None, and this is the only assignment of the property shown
-            // here. Readers get None until something else sets it.
+            // Filtering starts as None until a new mode is published.
             this.PositionFiltering = PositionFilteringType.None;
             // HardwareStatus stays null until the first status arrives, so readers must handle
             // null before then.
@@ -255,8 +254,8 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common.Connectivity
 
         public void PublishPositionFilteringChanged(PositionFilteringType filteringType)
         {
-            // This publishes the new mode to subscribers. The PositionFiltering property is not
-            // assigned here.
+            // The new mode is stored, then published to subscribers.
+            this.PositionFiltering = filteringType;
             this.PositionFilteringChanged.Publish(filteringType);
         }
 
