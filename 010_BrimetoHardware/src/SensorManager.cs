@@ -291,23 +291,24 @@ namespace Brimeto.Hardware
         {
             lock( this )
             {
-                if( m_bDisposed == false )
-                {
-                    // This must run before m_bDisposed is set, because stopSensorManager returns
-                    // early once the flag is true. It clears the native mask so no more events are
-                    // produced.
-                    stopSensorManager();
-                    m_bDisposed = true;
+                if( m_bDisposed == true )
+                    return;
 
-                    m_ThreadGo = false;
-                    // The thread waits at most 500 ms per poll and then rechecks m_ThreadGo, so
-                    // this Join returns after the current wait or batch finishes.
-                    m_ManagerThread.Join();
-                    // This is called only after the thread has ended, so the native handle is not
-                    // released while the thread is still reading events.
-                    ClientDeinit( m_SharedDataID );
-                }
+                // This must run before m_bDisposed is set, because stopSensorManager returns
+                // early once the flag is true. It clears the native mask so no more events are
+                // produced.
+                stopSensorManager();
+                m_bDisposed = true;
+
+                m_ThreadGo = false;
             }
+            // The thread waits at most 500 ms per poll and then rechecks m_ThreadGo, so this Join
+            // returns after the current wait or batch finishes; it is outside the lock, which the
+            // thread takes to dispatch events.
+            m_ManagerThread.Join();
+            // This is called only after the thread has ended, so the native handle is not
+            // released while the thread is still reading events.
+            ClientDeinit( m_SharedDataID );
         }
         #endregion
 
