@@ -41,11 +41,11 @@ namespace Brimeto.OBVANEX.Elements {
             Items = itemList;
         }
         /// <summary>
-        /// Clicking the element itself only fires when at least one image exists; adding images
+        /// Clicking the element itself only fires while no image exists; adding further images
         /// uses RaiseAddButtonClick instead.
         /// </summary>
         public override void RaiseClick() {
-            if (HasItems) {
+            if (!HasItems) {
                 base.RaiseClick();
             }
         }

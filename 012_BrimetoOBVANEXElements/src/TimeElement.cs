@@ -39,9 +39,8 @@ namespace Brimeto.OBVANEX.Elements
         {
             if (string.IsNullOrEmpty(this.DateTimeFormat))
             {
-                // "hh" is the 12-hour clock with no AM/PM marker, so 14:05 shows as "02 05", the
-                // same as 02:05.
-                return dateTime.ToString("hh mm");
+                // The 24-hour clock, so 14:05 shows as "14 05".
+                return dateTime.ToString("HH mm");
             }
 
             return dateTime.ToString(this.DateTimeFormat);

@@ -79,6 +79,18 @@ namespace Brimeto.OBVANEX.Elements.Tests
         }
 
         [Fact]
+        public void EmptyPhotoElementTakesTheTapAndTimesShowOnThe24HourClock()
+        {
+            var photos = new ImageElement("Photo", null, false);
+            int clicked = 0;
+            photos.Clicked += (sender, args) => clicked++;
+            photos.RaiseClick();
+            Assert.Equal(1, clicked);
+
+            Assert.Equal("14 05", new TimeElement("Time", new DateTime(2020, 1, 1, 14, 5, 0), null, null, null).StringValue);
+        }
+
+        [Fact]
         public void RequiredElementReportsItsErrorStateOnlyWhenItChanges()
         {
             var element = new StringElement("Name") { Required = true };
