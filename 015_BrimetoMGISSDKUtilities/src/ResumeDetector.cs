@@ -93,9 +93,7 @@ namespace Brimeto.MGISSDK.Utilities
         /// </summary>
         public void Stop()
         {
-            // The native handles are released before the thread is signalled and joined.
-            DisposeNativeObjects();
-
+            // The thread is signalled and joined before the native handles are released.
             if (_thread != null)
             {
                 _waitHandle.Set();
@@ -106,6 +104,8 @@ namespace Brimeto.MGISSDK.Utilities
                 _thread = null;
                 _waitHandle = null;
             }
+
+            DisposeNativeObjects();
         }
 
         /// <summary>
