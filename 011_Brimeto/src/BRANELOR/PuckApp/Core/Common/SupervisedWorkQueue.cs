@@ -138,7 +138,9 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common
 			TimeSpan[] deadlines = _actions.Select(a => a.StartTime != null ? a.StartTime.Value + a.ExecutionTimeout : a.QueueTime + a.TimeToLive).Where(d => d > current).ToArray();
 			if (deadlines.Length == 0)
 				return;
-			TimeSpan delay = (deadlines.Min() - current);
+			// Whole milliseconds, rounded up: the timer counts in milliseconds and would otherwise fire
+			// just before the deadline.
+			TimeSpan delay = TimeSpan.FromMilliseconds(Math.Ceiling((deadlines.Min() - current).TotalMilliseconds));
 
 			if (delay > TimeSpan.Zero)
 			{
