@@ -10,6 +10,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
   {
     NotUpdated = 1,
     Updated = 2,
-    Collected = 4
+    Collected = 4,
+    Synchronized = 8
   }
 }

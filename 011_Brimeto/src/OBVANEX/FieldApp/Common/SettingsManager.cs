@@ -88,7 +88,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
             // Set before the store is built so the antenna store is created with configuration
             // caching already enabled.
-            AntennaStore.CacheConfigurationData = true;
+            Brimeto.MGISSDK.Utilities.AntennaStore.CacheConfigurationData = true;
             _antennaStore = new TerraFlexAntennaStore();
             _antennaSettings = new AntennaSettings(_antennaStore);
             // Antenna values are applied even when no antenna is reported as connected.

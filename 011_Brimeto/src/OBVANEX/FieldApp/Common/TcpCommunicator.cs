@@ -236,14 +236,14 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 				{
 					if (this._socket != null && this._socket.Connected)
 					{
-						// Polls DataAvailable without waiting, so the loop spins when no data has
-						// arrived.
-						if (this._socket.GetStream().DataAvailable)
+						// Polls without waiting, so the loop spins when no data has arrived. A
+						// closed connection also polls readable, and its read gives 0 bytes.
+						if (this._socket.Client.Poll(0, SelectMode.SelectRead))
 						{
 							int bytesRead = this._stream.Read(buf, 0, 4096);
 						    this._stream.Flush();
 
-							if (-1 != bytesRead)
+							if (bytesRead > 0)
 							{
 								this._bytesReceived += bytesRead;
 								if (this.MessageReceived != null)
@@ -265,9 +265,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 								//remote host closed connection
 								if (!this._tcpListenerThreadCanceled)
 								{
-									// The state is set directly; ConnectionStateChanged is not
-									// raised here.
 									this.ConnectionState = ConnectionState.Error;
+									var handler = this.ConnectionStateChanged;
+									if (handler != null)
+									{
+										handler(this, new ConnectionStateChangedEventArgs(this.ConnectionState));
+									}
 								}
 								break;
 							}
