@@ -36,13 +36,6 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS.RTC.SendData
         InternetBinaryClient
     }
 
-    public enum RtcSourceBaseType
-    {
-        Custom,
-        Site,
-        Wgs84
-    }
-
     public enum OmniSTARServiceType
     {
         Default
