@@ -273,8 +273,9 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS
             {
                 Position = new Position3DData
                 {
-                    Latitude = NmeaSentence.Angle(f[2], f[3] == "S"),
-                    Longitude = NmeaSentence.Angle(f[4], f[5] == "W"),
+                    // The engine reports angles in radians, as the SDK's positions hold them.
+                    Latitude = NmeaSentence.Angle(f[2], f[3] == "S") * Math.PI / 180,
+                    Longitude = NmeaSentence.Angle(f[4], f[5] == "W") * Math.PI / 180,
                     Altitude = NmeaSentence.ToDouble(f, 9)
                 },
                 Velocity3D = _velocity,

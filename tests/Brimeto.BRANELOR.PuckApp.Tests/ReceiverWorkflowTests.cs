@@ -50,8 +50,8 @@ namespace Brimeto.BRANELOR.PuckApp.Tests
 
                 Assert.Equal("PUCK-L1", receiver.Device.Model);
                 var position = WorkflowEvents.Take(positions).Position;
-                Assert.Equal(48.1173, position.Latitude, 6);
-                Assert.Equal(-11.516667, position.Longitude, 6);
+                Assert.Equal(48.1173, position.Latitude * 180 / Math.PI, 6);
+                Assert.Equal(-11.516667, position.Longitude * 180 / Math.PI, 6);
                 Assert.Equal(545.4, position.Altitude, 6);
             }
         }
