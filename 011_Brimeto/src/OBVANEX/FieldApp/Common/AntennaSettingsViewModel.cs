@@ -214,7 +214,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		private void AddAntennaHeightElement()
 		{
 			string currentHeight = _heightConverter.Format(AntennaHeight);
-			_antennaHeightElement = new EntryElement(TerraFlexStrings.AntennaHeight, currentHeight);
+			_antennaHeightElement = new EntryElement(null, TerraFlexStrings.AntennaHeight, currentHeight);
 			_antennaHeightElement.Hint = DistanceConverter.FormatUnits(_heightConverter.Units);
 			_antennaHeightElement.EntryType = EntryElement.Type.Numeric;
 			_antennaHeightElement.NumberType = EntryElement.NumericFormat.Decimal;

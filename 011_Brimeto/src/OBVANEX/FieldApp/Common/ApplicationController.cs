@@ -16,7 +16,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 	/// the server, the project and job the user works in, and the edition the user's entitlement
 	/// gives. The host creates it once after SettingsManager; view models reach it through Instance.
 	/// </summary>
-	public class ApplicationController
+	public partial class ApplicationController
 	{
 		private Edition _edition;
 

@@ -586,9 +586,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
             IRTCStatusRTXSubscription rtxSubscription;
             // Subscriptions are checked in a fixed order (G2, then G2_Pro, then G2_Lite) and the
-            // first one valid right now wins. When none is valid, rtxSubscription holds whatever
-            // the last TryGetValue gave back, so its dates can still be reported while the type
-            // stays None.
+            // first one valid right now wins; only its dates are reported.
             if (rtxSubscriptionStatus.TryGetValue(RTXType.G2, out rtxSubscription) && IsRtxSubscriptionValid(rtxSubscription))
             {
                 rtxSubscriptionType = RtxSubscriptionType.Standard;
@@ -602,9 +600,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 rtxSubscriptionType = RtxSubscriptionType.LiteL1;
             }
 
-            // TryGetValue sets the out value to null when the key is missing, so this branch runs
-            // only when some subscription entry existed for the last key tried.
-            if (rtxSubscription != null)
+            if (rtxSubscriptionType != RtxSubscriptionType.None)
             {
                 startDate = rtxSubscription.StartDate;
                 endDate = rtxSubscription.EndDate;
@@ -625,17 +621,13 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
         private void gnssEngine_SBASStatusReceived(IRTCStatusSBAS sbasStatus)
         {
-            // When there is no satellite list, no SBAS status is published at all, so the previous
-            // status is kept.
-            if (sbasStatus.Satellites == null) return;
-
             Services.Get<IMainThreadInvoker>().BeginInvokeOnMainThread(() =>
             {
                 int satelliteNumber = 0;
                 double signalQuality = 0.0;
                 // This picks the PRN of the used satellite with the highest SNR on any band. When
                 // no used satellite has a positive SNR, the number stays 0 and the SNR stays 0.0.
-                foreach (var sat in sbasStatus.Satellites)
+                foreach (var sat in sbasStatus.Satellites ?? new ISatellite[0])
                 {
                     // Only display used sattelites
                     if (!sat.IsUsed) continue;
@@ -704,10 +696,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             base.OnDisconnected();
 
-            // _realtimeStatusOmniStar is not cleared here, unlike the other status fields.
             _realtimeSourceType = RealtimeSourceType.None;
             _realtimeStatus = null;
             _realtimeStatusExternal = null;
+            _realtimeStatusOmniStar = null;
             _realtimeStatusRtx = null;
             _realtimeStatusSbas = null;
             _realtimeConnectionErrorShown = false;
@@ -896,9 +888,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         private CorrectionStatus.Type CorrectionTypeFromAugmentation(Augmentation augmentation)
         {
             CorrectionStatus.Type type = CorrectionStatus.Type.Autonomous;
-            // SingleBand alone is compared for equality. Mixed flags are treated as dual band only
-            // when both the SingleBand and DualBand flags are set. Anything else, or an unmatched
-            // solution type, stays Autonomous.
+            // SingleBand alone is compared for equality; any frequency with the DualBand flag is
+            // dual band. Anything else, or an unmatched solution type, stays Autonomous.
             if (augmentation.Frequency == Augmentation.FrequencyType.SingleBand)
             {
                 switch (augmentation.Solution)
@@ -914,7 +905,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                         break;
                 }
             }
-            else if (augmentation.Frequency.HasFlag(Augmentation.FrequencyType.SingleBand) && augmentation.Frequency.HasFlag(Augmentation.FrequencyType.DualBand))
+            else if (augmentation.Frequency.HasFlag(Augmentation.FrequencyType.DualBand))
             {
                 switch (augmentation.Solution)
                 {

@@ -47,7 +47,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			_subEndDateElement = new DateElement(TerraFlexStrings.EndDate, null);
 			_subStartDateElement = new DateElement(TerraFlexStrings.StartDate, null);
 			_subKeyEntryElement = new EntryElement(TerraFlexStrings.SubscriptionCode);
-			_subTypeElement = new EntryElement(TerraFlexStrings.RtxSubscription, TerraFlexStrings.None);
+			_subTypeElement = new EntryElement(null, TerraFlexStrings.RtxSubscription, TerraFlexStrings.None);
 			// The dialog elements are created here rather than in the constructor so each
 			// Initialize builds fresh ones after Cleanup disposed and cleared the last set.
 			_subKeySubmitElement = new ButtonElement(TerraFlexStrings.SubmitCode, (param, e) => this.SubmitSubscription(),

@@ -229,8 +229,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             bool receiverSupportsRTX = this._positionSource.SupportsRealTimeCorrections;
             string receiver = this._positionSource.ReceiverIdentification;
             // The subscription row is shown only for receivers reporting "R1/PG200" or "R2" that
-            // also support realtime corrections; the connection handler can later set it visible
-            // for those identifiers without checking support.
+            // also support realtime corrections; the connection handler checks the same.
             this._rtxSubscription.Visible = receiverSupportsRTX && (receiver == "R1/PG200" || receiver == "R2");
             this._antennaHeightElement.Visible = this._positionSource.AntennaSettings != null;
 
@@ -241,7 +240,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             var positionSource = ApplicationController.Instance.PositionSource;
             if (connectionState == ConnectionState.Connected)
             {
-                if (positionSource.ReceiverIdentification == "R1/PG200" || positionSource.ReceiverIdentification == "R2")
+                if (positionSource.SupportsRealTimeCorrections && (positionSource.ReceiverIdentification == "R1/PG200" || positionSource.ReceiverIdentification == "R2"))
                 {
                     this._rtxSubscription.Visible = true;
                 }
@@ -575,8 +574,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         }
 
         /// <summary>
-        /// Fails only when the credentials group is visible and both username and password are
-        /// empty; one filled field is enough.
+        /// Fails when the credentials group is visible and the username or the password is empty.
         /// </summary>
         public bool IsValidMobileConfiguration(out string errorMessage)
         {
@@ -586,7 +584,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 return true;
             }
 
-            if (_authenticationGroup != null && _authenticationGroup.Visible && string.IsNullOrEmpty(_usernameElement.StringValue) && string.IsNullOrEmpty(_passwordElement.StringValue))
+            if (_authenticationGroup != null && _authenticationGroup.Visible && (string.IsNullOrEmpty(_usernameElement.StringValue) || string.IsNullOrEmpty(_passwordElement.StringValue)))
             {
                 errorMessage = TerraFlexStrings.ErrorNTRIPCredentials;
                 return false;

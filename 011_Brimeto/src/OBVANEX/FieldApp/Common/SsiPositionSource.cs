@@ -309,8 +309,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             Log.Instance.InfoFormat("Ssi Connect using connection type {0}", _connectionType);
             var parameters = new List<IConnectionParameter>();
 	
-            // Connecting is raised before BeginConnect. A synchronous failure is only logged, so
-            // the state is left as Connecting until a sensor event changes it.
+            // Connecting is raised before BeginConnect; a synchronous failure raises ConnectionFailed.
             OnConnectionStateChanged(ConnectionState.Connecting);
             try
             {
@@ -346,6 +345,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             {
                 Log.Instance.ErrorFormat("Ssi connect failed: {0}", ex.Message);
                 Log.Instance.ErrorFormat(ex.StackTrace);
+                OnConnectionStateChanged(ConnectionState.ConnectionFailed);
             }
         }
 

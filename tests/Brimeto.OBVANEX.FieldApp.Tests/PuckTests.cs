@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using Brimeto.BRANELOR.GalneNix.CoralReef.DeviceCatalog;
+using Brimeto.MGISSDK.Data.Common;
+using Brimeto.MGISSDK.Positions;
+using Brimeto.OBVANEX.FieldApp.Common;
+using Brimeto.OBVANEX.Resources;
+using GalaSoft.MvvmLight.Ioc;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Brimeto.OBVANEX.FieldApp.Tests
+{
+    /// <summary>
+    /// A puck chosen from the paired devices connects through PuckApp's workflow; the GNSS status
+    /// screen shows what its NMEA log reports.
+    /// </summary>
+    [Collection("Host")]
+    public class PuckTests
+    {
+        private readonly ITestOutputHelper _output;
+
+        public PuckTests(ITestOutputHelper output)
+        {
+            _output = output;
+        }
+
+        static readonly string[] Log =
+        {
+            Host.Nmea("PGLNX,ID,PUCK-L1L2"),
+            Host.Nmea("PGLNX,HW,80,0,1"),
+            Host.Nmea("GPRMC,123519,A,4807.038,N,01131.000,E,000.0,000.0,230394,003.1,W"),
+            Host.Nmea("GPGSA,A,3,04,05,09,12,,,,,,,,,2.5,1.3,2.1"),
+            Host.Nmea("GPGGA,123519,4807.038,N,01131.000,E,4,08,1.3,545.4,M,46.9,M,1.0,0021"),
+        };
+
+        /// <summary>
+        /// Connects the paired device as the receiver list's host does, with the status screen
+        /// open, and returns every value the screen showed until the log ended.
+        /// </summary>
+        List<string> ConnectAndWatch(string identifier, Action<BranelorPositionSource> watch)
+        {
+            var device = SimpleIoc.Default.GetInstance<IDeviceCatalog>().Create(identifier);
+            var status = new GnssStatusViewModel();
+            var source = new BranelorPositionSource { Device = device };
+            var states = new BlockingCollection<ConnectionState>();
+            source.ConnectionStateChanged += states.Add;
+            watch(source);
+            ApplicationController.Instance.PositionSource = source;
+            status.Initialize(null);
+            Func<string, string> show = name => name + " = " + typeof(GnssStatusViewModel).GetProperty(name).GetValue(status);
+            var shown = new List<string> { show("RealtimeConfigName"), show("RealtimeSourceChoice1"), show("RealtimeSourceChoice2"), show("IsExternalSourceVisible") };
+            status.PropertyChanged += (sender, e) => shown.Add(show(e.PropertyName));
+
+            source.Connect();
+
+            Assert.Equal(ConnectionState.Connecting, Host.Take(states));
+            Assert.Equal(TerraFlexStrings.ConnectionToExternalReceiverLost, Host.Take(Host.Alerts));
+            while (Host.Take(states) != ConnectionState.Disconnected) { }
+            status.Cleanup();
+            source.Dispose();
+            foreach (var line in shown) _output.WriteLine(line);
+            return shown;
+        }
+
+        [Fact]
+        public void PuckFromTheDeviceListShowsItsStatus()
+        {
+            Host.Start();
+            SettingsManager.Instance.MobileConfigurationID = null;
+            SettingsManager.Instance.AntennaTypeCode = "E";
+            SettingsManager.Instance.AntennaHeight = 1.5;
+            Host.PairDevices(Tuple.Create("puck-1", "Puck 1", Log));
+            var positions = new BlockingCollection<GnssPosition>();
+
+            var shown = ConnectAndWatch("puck-1", source => source.NewPosition += positions.Add);
+
+            Assert.Contains("ConnectionStatus = PUCK-L1L2", shown);
+            Assert.Contains("PowerPercent = 80%", shown);
+            Assert.Contains("Latitude = 48.11730000°N", shown);
+            Assert.Contains("Longitude = 11.51666667°E", shown);
+            Assert.Contains("Height = 543.87 m", shown);
+            Assert.Contains("SatellitesUsed = 4", shown);
+            Assert.Contains("Dops = 2.5/1.3", shown);
+            Assert.Contains("Accuracy = 3 cm", shown);
+            Assert.Contains("ConnectionStatus = Not connected", shown);
+            var position = Host.Take(positions);
+            Assert.Equal(CorrectionStatus.Type.DualBandFixed, position.CorrectionStatus.TypeFlag);
+            // The puck's own antenna replaced "E" (no internal antenna); its offset is in the height.
+            Assert.Equal("PB", SettingsManager.Instance.AntennaTypeCode);
+            Assert.Equal(545.4 - 1.534, position.AntennaAdjustedAltitude, 6);
+        }
+    
+        [Fact]
+        public void NtripConfigurationReachesTheEngineAndItsStatusShows()
+        {
+            Host.Start();
+            var configuration = new FieldSystemConfiguration { ID = Guid.NewGuid(), Name = "Caster north" };
+            var realtime = configuration.Settings.RealtimeConfiguration;
+            realtime.SourceChoice1 = RtcRealtimeSourceType.RtcRealtimeSourceExternal;
+            realtime.SourceChoice2 = RtcRealtimeSourceType.SBAS;
+            realtime.ExternalInternetConfiguration.Url = "http://127.0.0.1";
+            realtime.ExternalInternetConfiguration.Port = 2101;
+            realtime.ExternalInternetConfiguration.ServerDetails = "STR;MOUNT1;North";
+            realtime.ExternalInternetConfiguration.UserID = "surveyor";
+            realtime.ExternalInternetConfiguration.Password = "secret";
+            ApplicationController.Instance.DataManager.StoreFieldSystemConfiguration(configuration);
+            SettingsManager.Instance.MobileConfigurationID = configuration.ID;
+            Host.PairDevices(Tuple.Create("puck-2", "Puck 2", Log));
+            var links = new BlockingCollection<RealtimeStatusExternal>();
+
+            var shown = ConnectAndWatch("puck-2", source => source.RealtimeStatusExternalReceived += links.Add);
+
+            Assert.Contains("RealtimeConfigName = Caster north", shown);
+            Assert.Contains("RealtimeSourceChoice1 = Internet", shown);
+            Assert.Contains("RealtimeSourceChoice2 = Sbas", shown);
+            Assert.Contains("RealtimeStatus = IN USE", shown);
+            Assert.Contains(shown, line => line.StartsWith("LastCorrection = 1.0", StringComparison.Ordinal));
+            Assert.Contains("RtxSubscriptionString = No subscription", shown);
+            // The engine took the NTRIP source: its corrected fixes count as a live internet link.
+            Host.Take(links);
+            Assert.True(Host.Take(links).IsConnected);
+        }
+    
+        [Fact]
+        public void DeviceThatCannotBeOpenedFailsAndStaysDisconnected()
+        {
+            Host.Start();
+            Host.PairDevices(Tuple.Create("puck-3", "Puck 3", (string[])null));
+            var source = new BranelorPositionSource { Device = SimpleIoc.Default.GetInstance<IDeviceCatalog>().Create("puck-3") };
+            var states = new BlockingCollection<ConnectionState>();
+            source.ConnectionStateChanged += states.Add;
+            ApplicationController.Instance.PositionSource = source;
+
+            source.Connect();
+
+            Assert.Equal(TerraFlexStrings.FailedToConnectToExternalReceiver, Host.Take(Host.Alerts));
+            while (Host.Take(states) != ConnectionState.Disconnected) { }
+            Assert.False(source.IsConnected);
+            source.Dispose();
+        }
+    }
+}
