@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using Brimeto.BRANELOR.GalneNix.CoralReef.DeviceCatalog;
 using Brimeto.MGISSDK.Data.Common;
 using Brimeto.MGISSDK.Positions;
@@ -71,7 +74,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             SettingsManager.Instance.MobileConfigurationID = null;
             SettingsManager.Instance.AntennaTypeCode = "E";
             SettingsManager.Instance.AntennaHeight = 1.5;
-            Host.PairDevices(Tuple.Create("puck-1", "Puck 1", Log));
+            Host.PairDevices(Tuple.Create("puck-1", "Puck 1", Host.LogFile(Log)));
             var positions = new BlockingCollection<GnssPosition>();
 
             var shown = ConnectAndWatch("puck-1", source => source.NewPosition += positions.Add);
@@ -107,7 +110,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             realtime.ExternalInternetConfiguration.Password = "secret";
             ApplicationController.Instance.DataManager.StoreFieldSystemConfiguration(configuration);
             SettingsManager.Instance.MobileConfigurationID = configuration.ID;
-            Host.PairDevices(Tuple.Create("puck-2", "Puck 2", Log));
+            Host.PairDevices(Tuple.Create("puck-2", "Puck 2", Host.LogFile(Log)));
             var links = new BlockingCollection<RealtimeStatusExternal>();
 
             var shown = ConnectAndWatch("puck-2", source => source.RealtimeStatusExternalReceived += links.Add);
@@ -127,7 +130,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         public void DeviceThatCannotBeOpenedFailsAndStaysDisconnected()
         {
             Host.Start();
-            Host.PairDevices(Tuple.Create("puck-3", "Puck 3", (string[])null));
+            Host.PairDevices(Tuple.Create("puck-3", "Puck 3", "file:missing.nmea"));
             var source = new BranelorPositionSource { Device = SimpleIoc.Default.GetInstance<IDeviceCatalog>().Create("puck-3") };
             var states = new BlockingCollection<ConnectionState>();
             source.ConnectionStateChanged += states.Add;
@@ -138,6 +141,42 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             Assert.Equal(TerraFlexStrings.FailedToConnectToExternalReceiver, Host.Take(Host.Alerts));
             while (Host.Take(states) != ConnectionState.Disconnected) { }
             Assert.False(source.IsConnected);
+            source.Dispose();
+        }
+    
+        [Fact]
+        public void RtxOptionCodeIsRefused()
+        {
+            Host.Start();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Host.PairDevices(Tuple.Create("puck-4", "Puck 4", "tcp://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port));
+            var source = new BranelorPositionSource { Device = SimpleIoc.Default.GetInstance<IDeviceCatalog>().Create("puck-4") };
+            var states = new BlockingCollection<ConnectionState>();
+            var subscriptions = new BlockingCollection<RealtimeStatusRtx>();
+            source.ConnectionStateChanged += states.Add;
+            ApplicationController.Instance.PositionSource = source;
+            source.Connect();
+            using (var puck = listener.AcceptTcpClient())
+            {
+                var id = Encoding.ASCII.GetBytes(Log[0] + "\r\n");
+                puck.GetStream().Write(id, 0, id.Length);
+                while (Host.Take(states) != ConnectionState.Connected) { }
+                var rtx = new RtxSubscriptionViewModel();
+                rtx.Initialize(null);
+                source.RealtimeStatusRtxReceived += subscriptions.Add;
+
+                rtx.SubscriptionKey = "RTX-CODE-1";
+                rtx.SubmitSubscription();
+
+                Assert.Equal(RtxSubscriptionType.None, Host.Take(subscriptions).ActiveRTXSubscription);
+                Assert.Equal(TerraFlexStrings.NoSubscription, rtx.SubscriptionTypeFriendlyName);
+                Assert.Equal("RTX-CODE-1", rtx.SubscriptionKey);
+                rtx.Cleanup();
+                source.Disconnect();
+                while (Host.Take(states) != ConnectionState.Disconnected) { }
+            }
+            listener.Stop();
             source.Dispose();
         }
     }
