@@ -19,18 +19,12 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         [Fact]
         public void ReceiverGetsItsDefaultAntennaUnlessTheConfiguredOneFits()
         {
-            // "E" is the code for no internal antenna: the receiver's own antenna replaces it.
-            var settings = Configured("E", "1");
-            settings.AntennaHeight = 1.5;
-            settings.ConfigureDefaultAntennaSettings("PUCK-L1L2");
-            Assert.Equal("PB", settings.AntennaTypeCode);
-            Assert.Equal("0", settings.MeasurementMethodCode);
-            Assert.Equal(1.534, settings.AntennaSettings.GetActualAntennaHeight(), 6);
-
-            // An antenna of another receiver is replaced too; one of this receiver's is kept.
-            settings = Configured("PB", "1");
+            // An antenna of another receiver is replaced by this receiver's first ("E", no internal
+            // antenna, likewise: PuckTests); one of this receiver's is kept with its method.
+            var settings = Configured("PB", "1");
             settings.ConfigureDefaultAntennaSettings("PUCK-L1");
             Assert.Equal("PA", settings.AntennaTypeCode);
+            Assert.Equal("0", settings.MeasurementMethodCode);
             settings = Configured("PA", "1");
             settings.ConfigureDefaultAntennaSettings("PUCK-L1");
             Assert.Equal("PA", settings.AntennaTypeCode);

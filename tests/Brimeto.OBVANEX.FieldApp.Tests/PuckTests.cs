@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using Brimeto.BRANELOR.GalneNix.CoralReef.DeviceCatalog;
 using Brimeto.MGISSDK.Data.Common;
 using Brimeto.MGISSDK.Positions;
+using Brimeto.MGISSDK.Utilities;
+using Brimeto.OBVANEX.Elements;
 using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.OBVANEX.Resources;
 using GalaSoft.MvvmLight.Ioc;
@@ -144,27 +147,57 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             source.Dispose();
         }
     
+        /// <summary>
+        /// A puck on a loopback socket, paired and connected as the receiver list's host does; it
+        /// sends what the test hands it and stays connected until disposed.
+        /// </summary>
+        sealed class LivePuck : IDisposable
+        {
+            private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+            private readonly TcpClient _client;
+            private readonly BlockingCollection<ConnectionState> _states = new BlockingCollection<ConnectionState>();
+
+            public LivePuck(string identifier)
+            {
+                _listener.Start();
+                Host.PairDevices(Tuple.Create(identifier, "Puck", "tcp://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port));
+                Source = new BranelorPositionSource { Device = SimpleIoc.Default.GetInstance<IDeviceCatalog>().Create(identifier) };
+                Source.ConnectionStateChanged += _states.Add;
+                ApplicationController.Instance.PositionSource = Source;
+                Source.Connect();
+                _client = _listener.AcceptTcpClient();
+                Send(Log[0]);
+                while (Host.Take(_states) != ConnectionState.Connected) { }
+            }
+
+            public BranelorPositionSource Source { get; private set; }
+
+            public void Send(params string[] lines)
+            {
+                var bytes = Encoding.ASCII.GetBytes(string.Concat(lines.Select(line => line + "\r\n")));
+                _client.GetStream().Write(bytes, 0, bytes.Length);
+            }
+
+            public void Dispose()
+            {
+                Source.Disconnect();
+                while (Host.Take(_states) != ConnectionState.Disconnected) { }
+                _client.Close();
+                _listener.Stop();
+                Source.Dispose();
+            }
+        }
+
         [Fact]
         public void RtxOptionCodeIsRefused()
         {
             Host.Start();
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Host.PairDevices(Tuple.Create("puck-4", "Puck 4", "tcp://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port));
-            var source = new BranelorPositionSource { Device = SimpleIoc.Default.GetInstance<IDeviceCatalog>().Create("puck-4") };
-            var states = new BlockingCollection<ConnectionState>();
-            var subscriptions = new BlockingCollection<RealtimeStatusRtx>();
-            source.ConnectionStateChanged += states.Add;
-            ApplicationController.Instance.PositionSource = source;
-            source.Connect();
-            using (var puck = listener.AcceptTcpClient())
+            using (var puck = new LivePuck("puck-4"))
             {
-                var id = Encoding.ASCII.GetBytes(Log[0] + "\r\n");
-                puck.GetStream().Write(id, 0, id.Length);
-                while (Host.Take(states) != ConnectionState.Connected) { }
+                var subscriptions = new BlockingCollection<RealtimeStatusRtx>();
                 var rtx = new RtxSubscriptionViewModel();
                 rtx.Initialize(null);
-                source.RealtimeStatusRtxReceived += subscriptions.Add;
+                puck.Source.RealtimeStatusRtxReceived += subscriptions.Add;
 
                 rtx.SubscriptionKey = "RTX-CODE-1";
                 rtx.SubmitSubscription();
@@ -173,11 +206,34 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 Assert.Equal(TerraFlexStrings.NoSubscription, rtx.SubscriptionTypeFriendlyName);
                 Assert.Equal("RTX-CODE-1", rtx.SubscriptionKey);
                 rtx.Cleanup();
-                source.Disconnect();
-                while (Host.Take(states) != ConnectionState.Disconnected) { }
             }
-            listener.Stop();
-            source.Dispose();
+        }
+
+        [Fact]
+        public void AntennaChosenForThePuckAdjustsItsHeights()
+        {
+            Host.Start();
+            SettingsManager.Instance.UnitSystem = UnitSystem.Metric;
+            using (var puck = new LivePuck("puck-5"))
+            {
+                var positions = new BlockingCollection<GnssPosition>();
+                puck.Source.NewPosition += positions.Add;
+                var antenna = new AntennaSettingsViewModel();
+                antenna.Initialize(null);
+
+                Assert.Equal(new[] { "Puck L1L2 antenna" }, antenna.AntennaDefinitionsElement.StringChoices);
+                antenna.MeasurementMethodsElement.Value = "1";
+                antenna.Elements.OfType<EntryElement>().Single().Value = "2.00";
+                antenna.Save();
+                antenna.Cleanup();
+                puck.Send(Log[4]);
+
+                Assert.Equal("PB", SettingsManager.Instance.AntennaTypeCode);
+                Assert.Equal("1", SettingsManager.Instance.MeasurementMethodCode);
+                var position = Host.Take(positions);
+                Assert.Equal(2.0, position.AntennaHeight);
+                Assert.Equal(545.4 - (Math.Sqrt(2.0 * 2.0 - 0.06 * 0.06) + 0.024), position.AntennaAdjustedAltitude, 6);
+            }
         }
     }
 }
