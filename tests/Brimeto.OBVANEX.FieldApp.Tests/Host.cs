@@ -16,7 +16,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
 {
     /// <summary>
     /// The Android host's part, done once per test run: settings in memory, the host services
-    /// (main thread = the calling thread, alerts recorded, a compass that reports no heading, the
+    /// (main thread = the calling thread, alerts recorded, a compass the tests turn, the
     /// element set's folders), the
     /// application controller over a temporary data folder and the receivers' own boot.
     /// </summary>
@@ -26,6 +26,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         private static bool _started;
 
         public static readonly BlockingCollection<string> Alerts = new BlockingCollection<string>();
+
+        public static readonly TestCompass Compass = new TestCompass();
 
         public static string Folder { get; private set; }
 
@@ -49,7 +51,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 SettingsManager.Create(new MemorySettingsStore());
                 SimpleIoc.Default.Register<IMainThreadInvoker>(() => new CallingThreadInvoker());
                 SimpleIoc.Default.Register<IAlertService>(() => new RecordingAlertService());
-                SimpleIoc.Default.Register<ICompass>(() => new SilentCompass());
+                SimpleIoc.Default.Register<ICompass>(() => Compass);
                 DependencyManager.Register<IFolderProvider>(new PenmapFolders());
                 DependencyManager.Register<IPenmap>(new PenmapFolders());
                 new ApplicationController(Folder);
@@ -109,13 +111,28 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             public string LastTemplateName { get { return ""; } }
         }
 
-        class SilentCompass : ICompass
+        /// <summary>
+        /// Reports no heading (NaN) until a test turns it.
+        /// </summary>
+        public class TestCompass : ICompass
         {
-            public event HeadingReceivedEventHandler HeadingReceived { add { } remove { } }
-            public float MagneticHeading { get { return float.NaN; } }
-            public float TrueHeading { get { return float.NaN; } }
+            private float _trueHeading = float.NaN;
+
+            public event HeadingReceivedEventHandler HeadingReceived;
+            public float MagneticHeading { get { return _trueHeading; } }
+            public float TrueHeading { get { return _trueHeading; } }
             public void StartListening() { }
             public void StopListening() { }
+
+            public void Turn(float trueHeading)
+            {
+                _trueHeading = trueHeading;
+                var handler = HeadingReceived;
+                if (handler != null)
+                {
+                    handler(trueHeading, trueHeading);
+                }
+            }
         }
     }
 }

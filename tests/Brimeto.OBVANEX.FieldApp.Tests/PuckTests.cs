@@ -235,5 +235,33 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 Assert.Equal(545.4 - (Math.Sqrt(2.0 * 2.0 - 0.06 * 0.06) + 0.024), position.AntennaAdjustedAltitude, 6);
             }
         }
+    
+        [Fact]
+        public void HeadingComesFromTheMovingReceiverElseFromTheCompass()
+        {
+            Host.Start();
+            using (var puck = new LivePuck("puck-6"))
+            {
+                var positions = new BlockingCollection<GnssPosition>();
+                var headings = new BlockingCollection<double>();
+                puck.Source.NewPosition += positions.Add;
+                puck.Source.NewHeading += headings.Add;
+                Host.Compass.Turn(1.0f);
+
+                // Moving east at 2 knots: the receiver's own heading.
+                puck.Send(Host.Nmea("GPRMC,123520,A,4807.038,N,01131.000,E,002.0,090.0,230394,003.1,W"), Log[4]);
+                var moving = Host.Take(positions);
+                Assert.Equal(Math.PI / 2, moving.Heading, 6);
+                Assert.False(moving.IsHeadingLocked);
+
+                // Standing still: the compass's heading, and its turns while no fix comes.
+                puck.Send(Host.Nmea("GPRMC,123521,A,4807.038,N,01131.000,E,000.0,000.0,230394,003.1,W"), Log[4]);
+                Assert.Equal(1.0, Host.Take(positions).Heading, 6);
+                Host.Compass.Turn(1.02f);
+                Host.Compass.Turn(1.5f);
+                Assert.Equal(1.5, Host.Take(headings), 6);
+                Host.Compass.Turn(float.NaN);
+            }
+        }
     }
 }

@@ -46,7 +46,8 @@ namespace Brimeto.MGISSDK.Positions
         public GnssPosition MostRecentPosition { get; private set; }
 
         /// <summary>
-        /// Gets the last reported heading in radians; NaN before the first one.
+        /// Gets the last reported heading in radians, of a heading event or a position; NaN before
+        /// the first one.
         /// </summary>
         public double MostRecentHeading { get; private set; }
 
@@ -127,6 +128,8 @@ namespace Brimeto.MGISSDK.Positions
         protected virtual void OnNewPosition(GnssPosition position)
         {
             MostRecentPosition = position;
+            if (!double.IsNaN(position.Heading))
+                MostRecentHeading = position.Heading;
             if (_logWriter != null)
             {
                 _logWriter.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0},{1:F9},{2:F9},{3:F3},{4:F3}",
