@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using Brimeto.BRANELOR.GalneNix.CoralReef.DeviceCatalog;
 using Brimeto.MGISSDK.Data.Common;
+using Brimeto.MGISSDK.Geometries;
 using Brimeto.MGISSDK.Positions;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.Elements;
@@ -115,8 +116,20 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             SettingsManager.Instance.MobileConfigurationID = configuration.ID;
             Host.PairDevices(Tuple.Create("puck-2", "Puck 2", Host.LogFile(Log)));
             var links = new BlockingCollection<RealtimeStatusExternal>();
+            // A form's point with the correction status and realtime source fields.
+            var correctionField = new EntryElement("Correction");
+            var sourceField = new EntryElement("Source");
+            var correction = new GnssCorrectionStatusAutoFieldHandler { GeometryType = GeometryType.Point };
+            var realtimeSource = new RealtimeCorrectionSourceAutoFieldHandler { GeometryType = GeometryType.Point };
+            correction.AddElement(correctionField);
+            realtimeSource.AddElement(sourceField);
 
-            var shown = ConnectAndWatch("puck-2", source => source.RealtimeStatusExternalReceived += links.Add);
+            var shown = ConnectAndWatch("puck-2", source =>
+            {
+                source.RealtimeStatusExternalReceived += links.Add;
+                source.NewPosition += correction.OnGnssPosition;
+                source.NewPosition += realtimeSource.OnGnssPosition;
+            });
 
             Assert.Contains("RealtimeConfigName = Caster north", shown);
             Assert.Contains("RealtimeSourceChoice1 = Internet", shown);
@@ -127,6 +140,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             // The engine took the NTRIP source: its corrected fixes count as a live internet link.
             Host.Take(links);
             Assert.True(Host.Take(links).IsConnected);
+            Assert.Equal(TerraFlexStrings.CarrierCorrected, correctionField.StringValue);
+            Assert.Equal(TerraFlexStrings.Internet, sourceField.StringValue);
         }
     
         [Fact]

@@ -27,14 +27,17 @@ namespace Brimeto.MGISSDK.Positions
             _30cm,
         }
 
+        /// <summary>
+        /// Real and Current (the correction is current) are the names the receivers give Realtime.
+        /// </summary>
         public enum Time
         {
             None,
-            Real,
             Realtime,
             Postprocessed,
-            Current,
             NotCurrent,
+            Real = Realtime,
+            Current = Realtime,
         }
 
         public enum Source

@@ -239,9 +239,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 case GeometryType.Line:
                 case GeometryType.Area:
                     // Unlike the DOP handler, an equal value passes and is rewritten; a null
-                    // accuracy also passes and resets the worst value to null, clearing the
-                    // fields.
-                    if (_worstHorizonatalAccuracy.HasValue && lineAccuracy < _worstHorizonatalAccuracy && lineAccuracy.HasValue)
+                    // accuracy keeps the worst value.
+                    if (!lineAccuracy.HasValue || (_worstHorizonatalAccuracy.HasValue && lineAccuracy < _worstHorizonatalAccuracy))
                         return;
                       _worstHorizonatalAccuracy = lineAccuracy;
                       value = lineAccuracy;

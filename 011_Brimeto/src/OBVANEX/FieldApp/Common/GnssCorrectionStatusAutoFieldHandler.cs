@@ -48,17 +48,23 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 return;
             }
 
-            // Type flags not handled below leave index 0, which maps to Digitized.
+            // A GNSS position is never Digitized (index 0): a position without a correction
+            // type is autonomous.
             int index = 0;
 
             switch (gnssPosition.CorrectionStatus.TypeFlag)
             {
+                case CorrectionStatus.Type.None:
                 case CorrectionStatus.Type.Autonomous:
                     index = _gnssCorrectionStatus.IndexOf(TerraFlexStrings.Autonomous);
                     break;
 
                 case CorrectionStatus.Type.PseudorangeRealtime:
                 case CorrectionStatus.Type.PseudorangePostprocessed:
+                case CorrectionStatus.Type.SingleBandCode:
+                case CorrectionStatus.Type.DualBandCode:
+                case CorrectionStatus.Type._1m:
+                case CorrectionStatus.Type._30cm:
                     index = IsRTX(gnssPosition)
                                 ? _gnssCorrectionStatus.IndexOf(TerraFlexStrings.RtxCodeCorrected)
                                 : _gnssCorrectionStatus.IndexOf(TerraFlexStrings.CodeCorrected);
@@ -68,6 +74,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 case CorrectionStatus.Type.CarrierPhasePostprocessed:
                 case CorrectionStatus.Type.CarrierPhaseRealtimeFixedWl:
                 case CorrectionStatus.Type.CarrierPhasePostprocessedFixedWl:
+                case CorrectionStatus.Type.SingleBand:
+                case CorrectionStatus.Type.SingleBandFixed:
+                case CorrectionStatus.Type.DualBand:
+                case CorrectionStatus.Type.DualBandFixed:
+                case CorrectionStatus.Type.Rtk:
                     index = IsRTX(gnssPosition)
                               ? _gnssCorrectionStatus.IndexOf(TerraFlexStrings.RtxCarrierCorrected)
                               : _gnssCorrectionStatus.IndexOf(TerraFlexStrings.CarrierCorrected);
