@@ -6,6 +6,8 @@ using System.Linq;
 using Brimeto.BRANELOR.GalneNix.CoralReef.Connections.Bluetooth;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.Penmap.Core.Model.Interfaces;
+using Brimeto.Penmap.Core.Utils;
+using Brimeto.Penmap.Core.Utils.Interfaces;
 using Brimeto.Penmap.DependencyInjection;
 using Brimeto.Penmap.IFolderProvider;
 using Brimeto.OBVANEX.FieldApp.Common;
@@ -17,7 +19,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
     /// <summary>
     /// The Android host's part, done once per test run: settings in memory, the host services
     /// (main thread = the calling thread, alerts recorded, a compass the tests turn, the
-    /// element set's folders), the
+    /// element set's folders and translations), the
     /// application controller over a temporary data folder and the receivers' own boot.
     /// </summary>
     static class Host
@@ -54,6 +56,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 SimpleIoc.Default.Register<ICompass>(() => Compass);
                 DependencyManager.Register<IFolderProvider>(new PenmapFolders());
                 DependencyManager.Register<IPenmap>(new PenmapFolders());
+                DependencyManager.Register<ITranslationManager>(new TranslationManager());
                 new ApplicationController(Folder);
                 BranelorPositionSource.Initialize();
             }

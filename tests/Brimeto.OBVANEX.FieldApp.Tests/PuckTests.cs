@@ -278,5 +278,47 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 Host.Compass.Turn(float.NaN);
             }
         }
+    
+        [Fact]
+        public void NtripCredentialsEnteredInSettingsReachTheEngine()
+        {
+            Host.Start();
+            var configuration = new FieldSystemConfiguration { ID = Guid.NewGuid(), Name = "Caster south" };
+            var realtime = configuration.Settings.RealtimeConfiguration;
+            realtime.SourceChoice1 = RtcRealtimeSourceType.RtcRealtimeSourceExternal;
+            realtime.ExternalInternetConfiguration.Url = "http://127.0.0.1";
+            realtime.ExternalInternetConfiguration.Port = 2102;
+            realtime.ExternalInternetConfiguration.ServerType = RtcInternetServerType.RtcInternetServerNtrip;
+            realtime.ExternalInternetConfiguration.ServerDetails = "STR;MOUNT2;South";
+            realtime.ExternalInternetConfiguration.NtripCredentialsNeeded = true;
+            ApplicationController.Instance.DataManager.StoreFieldSystemConfiguration(configuration);
+            SettingsManager.Instance.MobileConfigurationID = null;
+            using (var puck = new LivePuck("puck-7"))
+            {
+                var links = new BlockingCollection<RealtimeStatusExternal>();
+                puck.Source.RealtimeStatusExternalReceived += links.Add;
+                var settings = new SettingsViewModel();
+                settings.Initialize(null);
+                settings.MobileConfigurationSelectionElement.Value = "Caster south";
+                var credentials = settings.Elements.OfType<GroupElement>().Single().ChildElements.OfType<EntryElement>().ToList();
+                string error;
+
+                credentials[0].StringValue = "surveyor";
+                Assert.False(settings.IsValidMobileConfiguration(out error));
+                Assert.Equal(TerraFlexStrings.ErrorNTRIPCredentials, error);
+                credentials[1].StringValue = "secret";
+                Assert.True(settings.IsValidMobileConfiguration(out error));
+                settings.Save();
+                settings.Cleanup();
+
+                Assert.Equal(configuration.ID, SettingsManager.Instance.MobileConfigurationID);
+                var stored = FieldSystemConfiguration.GetFieldConfigurationByID(ApplicationController.Instance.DataManager, configuration.ID);
+                Assert.Equal("surveyor", stored.Settings.RealtimeConfiguration.ExternalInternetConfiguration.UserID);
+                Assert.Equal("secret", stored.Settings.RealtimeConfiguration.ExternalInternetConfiguration.Password);
+                // The engine now takes its corrections over NTRIP: a corrected fix is a live link.
+                puck.Send(Log[4]);
+                while (!Host.Take(links).IsConnected) { }
+            }
+        }
     }
 }
