@@ -8,6 +8,11 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
 {
     public class AntennaTests
     {
+        public AntennaTests()
+        {
+            Host.Start();
+        }
+
         static SettingsManager Configured(string antennaType, string method)
         {
             var settings = new SettingsManager(new MemorySettingsStore());

@@ -14,18 +14,21 @@ using Brimeto.OBVANEX.FieldApp.Common;
 using GalaSoft.MvvmLight.Ioc;
 using Xunit;
 
+// The tests share the app's singletons (controller, settings, services), so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Brimeto.OBVANEX.FieldApp.Tests
 {
     /// <summary>
-    /// The Android host's part, done once per test run: settings in memory, the host services
-    /// (main thread = the calling thread, alerts recorded, a compass the tests turn, the
-    /// element set's folders and translations), the
-    /// application controller over a temporary data folder and the receivers' own boot.
+    /// The Android host's part: settings in memory, the host services (main thread = the calling
+    /// thread, alerts recorded, a compass the tests turn, the element set's folders and
+    /// translations), the application controller over a temporary data folder and the receivers'
+    /// own boot. Done again when another test class booted the app its own way (FieldAppTests).
     /// </summary>
     static class Host
     {
         private static readonly object Lock = new object();
-        private static bool _started;
+        private static ApplicationController _controller;
 
         public static readonly BlockingCollection<string> Alerts = new BlockingCollection<string>();
 
@@ -42,22 +45,32 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             {
                 string alert;
                 while (Alerts.TryTake(out alert)) { }
-                if (_started)
+                if (_controller != null && ApplicationController.Instance == _controller && SimpleIoc.Default.IsRegistered<ICompass>()
+                    && SimpleIoc.Default.GetInstance<ICompass>() == Compass)
                 {
                     return;
                 }
 
-                _started = true;
+                Log.Instance = new NullLogger();
+
+                if (_controller != null)
+                {
+                    _controller.SyncManager.Dispose();
+                    _controller.ConnectionMonitor.Dispose();
+                    _controller.MapCacheDownloader.Dispose();
+                }
+
                 Folder = Path.Combine(Path.GetTempPath(), "fieldapp-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(Folder);
                 SettingsManager.Create(new MemorySettingsStore());
+                SimpleIoc.Default.Reset();
                 SimpleIoc.Default.Register<IMainThreadInvoker>(() => new CallingThreadInvoker());
                 SimpleIoc.Default.Register<IAlertService>(() => new RecordingAlertService());
                 SimpleIoc.Default.Register<ICompass>(() => Compass);
                 DependencyManager.Register<IFolderProvider>(new PenmapFolders());
                 DependencyManager.Register<IPenmap>(new PenmapFolders());
                 DependencyManager.Register<ITranslationManager>(new TranslationManager());
-                new ApplicationController(Folder);
+                _controller = new ApplicationController(Folder);
                 BranelorPositionSource.Initialize();
             }
         }

@@ -23,7 +23,6 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
     /// A puck chosen from the paired devices connects through PuckApp's workflow; the GNSS status
     /// screen shows what its NMEA log reports.
     /// </summary>
-    [Collection("Host")]
     public class PuckTests
     {
         private readonly ITestOutputHelper _output;

@@ -5,7 +5,6 @@ using Xunit;
 
 namespace Brimeto.OBVANEX.FieldApp.Tests
 {
-    [Collection("Host")]
     public class SsiTests
     {
         [Fact]

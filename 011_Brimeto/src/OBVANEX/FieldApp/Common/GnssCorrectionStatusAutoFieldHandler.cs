@@ -61,10 +61,14 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
                 case CorrectionStatus.Type.PseudorangeRealtime:
                 case CorrectionStatus.Type.PseudorangePostprocessed:
+                    index = IsRTX(gnssPosition)
+                                ? _gnssCorrectionStatus.IndexOf(TerraFlexStrings.RtxCodeCorrected)
+                                : _gnssCorrectionStatus.IndexOf(TerraFlexStrings.CodeCorrected);
+                    break;
+
                 case CorrectionStatus.Type.SingleBandCode:
                 case CorrectionStatus.Type.DualBandCode:
                 case CorrectionStatus.Type._1m:
-                case CorrectionStatus.Type._30cm:
                     index = IsRTX(gnssPosition)
                                 ? _gnssCorrectionStatus.IndexOf(TerraFlexStrings.RtxCodeCorrected)
                                 : _gnssCorrectionStatus.IndexOf(TerraFlexStrings.CodeCorrected);
@@ -79,6 +83,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 case CorrectionStatus.Type.DualBand:
                 case CorrectionStatus.Type.DualBandFixed:
                 case CorrectionStatus.Type.Rtk:
+                case CorrectionStatus.Type._30cm:
                     index = IsRTX(gnssPosition)
                               ? _gnssCorrectionStatus.IndexOf(TerraFlexStrings.RtxCarrierCorrected)
                               : _gnssCorrectionStatus.IndexOf(TerraFlexStrings.CarrierCorrected);
