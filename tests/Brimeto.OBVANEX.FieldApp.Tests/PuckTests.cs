@@ -15,7 +15,6 @@ using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.OBVANEX.Resources;
 using GalaSoft.MvvmLight.Ioc;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Brimeto.OBVANEX.FieldApp.Tests
 {
@@ -25,13 +24,6 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
     /// </summary>
     public class PuckTests
     {
-        private readonly ITestOutputHelper _output;
-
-        public PuckTests(ITestOutputHelper output)
-        {
-            _output = output;
-        }
-
         static readonly string[] Log =
         {
             Host.Nmea("PGLNX,ID,PUCK-L1L2"),
@@ -66,7 +58,6 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             while (Host.Take(states) != ConnectionState.Disconnected) { }
             status.Cleanup();
             source.Dispose();
-            foreach (var line in shown) _output.WriteLine(line);
             return shown;
         }
 
@@ -97,7 +88,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             Assert.Equal("PB", SettingsManager.Instance.AntennaTypeCode);
             Assert.Equal(545.4 - 1.534, position.AntennaAdjustedAltitude, 6);
         }
-    
+
         [Fact]
         public void NtripConfigurationReachesTheEngineAndItsStatusShows()
         {
@@ -142,7 +133,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             Assert.Equal(TerraFlexStrings.CarrierCorrected, correctionField.StringValue);
             Assert.Equal(TerraFlexStrings.Internet, sourceField.StringValue);
         }
-    
+
         [Fact]
         public void DeviceThatCannotBeOpenedFailsAndStaysDisconnected()
         {
@@ -249,7 +240,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 Assert.Equal(545.4 - (Math.Sqrt(2.0 * 2.0 - 0.06 * 0.06) + 0.024), position.AntennaAdjustedAltitude, 6);
             }
         }
-    
+
         [Fact]
         public void HeadingComesFromTheMovingReceiverElseFromTheCompass()
         {
@@ -277,7 +268,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 Host.Compass.Turn(float.NaN);
             }
         }
-    
+
         [Fact]
         public void NtripCredentialsEnteredInSettingsReachTheEngine()
         {
