@@ -1,16 +1,16 @@
-// Stand-in for the receiver driver framework's repeating timer task (Brimeto.Ssi).
 using System;
 using System.Threading;
 
-namespace Brimeto.Ssi.Interfaces.Gnss.Positioning
+namespace Brimeto.MGISSDK.Utilities
 {
     /// <summary>
-    /// Runs an action on a pool thread every period while started; created stopped.
+    /// Runs an action on a pool thread at a fixed period between Start and Stop; the first run
+    /// comes one period after Start.
     /// </summary>
     public class TimerTask
     {
-        private readonly int _periodMilliseconds;
         private readonly Timer _timer;
+        private readonly int _periodMilliseconds;
 
         private TimerTask(int periodMilliseconds, Action action)
         {
