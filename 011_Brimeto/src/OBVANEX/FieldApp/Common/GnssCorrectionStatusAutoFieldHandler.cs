@@ -48,11 +48,13 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 return;
             }
 
-            // None leaves index 0, which maps to Digitized.
+            // A GNSS position is never Digitized (index 0): a position without a correction
+            // type is autonomous.
             int index = 0;
 
             switch (gnssPosition.CorrectionStatus.TypeFlag)
             {
+                case CorrectionStatus.Type.None:
                 case CorrectionStatus.Type.Autonomous:
                     index = _gnssCorrectionStatus.IndexOf(TerraFlexStrings.Autonomous);
                     break;

@@ -236,9 +236,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 				{
 					if (this._socket != null && this._socket.Connected)
 					{
-						// Polls DataAvailable without waiting, so the loop spins when no data has
-						// arrived.
-						if (this._socket.GetStream().DataAvailable)
+						// Polls without waiting, so the loop spins when no data has arrived. A
+						// closed connection also polls readable, and its read gives 0 bytes.
+						if (this._socket.Client.Poll(0, SelectMode.SelectRead))
 						{
 							int bytesRead = this._stream.Read(buf, 0, 4096);
 						    this._stream.Flush();
