@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -19,13 +20,14 @@ namespace FieldApp
     public class ConsoleView : INavigationService
     {
         public const string Usage =
-            "show | set <Property> <value> | do <Command> [text | number | <Collection>[i]] | back | wait <ms> | js <callback-url> | quit";
+            "show | set <Property> <value> | set <List>[i] <value> | do <Command> [text | number | <Collection>[i]] | open <View> | watch | back | wait <ms> | js <callback-url> | quit";
 
         private readonly Dictionary<string, Type> _viewModels;
         private readonly Stack<KeyValuePair<string, ViewModelBaseEx>> _views = new Stack<KeyValuePair<string, ViewModelBaseEx>>();
         private readonly TextReader _input;
         private ConsoleMainThread _mainThread;
         private ConsoleJavaScriptHost _javaScriptHost;
+        private readonly Dictionary<ViewModelBaseEx, PropertyChangedEventHandler> _watched = new Dictionary<ViewModelBaseEx, PropertyChangedEventHandler>();
 
         /// <param name="viewModels">The view model of each view key.</param>
         public ConsoleView(Dictionary<string, Type> viewModels, TextReader input)
@@ -67,7 +69,14 @@ namespace FieldApp
         {
             if (_views.Count == 0)
                 return;
-            _views.Pop().Value.Cleanup();
+            ViewModelBaseEx left = _views.Pop().Value;
+            PropertyChangedEventHandler watch;
+            if (_watched.TryGetValue(left, out watch))
+            {
+                left.PropertyChanged -= watch;
+                _watched.Remove(left);
+            }
+            left.Cleanup();
             Console.WriteLine("VIEW " + (CurrentPageKey ?? "(none)"));
         }
 
@@ -122,6 +131,12 @@ namespace FieldApp
                 GoBack();
                 return;
             }
+            // A view opened by another view, as the GNSS status view opens the receiver list.
+            if (verb == "open" && parts.Length == 2)
+            {
+                NavigateTo(parts[1]);
+                return;
+            }
             if (verb == "js")
             {
                 _javaScriptHost.RaiseCallback(line.Substring(2).Trim());
@@ -133,6 +148,8 @@ namespace FieldApp
                 throw new InvalidOperationException("No view is shown");
             if (verb == "show")
                 Show(viewModel);
+            else if (verb == "watch")
+                Watch(viewModel);
             else if (verb == "set" && parts.Length >= 2)
                 Set(viewModel, parts[1], parts.Length > 2 ? parts[2] : string.Empty);
             else if (verb == "do" && parts.Length >= 2)
@@ -168,8 +185,38 @@ namespace FieldApp
             Console.WriteLine("  commands: " + string.Join(", ", commands));
         }
 
+        /// <summary>
+        /// A property of the view model, or the value of an item of one of its lists
+        /// (<c>set Elements[2] text</c>: a form element, as the form view edits it).
+        /// </summary>
+        /// <summary>
+        /// Prints each change of the view model's properties, as a view shows them, until the view
+        /// is left.
+        /// </summary>
+        private void Watch(ViewModelBaseEx viewModel)
+        {
+            if (_watched.ContainsKey(viewModel))
+                return;
+            string key = CurrentPageKey;
+            PropertyChangedEventHandler watch = (sender, e) =>
+            {
+                PropertyInfo property = e.PropertyName == null ? null : sender.GetType().GetProperty(e.PropertyName);
+                if (property != null)
+                    Console.WriteLine("[" + key + "] " + property.Name + " = " + Format(Get(sender, property)));
+            };
+            viewModel.PropertyChanged += watch;
+            _watched[viewModel] = watch;
+        }
+
         private static void Set(ViewModelBaseEx viewModel, string name, string text)
         {
+            if (name.EndsWith("]"))
+            {
+                object item = Argument(viewModel, name);
+                PropertyInfo value = item.GetType().GetProperty("StringValue") ?? item.GetType().GetProperty("BooleanValue") ?? item.GetType().GetProperty("Value");
+                value.SetValue(item, value.PropertyType == typeof(object) ? text : Convert(text, value.PropertyType));
+                return;
+            }
             PropertyInfo property = viewModel.GetType().GetProperty(name);
             if (property == null || !property.CanWrite)
                 throw new ArgumentException("No settable property " + name);

@@ -7,6 +7,8 @@ using System.Threading;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.OBVANEX.FieldApp.Maps;
+using Brimeto.Penmap.Core.Model.Interfaces;
+using Brimeto.Penmap.IFolderProvider;
 
 namespace FieldApp
 {
@@ -187,15 +189,15 @@ namespace FieldApp
     }
 
     /// <summary>
-    /// A desktop has no compass: the headings stay 0.
+    /// A desktop has no compass: it reports no heading (NaN), so a position keeps the receiver's.
     /// </summary>
     public class NoCompass : ICompass
     {
         public event HeadingReceivedEventHandler HeadingReceived;
 
-        public float MagneticHeading { get { return 0; } }
+        public float MagneticHeading { get { return float.NaN; } }
 
-        public float TrueHeading { get { return 0; } }
+        public float TrueHeading { get { return float.NaN; } }
 
         public void StartListening() { }
 
@@ -232,5 +234,21 @@ namespace FieldApp
             if (Callback != null)
                 Callback(url);
         }
+    }
+
+    /// <summary>
+    /// The folder the form elements keep their text history in.
+    /// </summary>
+    public class PenmapSettings : IFolderProvider, IPenmap
+    {
+        public PenmapSettings(string folder)
+        {
+            Settings = folder;
+            Directory.CreateDirectory(folder);
+        }
+
+        public string Settings { get; private set; }
+
+        public string LastTemplateName { get { return string.Empty; } }
     }
 }

@@ -9,6 +9,11 @@ using System.Reflection;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.OBVANEX.FieldApp.Maps;
+using Brimeto.Penmap.Core.Model.Interfaces;
+using Brimeto.Penmap.Core.Utils;
+using Brimeto.Penmap.Core.Utils.Interfaces;
+using Brimeto.Penmap.DependencyInjection;
+using Brimeto.Penmap.IFolderProvider;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Views;
 
@@ -25,6 +30,11 @@ namespace FieldApp
             { "LoginView", typeof(LoginViewModel) },
             { "FILoginView", typeof(FILoginViewModel) },
             { "HomeView", typeof(HomeViewModel) },
+            { "ReceiversView", typeof(ReceiverListViewModel) },
+            { "GnssView", typeof(GnssStatusViewModel) },
+            { "SettingsView", typeof(SettingsViewModel) },
+            { "AntennaSettingsView", typeof(AntennaSettingsViewModel) },
+            { "RtxSubscriptionView", typeof(RtxSubscriptionViewModel) },
             { "ProjectListView", typeof(ProjectListViewModel) },
             { "JobListView", typeof(JobListViewModel) },
             { "JobDetailView", typeof(JobDetailViewModel) },
@@ -100,11 +110,18 @@ namespace FieldApp
             ioc.Register<IHardwareIdentification>(() => new MachineIdentification());
             ioc.Register<INavigationService>(() => view);
             ioc.Register<IJavaScriptHost>(() => javaScriptHost);
+            var penmap = new PenmapSettings(Path.Combine(data, "Settings"));
+            DependencyManager.Register<IFolderProvider>(penmap);
+            DependencyManager.Register<IPenmap>(penmap);
+            DependencyManager.Register<ITranslationManager>(new TranslationManager());
 
             var applicationController = new ApplicationController(data);
+            applicationController.SetLocale(SettingsManager.Instance.Locale);
+            Receivers.Start(ioc);
             MethodInfo register = typeof(SimpleIoc).GetMethods()
                 .First(m => m.Name == "Register" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-            foreach (Type viewModel in Program.ViewModels.Values)
+            // Receivers.Start registered the receiver list with its Bluetooth receiver.
+            foreach (Type viewModel in Program.ViewModels.Values.Where(type => type != typeof(ReceiverListViewModel)))
                 register.MakeGenericMethod(viewModel).Invoke(ioc, null);
 
             return new FieldAppHost { MainThread = mainThread, View = view, JavaScriptHost = javaScriptHost, ApplicationController = applicationController };
