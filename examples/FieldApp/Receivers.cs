@@ -114,11 +114,7 @@ namespace FieldApp
         {
             IPositionSource previous = ApplicationController.Instance.PositionSource;
             if (previous != null && previous != source)
-            {
-                previous.Disconnect();
-                if (previous is BranelorPositionSource)
-                    previous.Dispose();
-            }
+                Leave(previous);
 
             SettingsManager settings = SettingsManager.Instance;
             settings.PositionSourceType = type;
@@ -126,6 +122,34 @@ namespace FieldApp
             settings.PositionSourceDeviceInfo = deviceInfo;
             ApplicationController.Instance.PositionSource = source;
             source.Connect();
+        }
+
+        /// <summary>
+        /// Disconnects the source. A puck's source is made anew for each choice: it is disposed on
+        /// the main thread once its connection has ended, after the events it has queued there.
+        /// </summary>
+        private static void Leave(IPositionSource previous)
+        {
+            var puck = previous as BranelorPositionSource;
+            var mainThread = Services.Get<IMainThreadInvoker>();
+            if (puck != null && (puck.ConnectionState == ConnectionState.Connected || puck.ConnectionState == ConnectionState.Connecting))
+            {
+                ConnectionStateChangedEventHandler ended = null;
+                ended = state =>
+                {
+                    if (state != ConnectionState.Disconnected && state != ConnectionState.Failed)
+                        return;
+                    puck.ConnectionStateChanged -= ended;
+                    mainThread.BeginInvokeOnMainThread(puck.Dispose);
+                };
+                puck.ConnectionStateChanged += ended;
+            }
+            else if (puck != null)
+            {
+                mainThread.BeginInvokeOnMainThread(puck.Dispose);
+            }
+
+            previous.Disconnect();
         }
     }
 

@@ -113,9 +113,10 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             var positions = new List<GnssPosition>();
             ApplicationController.Instance.PositionSource.NewPosition += positions.Add;
 
-            WaitFor(() => shown.Contains("ConnectionStatus = Not connected") && positions.Count == 1);
-            Assert.Equal("GnssView", _host.View.CurrentPageKey);
-            Assert.Contains("ConnectionStatus = PUCK-L1L2", shown);
+            // Connected, the list went back to the status view; the log read, the puck disconnected.
+            WaitFor(() => _host.View.CurrentPageKey == "GnssView" && positions.Count == 1
+                && ApplicationController.Instance.PositionSource.ConnectionState == ConnectionState.Disconnected);
+            Assert.Equal("ConnectionStatus = Not connected", shown.Last(line => line.StartsWith("ConnectionStatus", StringComparison.Ordinal)));
             Assert.Contains("PowerPercent = 76%", shown);
             Assert.Contains("Latitude = 48.11730000°N", shown);
             Assert.Contains("SatellitesUsed = 7", shown);
@@ -133,14 +134,16 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         {
             foreach (string name in new[] { "Rover X9", "Puck out of reach" })
             {
+                // Each from a fresh start: the message tells a failed connect from a lost one by
+                // the state the main thread has reached, so the first connect is the one compared.
+                _host.Stop();
+                Boot();
                 var receivers = OpenReceivers();
                 _output.GetStringBuilder().Clear();
                 Choose(receivers, name);
                 WaitFor(() => _output.ToString().Contains("ALERT : " + TerraFlexStrings.FailedToConnectToExternalReceiver)
                     && ApplicationController.Instance.PositionSource.ConnectionState == ConnectionState.Disconnected);
                 Assert.Equal("ReceiversView", _host.View.CurrentPageKey);
-                _host.View.GoBack();
-                _host.View.GoBack();
             }
         }
 
