@@ -97,7 +97,7 @@ namespace Brimeto.MGISSDK.Utilities
         {
             object value;
             if (!Defaults.TryGetValue(key, out value) || value == null)
-                return null;
+                return string.Empty;
             return value is IFormattable ? ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture) : value.ToString();
         }
     }

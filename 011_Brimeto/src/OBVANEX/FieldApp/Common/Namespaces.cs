@@ -9,4 +9,6 @@ namespace Brimeto.OBVANEX.GenericUtility { }
 namespace Brimeto.OBVANEX.Welcome { }
 namespace GalaSoft.MvvmLight.CollectionHelpers { }
 namespace AtlasCore { }
+// Imported by LeafletMap; 002 can't hold it (it would hide System.Drawing's Graphics there).
+namespace Brimeto.MGISSDK.Graphics { }
 namespace CommonCore.ExtensionMethods { }

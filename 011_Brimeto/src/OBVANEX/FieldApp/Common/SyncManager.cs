@@ -223,6 +223,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 				{
 					SendChanges();
 					ReceiveChanges(state);
+					_applicationController.ReceiveMapCaches(manualSync);
 				}
 				catch (WebException ex)
 				{

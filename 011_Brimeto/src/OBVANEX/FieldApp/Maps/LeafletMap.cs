@@ -388,9 +388,8 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
                     int tileC = int.Parse(commands[4], CultureInfo.InvariantCulture);
                     int zoom = int.Parse(commands[5], CultureInfo.InvariantCulture);
 
-                    // The tile is looked up as row, column, zoom in the model's GeoPackage
-                    // catalog.
-                    Tile tile = _mapModel.GeoPackageCatalog.GetTile(tileR, tileC, zoom);
+                    // The catalog takes zoom, column, row.
+                    Tile tile = _mapModel.GeoPackageCatalog.GetTile(zoom, tileC, tileR);
                     if (tile != null)
                     {
                         string tileBase64 = Convert.ToBase64String(tile.Data);

@@ -1,0 +1,308 @@
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Brimeto.BRANELOR.GalneNix.CoralReef.DeviceCatalog;
+using Brimeto.MGISSDK.Data.Field;
+using Brimeto.MGISSDK.Geometries;
+using Brimeto.MGISSDK.Positions;
+using Brimeto.OBVANEX.FieldApp.Common;
+using Brimeto.OBVANEX.FieldApp.Maps;
+using Brimeto.OBVANEX.Resources;
+using GalaSoft.MvvmLight.Ioc;
+using Microsoft.Win32;
+using Mono.Data.Sqlite;
+using Xunit;
+
+namespace Brimeto.OBVANEX.FieldApp.Tests
+{
+    /// <summary>
+    /// Base maps from the cloud stand-in, navigation and geometry capture from a puck's positions,
+    /// and the developer testing screen.
+    /// </summary>
+    [Collection("Host")]
+    public class MapsTests
+    {
+        private const double Latitude = 48.1173;
+        private const double Longitude = 11.5166666667;
+        private const double Radians = Math.PI / 180;
+
+        /// <summary>
+        /// A GGA sentence for the position (fix quality 4: about 3 cm; 1: about 5 m).
+        /// </summary>
+        static string Gga(double latitude, double longitude, int quality)
+        {
+            return Host.Nmea(string.Format(CultureInfo.InvariantCulture, "GPGGA,123519,{0:00}{1:00.00000},N,{2:000}{3:00.00000},E,{4},08,1.3,545.4,M,46.9,M,1.0,0021",
+                (int)latitude, (latitude - (int)latitude) * 60, (int)longitude, (longitude - (int)longitude) * 60, quality));
+        }
+
+        /// <summary>
+        /// A puck on a loopback socket, made the app's position source and connected; it sends the
+        /// positions the test hands it and waits until the app has them.
+        /// </summary>
+        sealed class Puck : IDisposable
+        {
+            private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+            private readonly TcpClient _client;
+            private readonly BlockingCollection<ConnectionState> _states = new BlockingCollection<ConnectionState>();
+            private readonly BlockingCollection<GnssPosition> _positions = new BlockingCollection<GnssPosition>();
+
+            public Puck(string identifier)
+            {
+                _listener.Start();
+                Host.PairDevices(Tuple.Create(identifier, "Puck", "tcp://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port));
+                Source = new BranelorPositionSource { Device = SimpleIoc.Default.GetInstance<IDeviceCatalog>().Create(identifier) };
+                Source.ConnectionStateChanged += _states.Add;
+                ApplicationController.Instance.PositionSource = Source;
+                Source.Connect();
+                _client = _listener.AcceptTcpClient();
+                Send(Host.Nmea("PGLNX,ID,PUCK-L1L2"));
+                while (Host.Take(_states) != ConnectionState.Connected) { }
+            }
+
+            public BranelorPositionSource Source { get; private set; }
+
+            public void Send(string line)
+            {
+                var bytes = Encoding.ASCII.GetBytes(line + "\r\n");
+                _client.GetStream().Write(bytes, 0, bytes.Length);
+            }
+
+            /// <summary>
+            /// Sends the position; returns once the app's handlers have taken it.
+            /// </summary>
+            public GnssPosition Move(double latitude, double longitude, int quality = 4)
+            {
+                Source.NewPosition += _positions.Add;
+                Send(Gga(latitude, longitude, quality));
+                GnssPosition position = Host.Take(_positions);
+                Source.NewPosition -= _positions.Add;
+                return position;
+            }
+
+            public void Dispose()
+            {
+                Source.Disconnect();
+                while (Host.Take(_states) != ConnectionState.Disconnected) { }
+                _client.Close();
+                _listener.Stop();
+                Source.Dispose();
+            }
+        }
+
+        class Disk : ISystemInformation
+        {
+            public long FreeHardDiskSpace { get { return 1L << 40; } }
+            public long HardDiskCapacity { get { return 1L << 41; } }
+        }
+
+        /// <summary>
+        /// A map cache zip holding a GeoPackage with one tile (zoom 3, column 4, row 2).
+        /// </summary>
+        static byte[] MapCacheZip(string folder)
+        {
+            string package = Path.Combine(folder, "base.gpkg");
+            using (var connection = new SqliteConnection("Data Source=" + package))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText =
+                        "CREATE TABLE gpkg_contents (table_name TEXT PRIMARY KEY, data_type TEXT NOT NULL);" +
+                        "CREATE TABLE gpkg_tile_matrix (table_name TEXT, zoom_level INTEGER, matrix_width INTEGER, matrix_height INTEGER);" +
+                        "CREATE TABLE tiles (id INTEGER PRIMARY KEY, zoom_level INTEGER, tile_column INTEGER, tile_row INTEGER, tile_data BLOB);" +
+                        "INSERT INTO gpkg_contents VALUES ('tiles', 'tiles');" +
+                        "INSERT INTO gpkg_tile_matrix VALUES ('tiles', 3, 8, 8);" +
+                        "INSERT INTO tiles (zoom_level, tile_column, tile_row, tile_data) VALUES (3, 4, 2, x'89504E47');";
+                    command.ExecuteNonQuery();
+                }
+            }
+            using (var zip = new MemoryStream())
+            {
+                using (var archive = new ZipArchive(zip, ZipArchiveMode.Create))
+                    archive.CreateEntryFromFile(package, "base.gpkg");
+                return zip.ToArray();
+            }
+        }
+
+        [Fact]
+        public void MapCacheIsDownloadedResumedCheckedUnzippedAndOpened()
+        {
+            Host.Start();
+            ApplicationController controller = ApplicationController.Instance;
+            if (!SimpleIoc.Default.IsRegistered<ISystemInformation>())
+                SimpleIoc.Default.Register<ISystemInformation>(() => new Disk());
+            string serverData = Path.Combine(Host.Folder, "server-" + Guid.NewGuid().ToString("N"));
+            CloudServer.Program.CopyFolder(Path.Combine(Path.GetDirectoryName(typeof(MapsTests).Assembly.Location), "SampleData"), serverData);
+            Directory.CreateDirectory(Path.Combine(serverData, "mapcaches"));
+            byte[] zip = MapCacheZip(Host.Folder);
+            File.WriteAllBytes(Path.Combine(serverData, "mapcaches", "base.zip"), zip);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            SettingsManager.Instance.ServerScheme = "http";
+            SettingsManager.Instance.ServerPath = "127.0.0.1";
+            SettingsManager.Instance.ServerPort = port.ToString();
+            var results = new BlockingCollection<MapCacheSyncResult>();
+            controller.MapCacheDownloader.MapCacheSyncCompleted += results.Add;
+            string partial = Path.Combine(controller.MapCacheFolder, "base.zip");
+            string package = Path.Combine(controller.MapCacheFolder, "base.gpkg");
+
+            using (var server = new CloudServer.Server(serverData, port, "3.1"))
+            {
+                server.Start();
+                LoginError error;
+                Assert.True(controller.AuthenticateUser("advanced.user@example.com", "advanced-pass", out error));
+                controller.StartUserSession();
+                try
+                {
+                    // A cut-off download whose first bytes are wrong: the rest is fetched, the MD5
+                    // doesn't match and the file is dropped.
+                    File.WriteAllBytes(partial, Enumerable.Repeat((byte)0xFF, zip.Length / 2).ToArray());
+                    controller.SyncManager.Resume();
+                    controller.SyncManager.StartSync(true);
+                    Assert.Empty(Host.Take(results).MapCachesAdded);
+                    Assert.False(File.Exists(partial));
+                    Assert.False(File.Exists(package));
+
+                    // A good first half is resumed with a Range request, checked and unzipped.
+                    File.WriteAllBytes(partial, zip.Take(zip.Length / 2).ToArray());
+                    controller.SyncManager.StartSync(true);
+                    Assert.Equal("base", Host.Take(results).MapCachesAdded.Single().Name);
+                    Assert.True(File.Exists(package));
+                    Assert.False(File.Exists(partial));
+
+                    controller.SelectProject("Water Network");
+                    MapCache mapCache = controller.DataManager.CurrentProject.MapCaches.Single();
+                    Assert.True(mapCache.Downloaded);
+                    controller.GeoPackageCatalog.Update();
+                    Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, controller.GeoPackageCatalog.GetTile(3, 4, 2).Data);
+                    Assert.Null(controller.GeoPackageCatalog.GetTile(3, 2, 4));
+
+                    // Removed on the server: deleted on the next sync.
+                    controller.GeoPackageCatalog.CloseAll();
+                    File.Delete(Path.Combine(serverData, "mapcaches", "base.zip"));
+                    controller.SyncManager.StartSync(true);
+                    Assert.Equal(package, Host.Take(results).FilesDeleted.Single());
+                    Assert.False(File.Exists(package));
+                }
+                finally
+                {
+                    controller.MapCacheDownloader.MapCacheSyncCompleted -= results.Add;
+                    controller.LogOff();
+                }
+            }
+        }
+
+        [Fact]
+        public void NavigationToTheSelectedFeatureFollowsThePositions()
+        {
+            Host.Start();
+            ApplicationController controller = ApplicationController.Instance;
+            using (var puck = new Puck("puck-nav"))
+            {
+                var infos = new BlockingCollection<NavigationInfo>();
+                controller.NavigationController.NavigationInfoChanged += infos.Add;
+                try
+                {
+                    // The hydrant is 0.001° (about 111 m) north of the first position.
+                    var hydrant = new Entity { Geometry = new PointGeometry(new Coordinate(Longitude * Radians, (Latitude + 0.001) * Radians)) };
+                    puck.Move(Latitude, Longitude);
+                    controller.SetSelectedEntity(hydrant, this);
+                    NavigationInfo info = infos.Last();
+                    Assert.Equal(111.2, info.Distance, 0);
+                    Assert.Equal(0.0, info.Bearing, 3);
+
+                    // Then east of it, about 74 m away: it lies to the west.
+                    while (infos.TryTake(out info)) { }
+                    puck.Move(Latitude + 0.001, Longitude + 0.001);
+                    info = Host.Take(infos);
+                    Assert.Equal(74.2, info.Distance, 0);
+                    Assert.Equal(1.5 * Math.PI, info.Bearing, 2);
+
+                    controller.SetSelectedEntity(null, this);
+                    Assert.True(double.IsNaN(controller.NavigationController.NavigationInfo.Distance));
+                }
+                finally
+                {
+                    controller.NavigationController.NavigationInfoChanged -= infos.Add;
+                }
+            }
+        }
+
+        [Fact]
+        public void PointLineAndAreaAreCapturedFromPositionsWithinTheAccuracyLimit()
+        {
+            Host.Start();
+            ApplicationController controller = ApplicationController.Instance;
+            using (var puck = new Puck("puck-capture"))
+            {
+                controller.PrepareForDataCollection();
+                GeometryCollector collector = controller.GeometryCollector;
+                Func<GeometryType, EntityDefinition> form = type => new EntityDefinition { Name = type.ToString(), GeometryType = type, HorizontalRealTimeAccuracy = 0.5 };
+                EstimatedAccuracy accuracy;
+
+                // A point: the current position is taken when capture starts.
+                puck.Move(Latitude, Longitude);
+                collector.StartGeometryCollection(null, form(GeometryType.Point), new EstimatedAccuracy());
+                var point = (PointGeometry)collector.End(out accuracy);
+                Assert.Equal(Latitude * Radians, point.Coordinate.Y, 9);
+                Assert.Equal(Longitude * Radians, point.Coordinate.X, 9);
+
+                // A line logged as a track; a position worse than the limit is refused with its message.
+                collector.StartGeometryCollection(null, form(GeometryType.Line), new EstimatedAccuracy());
+                collector.StartTrack();
+                puck.Move(Latitude, Longitude);
+                puck.Move(Latitude + 0.0001, Longitude);
+                puck.Move(Latitude + 0.0002, Longitude + 0.0001, 1);
+                Assert.Equal(collector.AccuracyError(), collector.InfoText);
+                Assert.True(collector.InfoTextIsError);
+                puck.Move(Latitude + 0.0002, Longitude);
+                collector.EndTrack();
+                var line = (LineGeometry)collector.End(out accuracy);
+                Assert.Equal(new[] { Latitude, Latitude + 0.0001, Latitude + 0.0002 }, line.Coordinates.Select(c => Math.Round(c.Y / Radians, 6)));
+
+                // An area from vertices; a vertex at a poor position is refused.
+                collector.StartGeometryCollection(null, form(GeometryType.Polygon), new EstimatedAccuracy());
+                foreach (var corner in new[] { Tuple.Create(0.0, 0.0), Tuple.Create(0.0001, 0.0), Tuple.Create(0.0001, 0.0001) })
+                {
+                    puck.Move(Latitude + corner.Item1, Longitude + corner.Item2);
+                    collector.CollectVertex();
+                }
+                puck.Move(Latitude, Longitude + 0.0001, 1);
+                collector.CollectVertex();
+                Assert.Equal(TerraFlexStrings.AccuracyExceedsFormat(collector.FormatAccuracy(0.5)), collector.InfoText);
+                Assert.Equal(3, collector.GeometryPointCount);
+                Assert.True(collector.End(out accuracy).IsValid);
+            }
+        }
+
+        [Fact]
+        public void DeveloperTestingScreenShowsTheCoordinateSystemChecks()
+        {
+            Host.Start();
+            string database = Path.Combine(Path.GetDirectoryName(typeof(MapsTests).Assembly.Location), "CoordinateSystemDatabase.txt");
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Brimeto\Share"))
+                key.SetValue("CurrentGeoDBFile", database);
+            var screen = new DeveloperTestingViewModel();
+            var lines = new BlockingCollection<string>();
+            screen.PropertyChanged += (sender, e) => lines.Add(screen.ConsoleOutput);
+
+            screen.Initialize(null);
+
+            string output;
+            do output = Host.Take(lines); while (!output.Contains("Ended Tests"));
+            Assert.Contains("Database valid: True", output);
+            Assert.Contains("OK Latitude/Longitude", output);
+            Assert.Contains("OK UTM, 33 North, WGS 1984", output);
+            Assert.Contains("OK Vienna, UTM, 33 North, WGS 1984", output);
+            Assert.DoesNotContain("FAILED", output);
+        }
+    }
+}
