@@ -5,6 +5,11 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
 {
     public class DeviceMetadataTests
     {
+        public DeviceMetadataTests()
+        {
+            Host.Start();
+        }
+
         [Fact]
         public void KeepsModelsAndUsefulDeviceNames()
         {

@@ -6,26 +6,33 @@ using System.Linq;
 using Brimeto.BRANELOR.GalneNix.CoralReef.Connections.Bluetooth;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.Penmap.Core.Model.Interfaces;
+using Brimeto.Penmap.Core.Utils;
+using Brimeto.Penmap.Core.Utils.Interfaces;
 using Brimeto.Penmap.DependencyInjection;
 using Brimeto.Penmap.IFolderProvider;
 using Brimeto.OBVANEX.FieldApp.Common;
 using GalaSoft.MvvmLight.Ioc;
 using Xunit;
 
+// The tests share the app's singletons (controller, settings, services), so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Brimeto.OBVANEX.FieldApp.Tests
 {
     /// <summary>
-    /// The Android host's part, done once per test run: settings in memory, the host services
-    /// (main thread = the calling thread, alerts recorded, a compass that reports no heading, the
-    /// element set's folders), the
-    /// application controller over a temporary data folder and the receivers' own boot.
+    /// The Android host's part: settings in memory, the host services (main thread = the calling
+    /// thread, alerts recorded, a compass the tests turn, the element set's folders and
+    /// translations), the application controller over a temporary data folder and the receivers'
+    /// own boot. Done again when another test class booted the app its own way (FieldAppTests).
     /// </summary>
     static class Host
     {
         private static readonly object Lock = new object();
-        private static bool _started;
+        private static ApplicationController _controller;
 
         public static readonly BlockingCollection<string> Alerts = new BlockingCollection<string>();
+
+        public static readonly TestCompass Compass = new TestCompass();
 
         public static string Folder { get; private set; }
 
@@ -38,21 +45,32 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             {
                 string alert;
                 while (Alerts.TryTake(out alert)) { }
-                if (_started)
+                if (_controller != null && ApplicationController.Instance == _controller && SimpleIoc.Default.IsRegistered<ICompass>()
+                    && SimpleIoc.Default.GetInstance<ICompass>() == Compass)
                 {
                     return;
                 }
 
-                _started = true;
+                Log.Instance = new NullLogger();
+
+                if (_controller != null)
+                {
+                    _controller.SyncManager.Dispose();
+                    _controller.ConnectionMonitor.Dispose();
+                    _controller.MapCacheDownloader.Dispose();
+                }
+
                 Folder = Path.Combine(Path.GetTempPath(), "fieldapp-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(Folder);
                 SettingsManager.Create(new MemorySettingsStore());
+                SimpleIoc.Default.Reset();
                 SimpleIoc.Default.Register<IMainThreadInvoker>(() => new CallingThreadInvoker());
                 SimpleIoc.Default.Register<IAlertService>(() => new RecordingAlertService());
-                SimpleIoc.Default.Register<ICompass>(() => new SilentCompass());
+                SimpleIoc.Default.Register<ICompass>(() => Compass);
                 DependencyManager.Register<IFolderProvider>(new PenmapFolders());
                 DependencyManager.Register<IPenmap>(new PenmapFolders());
-                new ApplicationController(Folder);
+                DependencyManager.Register<ITranslationManager>(new TranslationManager());
+                _controller = new ApplicationController(Folder);
                 BranelorPositionSource.Initialize();
             }
         }
@@ -109,13 +127,28 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             public string LastTemplateName { get { return ""; } }
         }
 
-        class SilentCompass : ICompass
+        /// <summary>
+        /// Reports no heading (NaN) until a test turns it.
+        /// </summary>
+        public class TestCompass : ICompass
         {
-            public event HeadingReceivedEventHandler HeadingReceived { add { } remove { } }
-            public float MagneticHeading { get { return float.NaN; } }
-            public float TrueHeading { get { return float.NaN; } }
+            private float _trueHeading = float.NaN;
+
+            public event HeadingReceivedEventHandler HeadingReceived;
+            public float MagneticHeading { get { return _trueHeading; } }
+            public float TrueHeading { get { return _trueHeading; } }
             public void StartListening() { }
             public void StopListening() { }
+
+            public void Turn(float trueHeading)
+            {
+                _trueHeading = trueHeading;
+                var handler = HeadingReceived;
+                if (handler != null)
+                {
+                    handler(trueHeading, trueHeading);
+                }
+            }
         }
     }
 }

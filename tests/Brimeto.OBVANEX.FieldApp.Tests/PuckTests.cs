@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using Brimeto.BRANELOR.GalneNix.CoralReef.DeviceCatalog;
 using Brimeto.MGISSDK.Data.Common;
+using Brimeto.MGISSDK.Geometries;
 using Brimeto.MGISSDK.Positions;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.Elements;
@@ -14,7 +15,6 @@ using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.OBVANEX.Resources;
 using GalaSoft.MvvmLight.Ioc;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Brimeto.OBVANEX.FieldApp.Tests
 {
@@ -22,16 +22,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
     /// A puck chosen from the paired devices connects through PuckApp's workflow; the GNSS status
     /// screen shows what its NMEA log reports.
     /// </summary>
-    [Collection("Host")]
     public class PuckTests
     {
-        private readonly ITestOutputHelper _output;
-
-        public PuckTests(ITestOutputHelper output)
-        {
-            _output = output;
-        }
-
         static readonly string[] Log =
         {
             Host.Nmea("PGLNX,ID,PUCK-L1L2"),
@@ -66,7 +58,6 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             while (Host.Take(states) != ConnectionState.Disconnected) { }
             status.Cleanup();
             source.Dispose();
-            foreach (var line in shown) _output.WriteLine(line);
             return shown;
         }
 
@@ -97,7 +88,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             Assert.Equal("PB", SettingsManager.Instance.AntennaTypeCode);
             Assert.Equal(545.4 - 1.534, position.AntennaAdjustedAltitude, 6);
         }
-    
+
         [Fact]
         public void NtripConfigurationReachesTheEngineAndItsStatusShows()
         {
@@ -115,8 +106,20 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             SettingsManager.Instance.MobileConfigurationID = configuration.ID;
             Host.PairDevices(Tuple.Create("puck-2", "Puck 2", Host.LogFile(Log)));
             var links = new BlockingCollection<RealtimeStatusExternal>();
+            // A form's point with the correction status and realtime source fields.
+            var correctionField = new EntryElement("Correction");
+            var sourceField = new EntryElement("Source");
+            var correction = new GnssCorrectionStatusAutoFieldHandler { GeometryType = GeometryType.Point };
+            var realtimeSource = new RealtimeCorrectionSourceAutoFieldHandler { GeometryType = GeometryType.Point };
+            correction.AddElement(correctionField);
+            realtimeSource.AddElement(sourceField);
 
-            var shown = ConnectAndWatch("puck-2", source => source.RealtimeStatusExternalReceived += links.Add);
+            var shown = ConnectAndWatch("puck-2", source =>
+            {
+                source.RealtimeStatusExternalReceived += links.Add;
+                source.NewPosition += correction.OnGnssPosition;
+                source.NewPosition += realtimeSource.OnGnssPosition;
+            });
 
             Assert.Contains("RealtimeConfigName = Caster north", shown);
             Assert.Contains("RealtimeSourceChoice1 = Internet", shown);
@@ -127,8 +130,10 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             // The engine took the NTRIP source: its corrected fixes count as a live internet link.
             Host.Take(links);
             Assert.True(Host.Take(links).IsConnected);
+            Assert.Equal(TerraFlexStrings.CarrierCorrected, correctionField.StringValue);
+            Assert.Equal(TerraFlexStrings.Internet, sourceField.StringValue);
         }
-    
+
         [Fact]
         public void DeviceThatCannotBeOpenedFailsAndStaysDisconnected()
         {
@@ -233,6 +238,76 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 var position = Host.Take(positions);
                 Assert.Equal(2.0, position.AntennaHeight);
                 Assert.Equal(545.4 - (Math.Sqrt(2.0 * 2.0 - 0.06 * 0.06) + 0.024), position.AntennaAdjustedAltitude, 6);
+            }
+        }
+
+        [Fact]
+        public void HeadingComesFromTheMovingReceiverElseFromTheCompass()
+        {
+            Host.Start();
+            using (var puck = new LivePuck("puck-6"))
+            {
+                var positions = new BlockingCollection<GnssPosition>();
+                var headings = new BlockingCollection<double>();
+                puck.Source.NewPosition += positions.Add;
+                puck.Source.NewHeading += headings.Add;
+                Host.Compass.Turn(1.0f);
+
+                // Moving east at 2 knots: the receiver's own heading.
+                puck.Send(Host.Nmea("GPRMC,123520,A,4807.038,N,01131.000,E,002.0,090.0,230394,003.1,W"), Log[4]);
+                var moving = Host.Take(positions);
+                Assert.Equal(Math.PI / 2, moving.Heading, 6);
+                Assert.False(moving.IsHeadingLocked);
+
+                // Standing still: the compass's heading, and its turns while no fix comes.
+                puck.Send(Host.Nmea("GPRMC,123521,A,4807.038,N,01131.000,E,000.0,000.0,230394,003.1,W"), Log[4]);
+                Assert.Equal(1.0, Host.Take(positions).Heading, 6);
+                Host.Compass.Turn(1.02f);
+                Host.Compass.Turn(1.5f);
+                Assert.Equal(1.5, Host.Take(headings), 6);
+                Host.Compass.Turn(float.NaN);
+            }
+        }
+
+        [Fact]
+        public void NtripCredentialsEnteredInSettingsReachTheEngine()
+        {
+            Host.Start();
+            var configuration = new FieldSystemConfiguration { ID = Guid.NewGuid(), Name = "Caster south" };
+            var realtime = configuration.Settings.RealtimeConfiguration;
+            realtime.SourceChoice1 = RtcRealtimeSourceType.RtcRealtimeSourceExternal;
+            realtime.ExternalInternetConfiguration.Url = "http://127.0.0.1";
+            realtime.ExternalInternetConfiguration.Port = 2102;
+            realtime.ExternalInternetConfiguration.ServerType = RtcInternetServerType.RtcInternetServerNtrip;
+            realtime.ExternalInternetConfiguration.ServerDetails = "STR;MOUNT2;South";
+            realtime.ExternalInternetConfiguration.NtripCredentialsNeeded = true;
+            ApplicationController.Instance.DataManager.StoreFieldSystemConfiguration(configuration);
+            SettingsManager.Instance.MobileConfigurationID = null;
+            using (var puck = new LivePuck("puck-7"))
+            {
+                var links = new BlockingCollection<RealtimeStatusExternal>();
+                puck.Source.RealtimeStatusExternalReceived += links.Add;
+                var settings = new SettingsViewModel();
+                settings.Initialize(null);
+                settings.MobileConfigurationSelectionElement.Value = "Caster south";
+                var credentials = settings.Elements.OfType<GroupElement>().Single().ChildElements.OfType<EntryElement>().ToList();
+                string error;
+
+                credentials[0].StringValue = "surveyor";
+                Assert.False(settings.IsValidMobileConfiguration(out error));
+                Assert.Equal(TerraFlexStrings.ErrorNTRIPCredentials, error);
+                credentials[1].StringValue = "secret";
+                Assert.True(settings.IsValidMobileConfiguration(out error));
+                settings.Save();
+                settings.Cleanup();
+
+                Assert.Equal(configuration.ID, SettingsManager.Instance.MobileConfigurationID);
+                var stored = FieldSystemConfiguration.GetFieldConfigurationByID(ApplicationController.Instance.DataManager, configuration.ID);
+                Assert.Equal("surveyor", stored.Settings.RealtimeConfiguration.ExternalInternetConfiguration.UserID);
+                Assert.Equal("secret", stored.Settings.RealtimeConfiguration.ExternalInternetConfiguration.Password);
+                // The engine now takes its corrections over NTRIP: a corrected fix is a live link.
+                puck.Send(Log[4]);
+                while (!Host.Take(links).IsConnected) { }
             }
         }
     }

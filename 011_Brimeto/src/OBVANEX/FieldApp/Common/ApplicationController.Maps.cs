@@ -1,10 +1,8 @@
 using System;
-using System.IO;
-using System.Linq;
 using Brimeto.MGISSDK.Data.Field;
 using Brimeto.MGISSDK.DataCapture;
+using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.FieldApp.Maps;
-using FenraLor.API.ResponseDTOs;
 
 namespace Brimeto.OBVANEX.FieldApp.Common
 {
@@ -85,34 +83,20 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         }
 
         /// <summary>
-        /// Called by the sync after it received the projects: each project takes the map caches the
-        /// server lists for it (kept as they are when the list can't be had), a map cache seen for
-        /// the first time is shown on the map, and the downloader fetches what is missing and
-        /// deletes what is no longer listed.
+        /// A map cache just downloaded shows on the map: it joins the visible ones, which the map
+        /// model's catalog opens.
         /// </summary>
-        internal void ReceiveMapCaches(bool manualSync)
+        private void MapCacheDownloader_MapCacheDownloadCompleted(MapCache mapCache)
         {
-            SettingsManager settings = SettingsManager.Instance;
-            var api = new InSphereApi(settings.ServerPath) { Scheme = settings.ServerScheme, Port = settings.ServerPort };
-            MapCacheFilter filter = settings.MapCacheFilter;
-            foreach (Project project in DataManager.Projects.ToList())
+            Services.Get<IMainThreadInvoker>().BeginInvokeOnMainThread(() =>
             {
-                GeoMapCaches mapCaches = api.GetMapCachesForProject(project.ID.ToString());
-                if (mapCaches == null)
-                    continue;
-                project.MapCaches = mapCaches.Items.Select(geoMapCache => GeoConvert.ToModel(geoMapCache, string.Empty)).ToList();
-                foreach (MapCache mapCache in project.MapCaches)
+                MapCacheFilter filter = SettingsManager.Instance.MapCacheFilter;
+                if (!filter.VisibleMapCacheIds.Contains(mapCache.GlobalId))
                 {
-                    string package = Path.Combine(MapCacheFolder, Path.GetFileNameWithoutExtension(mapCache.FileName) + ".gpkg");
-                    mapCache.Downloaded = File.Exists(package);
-                    mapCache.LocalFileName = mapCache.Downloaded ? package : Path.Combine(MapCacheFolder, mapCache.FileName);
-                    if (!mapCache.Downloaded && !filter.VisibleMapCacheIds.Contains(mapCache.GlobalId))
-                        filter.VisibleMapCacheIds.Add(mapCache.GlobalId);
+                    filter.VisibleMapCacheIds.Add(mapCache.GlobalId);
+                    SettingsManager.Instance.MapCacheFilter = filter;
                 }
-                DataManager.StoreProject(project);
-            }
-            settings.MapCacheFilter = filter;
-            MapCacheDownloader.AssignmentsChanged(manualSync);
+            });
         }
 
         /// <summary>

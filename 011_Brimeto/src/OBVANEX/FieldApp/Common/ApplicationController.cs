@@ -35,6 +35,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			ConnectionMonitor.ConnectOnWifiOnly = SettingsManager.Instance.ConnectOnWifiOnly;
 			SyncManager = new SyncManager(this, DataExchange);
 			MapCacheDownloader = new MapCacheDownloader();
+			MapCacheDownloader.MapCacheDownloadCompleted += MapCacheDownloader_MapCacheDownloadCompleted;
 			_edition = new BasicEdition().Create(SettingsManager.Instance.LastEditionType);
 		}
 

@@ -586,7 +586,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
             IRTCStatusRTXSubscription rtxSubscription;
             // Subscriptions are checked in a fixed order (G2, then G2_Pro, then G2_Lite) and the
-            // first one valid right now wins; only its dates are reported.
+            // first one valid right now wins; its dates are reported.
             if (rtxSubscriptionStatus.TryGetValue(RTXType.G2, out rtxSubscription) && IsRtxSubscriptionValid(rtxSubscription))
             {
                 rtxSubscriptionType = RtxSubscriptionType.Standard;
@@ -697,9 +697,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             base.OnDisconnected();
 
             _realtimeSourceType = RealtimeSourceType.None;
+            _realtimeStatusOmniStar = null;
             _realtimeStatus = null;
             _realtimeStatusExternal = null;
-            _realtimeStatusOmniStar = null;
             _realtimeStatusRtx = null;
             _realtimeStatusSbas = null;
             _realtimeConnectionErrorShown = false;
