@@ -25,11 +25,21 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         public event Action<Entity, object> SelectedEntityChanged;
 
         /// <summary>
-        /// The GeoPackages of the current project's downloaded map caches.
+        /// The GeoPackages of the current project's downloaded map caches that are shown; opened
+        /// anew for each project.
         /// </summary>
         public GeoPackageCatalog GeoPackageCatalog
         {
-            get { return _geoPackageCatalog ?? (_geoPackageCatalog = new GeoPackageCatalog()); }
+            get
+            {
+                if (_geoPackageCatalog == null)
+                {
+                    _geoPackageCatalog = new GeoPackageCatalog();
+                    _geoPackageCatalog.Update();
+                    ProjectOpened += (sender, e) => _geoPackageCatalog.Update();
+                }
+                return _geoPackageCatalog;
+            }
         }
 
         /// <summary>

@@ -482,7 +482,8 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
                         double.TryParse(commands[9], NumberStyles.Number, CultureInfo.InvariantCulture, out northWestLon);
 
                         // Pass it up to the model not the view. It will provide the notification.
-                        this.MapModel.OnMapMoveEnd(centerLat, centerLon, zoom, southEastLat, southEastLon, northWestLat, northWestLon);
+                        // The model takes the west, south, east and north edges.
+                        this.MapModel.OnMapMoveEnd(centerLat, centerLon, zoom, northWestLon, southEastLat, southEastLon, northWestLat);
                     }
                 }
                 else if (callback.StartsWith("callback://mylocation", true, CultureInfo.CurrentCulture))

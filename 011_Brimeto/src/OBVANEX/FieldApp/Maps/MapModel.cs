@@ -1277,7 +1277,7 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 			if (_collectedGeometry.Point != null && _collectedGeometry.Point.IsValid)
 			{
 				Coordinate coord = _collectedGeometry.Point.Coordinate;
-				AddFeature(new MapFeature(CollectedPointLayerName, _collectedGeometry.Point, null, _collectedGeometry.PointIsDraggable));
+				AddFeature(new MapFeature(CollectedPointLayerName, _collectedGeometry.Point, null, _collectedGeometry.PointIsDraggable) { IsCollectedLayer = true });
 			}
 		}
 
