@@ -14,6 +14,11 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
 {
     public class TcpCommunicatorTests
     {
+        public TcpCommunicatorTests()
+        {
+            Host.Start();
+        }
+
         [Fact]
         public void NtripSettingsReachTheCasterThroughTheLinksCommunicator()
         {

@@ -266,11 +266,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 								if (!this._tcpListenerThreadCanceled)
 								{
 									this.ConnectionState = ConnectionState.Error;
-									var handler = this.ConnectionStateChanged;
-									if (handler != null)
-									{
-										handler(this, new ConnectionStateChangedEventArgs(this.ConnectionState));
-									}
+									ConnectionStateChanged?.Invoke(this, new ConnectionStateChangedEventArgs(ConnectionState.Error));
 								}
 								break;
 							}
