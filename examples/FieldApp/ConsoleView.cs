@@ -19,7 +19,7 @@ namespace FieldApp
     public class ConsoleView : INavigationService
     {
         public const string Usage =
-            "show | set <Property> <value> | do <Command> [text | number | <Collection>[i]] | back | wait <ms> | js <callback-url> | quit";
+            "show | set <Property> <value> | set <List>[i] <value> | do <Command> [text | number | <Collection>[i]] | back | wait <ms> | js <callback-url> | quit";
 
         private readonly Dictionary<string, Type> _viewModels;
         private readonly Stack<KeyValuePair<string, ViewModelBaseEx>> _views = new Stack<KeyValuePair<string, ViewModelBaseEx>>();
@@ -168,8 +168,19 @@ namespace FieldApp
             Console.WriteLine("  commands: " + string.Join(", ", commands));
         }
 
+        /// <summary>
+        /// A property of the view model, or the value of an item of one of its lists
+        /// (<c>set Elements[2] text</c>: a form element, as the form view edits it).
+        /// </summary>
         private static void Set(ViewModelBaseEx viewModel, string name, string text)
         {
+            if (name.EndsWith("]"))
+            {
+                object item = Argument(viewModel, name);
+                PropertyInfo value = item.GetType().GetProperty("StringValue") ?? item.GetType().GetProperty("BooleanValue") ?? item.GetType().GetProperty("Value");
+                value.SetValue(item, value.PropertyType == typeof(object) ? text : Convert(text, value.PropertyType));
+                return;
+            }
             PropertyInfo property = viewModel.GetType().GetProperty(name);
             if (property == null || !property.CanWrite)
                 throw new ArgumentException("No settable property " + name);

@@ -7,6 +7,8 @@ using System.Threading;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.OBVANEX.FieldApp.Maps;
+using Brimeto.Penmap.Core.Model.Interfaces;
+using Brimeto.Penmap.IFolderProvider;
 
 namespace FieldApp
 {
@@ -232,5 +234,21 @@ namespace FieldApp
             if (Callback != null)
                 Callback(url);
         }
+    }
+
+    /// <summary>
+    /// The folder the form elements keep their text history in.
+    /// </summary>
+    public class PenmapSettings : IFolderProvider, IPenmap
+    {
+        public PenmapSettings(string folder)
+        {
+            Settings = folder;
+            Directory.CreateDirectory(folder);
+        }
+
+        public string Settings { get; private set; }
+
+        public string LastTemplateName { get { return string.Empty; } }
     }
 }

@@ -9,6 +9,11 @@ using System.Reflection;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.OBVANEX.FieldApp.Maps;
+using Brimeto.Penmap.Core.Model.Interfaces;
+using Brimeto.Penmap.Core.Utils;
+using Brimeto.Penmap.Core.Utils.Interfaces;
+using Brimeto.Penmap.DependencyInjection;
+using Brimeto.Penmap.IFolderProvider;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Views;
 
@@ -29,6 +34,9 @@ namespace FieldApp
             { "JobListView", typeof(JobListViewModel) },
             { "JobDetailView", typeof(JobDetailViewModel) },
             { "AboutView", typeof(AboutViewModel) },
+            { "FeatureTypesListView", typeof(FeatureTypesListViewModel) },
+            { "FIHomeView", typeof(FIHomeViewModel) },
+            { "FIInspectionListView", typeof(FIInspectionListViewModel) },
         };
 
         /// <summary>
@@ -100,8 +108,15 @@ namespace FieldApp
             ioc.Register<IHardwareIdentification>(() => new MachineIdentification());
             ioc.Register<INavigationService>(() => view);
             ioc.Register<IJavaScriptHost>(() => javaScriptHost);
+            ioc.Register<IElementFactory>(() => new ElementFactory());
+            var penmap = new PenmapSettings(Path.Combine(data, "Settings"));
+            DependencyManager.Register<IFolderProvider>(penmap);
+            DependencyManager.Register<IPenmap>(penmap);
+            DependencyManager.Register<ITranslationManager>(new TranslationManager());
 
             var applicationController = new ApplicationController(data);
+            BranelorPositionSource.Initialize();
+            applicationController.PositionSource = new BranelorPositionSource();
             MethodInfo register = typeof(SimpleIoc).GetMethods()
                 .First(m => m.Name == "Register" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
             foreach (Type viewModel in Program.ViewModels.Values)

@@ -19,7 +19,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
     /// The field app as its start boots it (examples/FieldApp), against the cloud stand-in started
     /// on a free loopback port with a copy of its sample data. Confirmations are answered yes.
     /// </summary>
-    public class FieldAppTests : IDisposable
+    public partial class FieldAppTests : IDisposable
     {
         private const string Advanced = "advanced.user@example.com";
         private const string Basic = "basic.user@example.com";

@@ -26,6 +26,7 @@ namespace Brimeto.MGISSDK.Data.Field
         {
             AttributeSet = new AttributeSet(OnEdited);
             OriginRelationships = new List<Relationship>();
+            EstimatedAccuracy = new EstimatedAccuracy();
             WorkStatus = WorkStatus.New;
         }
 

@@ -4,6 +4,7 @@ using System.IO;
 using Android.Graphics;
 using Android.Media;
 using Path = System.IO.Path;
+using Bitmap = Android.Graphics.Bitmap;
 
 namespace Brimeto.OBVANEX.DataExchange
 {

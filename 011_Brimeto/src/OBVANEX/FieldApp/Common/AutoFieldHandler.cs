@@ -225,9 +225,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 case AutoFieldType.EstimatedAverageAccuracy5cm: return DistanceUnits.Inches;
                 case AutoFieldType.EstimatedAverageAccuracy30cm: return DistanceUnits.USSurveyFoot;
                 case AutoFieldType.EstimatedAverageAccuracy20cm: return DistanceUnits.Feet;
+                case AutoFieldType.EstimatedAverageAccuracy10cm: return DistanceUnits.Centimeters;
             }
 
-            // Types not listed, including the 10cm one, fall back to meters.
+            // Types not listed fall back to meters.
             return DistanceUnits.Meters;
         }
 

@@ -341,10 +341,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         }
 
         /// <summary>
-        /// Input is lower-cased and trailing spaces are dropped. A longer string can only narrow
-        /// the matches, so it filters the current list; a shorter one may widen them, so it
-        /// refilters from the full list. A change of the same length, such as a swapped character,
-        /// leaves the list as it is.
+        /// Input is lower-cased and trailing spaces are dropped. Text that extends the old one can
+        /// only narrow the matches, so it filters the current list; any other change may widen
+        /// them, so it refilters from the full list.
         /// </summary>
         public string SearchString
         {
@@ -352,12 +351,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             {
                 value = value.TrimEnd().ToLower();
 
-                if (value.Length > _searchString.Length)
+                if (value.Length > _searchString.Length && value.StartsWith(_searchString))
                 {
                     _searchString = value;
                     FeatureList.AssignItems(StringFilterList(_featureList));
                 }
-                else if (value.Length < _searchString.Length)
+                else if (value != _searchString)
                 {
                     _searchString = value;
                     FilterList();

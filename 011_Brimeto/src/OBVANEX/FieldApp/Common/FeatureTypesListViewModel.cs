@@ -103,14 +103,14 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             // EntityDefinitions.
             definitions.Sort((e1, e2) => e1.Name.CompareTo(e2.Name));
 
-            // Every relationship destination is a child form; ToDictionary throws if two
-            // relationships share a DestinationID.
+            // Every relationship destination is a child form; several relationships may share a
+            // DestinationID, so the first of each is kept.
             Dictionary<Guid, RelationshipDefinition> childDefs = _dataManager.CurrentProject
-                  .RelationshipDefinitions.ToDictionary(s => s.DestinationID);
+                  .RelationshipDefinitions.GroupBy(s => s.DestinationID).ToDictionary(g => g.Key, g => g.First());
 
             Dictionary<Guid, RelationshipDefinition> subFormDefs = _dataManager.CurrentProject
                   .RelationshipDefinitions.Where(s => childDefs.ContainsKey(s.OriginID))
-                  .ToDictionary(s => s.DestinationID);
+                  .GroupBy(s => s.DestinationID).ToDictionary(g => g.Key, g => g.First());
 
             foreach (EntityDefinition definition in definitions)
             {

@@ -647,8 +647,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       if (parentEntities.Count != 1)
         return;
       Entity parentEntity = parentEntities[0];
-      // ToDictionary throws if two relationship definitions share a DestinationID.
-      var relDefs = _dataManager.CurrentProject.RelationshipDefinitions.ToDictionary(s => s.DestinationID);
+      // Several relationship definitions may share a DestinationID, so the first of each is kept.
+      var relDefs = _dataManager.CurrentProject.RelationshipDefinitions.GroupBy(s => s.DestinationID).ToDictionary(g => g.Key, g => g.First());
       if (relDefs.ContainsKey(parentEntity.DefinitionID))
         return;
       List<RelationshipDefinition> foundRelDefs = _job.Project.GetRelationshipDefinitions().Where(s => s.OriginID == parentEntity.DefinitionID && s.DestinationID == _entity.DefinitionID).ToList();
@@ -805,8 +805,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
     }
 
     /// <summary>
-    /// pageIsReadOnly is accepted but not read. Read-only state comes only from the step's usage
-    /// value.
+    /// The element is read-only when its page is or the step's usage value says so.
     /// </summary>
     private Element CreateElement(StepDefinition stepDefinition, bool pageIsReadOnly)
     {
@@ -987,7 +986,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
           element.Tag = stepDefinition;
           element.Visible = useValues.Visible;
           element.Required = useValues.Required;
-          element.ReadOnly = useValues.ReadOnly;
+          element.ReadOnly = useValues.ReadOnly || pageIsReadOnly;
           element.ValueChanged += element_ValueChanged;
           element.Activated += OnActivatedChanged;
           element.Deactivated += OnActivatedChanged;
@@ -1080,10 +1079,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
               objValues.Add(new SubInspectionElementItem(step, rel));
             }
           }
-          // Cached children are matched on relationship definition only, not on this parent's ID.
+          // Cached children of this entity through the same relationship definition.
           foreach (var key in _formCache.Values)
           {
-            if (key._parentRelationshipDefId == relDefn.ID)
+            if (key._parentRelationshipDefId == relDefn.ID && key._parentEntityId == _entity.ID)
             {
               values.Add(displayName + " " + (itemNumber++));
               // A relationship object is built only to carry the cached child's entity. It is not
@@ -1232,7 +1231,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         FieldActionStepEvaluator evaluator = new FieldActionStepEvaluator(stepDefinition);
         List<string> stepErrors = new List<string>();
         attributeUse = evaluator.EvaluateUsageExpression(_entity, _editedValues, stepErrors);
-        if (stepErrors.Count > 1)
+        if (stepErrors.Count > 0)
         {
           string errors = stepErrors.Aggregate((i, j) => i + "\r\n" + j);
           Log.Instance.ErrorFormat("StepLogic.Execute() returned errors: {0}", errors);
@@ -1698,8 +1697,6 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       // Just use current culture to convert; no special culture functionality for now
       try
       {
-        // Integer, Long, Short and Byte have no parse check here, so only the decimal places rule
-        // below applies to them.
         if (attributeDefinition.EditType == AttributeType.Decimal)
           Convert.ToDecimal(value, System.Threading.Thread.CurrentThread.CurrentCulture);
         else if (attributeDefinition.EditType == AttributeType.Double)
@@ -1708,6 +1705,14 @@ namespace Brimeto.OBVANEX.FieldApp.Common
           Convert.ToSingle(value, System.Threading.Thread.CurrentThread.CurrentCulture);
         else if (attributeDefinition.EditType == AttributeType.SmallInteger)
           Convert.ToInt32(value);
+        else if (attributeDefinition.EditType == AttributeType.Integer)
+          Convert.ToInt32(value, System.Threading.Thread.CurrentThread.CurrentCulture);
+        else if (attributeDefinition.EditType == AttributeType.Long)
+          Convert.ToInt64(value, System.Threading.Thread.CurrentThread.CurrentCulture);
+        else if (attributeDefinition.EditType == AttributeType.Short)
+          Convert.ToInt16(value, System.Threading.Thread.CurrentThread.CurrentCulture);
+        else if (attributeDefinition.EditType == AttributeType.Byte)
+          Convert.ToByte(value, System.Threading.Thread.CurrentThread.CurrentCulture);
       }
       catch (Exception)
       {
@@ -2021,7 +2026,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
               {
                 updItem.FileName = info.FileName;
                 updItem.ImageNeedsDownloading = false;
-                imgE.ImageDownloaded(updItem);
+                imgE.RaiseImageDownloaded(updItem);
                 break;
               }
             }
@@ -2033,7 +2038,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
           {
             sigE.Item.FileName = info.FileName;
             sigE.Item.ImageNeedsDownloading = false;
-            sigE.ImageDownloaded();
+            sigE.RaiseImageDownloaded();
             // This break leaves the loop over all elements once a signature matches. Image matches
             // only leave the inner loop.
             break;

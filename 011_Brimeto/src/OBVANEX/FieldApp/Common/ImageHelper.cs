@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using Brimeto.MGISSDK.Data.Common;
+using Brimeto.MGISSDK.Data.Field;
+using Brimeto.OBVANEX.DataExchange;
 using GalaSoft.MvvmLight.Ioc;
 
 namespace Brimeto.OBVANEX.FieldApp.Common
@@ -47,6 +50,33 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			if (blurred != null)
 				File.WriteAllBytes(fileName, blurred);
 			return blurred;
+		}
+
+		/// <summary>
+		/// Where a photo or signature value of a feature is: a binary object of the device (its
+		/// file, and a thumbnail made beside it), else the address of an image on the server and
+		/// the files in the binary-objects folder that it and its thumbnail are fetched to.
+		/// </summary>
+		public static ImageAttributeInfo GetImageAttributeInfo(Entity entity, object value)
+		{
+			var info = new ImageAttributeInfo();
+			string fileName = ApplicationController.Instance.DataManager.BinaryObjectHandler.GetFileName(value);
+			if (fileName != null)
+			{
+				info.ImageFileName = fileName;
+				info.ThumbnailImageFileName = File.Exists(fileName) ? Thumbnail.Create(fileName) : null;
+				return info;
+			}
+
+			Uri uri;
+			if (value != null && Uri.TryCreate(value.ToString(), UriKind.Absolute, out uri))
+			{
+				string name = Path.GetFileNameWithoutExtension(uri.AbsolutePath);
+				info.ImageUrl = uri.ToString();
+				info.ImageFileName = Path.Combine(ApplicationController.Instance.BinaryObjectsFolder, name + Path.GetExtension(uri.AbsolutePath));
+				info.ThumbnailImageFileName = Path.Combine(ApplicationController.Instance.BinaryObjectsFolder, name + "_thumbnail.jpg");
+			}
+			return info;
 		}
 
 		private static string GetProjectImageFileName(Guid projectId, bool blurred)

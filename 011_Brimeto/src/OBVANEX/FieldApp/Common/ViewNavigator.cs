@@ -13,6 +13,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		private const string AboutViewKey = "AboutView";
 		private const string AntennaSettingsViewKey = "AntennaSettingsView";
 		private const string FI_HomeViewKey = "FIHomeView";
+		private const string FI_InspectionListViewKey = "FIInspectionListView";
 		private const string FI_SubInspectionViewKey = "FISubInspectionView";
 		private const string FeatureListViewKey = "FeatureListView";
 		private const string FeatureTypesListViewKey = "FeatureTypesListView";
@@ -126,6 +127,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		public static void ShowFormReadOnly(Guid entityId)
 		{
 			NavigationService.NavigateTo(FormViewKey, new FormViewModelData { Guid = entityId, IsReadOnly = true });
+		}
+
+		public static void ShowFIInspectionList(Guid featureEntityId)
+		{
+			NavigationService.NavigateTo(FI_InspectionListViewKey, new FIInspectionListViewModelData { Guid = featureEntityId });
 		}
 
 		public static void ShowSubInspectionCreate(Guid entityDefinitionId, Guid parentEntityId, Guid parentRelationshipDefId)
