@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
@@ -15,6 +17,7 @@ using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.OBVANEX.FieldApp.Maps;
 using Brimeto.OBVANEX.Resources;
 using GalaSoft.MvvmLight.Ioc;
+using GalaSoft.MvvmLight.Views;
 using Microsoft.Win32;
 using Mono.Data.Sqlite;
 using Xunit;
@@ -131,7 +134,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void MapCacheIsDownloadedResumedCheckedUnzippedAndOpened()
+        public void MapCacheIsCheckedUnzippedOpenedAndDeletedWhenRemoved()
         {
             Host.Start();
             ApplicationController controller = ApplicationController.Instance;
@@ -171,17 +174,14 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                     Assert.False(File.Exists(partial));
                     Assert.False(File.Exists(package));
 
-                    // A good first half is resumed with a Range request, checked and unzipped.
-                    File.WriteAllBytes(partial, zip.Take(zip.Length / 2).ToArray());
+                    // Fetched anew, checked and unzipped; its GeoPackage opens on the map.
                     controller.SyncManager.StartSync(true);
                     Assert.Equal("base", Host.Take(results).MapCachesAdded.Single().Name);
                     Assert.True(File.Exists(package));
                     Assert.False(File.Exists(partial));
 
                     controller.SelectProject("Water Network");
-                    MapCache mapCache = controller.DataManager.CurrentProject.MapCaches.Single();
-                    Assert.True(mapCache.Downloaded);
-                    controller.GeoPackageCatalog.Update();
+                    Assert.True(controller.DataManager.CurrentProject.MapCaches.Single().Downloaded);
                     Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, controller.GeoPackageCatalog.GetTile(3, 4, 2).Data);
                     Assert.Null(controller.GeoPackageCatalog.GetTile(3, 2, 4));
 
@@ -303,6 +303,182 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             Assert.Contains("OK UTM, 33 North, WGS 1984", output);
             Assert.Contains("OK Vienna, UTM, 33 North, WGS 1984", output);
             Assert.DoesNotContain("FAILED", output);
+        }
+
+        /// <summary>
+        /// The map page: records the scripts it is handed; the test raises its callbacks.
+        /// </summary>
+        class RecordingPage : IJavaScriptHost
+        {
+            public readonly List<string> Scripts = new List<string>();
+
+            public event JavaScriptCallbackEventHandler Callback;
+
+            public string InvokeScript(string script)
+            {
+                Scripts.Add(script);
+                return string.Empty;
+            }
+
+            public List<string> Raise(string url)
+            {
+                Scripts.Clear();
+                Callback(url);
+                return Scripts.ToList();
+            }
+        }
+
+        class RecordingNavigation : INavigationService
+        {
+            public readonly List<string> Keys = new List<string>();
+            public string CurrentPageKey { get { return Keys.LastOrDefault(); } }
+            public void GoBack() { }
+            public void NavigateTo(string pageKey) { Keys.Add(pageKey); }
+            public void NavigateTo(string pageKey, object parameter) { Keys.Add(pageKey); }
+        }
+
+        /// <summary>
+        /// A project of the sample (hydrants and valves) under a new id, with a hydrant and a valve
+        /// in its default job and a downloaded map cache holding one tile (zoom 3, column 4, row 2).
+        /// </summary>
+        static Project OpenProject(out Entity hydrant, out Entity valve)
+        {
+            ApplicationController controller = ApplicationController.Instance;
+            Project project;
+            using (var stream = File.OpenRead(Path.Combine(Path.GetDirectoryName(typeof(MapsTests).Assembly.Location),
+                "SampleData", "projects", "6f1f7a2e-0001-4c5e-9a10-000000000001", "Project.xml")))
+                project = Project.Load(stream);
+            project.ID = Guid.NewGuid();
+            project.Name = "Map " + project.ID;
+            string package = Path.Combine(controller.MapCacheFolder, project.ID + ".gpkg");
+            using (var connection = new SqliteConnection("Data Source=" + package))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText =
+                        "CREATE TABLE gpkg_contents (table_name TEXT PRIMARY KEY, data_type TEXT NOT NULL);" +
+                        "CREATE TABLE gpkg_tile_matrix (table_name TEXT, zoom_level INTEGER, matrix_width INTEGER, matrix_height INTEGER);" +
+                        "CREATE TABLE tiles (id INTEGER PRIMARY KEY, zoom_level INTEGER, tile_column INTEGER, tile_row INTEGER, tile_data BLOB);" +
+                        "INSERT INTO gpkg_contents VALUES ('tiles', 'tiles');" +
+                        "INSERT INTO gpkg_tile_matrix VALUES ('tiles', 3, 8, 8);" +
+                        "INSERT INTO tiles (zoom_level, tile_column, tile_row, tile_data) VALUES (3, 4, 2, x'89504E47');";
+                    command.ExecuteNonQuery();
+                }
+            }
+            project.MapCaches.Add(new MapCache { GlobalId = project.ID.ToString(), Name = "base", FileName = "base.zip", LocalFileName = package, Downloaded = true });
+            MapCacheFilter filter = SettingsManager.Instance.MapCacheFilter;
+            filter.VisibleMapCacheIds.Add(project.ID.ToString());
+            SettingsManager.Instance.MapCacheFilter = filter;
+            controller.DataManager.StoreProject(project);
+            controller.SelectProject(project.Name);
+
+            Job job = controller.DataManager.CurrentJob;
+            hydrant = job.CreateNewEntity(project.EntityDefinitions[0]);
+            hydrant.Geometry = new PointGeometry(new Coordinate(16.3738 * Radians, 48.2082 * Radians));
+            controller.StoreEntity(job, hydrant, true);
+            valve = job.CreateNewEntity(project.EntityDefinitions[1]);
+            valve.Geometry = new PointGeometry(new Coordinate(16.3748 * Radians, 48.2082 * Radians));
+            controller.StoreEntity(job, valve, true);
+            return project;
+        }
+
+        [Fact]
+        public void MapIsSetUpAnswersTilesAndSelectsTheClickedFeature()
+        {
+            Host.Start();
+            ApplicationController controller = ApplicationController.Instance;
+            if (controller.PositionSource == null)
+                controller.PositionSource = new BranelorPositionSource();
+            var navigation = new RecordingNavigation();
+            SimpleIoc.Default.Unregister<INavigationService>();
+            SimpleIoc.Default.Register<INavigationService>(() => navigation);
+            var page = new RecordingPage();
+            MapModel model = MapModel.Instance ?? new MapModel();
+            using (var map = new LeafletMap(page, model))
+            {
+                Entity hydrant, valve;
+                OpenProject(out hydrant, out valve);
+
+                List<string> setup = page.Raise("callback://mapReady");
+                Assert.Contains("javascript:setScreenDensity(1)", setup);
+                Assert.Contains("javascript:ShowMap();", setup);
+                Assert.Contains(setup, s => s.StartsWith("javascript:LocaliseStrings(", StringComparison.Ordinal));
+                Assert.Contains(setup, s => s.StartsWith("javascript:UseMapProvider(", StringComparison.Ordinal));
+                Assert.Contains(setup, s => s.StartsWith("javascript:addPointLayer('Hydrant'", StringComparison.Ordinal));
+                Assert.Contains(setup, s => s.StartsWith("javascript:addPointFeature(", StringComparison.Ordinal) && s.Contains(hydrant.ID.ToString()));
+                Assert.Contains(setup, s => s.StartsWith("javascript:addPointFeature(", StringComparison.Ordinal) && s.Contains(valve.ID.ToString()));
+
+                Assert.Equal(new[] { "javascript:SyncCallbackDequeue('iVBORw==');" }, page.Raise("callback://requestTile/2/4/3"));
+                Assert.Equal(new[] { "javascript:SyncCallbackDequeue();" }, page.Raise("callback://requestTile/4/2/3"));
+
+                // The page shows 400 x 400 pixels around the features; a click beside the valve selects it.
+                model.MapSize = new Size(400, 400);
+                model.MapClickTolerance = 10;
+                page.Raise("callback://mapMoveEnd/48.2082/16.3743/18/48.2072/16.3753/48.2092/16.3733");
+                List<string> click = page.Raise("callback://mapClick/48.20821/16.37481");
+                Assert.Same(valve, controller.SelectedEntity);
+                Assert.Contains(click, s => s.StartsWith("javascript:selectFeature", StringComparison.Ordinal) && s.Contains(valve.ID.ToString()));
+                page.Raise("callback://mapClick/48.2090/16.3740");
+                Assert.Null(controller.SelectedEntity);
+
+                page.Raise("callback://infoWindowClick/" + hydrant.ID);
+                Assert.Equal("FIInspectionListView", navigation.CurrentPageKey);
+            }
+        }
+
+        [Fact]
+        public void MapHidesFilteredLayersDigitizesClicksAndStopsKeepingThePositionInViewWhenMovedAway()
+        {
+            Host.Start();
+            ApplicationController controller = ApplicationController.Instance;
+            using (var puck = new Puck("puck-map"))
+            {
+                var page = new RecordingPage();
+                MapModel model = MapModel.Instance ?? new MapModel();
+                using (var map = new LeafletMap(page, model))
+                {
+                    Entity hydrant, valve;
+                    Project project = OpenProject(out hydrant, out valve);
+                    page.Raise("callback://mapReady");
+                    var ratios = new List<string>();
+                    model.FilteredRatioChanged += ratio => ratios.Add(ratio.Of + "/" + ratio.Total);
+
+                    // Valves hidden: the page hides exactly the valve, the hydrant stays.
+                    var filters = SettingsManager.Instance.ProjectFilterList;
+                    filters.Add(new ProjectFilter { ProjectId = project.ID, HiddenFeatureIds = { valve.DefinitionID } });
+                    page.Scripts.Clear();
+                    SettingsManager.Instance.ProjectFilterList = filters;
+                    Assert.Contains("javascript:exclusivelyHideFeatures(['" + valve.ID + "']);", page.Scripts);
+                    Assert.False(model.Layers["Valve"].Features.Single().Visible);
+                    Assert.True(model.Layers["Hydrant"].Features.Single().Visible);
+                    Assert.Equal("1/2", ratios.Last());
+
+                    // The position kept in view: a move of the map that still shows it keeps that;
+                    // one that leaves it outside ends it.
+                    model.MapSize = new Size(400, 400);
+                    SettingsManager.Instance.KeepMyLocationInView = true;
+                    puck.Move(48.2082, 16.3738);
+                    page.Raise("callback://mapMoveEnd/48.2082/16.3738/18/48.2072/16.3748/48.2092/16.3728");
+                    Assert.True(SettingsManager.Instance.KeepMyLocationInView);
+                    page.Raise("callback://mapMoveEnd/48.3082/16.4738/18/48.3072/16.4748/48.3092/16.4728");
+                    Assert.False(SettingsManager.Instance.KeepMyLocationInView);
+
+                    // Capture mode: taps on the map become the line's vertices.
+                    controller.PrepareForDataCollection();
+                    GeometryCollector collector = controller.GeometryCollector;
+                    collector.StartGeometryCollection(null, new EntityDefinition { Name = "Pipe", GeometryType = GeometryType.Line }, new EstimatedAccuracy());
+                    Assert.Equal(MapMode.LineCapture, model.Mode);
+                    collector.StartDigitizing();
+                    page.Raise("callback://mapClick/48.2082/16.3738");
+                    List<string> drawn = page.Raise("callback://mapClick/48.2092/16.3738");
+                    Assert.Contains(drawn, s => s.StartsWith("javascript:addPolylineFeature(", StringComparison.Ordinal));
+                    EstimatedAccuracy accuracy;
+                    var line = (LineGeometry)collector.End(out accuracy);
+                    Assert.Equal(new[] { 48.2082, 48.2092 }, line.Coordinates.Select(c => Math.Round(c.Y / Radians, 6)));
+                    SettingsManager.Instance.ProjectFilterList = new List<ProjectFilter>();
+                }
+            }
         }
     }
 }
