@@ -37,6 +37,9 @@ namespace FieldApp
             { "FeatureTypesListView", typeof(FeatureTypesListViewModel) },
             { "FIHomeView", typeof(FIHomeViewModel) },
             { "FIInspectionListView", typeof(FIInspectionListViewModel) },
+            { "LeafletMapView", typeof(LeafletMapViewModel) },
+            { "LeafletMapCaptureView", typeof(LeafletMapCaptureViewModel) },
+            { "DeveloperTestingView", typeof(DeveloperTestingViewModel) },
         };
 
         /// <summary>
@@ -117,6 +120,9 @@ namespace FieldApp
             var applicationController = new ApplicationController(data);
             BranelorPositionSource.Initialize();
             applicationController.PositionSource = new BranelorPositionSource();
+            // The map views' page: the console host prints its scripts; its size is a phone's.
+            var mapModel = new MapModel { MapSize = new System.Drawing.Size(480, 640), MapClickTolerance = 10 };
+            new LeafletMap(javaScriptHost, mapModel);
             MethodInfo register = typeof(SimpleIoc).GetMethods()
                 .First(m => m.Name == "Register" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
             foreach (Type viewModel in Program.ViewModels.Values)

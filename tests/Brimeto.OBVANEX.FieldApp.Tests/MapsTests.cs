@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -104,35 +103,6 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             public long HardDiskCapacity { get { return 1L << 41; } }
         }
 
-        /// <summary>
-        /// A map cache zip holding a GeoPackage with one tile (zoom 3, column 4, row 2).
-        /// </summary>
-        static byte[] MapCacheZip(string folder)
-        {
-            string package = Path.Combine(folder, "base.gpkg");
-            using (var connection = new SqliteConnection("Data Source=" + package))
-            {
-                connection.Open();
-                using (var command = connection.CreateCommand())
-                {
-                    command.CommandText =
-                        "CREATE TABLE gpkg_contents (table_name TEXT PRIMARY KEY, data_type TEXT NOT NULL);" +
-                        "CREATE TABLE gpkg_tile_matrix (table_name TEXT, zoom_level INTEGER, matrix_width INTEGER, matrix_height INTEGER);" +
-                        "CREATE TABLE tiles (id INTEGER PRIMARY KEY, zoom_level INTEGER, tile_column INTEGER, tile_row INTEGER, tile_data BLOB);" +
-                        "INSERT INTO gpkg_contents VALUES ('tiles', 'tiles');" +
-                        "INSERT INTO gpkg_tile_matrix VALUES ('tiles', 3, 8, 8);" +
-                        "INSERT INTO tiles (zoom_level, tile_column, tile_row, tile_data) VALUES (3, 4, 2, x'89504E47');";
-                    command.ExecuteNonQuery();
-                }
-            }
-            using (var zip = new MemoryStream())
-            {
-                using (var archive = new ZipArchive(zip, ZipArchiveMode.Create))
-                    archive.CreateEntryFromFile(package, "base.gpkg");
-                return zip.ToArray();
-            }
-        }
-
         [Fact]
         public void MapCacheIsCheckedUnzippedOpenedAndDeletedWhenRemoved()
         {
@@ -142,9 +112,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 SimpleIoc.Default.Register<ISystemInformation>(() => new Disk());
             string serverData = Path.Combine(Host.Folder, "server-" + Guid.NewGuid().ToString("N"));
             CloudServer.Program.CopyFolder(Path.Combine(Path.GetDirectoryName(typeof(MapsTests).Assembly.Location), "SampleData"), serverData);
-            Directory.CreateDirectory(Path.Combine(serverData, "mapcaches"));
-            byte[] zip = MapCacheZip(Host.Folder);
-            File.WriteAllBytes(Path.Combine(serverData, "mapcaches", "base.zip"), zip);
+            byte[] zip = File.ReadAllBytes(Path.Combine(serverData, "mapcaches", "Europe.zip"));
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -154,8 +122,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             SettingsManager.Instance.ServerPort = port.ToString();
             var results = new BlockingCollection<MapCacheSyncResult>();
             controller.MapCacheDownloader.MapCacheSyncCompleted += results.Add;
-            string partial = Path.Combine(controller.MapCacheFolder, "base.zip");
-            string package = Path.Combine(controller.MapCacheFolder, "base.gpkg");
+            string partial = Path.Combine(controller.MapCacheFolder, "Europe.zip");
+            string package = Path.Combine(controller.MapCacheFolder, "Europe.gpkg");
 
             using (var server = new CloudServer.Server(serverData, port, "3.1"))
             {
@@ -176,18 +144,18 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
 
                     // Fetched anew, checked and unzipped; its GeoPackage opens on the map.
                     controller.SyncManager.StartSync(true);
-                    Assert.Equal("base", Host.Take(results).MapCachesAdded.Single().Name);
+                    Assert.Equal("Europe", Host.Take(results).MapCachesAdded.Single().Name);
                     Assert.True(File.Exists(package));
                     Assert.False(File.Exists(partial));
 
                     controller.SelectProject("Water Network");
                     Assert.True(controller.DataManager.CurrentProject.MapCaches.Single().Downloaded);
-                    Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, controller.GeoPackageCatalog.GetTile(3, 4, 2).Data);
+                    Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, controller.GeoPackageCatalog.GetTile(3, 4, 2).Data.Take(4));
                     Assert.Null(controller.GeoPackageCatalog.GetTile(3, 2, 4));
 
                     // Removed on the server: deleted on the next sync.
                     controller.GeoPackageCatalog.CloseAll();
-                    File.Delete(Path.Combine(serverData, "mapcaches", "base.zip"));
+                    File.Delete(Path.Combine(serverData, "mapcaches", "Europe.zip"));
                     controller.SyncManager.StartSync(true);
                     Assert.Equal(package, Host.Take(results).FilesDeleted.Single());
                     Assert.False(File.Exists(package));
@@ -328,6 +296,13 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             }
         }
 
+        sealed class Disposer : IDisposable
+        {
+            private readonly Action _dispose;
+            public Disposer(Action dispose) { _dispose = dispose; }
+            public void Dispose() { _dispose(); }
+        }
+
         class RecordingNavigation : INavigationService
         {
             public readonly List<string> Keys = new List<string>();
@@ -394,7 +369,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             SimpleIoc.Default.Unregister<INavigationService>();
             SimpleIoc.Default.Register<INavigationService>(() => navigation);
             var page = new RecordingPage();
-            MapModel model = MapModel.Instance ?? new MapModel();
+            MapModel model = new MapModel();
+            using (new Disposer(model.Dispose))
             using (var map = new LeafletMap(page, model))
             {
                 Entity hydrant, valve;
@@ -435,7 +411,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             using (var puck = new Puck("puck-map"))
             {
                 var page = new RecordingPage();
-                MapModel model = MapModel.Instance ?? new MapModel();
+                MapModel model = new MapModel();
+                using (new Disposer(model.Dispose))
                 using (var map = new LeafletMap(page, model))
                 {
                     Entity hydrant, valve;
