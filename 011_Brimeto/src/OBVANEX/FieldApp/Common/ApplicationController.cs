@@ -38,6 +38,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			SettingsManager.Instance.SettingsChanged += settingsManager_SettingsChanged;
 			SyncManager = new SyncManager(this, DataExchange);
 			MapCacheDownloader = new MapCacheDownloader();
+			MapCacheDownloader.MapCacheDownloadCompleted += MapCacheDownloader_MapCacheDownloadCompleted;
 			_edition = new BasicEdition().Create(SettingsManager.Instance.LastEditionType);
 			Log.Instance.Info(SystemInfoLogger.GetSystemInfo());
 		}
