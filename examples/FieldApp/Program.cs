@@ -35,8 +35,11 @@ namespace FieldApp
             { "JobDetailView", typeof(JobDetailViewModel) },
             { "AboutView", typeof(AboutViewModel) },
             { "FeatureTypesListView", typeof(FeatureTypesListViewModel) },
+            { "FormView", typeof(FormViewModel) },
+            { "FeatureListView", typeof(FeatureListViewModel) },
             { "FIHomeView", typeof(FIHomeViewModel) },
             { "FIInspectionListView", typeof(FIInspectionListViewModel) },
+            { "FISubInspectionView", typeof(FISubInspectionViewModel) },
         };
 
         /// <summary>
