@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.OBVANEX.FieldApp.Maps;
@@ -22,8 +21,8 @@ namespace FieldApp
     public static class Program
     {
         /// <summary>
-        /// The view models of the views in this build, by view key; ViewModelLocator.Initialize
-        /// registers them all once every view model is in the build.
+        /// The view model of each view the console view shows, by view key; ViewModelLocator.Initialize
+        /// registers them.
         /// </summary>
         internal static readonly Dictionary<string, Type> ViewModels = new Dictionary<string, Type>
         {
@@ -126,10 +125,7 @@ namespace FieldApp
             // The map views' page: the console host prints its scripts; its size is a phone's.
             var mapModel = new MapModel { MapSize = new System.Drawing.Size(480, 640), MapClickTolerance = 10 };
             new LeafletMap(javaScriptHost, mapModel);
-            MethodInfo register = typeof(SimpleIoc).GetMethods()
-                .First(m => m.Name == "Register" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-            foreach (Type viewModel in Program.ViewModels.Values)
-                register.MakeGenericMethod(viewModel).Invoke(ioc, null);
+            ViewModelLocator.Initialize();
 
             return new FieldAppHost { MainThread = mainThread, View = view, JavaScriptHost = javaScriptHost, ApplicationController = applicationController };
         }
