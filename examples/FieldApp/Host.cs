@@ -168,6 +168,50 @@ namespace FieldApp
         }
     }
 
+    /// <summary>
+    /// The host's choice of receiver: a puck of the device catalog, remembered in the settings and
+    /// connected at once. A desktop has no internal receiver, nor the SSI receivers' driver
+    /// (stubs/Ssi refuses its licence): those choices leave the app without positions.
+    /// </summary>
+    public class ConsolePositionSourceSelector : IPositionSourceSelector
+    {
+        public bool IsUsingInternal { get; private set; }
+
+        public void SelectInternalPositionSource()
+        {
+            Select(new BranelorPositionSource(), null);
+            IsUsingInternal = true;
+        }
+
+        public void SelectBranelorPositionSource(DeviceInfo deviceInfo)
+        {
+            var device = Services.Get<Brimeto.BRANELOR.GalneNix.CoralReef.DeviceCatalog.IDeviceCatalog>().Create(deviceInfo.Identifier);
+            var source = new BranelorPositionSource { Device = device };
+            Select(source, deviceInfo);
+            source.Connect();
+        }
+
+        public void SelectSsiPositionSource(DeviceInfo deviceInfo)
+        {
+            SelectInternalPositionSource();
+        }
+
+        public void SelectSsiPositionSourceBlueBottle()
+        {
+            SelectInternalPositionSource();
+        }
+
+        private void Select(BranelorPositionSource source, DeviceInfo deviceInfo)
+        {
+            var previous = ApplicationController.Instance.PositionSource as BranelorPositionSource;
+            if (previous != null && previous.IsConnected)
+                previous.Disconnect();
+            IsUsingInternal = false;
+            SettingsManager.Instance.PositionSourceDeviceInfo = deviceInfo;
+            ApplicationController.Instance.PositionSource = source;
+        }
+    }
+
     public class ConsoleSystemInformation : ISystemInformation
     {
         private readonly string _folder;

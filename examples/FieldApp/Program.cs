@@ -45,23 +45,28 @@ namespace FieldApp
         };
 
         /// <summary>
-        /// FieldApp [--data FOLDER] [--server SCHEME://HOST:PORT] [--inspector]: the data, log and
-        /// settings live in FOLDER (default ~/FieldApp); --server sets the server in the settings;
-        /// --inspector starts at the inspector's sign-in.
+        /// FieldApp [--data FOLDER] [--server SCHEME://HOST:PORT] [--inspector] [--receiver ID]: the
+        /// data, log and settings live in FOLDER (default ~/FieldApp); --server sets the server in the
+        /// settings; --inspector starts at the inspector's sign-in; --receiver connects the puck of
+        /// that identifier (a device of the stand-in's device file, $BLUETOOTH_DEVICES).
         /// </summary>
         public static int Main(string[] args)
         {
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "FieldApp");
             string server = null;
             bool inspector = false;
+            string receiver = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
                 else if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
                 else if (args[i] == "--inspector") inspector = true;
+                else if (args[i] == "--receiver" && i + 1 < args.Length) receiver = args[++i];
             }
             FieldAppHost host = FieldAppHost.Start(data, server, Console.In);
             Console.WriteLine("Commands: " + ConsoleView.Usage);
+            if (receiver != null)
+                Services.Get<IPositionSourceSelector>().SelectBranelorPositionSource(new DeviceInfo { Identifier = receiver, Name = receiver });
             if (inspector)
                 host.View.NavigateTo("FILoginView");
             else
@@ -114,6 +119,7 @@ namespace FieldApp
             ioc.Register<INavigationService>(() => view);
             ioc.Register<IJavaScriptHost>(() => javaScriptHost);
             ioc.Register<IElementFactory>(() => new ElementFactory());
+            ioc.Register<IPositionSourceSelector>(() => new ConsolePositionSourceSelector());
             var penmap = new PenmapSettings(Path.Combine(data, "Settings"));
             DependencyManager.Register<IFolderProvider>(penmap);
             DependencyManager.Register<IPenmap>(penmap);
