@@ -400,6 +400,12 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
 
                 page.Raise("callback://infoWindowClick/" + hydrant.ID);
                 Assert.Equal("FIInspectionListView", navigation.CurrentPageKey);
+
+                // A feature edited in its form is redrawn where it now is.
+                page.Scripts.Clear();
+                hydrant.Geometry = new PointGeometry(new Coordinate(16.3740 * Radians, 48.2080 * Radians));
+                controller.StoreEntity(controller.DataManager.CurrentJob, hydrant, false);
+                Assert.Contains(page.Scripts, s => s.StartsWith("javascript:UpdateExistingFeature('" + hydrant.ID + "',true,", StringComparison.Ordinal) && s.Contains("48.208"));
             }
         }
 
