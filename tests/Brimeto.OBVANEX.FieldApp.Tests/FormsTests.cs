@@ -22,6 +22,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
     /// </summary>
     public partial class FieldAppTests
     {
+        private static readonly Guid SurveyJob = new Guid("6f1f7a2e-0201-4c5e-9a10-000000000002");
+
         private FormViewModel OpenNewTreeSurvey()
         {
             SignInAndSync(Advanced, "advanced-pass");
@@ -33,6 +35,15 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             types.ItemSelectedCommand.Execute(types.FeatureTypesList.Single(t => t.Name == "Tree survey"));
             Assert.Equal("FormView", View);
             return ViewModel<FormViewModel>();
+        }
+
+        /// <summary>
+        /// Waits until the sync has sent the features and ended its pass, so the job's lists are
+        /// not read while the sync stores into them.
+        /// </summary>
+        private void WaitUntilSent(params Entity[] entities)
+        {
+            WaitFor(() => entities.All(e => e.Synchronized) && !ApplicationController.Instance.SyncManager.SyncStatus.SyncIsActive);
         }
 
         [Fact]
@@ -54,7 +65,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             ((EntryElement)form.GetElement("Height")).StringValue = "60";
             var errors = new List<string>();
             Assert.False(form.ValidateElementValues(errors));
-            Assert.Equal(2, errors.Count);
+            Assert.Equal(new[] { "Compound error: Height, must be between 0 and 50", "Value is required" }, errors);
 
             ((EntryElement)form.GetElement("Height")).StringValue = "12.5";
             ((EntryElement)reason).StringValue = "Listed";
@@ -63,7 +74,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             Assert.True(form.ValidateElementValues(errors), string.Join("; ", errors));
             form.Save();
             form.Close();
-            Entity entity = job.Entities.Single(e => e.AttributeSet.GetAttribute("Name").GetSafeValue() as string == "T-7");
+            Entity entity = form.Entity;
+            WaitUntilSent(entity);
             Assert.Equal(12.5, entity.AttributeSet.GetAttribute("Height").Value);
             Assert.Equal("OAK", entity.AttributeSet.GetAttribute("Species").Value);
             Assert.Equal(true, entity.AttributeSet.GetAttribute("Protected").Value);
@@ -90,7 +102,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             form.Save();
             if (View == "FormView")
                 form.Close();
-            return ApplicationController.Instance.DataManager.CurrentJob.Entities.Single(e => e.AttributeSet.GetAttribute("Name").GetSafeValue() as string == name);
+            WaitUntilSent(form.Entity);
+            return form.Entity;
         }
 
         [Fact]
@@ -136,6 +149,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             ((EntryElement)inspection.GetElement("Result")).StringValue = "Sound";
             inspection.Save();
             inspection.Close();
+            WaitUntilSent(inspection.Entity);
 
             ViewNavigator.GoBack();
             ViewNavigator.ShowFeatureList();
@@ -143,10 +157,10 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             Assert.Equal(new[] { "T-9" }, list.FeatureList.Select(i => i.Label1));
             Assert.Equal(FeatureStatus.Updated, list.FeatureList[0].FeatureStatus);
 
-            string server = Path.Combine(_serverData, "projects", ApplicationController.Instance.DataManager.CurrentProject.ID.ToString(), "Entities");
-            WaitFor(() => Directory.GetFiles(server).Any(f => File.ReadAllText(f).Contains("Sound")));
             Entity sent = second.GetDestinationRelatedEntities().Single();
+            string server = Path.Combine(_serverData, "projects", ApplicationController.Instance.DataManager.CurrentProject.ID.ToString(), "Entities");
             XDocument document = XDocument.Load(Path.Combine(server, sent.ID + ".xml"));
+            Assert.Contains("Sound", document.ToString());
             Assert.Contains("T-9", document.ToString());
         }
 
@@ -179,6 +193,34 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
+        public void Forms_Job3_PhotoOfADownloadedFeature_IsFetchedWhenItsFormOpens()
+        {
+            Guid id = Guid.NewGuid();
+            string photoName = "photo-" + id.ToString("N") + ".jpg";
+            Directory.CreateDirectory(Path.Combine(_serverData, "mapcaches"));
+            using (var image = new Bitmap(120, 90))
+                image.Save(Path.Combine(_serverData, "mapcaches", photoName), ImageFormat.Jpeg);
+            XNamespace xsi = "http://www.w3.org/2001/XMLSchema-instance";
+            new XDocument(new XElement("Entity", new XAttribute(XNamespace.Xmlns + "xsi", xsi), new XAttribute(XNamespace.Xmlns + "xsd", "http://www.w3.org/2001/XMLSchema"),
+                new XAttribute("ID", id), new XAttribute("DefinitionID", "6f1f7a2e-0103-4c5e-9a10-000000000002"), new XAttribute("JobID", "6f1f7a2e-0201-4c5e-9a10-000000000002"),
+                new XAttribute("WorkStatus", "Stored"), new XAttribute("UpdateStatus", "Original"), new XAttribute("Synchronized", "true"),
+                new XElement("Attributes", new XElement("Attribute", new XAttribute("Name", "Photo"), new XAttribute("List", "true"),
+                    new XElement("Value", new XAttribute(xsi + "type", "xsd:string"), "http://127.0.0.1:" + _port + "/files/mapcaches/" + photoName)))))
+                .Save(Path.Combine(Directory.CreateDirectory(Path.Combine(_serverData, "projects", "6f1f7a2e-0001-4c5e-9a10-000000000002", "Entities")).FullName, id + ".xml"));
+
+            SignInAndSync(Advanced, "advanced-pass");
+            ViewModel<ProjectListViewModel>().ItemSelected.Execute("Street Trees");
+            Job job = ApplicationController.Instance.DataManager.CurrentProject.Jobs.Single(j => j.ID == SurveyJob);
+            ApplicationController.Instance.OpenJob(job);
+            WaitFor(() => job.GetEntity(id) != null);
+            ViewNavigator.ShowFormReadOnly(id);
+            ImageElementItem item = ((ImageElement)ViewModel<FormViewModel>().GetElement("Photo")).Items.Single();
+            WaitFor(() => !item.ImageNeedsDownloading);
+            using (var photo = Image.FromFile(item.FileName))
+                Assert.Equal(new Size(120, 90), photo.Size);
+        }
+
+        [Fact]
         public void Forms_Job4_Inspector_FromHomeToInspectionList_InspectionWithASubInspectionCreatedAndEdited()
         {
             _host.View.NavigateTo("FILoginView");
@@ -192,6 +234,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             home.DoStartupActions();
             WaitFor(() => View == "ProjectListView");
             ViewModel<ProjectListViewModel>().ItemSelected.Execute("Street Trees");
+            ApplicationController.Instance.OpenJob(ApplicationController.Instance.DataManager.CurrentProject.Jobs.Single(j => j.ID == SurveyJob));
             home.CreateNewFeatureCommand.Execute(null);
             var types = ViewModel<FeatureTypesListViewModel>();
             types.ItemSelectedCommand.Execute(types.FeatureTypesList.Single(t => t.Name == "Tree survey"));
@@ -210,8 +253,10 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             branch.Save();
             branch.Close();
             Assert.Equal(2, branches.ObjectChoices.Count);
+            Entity parent = inspection.Entity;
             inspection.Save();
             inspection.Close();
+            WaitUntilSent(parent);
 
             Entity stored = tree.GetDestinationRelatedEntities().Single();
             Entity child = stored.GetDestinationRelatedEntities().Single();
@@ -226,6 +271,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             branch.Save();
             branch.Close();
             inspection.Close();
+            WaitUntilSent(child);
             Assert.Equal("South limb", child.AttributeSet.GetAttribute("Branch").Value);
             Assert.Equal(WorkStatus.Stored, child.WorkStatus);
         }

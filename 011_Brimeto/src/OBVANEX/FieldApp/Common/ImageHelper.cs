@@ -55,7 +55,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		/// <summary>
 		/// Where a photo or signature value of a feature is: a binary object of the device (its
 		/// file, and a thumbnail made beside it), else the address of an image on the server and
-		/// the files in the binary-objects folder that it and its thumbnail are fetched to.
+		/// the files in the binary-objects folder that it and its thumbnail are fetched to. A
+		/// thumbnail is made once.
 		/// </summary>
 		public static ImageAttributeInfo GetImageAttributeInfo(Entity entity, object value)
 		{
@@ -64,7 +65,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			if (fileName != null)
 			{
 				info.ImageFileName = fileName;
-				info.ThumbnailImageFileName = File.Exists(fileName) ? Thumbnail.Create(fileName) : null;
+				string thumbnail = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + "_thumbnail.jpg");
+				info.ThumbnailImageFileName = File.Exists(thumbnail) || !File.Exists(fileName) ? thumbnail : Thumbnail.Create(fileName);
 				return info;
 			}
 
