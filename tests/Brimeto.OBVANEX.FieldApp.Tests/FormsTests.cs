@@ -63,11 +63,13 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             Assert.True(reason.Required);
             ((EntryElement)form.GetElement("Name")).StringValue = "T-7";
             ((EntryElement)form.GetElement("Height")).StringValue = "60";
+            ((EntryElement)form.GetElement("Stems")).StringValue = "3x";
             var errors = new List<string>();
             Assert.False(form.ValidateElementValues(errors));
-            Assert.Equal(new[] { "Compound error: Height, must be between 0 and 50", "Value is required" }, errors);
+            Assert.Equal(new[] { "Compound error: Height, must be between 0 and 50", "Value is required", "Not a valid number: Stems" }, errors);
 
             ((EntryElement)form.GetElement("Height")).StringValue = "12.5";
+            ((EntryElement)form.GetElement("Stems")).StringValue = "3";
             ((EntryElement)reason).StringValue = "Listed";
             form.GetElement("Species").Value = "OAK";
             errors.Clear();
