@@ -99,17 +99,18 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
 
         class Disk : ISystemInformation
         {
-            public long FreeHardDiskSpace { get { return 1L << 40; } }
+            public static long Free = 1L << 40;
+            public long FreeHardDiskSpace { get { return Free; } }
             public long HardDiskCapacity { get { return 1L << 41; } }
         }
 
         [Fact]
-        public void MapCacheIsCheckedUnzippedOpenedAndDeletedWhenRemoved()
+        public void MapCacheNeedsDiskSpaceIsCheckedUnzippedOpenedAndDeletedWhenRemoved()
         {
             Host.Start();
             ApplicationController controller = ApplicationController.Instance;
-            if (!SimpleIoc.Default.IsRegistered<ISystemInformation>())
-                SimpleIoc.Default.Register<ISystemInformation>(() => new Disk());
+            SimpleIoc.Default.Unregister<ISystemInformation>();
+            SimpleIoc.Default.Register<ISystemInformation>(() => new Disk());
             string serverData = Path.Combine(Host.Folder, "server-" + Guid.NewGuid().ToString("N"));
             CloudServer.Program.CopyFolder(Path.Combine(Path.GetDirectoryName(typeof(MapsTests).Assembly.Location), "SampleData"), serverData);
             byte[] zip = File.ReadAllBytes(Path.Combine(serverData, "mapcaches", "Europe.zip"));
@@ -133,10 +134,17 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 controller.StartUserSession();
                 try
                 {
+                    // Less free space than twice the map cache (and more): refused.
+                    Disk.Free = 2 * zip.Length;
+                    controller.SyncManager.Resume();
+                    controller.SyncManager.StartSync(true);
+                    Assert.Empty(Host.Take(results).MapCachesAdded);
+                    Assert.StartsWith(TerraFlexStrings.NotEnoughDiskSpaceFormat("").Trim(), Host.Take(Host.Alerts));
+                    Disk.Free = 1L << 40;
+
                     // A cut-off download whose first bytes are wrong: the rest is fetched, the MD5
                     // doesn't match and the file is dropped.
                     File.WriteAllBytes(partial, Enumerable.Repeat((byte)0xFF, zip.Length / 2).ToArray());
-                    controller.SyncManager.Resume();
                     controller.SyncManager.StartSync(true);
                     Assert.Empty(Host.Take(results).MapCachesAdded);
                     Assert.False(File.Exists(partial));
