@@ -186,10 +186,6 @@ namespace FieldApp
         }
 
         /// <summary>
-        /// A property of the view model, or the value of an item of one of its lists
-        /// (<c>set Elements[2] text</c>: a form element, as the form view edits it).
-        /// </summary>
-        /// <summary>
         /// Prints each change of the view model's properties, as a view shows them, until the view
         /// is left.
         /// </summary>
@@ -208,6 +204,10 @@ namespace FieldApp
             _watched[viewModel] = watch;
         }
 
+        /// <summary>
+        /// A property of the view model, or the value of an item of one of its lists
+        /// (<c>set Elements[2] text</c>: a form element, as the form view edits it).
+        /// </summary>
         private static void Set(ViewModelBaseEx viewModel, string name, string text)
         {
             if (name.EndsWith("]"))

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.OBVANEX.FieldApp.Maps;
@@ -22,8 +21,8 @@ namespace FieldApp
     public static class Program
     {
         /// <summary>
-        /// The view models of the views in this build, by view key; ViewModelLocator.Initialize
-        /// registers them all once every view model is in the build.
+        /// The view model of each view the console view shows, by view key; ViewModelLocator.Initialize
+        /// registers them.
         /// </summary>
         internal static readonly Dictionary<string, Type> ViewModels = new Dictionary<string, Type>
         {
@@ -39,26 +38,40 @@ namespace FieldApp
             { "JobListView", typeof(JobListViewModel) },
             { "JobDetailView", typeof(JobDetailViewModel) },
             { "AboutView", typeof(AboutViewModel) },
+            { "FeatureTypesListView", typeof(FeatureTypesListViewModel) },
+            { "FormView", typeof(FormViewModel) },
+            { "FeatureListView", typeof(FeatureListViewModel) },
+            { "FIHomeView", typeof(FIHomeViewModel) },
+            { "FIInspectionListView", typeof(FIInspectionListViewModel) },
+            { "FISubInspectionView", typeof(FISubInspectionViewModel) },
+            { "LeafletMapView", typeof(LeafletMapViewModel) },
+            { "LeafletMapCaptureView", typeof(LeafletMapCaptureViewModel) },
+            { "DeveloperTestingView", typeof(DeveloperTestingViewModel) },
         };
 
         /// <summary>
-        /// FieldApp [--data FOLDER] [--server SCHEME://HOST:PORT] [--inspector]: the data, log and
-        /// settings live in FOLDER (default ~/FieldApp); --server sets the server in the settings;
-        /// --inspector starts at the inspector's sign-in.
+        /// FieldApp [--data FOLDER] [--server SCHEME://HOST:PORT] [--inspector] [--receiver ID]: the
+        /// data, log and settings live in FOLDER (default ~/FieldApp); --server sets the server in the
+        /// settings; --inspector starts at the inspector's sign-in; --receiver connects the puck of
+        /// that identifier (a device of the stand-in's device file, $BLUETOOTH_DEVICES).
         /// </summary>
         public static int Main(string[] args)
         {
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "FieldApp");
             string server = null;
             bool inspector = false;
+            string receiver = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
                 else if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
                 else if (args[i] == "--inspector") inspector = true;
+                else if (args[i] == "--receiver" && i + 1 < args.Length) receiver = args[++i];
             }
             FieldAppHost host = FieldAppHost.Start(data, server, Console.In);
             Console.WriteLine("Commands: " + ConsoleView.Usage);
+            if (receiver != null)
+                Services.Get<IPositionSourceSelector>().SelectBranelorPositionSource(new DeviceInfo { Identifier = receiver, Name = receiver });
             if (inspector)
                 host.View.NavigateTo("FILoginView");
             else
@@ -110,6 +123,7 @@ namespace FieldApp
             ioc.Register<IHardwareIdentification>(() => new MachineIdentification());
             ioc.Register<INavigationService>(() => view);
             ioc.Register<IJavaScriptHost>(() => javaScriptHost);
+            ioc.Register<IElementFactory>(() => new ElementFactory());
             var penmap = new PenmapSettings(Path.Combine(data, "Settings"));
             DependencyManager.Register<IFolderProvider>(penmap);
             DependencyManager.Register<IPenmap>(penmap);
@@ -118,11 +132,11 @@ namespace FieldApp
             var applicationController = new ApplicationController(data);
             applicationController.SetLocale(SettingsManager.Instance.Locale);
             Receivers.Start(ioc);
-            MethodInfo register = typeof(SimpleIoc).GetMethods()
-                .First(m => m.Name == "Register" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-            // Receivers.Start registered the receiver list with its Bluetooth receiver.
-            foreach (Type viewModel in Program.ViewModels.Values.Where(type => type != typeof(ReceiverListViewModel)))
-                register.MakeGenericMethod(viewModel).Invoke(ioc, null);
+            // The map views' page: the console host prints its scripts; its size is a phone's.
+            var mapModel = new MapModel { MapSize = new System.Drawing.Size(480, 640), MapClickTolerance = 10 };
+            new LeafletMap(javaScriptHost, mapModel);
+            ViewModelLocator.Initialize();
+            Receivers.JoinBluetooth(ioc);
 
             return new FieldAppHost { MainThread = mainThread, View = view, JavaScriptHost = javaScriptHost, ApplicationController = applicationController };
         }

@@ -28,6 +28,14 @@ namespace FieldApp
             var selector = new PositionSourceSelector();
             ioc.Register<IPositionSourceSelector>(() => selector);
             selector.SelectInternalPositionSource();
+        }
+
+        /// <summary>
+        /// After ViewModelLocator.Initialize: the receiver list is made with its Bluetooth receiver.
+        /// </summary>
+        public static void JoinBluetooth(SimpleIoc ioc)
+        {
+            ioc.Unregister<ReceiverListViewModel>();
             ioc.Register(() => JoinBluetooth(new ReceiverListViewModel(), Services.Get<IMainThreadInvoker>()));
         }
 
