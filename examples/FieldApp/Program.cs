@@ -34,6 +34,7 @@ namespace FieldApp
             { "SettingsView", typeof(SettingsViewModel) },
             { "AntennaSettingsView", typeof(AntennaSettingsViewModel) },
             { "RtxSubscriptionView", typeof(RtxSubscriptionViewModel) },
+            { "TutorialView", typeof(TutorialViewModel) },
             { "ProjectListView", typeof(ProjectListViewModel) },
             { "JobListView", typeof(JobListViewModel) },
             { "JobDetailView", typeof(JobDetailViewModel) },

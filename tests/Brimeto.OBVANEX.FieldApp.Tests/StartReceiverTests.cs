@@ -148,7 +148,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Settings_WifiOnlySyncHoldsTheConnectionOnACellularNetwork_TheLocaleIsKept()
+        public void Settings_WifiOnlySyncHoldsTheConnectionOnACellularNetwork_TheLocaleIsKept_TheTutorialClosesBackToThem()
         {
             SettingsManager.Instance.DebugOptionsEnabled = true;
             // Signed in, as the home view opens the settings: the connection is being monitored.
@@ -164,6 +164,9 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             settings.LocaleTestElement.Value = "de";
             settings.LocaleTestElement.RaiseValueChanged();
             Assert.Equal("de", TerraFlexStrings.Culture.Name);
+            _host.View.NavigateTo("TutorialView");
+            Services.Get<TutorialViewModel>().CloseCommand.Execute(null);
+            Assert.Equal("SettingsView", _host.View.CurrentPageKey);
             _host.Stop();
             TerraFlexStrings.Culture = null;
             Boot();
