@@ -133,15 +133,17 @@ namespace FieldApp
         }
 
         /// <summary>
-        /// Disconnects the source. A puck's source is made anew for each choice: it is disposed on
-        /// the main thread once its connection has ended, after the events it has queued there.
+        /// Disconnects the source. A puck's source is made anew for each choice and disposed: at
+        /// once when it isn't connected, else on the main thread once its connection has ended,
+        /// after the events it has queued there.
         /// </summary>
         private static void Leave(IPositionSource previous)
         {
             var puck = previous as BranelorPositionSource;
-            var mainThread = Services.Get<IMainThreadInvoker>();
-            if (puck != null && (puck.ConnectionState == ConnectionState.Connected || puck.ConnectionState == ConnectionState.Connecting))
+            bool connected = puck != null && (puck.ConnectionState == ConnectionState.Connected || puck.ConnectionState == ConnectionState.Connecting);
+            if (connected)
             {
+                var mainThread = Services.Get<IMainThreadInvoker>();
                 ConnectionStateChangedEventHandler ended = null;
                 ended = state =>
                 {
@@ -152,12 +154,10 @@ namespace FieldApp
                 };
                 puck.ConnectionStateChanged += ended;
             }
-            else if (puck != null)
-            {
-                mainThread.BeginInvokeOnMainThread(puck.Dispose);
-            }
 
             previous.Disconnect();
+            if (puck != null && !connected)
+                puck.Dispose();
         }
     }
 
