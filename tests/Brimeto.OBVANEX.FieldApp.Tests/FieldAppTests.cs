@@ -154,6 +154,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             login.LoginCommand.Execute(null);
             WaitFor(() => _output.ToString().Contains("VIEW FIHomeView"));
             Assert.True(ApplicationController.Instance.IsDeviceSession);
+            // A device's own account is no trial: the home shows the device, not "Trial User".
+            Assert.Equal("inspector-01", ViewModel<FIHomeViewModel>().User);
         }
 
         [Fact]

@@ -150,7 +150,13 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			LoginResult result = DataExchange.LoginDevice(hardwareId, identification, password);
 			error = GetLoginError(result);
 			if (!error.IsError)
+			{
+				// A device signs in with its own account, never a trial one, and its identity is
+				// the session's user, as the user name is for a user's sign-in.
+				SettingsManager.Instance.TrialModeEnabled = false;
+				SettingsManager.Instance.LastEnteredUserName = identification;
 				OnAuthenticated(result, true);
+			}
 			return !error.IsError;
 		}
 
