@@ -28,12 +28,12 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS
     /// GST sentences since the previous GGA, and its velocity and date from the last RMC. Its
     /// augmentation and the correction statuses follow from the GGA fix quality (2 DGPS, 4 RTK
     /// fixed, 5 RTK float) and the realtime settings the engine was handed. No option code can be
-    /// installed. Events are raised on the engine's reader thread; a stream that ends raises
+    /// installed, and a receiver reports no RTX subscription unless a test sets one. Events are raised on the engine's reader thread; a stream that ends raises
     /// Disconnected.
     /// </summary>
     public class GNSSEngine : IGNSSEngine
     {
-        public static readonly ICollection<string> SupportedModels = new HashSet<string> { "PUCK-L1", "PUCK-L1L2" };
+        public static readonly ICollection<string> SupportedModels = new HashSet<string> { "PUCK-L1", "PUCK-L1L2", "PG200", "R2" };
 
         private static readonly ReadOnlyDictionary<RTXType, IRTCStatusRTXSubscription> NoSubscriptions =
             new ReadOnlyDictionary<RTXType, IRTCStatusRTXSubscription>(new Dictionary<RTXType, IRTCStatusRTXSubscription>());
@@ -115,6 +115,22 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS
             LogManager.GetLogger(typeof(GNSSEngine)).Warn("Option code refused");
             if (IsConnected)
             {
+                RTXSubscriptionStatusReceived.Publish(RTXSubscriptionStatus);
+            }
+        }
+
+        /// <summary>
+        /// Only tests call this: a subscription is a purchase, so nothing in the app, the example or
+        /// this stand-in sets one. Adds a subscription to those of the connected receiver and reports
+        /// them; the next connection starts again with none.
+        /// </summary>
+        public void SetRTXSubscription(RTXType type, DateTime? startDate, DateTime? endDate)
+        {
+            if (IsConnected)
+            {
+                var subscriptions = new Dictionary<RTXType, IRTCStatusRTXSubscription>(RTXSubscriptionStatus);
+                subscriptions[type] = new RTCStatusRTXSubscriptionData { StartDate = startDate, EndDate = endDate };
+                RTXSubscriptionStatus = new ReadOnlyDictionary<RTXType, IRTCStatusRTXSubscription>(subscriptions);
                 RTXSubscriptionStatusReceived.Publish(RTXSubscriptionStatus);
             }
         }
@@ -654,6 +670,12 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS
     internal class RTCStatusSBASData : IRTCStatusSBAS
     {
         public ISatellite[] Satellites { get; set; }
+    }
+
+    internal class RTCStatusRTXSubscriptionData : IRTCStatusRTXSubscription
+    {
+        public DateTime? StartDate { get; set; }
+        public DateTime? EndDate { get; set; }
     }
 }
 

@@ -4,8 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using Brimeto.BRANELOR.GalneNix.CoralReef.DeviceCatalog;
+using Brimeto.BRANELOR.GalneNix.Oyster.GNSS;
+using Brimeto.BRANELOR.GalneNix.Oyster.GNSS.RTC;
+using Brimeto.BRANELOR.PuckApp.Core.Common.Connectivity;
 using Brimeto.MGISSDK.Data.Common;
 using Brimeto.MGISSDK.Geometries;
 using Brimeto.MGISSDK.Positions;
@@ -162,7 +166,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             private readonly TcpClient _client;
             private readonly BlockingCollection<ConnectionState> _states = new BlockingCollection<ConnectionState>();
 
-            public LivePuck(string identifier)
+            public LivePuck(string identifier, string model = "PUCK-L1L2")
             {
                 _listener.Start();
                 Host.PairDevices(Tuple.Create(identifier, "Puck", "tcp://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port));
@@ -171,11 +175,23 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 ApplicationController.Instance.PositionSource = Source;
                 Source.Connect();
                 _client = _listener.AcceptTcpClient();
-                Send(Log[0]);
+                Send(Host.Nmea("PGLNX,ID," + model));
                 while (Host.Take(_states) != ConnectionState.Connected) { }
             }
 
             public BranelorPositionSource Source { get; private set; }
+
+            /// <summary>
+            /// The stand-in engine behind the position source, for the subscriptions only a test sets.
+            /// </summary>
+            public GNSSEngine Engine
+            {
+                get
+                {
+                    var adapter = typeof(BranelorPositionSource).GetField("_gnssEngine", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    return (GNSSEngine)typeof(GNSSEngineAdapter).GetField("_gnssEngine", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(adapter);
+                }
+            }
 
             public void Send(params string[] lines)
             {
@@ -185,8 +201,13 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
 
             public void Dispose()
             {
-                Source.Disconnect();
-                while (Host.Take(_states) != ConnectionState.Disconnected) { }
+                // The workflow refuses a request while it still finishes the connection: asked again.
+                ConnectionState state;
+                for (int tries = 0; !_states.TryTake(out state, 200) || state != ConnectionState.Disconnected; tries++)
+                {
+                    Assert.True(tries < 50, "not disconnected");
+                    Source.Disconnect();
+                }
                 _client.Close();
                 _listener.Stop();
                 Source.Dispose();
@@ -210,6 +231,57 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 Assert.Equal(RtxSubscriptionType.None, Host.Take(subscriptions).ActiveRTXSubscription);
                 Assert.Equal(TerraFlexStrings.NoSubscription, rtx.SubscriptionTypeFriendlyName);
                 Assert.Equal("RTX-CODE-1", rtx.SubscriptionKey);
+                rtx.Cleanup();
+            }
+        }
+
+        [Theory]
+        [InlineData("R2", true)]
+        [InlineData("PUCK-L1", false)]
+        [InlineData("PG200", true)]
+        public void RtxRowShowsOnlyForTheReceiversTheCodeNames(string model, bool shown)
+        {
+            Host.Start();
+            using (new LivePuck("puck-8-" + model, model))
+            {
+                var settings = new SettingsViewModel();
+                settings.Initialize(null);
+
+                Assert.Equal(shown, settings.RtxSubscriptionElement.Visible);
+                settings.Cleanup();
+            }
+        }
+
+        [Fact]
+        public void RtxSubscriptionSetByTheTestShowsItsDatesOrExpired()
+        {
+            Host.Start();
+            using (var puck = new LivePuck("puck-9", "R2"))
+            {
+                var subscriptions = new BlockingCollection<RealtimeStatusRtx>();
+                var rtx = new RtxSubscriptionViewModel();
+                rtx.Initialize(null);
+                var settings = new SettingsViewModel();
+                settings.Initialize(null);
+                puck.Source.RealtimeStatusRtxReceived += subscriptions.Add;
+                var expired = DateTime.UtcNow.AddDays(-1);
+                var valid = DateTime.UtcNow.AddYears(1);
+
+                // An expired subscription grants nothing, but its dates show it expired.
+                puck.Engine.SetRTXSubscription(RTXType.G2, expired.AddYears(-1), expired);
+                RealtimeStatusRtx status;
+                while ((status = Host.Take(subscriptions)).EndDate != expired) { }
+                Assert.Equal(RtxSubscriptionType.None, status.ActiveRTXSubscription);
+                Assert.Equal(TerraFlexStrings.ExpiredSubscription, rtx.SubscriptionTypeFriendlyName);
+                Assert.Equal(expired, rtx.SubscriptionEndDate);
+                Assert.Equal(TerraFlexStrings.NoSubscription, settings.RtxSubscriptionElement.Value);
+
+                puck.Engine.SetRTXSubscription(RTXType.G2, expired, valid);
+                Assert.Equal(RtxSubscriptionType.Standard, Host.Take(subscriptions).ActiveRTXSubscription);
+                Assert.Equal(TerraFlexStrings.CenterPoint, rtx.SubscriptionTypeFriendlyName);
+                Assert.Equal(valid, rtx.SubscriptionEndDate);
+                Assert.Equal(TerraFlexStrings.CenterPoint, settings.RtxSubscriptionElement.Value);
+                settings.Cleanup();
                 rtx.Cleanup();
             }
         }

@@ -586,7 +586,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
             IRTCStatusRTXSubscription rtxSubscription;
             // Subscriptions are checked in a fixed order (G2, then G2_Pro, then G2_Lite) and the
-            // first one valid right now wins; its dates are reported.
+            // first one valid right now wins; its dates are reported. With none valid, the type
+            // stays None and the dates are those of the first subscription in that order, so an
+            // expired one shows as expired.
             if (rtxSubscriptionStatus.TryGetValue(RTXType.G2, out rtxSubscription) && IsRtxSubscriptionValid(rtxSubscription))
             {
                 rtxSubscriptionType = RtxSubscriptionType.Standard;
@@ -600,7 +602,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 rtxSubscriptionType = RtxSubscriptionType.LiteL1;
             }
 
-            if (rtxSubscriptionType != RtxSubscriptionType.None)
+            if (rtxSubscriptionType != RtxSubscriptionType.None
+                || rtxSubscriptionStatus.TryGetValue(RTXType.G2, out rtxSubscription)
+                || rtxSubscriptionStatus.TryGetValue(RTXType.G2_Pro, out rtxSubscription)
+                || rtxSubscriptionStatus.TryGetValue(RTXType.G2_Lite, out rtxSubscription))
             {
                 startDate = rtxSubscription.StartDate;
                 endDate = rtxSubscription.EndDate;
