@@ -44,56 +44,33 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         /// <summary>
-        /// A puck on a loopback socket, made the app's position source and connected; it sends the
+        /// The receiver tests' puck, made the app's position source and connected; it sends the
         /// positions the test hands it and waits until the app has them.
         /// </summary>
-        sealed class Puck : IDisposable
+        sealed class Puck : PuckTests.LivePuck
         {
-            private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
-            private readonly TcpClient _client;
-            private readonly BlockingCollection<ConnectionState> _states = new BlockingCollection<ConnectionState>();
             private readonly BlockingCollection<GnssPosition> _positions = new BlockingCollection<GnssPosition>();
+            private readonly BlockingCollection<bool> _receiving = new BlockingCollection<bool>();
 
             public Puck(string identifier)
+                : base(identifier)
             {
-                _listener.Start();
-                Host.PairDevices(Tuple.Create(identifier, "Puck", "tcp://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port));
-                Source = new BranelorPositionSource { Device = SimpleIoc.Default.GetInstance<IDeviceCatalog>().Create(identifier) };
-                Source.ConnectionStateChanged += _states.Add;
-                ApplicationController.Instance.PositionSource = Source;
-                Source.Connect();
-                _client = _listener.AcceptTcpClient();
-                Send(Host.Nmea("PGLNX,ID,PUCK-L1L2"));
-                while (Host.Take(_states) != ConnectionState.Connected) { }
-            }
-
-            public BranelorPositionSource Source { get; private set; }
-
-            public void Send(string line)
-            {
-                var bytes = Encoding.ASCII.GetBytes(line + "\r\n");
-                _client.GetStream().Write(bytes, 0, bytes.Length);
             }
 
             /// <summary>
-            /// Sends the position; returns once the app's handlers have taken it.
+            /// Sends the position; returns once the app's handlers have taken it and the source
+            /// reports receiving positions (it does so after the handlers ran).
             /// </summary>
             public GnssPosition Move(double latitude, double longitude, int quality = 4)
             {
                 Source.NewPosition += _positions.Add;
+                Source.ReceivingPositionsChanged += _receiving.Add;
                 Send(Gga(latitude, longitude, quality));
                 GnssPosition position = Host.Take(_positions);
+                while (!Host.Take(_receiving)) { }
+                Source.ReceivingPositionsChanged -= _receiving.Add;
                 Source.NewPosition -= _positions.Add;
                 return position;
-            }
-
-            public void Dispose()
-            {
-                Source.Disconnect();
-                while (Host.Take(_states) != ConnectionState.Disconnected) { }
-                _client.Close();
-                _listener.Stop();
-                Source.Dispose();
             }
         }
 

@@ -156,7 +156,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         /// A puck on a loopback socket, paired and connected as the receiver list's host does; it
         /// sends what the test hands it and stays connected until disposed.
         /// </summary>
-        sealed class LivePuck : IDisposable
+        internal class LivePuck : IDisposable
         {
             private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
             private readonly TcpClient _client;
