@@ -61,11 +61,6 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
                 case CorrectionStatus.Type.PseudorangeRealtime:
                 case CorrectionStatus.Type.PseudorangePostprocessed:
-                    index = IsRTX(gnssPosition)
-                                ? _gnssCorrectionStatus.IndexOf(TerraFlexStrings.RtxCodeCorrected)
-                                : _gnssCorrectionStatus.IndexOf(TerraFlexStrings.CodeCorrected);
-                    break;
-
                 case CorrectionStatus.Type.SingleBandCode:
                 case CorrectionStatus.Type.DualBandCode:
                 case CorrectionStatus.Type._1m:
