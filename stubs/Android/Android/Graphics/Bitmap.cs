@@ -39,11 +39,6 @@ namespace Android.Graphics
             get { return Image.Height; }
         }
 
-        public bool IsRecycled
-        {
-            get { return Image == null; }
-        }
-
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
             return new Bitmap(new System.Drawing.Bitmap(width, height, PixelFormat.Format32bppArgb));
