@@ -7,8 +7,5 @@ namespace Brimeto.OBVANEX.FieldApp.Tasks { }
 namespace Brimeto.OBVANEX.FieldApp.Views { }
 namespace Brimeto.OBVANEX.GenericUtility { }
 namespace Brimeto.OBVANEX.Welcome { }
-namespace GalaSoft.MvvmLight.CollectionHelpers { }
-namespace AtlasCore { }
 // Imported by LeafletMap; 002 can't hold it (it would hide System.Drawing's Graphics there).
 namespace Brimeto.MGISSDK.Graphics { }
-namespace CommonCore.ExtensionMethods { }
