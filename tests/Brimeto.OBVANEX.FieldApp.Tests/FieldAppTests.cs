@@ -30,7 +30,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "FieldAppTests-" + Guid.NewGuid().ToString("N"));
         private readonly string _serverData;
         private readonly int _port;
-        private readonly StringWriter _output = new StringWriter();
+        private readonly SharedWriter _output = new SharedWriter();
         private readonly TextWriter _console = Console.Out;
         private Server _server;
         private FieldAppHost _host;
@@ -73,6 +73,17 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         private string View
         {
             get { return _host.View.CurrentPageKey; }
+        }
+
+        /// <summary>
+        /// The console output: the app's threads write it while the test reads it.
+        /// </summary>
+        sealed class SharedWriter : StringWriter
+        {
+            public override void Write(char value) { lock (this) base.Write(value); }
+            public override void Write(string value) { lock (this) base.Write(value); }
+            public override void Write(char[] buffer, int index, int count) { lock (this) base.Write(buffer, index, count); }
+            public override string ToString() { lock (this) return base.ToString(); }
         }
 
         /// <summary>
@@ -123,7 +134,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             Assert.True(login.PasswordInError);
             Assert.Equal("LoginView", View);
 
-            _output.GetStringBuilder().Clear();
+            lock (_output) _output.GetStringBuilder().Clear();
             login.TrialCommand.Execute(null);
             WaitFor(() => _output.ToString().Contains("ALERT Failed to sign in"));
             Assert.Contains("ALERT Trial mode", _output.ToString());
