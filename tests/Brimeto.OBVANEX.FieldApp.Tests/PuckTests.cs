@@ -174,7 +174,9 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 Source.ConnectionStateChanged += _states.Add;
                 ApplicationController.Instance.PositionSource = Source;
                 Source.Connect();
-                _client = _listener.AcceptTcpClient();
+                var accept = _listener.AcceptTcpClientAsync();
+                Assert.True(accept.Wait(10000), "the puck was not connected");
+                _client = accept.Result;
                 Send(Host.Nmea("PGLNX,ID," + model));
                 while (Host.Take(_states) != ConnectionState.Connected) { }
             }

@@ -348,12 +348,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
         private void receiverWorkflow_ReceiverFailed(ReceiverWorkflow receiverWorflow, FailedWorkflowEventArgs e)
         {
-            // The state is captured before the main-thread hop, which overwrites it with Failed.
-            // The message then tells a failed connect apart from a lost connection.
-            ConnectionState previousConnectionState = ConnectionState;
-
             Services.Get<IMainThreadInvoker>().BeginInvokeOnMainThread(() =>
             {
+                // The state is captured on the main thread, after the Connecting queued before it
+                // and before Failed overwrites it. The message then tells a failed connect apart
+                // from a lost connection.
+                ConnectionState previousConnectionState = ConnectionState;
                 OnConnectionStateChanged(ConnectionState.Failed);
 
                 // Show error message
