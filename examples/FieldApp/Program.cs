@@ -73,13 +73,36 @@ namespace FieldApp
             Console.WriteLine("Commands: " + ConsoleView.Usage);
             if (receiver != null)
                 Services.Get<IPositionSourceSelector>().SelectBranelorPositionSource(new DeviceInfo { Identifier = receiver, Name = receiver });
-            if (inspector)
+            if (SignInRememberedUser(inspector))
+                ViewNavigator.ShowHome();
+            else if (inspector)
                 host.View.NavigateTo("FILoginView");
             else
                 ViewNavigator.ShowLogin();
             host.View.Run(host.MainThread, host.JavaScriptHost);
             host.Stop();
             return 0;
+        }
+
+        /// <summary>
+        /// As the Android start-up: a user (or inspector device) who ticked "Remember me" is signed
+        /// in again with the stored credentials; a warning is shown, a failure leaves the sign-in.
+        /// </summary>
+        public static bool SignInRememberedUser(bool inspector)
+        {
+            SettingsManager settings = SettingsManager.Instance;
+            if (!settings.LoadLastUser || string.IsNullOrEmpty(settings.LastEnteredPassword))
+                return false;
+            LoginError error;
+            bool signedIn = inspector
+                ? ApplicationController.Instance.AuthenticateDevice(settings.LastEnteredPassword, settings.LastIndentificationText, out error)
+                : ApplicationController.Instance.AuthenticateUser(settings.LastEnteredUserName, settings.LastEnteredPassword, out error);
+            if (!signedIn)
+                return false;
+            if (error.IsWarning)
+                Services.Get<IAlertService>().Show(error.Title, error.Message);
+            ApplicationController.Instance.StartUserSession();
+            return true;
         }
     }
 
@@ -135,7 +158,9 @@ namespace FieldApp
             Receivers.Start(ioc);
             // The map views' page: the console host prints its scripts; its size is a phone's.
             var mapModel = new MapModel { MapSize = new System.Drawing.Size(480, 640), MapClickTolerance = 10 };
-            new LeafletMap(javaScriptHost, mapModel);
+            var leafletMap = new LeafletMap(javaScriptHost, mapModel);
+            // The map view's part: the page is redrawn when the visible map caches change.
+            mapModel.MapRedraw += (sender, e) => leafletMap.RedrawMap();
             ViewModelLocator.Initialize();
             Receivers.JoinBluetooth(ioc);
 

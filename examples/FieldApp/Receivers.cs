@@ -13,8 +13,8 @@ namespace FieldApp
 {
     /// <summary>
     /// The receivers' part of the boot: the position sources, the SSI driver manager (whose
-    /// licence check refuses the app), the host's position source selector with the internal
-    /// receiver chosen, and the receiver list joined to Bluetooth discovery.
+    /// licence check refuses the app), the host's position source selector with the stored
+    /// receiver chosen (the internal one when none is stored), and the receiver list joined to Bluetooth discovery.
     /// </summary>
     public static class Receivers
     {
@@ -27,7 +27,13 @@ namespace FieldApp
 
             var selector = new PositionSourceSelector();
             ioc.Register<IPositionSourceSelector>(() => selector);
-            selector.SelectInternalPositionSource();
+            // The receiver chosen last, as the settings keep it (an SSI receiver is never kept: its
+            // licence is refused before the choice is stored).
+            DeviceInfo device = SettingsManager.Instance.PositionSourceDeviceInfo;
+            if (SettingsManager.Instance.PositionSourceType == PositionSourceType.BRANELOR && device != null)
+                selector.SelectBranelorPositionSource(device);
+            else
+                selector.SelectInternalPositionSource();
         }
 
         /// <summary>

@@ -150,7 +150,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Job2_InspectorSignIn_GoesToTheInspectorHome()
+        public void Job2_InspectorSignIn_GoesToTheInspectorHome_LogOffReturnsToTheInspectorSignIn()
         {
             _host.View.NavigateTo("FILoginView");
             var login = ViewModel<FILoginViewModel>();
@@ -167,6 +167,9 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             Assert.True(ApplicationController.Instance.IsDeviceSession);
             // A device's own account is no trial: the home shows the device, not "Trial User".
             Assert.Equal("inspector-01", ViewModel<FIHomeViewModel>().User);
+
+            ViewModel<FIHomeViewModel>().LogoutCommand.Execute(null);
+            Assert.Equal("FILoginView", View);
         }
 
         [Fact]

@@ -13,6 +13,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		private const string AboutViewKey = "AboutView";
 		private const string AntennaSettingsViewKey = "AntennaSettingsView";
 		private const string FI_HomeViewKey = "FIHomeView";
+		private const string FI_LoginViewKey = "FILoginView";
 		private const string FI_InspectionListViewKey = "FIInspectionListView";
 		private const string FI_SubInspectionViewKey = "FISubInspectionView";
 		private const string FeatureListViewKey = "FeatureListView";
@@ -38,9 +39,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			NavigationService.GoBack();
 		}
 
+		/// <summary>
+		/// The sign-in of the session: the inspector's for a device sign-in, else the user's.
+		/// </summary>
 		public static void ShowLogin()
 		{
-			NavigationService.NavigateTo(LoginViewKey);
+			NavigationService.NavigateTo(ApplicationController.Instance.IsDeviceSession ? FI_LoginViewKey : LoginViewKey);
 		}
 
 		/// <summary>
