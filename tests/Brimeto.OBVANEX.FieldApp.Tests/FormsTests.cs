@@ -66,7 +66,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             ((EntryElement)form.GetElement("Stems")).StringValue = "3x";
             var errors = new List<string>();
             Assert.False(form.ValidateElementValues(errors));
-            Assert.Equal(new[] { "Compound error: Height, must be between 0 and 50", "Value is required", "Not a valid number: Stems" }, errors);
+            Assert.Equal(new[] { "Compound error: Height, must be between 0 and 50", "Value is required: Reason", "Not a valid number: Stems" }, errors);
 
             ((EntryElement)form.GetElement("Height")).StringValue = "12.5";
             ((EntryElement)form.GetElement("Stems")).StringValue = "3";

@@ -118,6 +118,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 && ApplicationController.Instance.PositionSource.ConnectionState == ConnectionState.Disconnected);
             Assert.Equal("ConnectionStatus = Not connected", shown.Last(line => line.StartsWith("ConnectionStatus", StringComparison.Ordinal)));
             Assert.Contains("PowerPercent = 76%", shown);
+            Assert.Contains("IsCharging = True", shown);
             Assert.Contains("Latitude = 48.11730000°N", shown);
             Assert.Contains("SatellitesUsed = 7", shown);
             Assert.Contains("Dops = 1.6/0.9", shown);

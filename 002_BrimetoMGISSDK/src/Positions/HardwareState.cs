@@ -1,7 +1,7 @@
 namespace Brimeto.MGISSDK.Positions
 {
     /// <summary>
-    /// Antenna and power state reported by a receiver.
+    /// Antenna, power and charging state reported by a receiver.
     /// </summary>
     public class HardwareState
     {
@@ -13,5 +13,6 @@ namespace Brimeto.MGISSDK.Positions
         /// </summary>
         public double PowerPercent { get; set; }
         public bool SupportsPowerLevel { get; set; }
+        public bool IsCharging { get; set; }
     }
 }

@@ -464,7 +464,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                     AntennaConnected = hardwareStatus.AntennaConnected,
                     ExternalAntenna = hardwareStatus.ExternalAntenna,
                     PowerPercent = hardwareStatus.PowerPercent * 100,
-                    SupportsPowerLevel = true
+                    SupportsPowerLevel = true,
+                    IsCharging = hardwareStatus.IsCharging
                 };
 
                 // Check battery levels

@@ -756,6 +756,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             PowerPercent = (hardwareState.PowerPercent.ToString() + "%");
             PowerPercentValue = (int)hardwareState.PowerPercent;
             SupportsBatteryLevel = hardwareState.SupportsPowerLevel;
+            IsCharging = hardwareState.IsCharging;
         }
 
         void applicationController_RealtimeConfigLoaded(object sender, EventArgs e)

@@ -1246,7 +1246,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                         BatteryState batteryState = battery.State;
                         // The HardwareState and warning values are captured before the main-thread
                         // hop, so the lambda does not read the battery again.
-                        var hardwareState = new HardwareState { PowerPercent = powerLevel, SupportsPowerLevel = true };
+                        var hardwareState = new HardwareState { PowerPercent = powerLevel, SupportsPowerLevel = true, IsCharging = charging };
 
                         Services.Get<IMainThreadInvoker>().BeginInvokeOnMainThread(() =>
                         {
