@@ -12,12 +12,12 @@ using Brimeto.BRANELOR.GalneNix.CoralReef.DeviceCatalog;
 using Brimeto.MGISSDK.Data.Field;
 using Brimeto.MGISSDK.Geometries;
 using Brimeto.MGISSDK.Positions;
+using Brimeto.MGISSDK.Tests;
 using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.OBVANEX.FieldApp.Maps;
 using Brimeto.OBVANEX.Resources;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Views;
-using Microsoft.Win32;
 using Mono.Data.Sqlite;
 using Xunit;
 
@@ -240,22 +240,22 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         public void DeveloperTestingScreenShowsTheCoordinateSystemChecks()
         {
             Host.Start();
-            string database = Path.Combine(Path.GetDirectoryName(typeof(MapsTests).Assembly.Location), "CoordinateSystemDatabase.txt");
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Brimeto\Share"))
-                key.SetValue("CurrentGeoDBFile", database);
-            var screen = new DeveloperTestingViewModel();
-            var lines = new BlockingCollection<string>();
-            screen.PropertyChanged += (sender, e) => lines.Add(screen.ConsoleOutput);
+            using (new CoordinateSystemDatabaseFixture())
+            {
+                var screen = new DeveloperTestingViewModel();
+                var lines = new BlockingCollection<string>();
+                screen.PropertyChanged += (sender, e) => lines.Add(screen.ConsoleOutput);
 
-            screen.Initialize(null);
+                screen.Initialize(null);
 
-            string output;
-            do output = Host.Take(lines); while (!output.Contains("Ended Tests"));
-            Assert.Contains("Database valid: True", output);
-            Assert.Contains("OK Latitude/Longitude", output);
-            Assert.Contains("OK UTM, 33 North, WGS 1984", output);
-            Assert.Contains("OK Vienna, UTM, 33 North, WGS 1984", output);
-            Assert.DoesNotContain("FAILED", output);
+                string output;
+                do output = Host.Take(lines); while (!output.Contains("Ended Tests"));
+                Assert.Contains("Database valid: True", output);
+                Assert.Contains("OK Latitude/Longitude", output);
+                Assert.Contains("OK UTM, 33 North, WGS 1984", output);
+                Assert.Contains("OK Vienna, UTM, 33 North, WGS 1984", output);
+                Assert.DoesNotContain("FAILED", output);
+            }
         }
 
         /// <summary>
