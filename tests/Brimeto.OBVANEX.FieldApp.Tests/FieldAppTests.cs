@@ -46,9 +46,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             StartServer("3.1");
 
             Console.SetOut(_output);
-            SimpleIoc.Default.Reset();
-            _host = FieldAppHost.Start(Path.Combine(_folder, "app"), "http://127.0.0.1:" + _port, new StringReader(string.Join("\n", Enumerable.Repeat("yes", 20))));
-            ViewNavigator.ShowLogin();
+            StartApp();
         }
 
         public void Dispose()
@@ -57,6 +55,16 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             _server.Dispose();
             Console.SetOut(_console);
             try { Directory.Delete(_folder, true); } catch (IOException) { }
+        }
+
+        /// <summary>
+        /// Boots the app over the test's data folder, at the sign-in.
+        /// </summary>
+        private void StartApp()
+        {
+            SimpleIoc.Default.Reset();
+            _host = FieldAppHost.Start(Path.Combine(_folder, "app"), "http://127.0.0.1:" + _port, new StringReader(string.Join("\n", Enumerable.Repeat("yes", 20))));
+            ViewNavigator.ShowLogin();
         }
 
         private void StartServer(string dataExchangeVersion)
@@ -258,6 +266,20 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             Assert.Contains(TerraFlexStrings.IncompatibleCommsVersionFormat("2.9"), _output.ToString());
             Assert.Equal("LoginView", View);
             Assert.False(ApplicationController.Instance.IsUserLoggedIn);
+        }
+
+        [Fact]
+        public void MapCache_DownloadedAndUnchanged_IsNotFetchedAgainAfterARestart()
+        {
+            SignInAndSync(Advanced, "advanced-pass");
+            WaitFor(() => MapCache.GetMapCaches(ApplicationController.Instance.DataManager).All(m => m.Downloaded));
+            _host.Stop();
+            StartApp();
+            lock (_output) _output.GetStringBuilder().Clear();
+
+            SignInAndSync(Advanced, "advanced-pass");
+            WaitFor(() => MapCache.GetMapCaches(ApplicationController.Instance.DataManager).All(m => m.Downloaded));
+            Assert.DoesNotContain("GET /files/mapcaches/", _output.ToString());
         }
 
         [Fact]

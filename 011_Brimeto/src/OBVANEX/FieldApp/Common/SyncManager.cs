@@ -362,6 +362,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 						}
 					}
 					jobsChanged |= received.Jobs.Count != local.Jobs.Count;
+					// The server's project lists no map caches: the device's stay, with their files.
+					received.MapCaches = local.MapCaches;
 				}
 				else
 				{
