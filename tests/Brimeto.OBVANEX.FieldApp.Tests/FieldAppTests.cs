@@ -6,7 +6,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Xml.Linq;
+using Brimeto.MGISSDK.Data.Common;
 using Brimeto.MGISSDK.Data.Field;
+using Brimeto.OBVANEX.Elements;
 using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.OBVANEX.Resources;
 using CloudServer;
@@ -280,6 +282,18 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             SignInAndSync(Advanced, "advanced-pass");
             WaitFor(() => MapCache.GetMapCaches(ApplicationController.Instance.DataManager).All(m => m.Downloaded));
             Assert.DoesNotContain("GET /files/mapcaches/", _output.ToString());
+        }
+
+        [Fact]
+        public void Sync_DownloadsTheAssignedRealtimeConfiguration_TheSettingsListIt()
+        {
+            SignInAndSync(Advanced, "advanced-pass");
+            FieldSystemConfiguration configuration = FieldSystemConfiguration.ReadAllFieldConfigurations(ApplicationController.Instance.DataManager).Single();
+            Assert.Equal("127.0.0.1", configuration.Settings.RealtimeConfiguration.ExternalInternetConfiguration.Url);
+
+            ViewNavigator.ShowSettings();
+            var list = ViewModel<SettingsViewModel>().Elements.OfType<ListElement>().Single(e => e.Caption == TerraFlexStrings.RealTimeConfiguration);
+            Assert.Equal(new[] { TerraFlexStrings.None, configuration.Name }, list.StringChoices);
         }
 
         [Fact]

@@ -150,6 +150,14 @@ namespace Brimeto.OBVANEX.DataExchange
         }
 
         /// <summary>
+        /// The document of a field system configuration (its realtime settings).
+        /// </summary>
+        public string GetFieldSystemConfiguration(Guid configurationId)
+        {
+            return Receive("/fieldsystemconfigurations/" + configurationId);
+        }
+
+        /// <summary>
         /// The ids of the entities the server holds for a project.
         /// </summary>
         public List<Guid> GetEntityIds(Guid projectId)

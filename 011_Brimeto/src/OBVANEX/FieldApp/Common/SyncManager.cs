@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using Brimeto.MGISSDK.Data.Common;
 using Brimeto.MGISSDK.Data.Field;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.DataExchange;
@@ -16,10 +17,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 	/// <summary>
 	/// Keeps the device's projects, forms, jobs and features in step with the server through
 	/// DataExchange. A pass runs on the sync thread: it sends the completed jobs and the features
-	/// not yet sent, then receives the assignments, the assigned projects (forms and jobs) and
-	/// their features, and the projects' map caches (InSphereApi), which MapCacheDownloader then
-	/// fetches. A project or job the server no longer assigns is removed, or kept as a pending
-	/// delete while it holds features not yet sent.
+	/// not yet sent, then receives the assignments, the assigned field system configurations, the
+	/// assigned projects (forms and jobs) and their features, and the projects' map caches
+	/// (InSphereApi), which MapCacheDownloader then fetches. A project or job the server no longer
+	/// assigns is removed, or kept as a pending delete while it holds features not yet sent.
 	/// </summary>
 	public class SyncManager : IDisposable
 	{
@@ -28,6 +29,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		private readonly AutoResetEvent _wakeEvent = new AutoResetEvent(false);
 		private readonly object _lock = new object();
 		private readonly Dictionary<Guid, DateTime> _projectTimeStamps = new Dictionary<Guid, DateTime>();
+		private readonly Dictionary<Guid, DateTime> _configurationTimeStamps = new Dictionary<Guid, DateTime>();
 		private readonly HashSet<Guid> _pendingDeleteProjects = new HashSet<Guid>();
 		private readonly HashSet<Guid> _pendingDeleteJobs = new HashSet<Guid>();
 		private Thread _syncThread;
@@ -132,6 +134,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 				_syncRequested = false;
 				_manualSyncRequested = false;
 				_projectTimeStamps.Clear();
+				_configurationTimeStamps.Clear();
 				_pendingDeleteProjects.Clear();
 				_pendingDeleteJobs.Clear();
 			}
@@ -311,6 +314,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			Assignments assignments = _dataExchange.GetAssignments();
 			var assignedProjects = (assignments.AssignedProjectIDs ?? new List<AssignedProjectID>()).ToDictionary(p => p.ID, p => p.TimeStamp);
 			var assignedJobs = new HashSet<Guid>((assignments.AssignedJobIDs ?? new List<AssignedJobID>()).Select(j => j.ID));
+			ReceiveFieldSystemConfigurations(assignments.AssignedFieldSystemConfigurationIDs ?? new List<AssignedFieldSystemConfigurationID>());
 			state.InitialProjectDownload = InitialProjectDownload;
 
 			bool projectsAdded = false;
@@ -388,6 +392,31 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 				_applicationController.RaiseProjectsChanged(projectsAdded);
 			if (jobsChanged)
 				_applicationController.RaiseJobsChanged(true);
+		}
+
+		/// <summary>
+		/// Receives the assigned field system configurations that are new or changed on the server;
+		/// one received again keeps the NTRIP sign-in entered on the device.
+		/// </summary>
+		private void ReceiveFieldSystemConfigurations(List<AssignedFieldSystemConfigurationID> assigned)
+		{
+			DataManager dataManager = _applicationController.DataManager;
+			foreach (AssignedFieldSystemConfigurationID configurationId in assigned)
+			{
+				FieldSystemConfiguration local = FieldSystemConfiguration.GetFieldConfigurationByID(dataManager, configurationId.ID);
+				DateTime timeStamp;
+				if (local != null && _configurationTimeStamps.TryGetValue(configurationId.ID, out timeStamp) && timeStamp == configurationId.TimeStamp)
+					continue;
+				FieldSystemConfiguration received = FromDocument(_dataExchange.GetFieldSystemConfiguration(configurationId.ID), FieldSystemConfiguration.Load);
+				if (local != null)
+				{
+					ExternalInternetConfiguration internet = received.Settings.RealtimeConfiguration.ExternalInternetConfiguration;
+					internet.UserID = local.Settings.RealtimeConfiguration.ExternalInternetConfiguration.UserID;
+					internet.Password = local.Settings.RealtimeConfiguration.ExternalInternetConfiguration.Password;
+				}
+				dataManager.StoreFieldSystemConfiguration(received);
+				_configurationTimeStamps[configurationId.ID] = configurationId.TimeStamp;
+			}
 		}
 
 		/// <summary>
