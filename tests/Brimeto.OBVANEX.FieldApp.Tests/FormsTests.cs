@@ -11,6 +11,9 @@ using Brimeto.MGISSDK.Data.FieldActions;
 using Brimeto.OBVANEX.DataExchange;
 using Brimeto.OBVANEX.Elements;
 using Brimeto.OBVANEX.FieldApp.Common;
+using Brimeto.OBVANEX.Resources;
+using FieldApp;
+using GalaSoft.MvvmLight.Ioc;
 using Xunit;
 
 namespace Brimeto.OBVANEX.FieldApp.Tests
@@ -194,22 +197,32 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 Assert.Equal(new Size(100, 100), thumbnail.Size);
         }
 
-        [Fact]
-        public void Forms_Job3_PhotoOfADownloadedFeature_IsFetchedWhenItsFormOpens()
+        /// <summary>
+        /// A new tree survey in the survey job (which every device of the user receives) with a
+        /// 400×300 photo as the view adds it.
+        /// </summary>
+        private FormViewModel OpenNewTreeSurveyWithAPhoto()
         {
-            Guid id = Guid.NewGuid();
-            string photoName = "photo-" + id.ToString("N") + ".jpg";
-            Directory.CreateDirectory(Path.Combine(_serverData, "mapcaches"));
-            using (var image = new Bitmap(120, 90))
-                image.Save(Path.Combine(_serverData, "mapcaches", photoName), ImageFormat.Jpeg);
-            XNamespace xsi = "http://www.w3.org/2001/XMLSchema-instance";
-            new XDocument(new XElement("Entity", new XAttribute(XNamespace.Xmlns + "xsi", xsi), new XAttribute(XNamespace.Xmlns + "xsd", "http://www.w3.org/2001/XMLSchema"),
-                new XAttribute("ID", id), new XAttribute("DefinitionID", "6f1f7a2e-0103-4c5e-9a10-000000000002"), new XAttribute("JobID", "6f1f7a2e-0201-4c5e-9a10-000000000002"),
-                new XAttribute("WorkStatus", "Stored"), new XAttribute("UpdateStatus", "Original"), new XAttribute("Synchronized", "true"),
-                new XElement("Attributes", new XElement("Attribute", new XAttribute("Name", "Photo"), new XAttribute("List", "true"),
-                    new XElement("Value", new XAttribute(xsi + "type", "xsd:string"), "http://127.0.0.1:" + _port + "/files/mapcaches/" + photoName)))))
-                .Save(Path.Combine(Directory.CreateDirectory(Path.Combine(_serverData, "projects", "6f1f7a2e-0001-4c5e-9a10-000000000002", "Entities")).FullName, id + ".xml"));
+            SignInAndSync(Advanced, "advanced-pass");
+            ViewModel<ProjectListViewModel>().ItemSelected.Execute("Street Trees");
+            ApplicationController.Instance.OpenJob(ApplicationController.Instance.DataManager.CurrentProject.Jobs.Single(j => j.ID == SurveyJob));
+            ApplicationController.Instance.CreateNewFeature(new Guid("6f1f7a2e-0103-4c5e-9a10-000000000002"));
+            string photo = Path.Combine(_folder, "IMG00003.jpg");
+            using (var image = new Bitmap(400, 300))
+                image.Save(photo, ImageFormat.Jpeg);
+            ((ImageElement)ViewModel<FormViewModel>().GetElement("Photo")).Items.Add(new ImageElementItem(photo));
+            return ViewModel<FormViewModel>();
+        }
 
+        [Fact]
+        public void Forms_Job3_PhotoOfASyncedFeature_ShowsAsAThumbnailWhenAnotherDeviceOpensItsForm()
+        {
+            Guid id = SaveTreeSurvey(OpenNewTreeSurveyWithAPhoto(), "T-12", "6").ID;
+
+            _host.Stop();
+            SimpleIoc.Default.Reset();
+            _host = FieldAppHost.Start(Path.Combine(_folder, "second device"), "http://127.0.0.1:" + _port, new StringReader(""));
+            ViewNavigator.ShowLogin();
             SignInAndSync(Advanced, "advanced-pass");
             ViewModel<ProjectListViewModel>().ItemSelected.Execute("Street Trees");
             Job job = ApplicationController.Instance.DataManager.CurrentProject.Jobs.Single(j => j.ID == SurveyJob);
@@ -218,8 +231,21 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             ViewNavigator.ShowFormReadOnly(id);
             ImageElementItem item = ((ImageElement)ViewModel<FormViewModel>().GetElement("Photo")).Items.Single();
             WaitFor(() => !item.ImageNeedsDownloading);
-            using (var photo = Image.FromFile(item.FileName))
-                Assert.Equal(new Size(120, 90), photo.Size);
+            using (var thumbnail = Image.FromFile(item.FileName))
+                Assert.Equal(new Size(100, 100), thumbnail.Size);
+        }
+
+        [Fact]
+        public void Forms_Job3_PhotoGoneFromTheDevice_TheFeatureIsSentWithoutIt_TheSyncSaysSo()
+        {
+            FormViewModel form = OpenNewTreeSurveyWithAPhoto();
+            ImageElementItem photo = ((ImageElement)form.GetElement("Photo")).Items.Single();
+            Entity entity = SaveTreeSurvey(form, "T-13", "7");
+            File.Delete(photo.FileName);
+            ApplicationController.Instance.StoreEntity(entity.Job, entity, false);
+            SyncManager syncManager = ApplicationController.Instance.SyncManager;
+            WaitFor(() => entity.Synchronized && syncManager.SyncStatus.SyncErrorOccurred);
+            Assert.Equal(TerraFlexStrings.PhotoFileNotSentMissingFromDevice, syncManager.SyncStatus.DetailedErrorMessage);
         }
 
         [Fact]

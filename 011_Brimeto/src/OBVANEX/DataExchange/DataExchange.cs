@@ -175,6 +175,15 @@ namespace Brimeto.OBVANEX.DataExchange
         }
 
         /// <summary>
+        /// Sends a photo or signature of a sent entity under the value its attribute keeps; the
+        /// server then names the image's address in place of that value in the entity's document.
+        /// </summary>
+        public void SendImage(Guid projectId, Guid entityId, string value, string fileName)
+        {
+            Send("PUT", "/projects/" + projectId + "/entities/" + entityId + "/images/" + value + Path.GetExtension(fileName), File.ReadAllBytes(fileName), "application/octet-stream");
+        }
+
+        /// <summary>
         /// Hands a completed job back; the server takes it out of the assignments.
         /// </summary>
         public void CompleteJob(Guid projectId, Guid jobId)
@@ -223,6 +232,11 @@ namespace Brimeto.OBVANEX.DataExchange
 
         private string Send(string method, string path, string body)
         {
+            return Send(method, path, body == null ? null : Encoding.UTF8.GetBytes(body), "application/xml; charset=utf-8");
+        }
+
+        private string Send(string method, string path, byte[] body, string contentType)
+        {
             var request = (HttpWebRequest)WebRequest.Create(BaseUri + path);
             request.Method = method;
             request.Timeout = TimeoutMs;
@@ -231,11 +245,10 @@ namespace Brimeto.OBVANEX.DataExchange
             WebClient.SetProxy(request);
             if (body != null)
             {
-                byte[] bytes = Encoding.UTF8.GetBytes(body);
-                request.ContentType = "application/xml; charset=utf-8";
-                request.ContentLength = bytes.Length;
+                request.ContentType = contentType;
+                request.ContentLength = body.Length;
                 using (Stream stream = request.GetRequestStream())
-                    stream.Write(bytes, 0, bytes.Length);
+                    stream.Write(body, 0, body.Length);
             }
             else if (method != "GET")
             {

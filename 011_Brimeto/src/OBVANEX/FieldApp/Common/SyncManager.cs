@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using Brimeto.MGISSDK.Data.Common;
 using Brimeto.MGISSDK.Data.Field;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.DataExchange;
@@ -225,7 +226,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			{
 				try
 				{
-					SendChanges();
+					SendChanges(state);
 					ReceiveChanges(state);
 				}
 				catch (WebException ex)
@@ -273,9 +274,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		}
 
 		/// <summary>
-		/// Sends the features not yet sent, then hands back the jobs completed on the device.
+		/// Sends the features not yet sent with their photos and signatures, then hands back the jobs
+		/// completed on the device.
 		/// </summary>
-		private void SendChanges()
+		private void SendChanges(SyncState state)
 		{
 			foreach (Project project in _applicationController.DataManager.Projects.ToList())
 			{
@@ -284,7 +286,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 					foreach (Entity entity in job.Entities.Where(e => !e.Synchronized).ToList())
 					{
 						_dataExchange.SendEntity(project.ID, entity.ID, ToDocument(entity));
-						job.StoreSynchronizedEntity(entity);
+						if (SendImages(project.ID, entity, state.ErrorInfo))
+							job.StoreSynchronizedEntity(entity);
 					}
 					if (job.PendingReturn)
 					{
@@ -297,6 +300,40 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Sends the entity's photos and signatures that are binary objects of the device; one whose
+		/// file is gone counts as missing (a server image's address is not sent again). False when
+		/// the server refused one, so the entity is sent again by the next pass.
+		/// </summary>
+		private bool SendImages(Guid projectId, Entity entity, SyncErrorInfo errorInfo)
+		{
+			bool stored = true;
+			foreach (AttributeDefinition attribute in entity.Definition.Attributes.Where(a => a.EditType == AttributeType.Blob || a.EditType == AttributeType.Signature))
+			{
+				object value = entity.AttributeSet.GetAttribute(attribute.Name).GetSafeValue();
+				foreach (object item in value as System.Collections.IList ?? new[] { value })
+				{
+					string fileName = _applicationController.DataManager.BinaryObjectHandler.GetFileName(item);
+					if (fileName == null || !File.Exists(fileName))
+					{
+						if (item != null && !Uri.IsWellFormedUriString(item.ToString(), UriKind.Absolute))
+							errorInfo.MissingImageCount++;
+						continue;
+					}
+					try
+					{
+						_dataExchange.SendImage(projectId, entity.ID, item.ToString(), fileName);
+					}
+					catch (WebException ex) when (ex.Response != null)
+					{
+						errorInfo.ImageStoreError = true;
+						stored = false;
+					}
+				}
+			}
+			return stored;
 		}
 
 		private void ReceiveChanges(SyncState state)
