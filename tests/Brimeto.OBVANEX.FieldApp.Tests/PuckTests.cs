@@ -279,7 +279,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 Assert.Equal(TerraFlexStrings.NoSubscription, settings.RtxSubscriptionElement.Value);
 
                 puck.Engine.SetRTXSubscription(RTXType.G2, expired, valid);
-                Assert.Equal(RtxSubscriptionType.Standard, Host.Take(subscriptions).ActiveRTXSubscription);
+                while ((status = Host.Take(subscriptions)).EndDate != valid) { }
+                Assert.Equal(RtxSubscriptionType.Standard, status.ActiveRTXSubscription);
                 Assert.Equal(TerraFlexStrings.CenterPoint, rtx.SubscriptionTypeFriendlyName);
                 Assert.Equal(valid, rtx.SubscriptionEndDate);
                 Assert.Equal(TerraFlexStrings.CenterPoint, settings.RtxSubscriptionElement.Value);
