@@ -198,7 +198,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         public bool RefreshAndWait()
         {
             Refresh();
-            // Waits at most one high-rate interval: while suspended or after Dispose no pass
+            // Waits at most RefreshTimeout (60 s): while suspended or after Dispose no pass
             // completes, and false tells so.
             return _updateCompleteWakeEvent.WaitOne(RefreshTimeout);
         }

@@ -1038,7 +1038,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
           element.Tag = relationShipstepDef;
           element.Visible = useValues.Visible;
           element.Required = useValues.Required;
-          element.ReadOnly = useValues.ReadOnly;
+          element.ReadOnly = useValues.ReadOnly || pageIsReadOnly;
           element.ValueChanged += element_ValueChanged;
           element.Activated += OnActivatedChanged;
           element.Deactivated += OnActivatedChanged;
@@ -1196,9 +1196,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
           FieldActionStepEvaluator evaluator = new FieldActionStepEvaluator(stepDefinition);
           List<string> stepErrors = new List<string>();
           object newValue = evaluator.EvaluateValueExpression(_entity, _editedValues, stepErrors);
-          // A single error is neither logged nor treated as a failure, and its result value is
-          // still taken. Only two or more errors drop the result.
-          if (stepErrors.Count > 1)
+          if (stepErrors.Count > 0)
           {
             string errors = stepErrors.Aggregate((i, j) => i + "\r\n" + j);
             Log.Instance.ErrorFormat("StepLogic.Execute() returned errors: {0}", errors);
@@ -1231,7 +1229,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         FieldActionStepEvaluator evaluator = new FieldActionStepEvaluator(stepDefinition);
         List<string> stepErrors = new List<string>();
         attributeUse = evaluator.EvaluateUsageExpression(_entity, _editedValues, stepErrors);
-        if (stepErrors.Count > 0)
+        if (stepErrors.Count > 1)
         {
           string errors = stepErrors.Aggregate((i, j) => i + "\r\n" + j);
           Log.Instance.ErrorFormat("StepLogic.Execute() returned errors: {0}", errors);
