@@ -109,6 +109,16 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
+        public void Forms_Job1_AutoFieldValues_AreStoredAndSent()
+        {
+            Entity entity = SaveTreeSurvey(OpenNewTreeSurvey(), "T-13", "7");
+            Assert.Equal(Advanced, entity.AttributeSet.GetAttribute("Surveyor").Value);
+            Assert.IsType<DateTime>(entity.AttributeSet.GetAttribute("Recorded").Value);
+            string sent = Path.Combine(_serverData, "projects", ApplicationController.Instance.DataManager.CurrentProject.ID.ToString(), "Entities", entity.ID + ".xml");
+            Assert.Contains(Advanced, File.ReadAllText(sent));
+        }
+
+        [Fact]
         public void Forms_Job2_FeatureList_SearchFilterSort_InspectionStoredChangesTheStatus_SyncSendsIt()
         {
             SaveTreeSurvey(OpenNewTreeSurvey(), "T-10", "3");

@@ -405,7 +405,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       // Save(false) is used for cached child forms. Their values were already written to the
       // entity before caching, and their dialog is closed.
       if(isDialogOpen)
-        SaveValuesToEntity();
+        SaveValuesToEntity(true);
 
       // If the parent form is a new feature, the child cannot be linked to a stored parent yet. A
       // shallow copy is kept in _formCache, and SaveSubForms later calls Save(false) on it when
@@ -494,7 +494,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
     #region Private functions
 
-    private void SaveValuesToEntity()
+    /// <summary>
+    /// On the form's save (saveAutoFields) the auto-field handler finishes its fields first, so
+    /// their values are stored; opening a sub-inspection leaves them to the form's own save.
+    /// </summary>
+    private void SaveValuesToEntity(bool saveAutoFields)
     {
       // Make sure we are no longer listening for auto field triggers. Very easy to forget
       // this and it causes huge working of the application because of the running totals we
@@ -510,6 +514,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         _entity.Geometry = geometry;
         _entity.EstimatedAccuracy = ea;
       }
+      if (saveAutoFields)
+        _autoFieldHandler.Save(geometry);
       SaveElementValues();
     }
 
@@ -2055,7 +2061,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       var relDefn = _job.Project.GetRelationshipDefinition(step.RelationshipDefinitionID);
       // The parent's values are written to its entity before navigating. UpdateOriginAttribute
       // reads the parent key from this entity.
-      SaveValuesToEntity();
+      SaveValuesToEntity(false);
       _lastOpenedSubInspectionElement = subinspectonElement;
       // Only one level of nesting is tracked. Any earlier parent is dropped.
       _openForms.Clear();
