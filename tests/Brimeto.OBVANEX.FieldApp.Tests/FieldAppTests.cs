@@ -222,6 +222,21 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
+        public void Job4_HomesCollectedFormCount_FollowsOpeningAJobAndRemovingForms()
+        {
+            var home = SignInAndSync(Advanced, "advanced-pass");
+            ViewModel<ProjectListViewModel>().ItemSelected.Execute("Water Network");
+            home.ShowJobListCommand.Execute(null);
+            var jobs = ViewModel<JobListViewModel>();
+            jobs.ItemSelectedCommand.Execute(jobs.JobList.Single(j => j.Job.ID == HydrantJob));
+            Assert.Equal("1", home.CollectedFormCount);
+
+            home.RemoveFormsCommand.Execute(null);
+            WaitFor(() => home.ProgressDialogText == null);
+            Assert.Equal("0", home.CollectedFormCount);
+        }
+
+        [Fact]
         public void Job5_SyncFromHome_FetchesMapCaches_LosesTheServerAndRecovers_OldDataExchangeLogsOff()
         {
             Directory.CreateDirectory(Path.Combine(_serverData, "mapcaches"));

@@ -37,6 +37,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		private SystemSettings _systemSettings;
 		private Timer _completeShownTimer;
 		private const int CompleteShownMs = 3000;
+		private int _unsentEntityCount;
 
 		public SyncManager(ApplicationController applicationController, DataExchange.DataExchange dataExchange)
 		{
@@ -44,7 +45,6 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			_dataExchange = dataExchange;
 			Suspended = true;
 			SyncStatus = new SyncStatus();
-			SyncCounts = new SyncCounts();
 		}
 
 		public event EventHandler ManualSyncStarted;
@@ -59,7 +59,18 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
 		public SyncStatus SyncStatus { get; private set; }
 
-		public SyncCounts SyncCounts { get; private set; }
+		/// <summary>
+		/// The current job's entities as they are when read (opening a job, removing forms or a
+		/// project changes them between passes); the unsent entities as the last pass found them.
+		/// </summary>
+		public SyncCounts SyncCounts
+		{
+			get
+			{
+				Job currentJob = _applicationController.DataManager.CurrentJob;
+				return new SyncCounts(currentJob == null ? 0 : currentJob.GetEntityCount(), _unsentEntityCount);
+			}
+		}
 
 		/// <summary>
 		/// While suspended, requested passes wait until Resume.
@@ -446,10 +457,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
 		private void UpdateSyncCounts()
 		{
-			DataManager dataManager = _applicationController.DataManager;
-			int currentJobEntityCount = dataManager.CurrentJob == null ? 0 : dataManager.CurrentJob.GetEntityCount();
-			int unsentEntityCount = dataManager.Projects.Sum(p => CountUnsent(p.Jobs));
-			SyncCounts = new SyncCounts(currentJobEntityCount, unsentEntityCount);
+			_unsentEntityCount = _applicationController.DataManager.Projects.Sum(p => CountUnsent(p.Jobs));
 			if (SyncCountsChanged != null)
 				SyncCountsChanged();
 		}
