@@ -196,13 +196,15 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Job4_CompleteJob_RefusedInTrialMode_ElseSentAndRecordedByTheServer()
+        public void Job4_CompleteJob_RefusedInTrialMode_ElseSentAndRecordedByTheServer_TheListKeepsNoSelectionOfIt()
         {
             SignInAndSync(Advanced, "advanced-pass");
             ViewModel<ProjectListViewModel>().ItemSelected.Execute("Water Network");
             ViewModel<HomeViewModel>().ShowJobListCommand.Execute(null);
             Assert.Equal("JobListView", View);
-            Assert.Equal(2, ViewModel<JobListViewModel>().JobList.Count);
+            var jobs = ViewModel<JobListViewModel>();
+            Assert.Equal(2, jobs.JobList.Count);
+            jobs.ItemSelectedCommand.Execute(jobs.JobList.Single(j => j.Job.ID == HydrantJob));
 
             ViewNavigator.ShowJobDetail(HydrantJob);
             var detail = ViewModel<JobDetailViewModel>();
@@ -219,6 +221,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             XElement user = XDocument.Load(Path.Combine(_serverData, "users.xml")).Root.Elements("User").Single(u => (string)u.Attribute("Name") == Advanced);
             Assert.DoesNotContain(user.Elements("Job"), j => (string)j.Attribute("ID") == HydrantJob.ToString());
             WaitFor(() => !ApplicationController.Instance.DataManager.CurrentProject.Jobs.Any(j => j.ID == HydrantJob));
+            ViewModel<HomeViewModel>().ShowJobListCommand.Execute(null);
+            Assert.Null(jobs.CurrentJobListItem);
         }
 
         [Fact]

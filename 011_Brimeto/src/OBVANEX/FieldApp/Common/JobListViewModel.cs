@@ -127,7 +127,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		/// </summary>
 		void LoadJobList()
 		{
+			// The selection is reset before the list is rebuilt, so the index never points past
+			// its end.
 			_jobList.Clear();
+			_currentJobListItemIndex = -1;
+			_currentJobListItem = null;
 
 			NoJobs = true;
 
@@ -173,16 +177,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 				}
 			}
 
-			// With nothing listed, the selection is reset so the index never points past the end
-			// of an empty list.
 			NoJobs = _jobList.Count < 1;
-
-			if (NoJobs)
-			{
-				_jobList.Clear();
-				_currentJobListItemIndex = -1;
-				_currentJobListItem = null;
-			}
 		}
 
 		void _applicationController_ProjectOpened(object sender, ObjectEventArgs e)
