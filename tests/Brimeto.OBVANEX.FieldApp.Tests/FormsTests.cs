@@ -233,7 +233,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Forms_Job4_Inspector_FromHomeToInspectionList_InspectionWithASubInspectionCreatedAndEdited()
+        public void Forms_Job4_Inspector_FromHomeToInspectionList_InspectionWithASubInspectionCreatedAndEdited_InspectingEachFeatureCompletesTheJob()
         {
             _host.View.NavigateTo("FILoginView");
             var login = ViewModel<FILoginViewModel>();
@@ -251,6 +251,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             var types = ViewModel<FeatureTypesListViewModel>();
             types.ItemSelectedCommand.Execute(types.FeatureTypesList.Single(t => t.Name == "Tree survey"));
             Entity tree = SaveTreeSurvey(ViewModel<FormViewModel>(), "T-12", "6");
+            Assert.Equal("0 / 1", home.JobStatus);
 
             Assert.Equal("FIInspectionListView", View);
             var inspections = ViewModel<FIInspectionListViewModel>();
@@ -269,6 +270,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             inspection.Save();
             inspection.Close();
             WaitUntilSent(parent);
+            Assert.Equal("1 / 1", home.JobStatus);
 
             Entity stored = tree.GetDestinationRelatedEntities().Single();
             Entity child = stored.GetDestinationRelatedEntities().Single();
@@ -286,6 +288,10 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             WaitUntilSent(child);
             Assert.Equal("South limb", child.AttributeSet.GetAttribute("Branch").Value);
             Assert.Equal(WorkStatus.Stored, child.WorkStatus);
+            // Opening the stored inspection's sub-inspection left the inspection unchanged.
+            Assert.Equal("1 / 1", home.JobStatus);
+            home.DoStartupActions();
+            Assert.Contains("CONFIRM Complete task", _output.ToString());
         }
 
         [Fact]

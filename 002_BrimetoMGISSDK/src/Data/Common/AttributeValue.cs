@@ -1,13 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace Brimeto.MGISSDK.Data.Common
 {
     /// <summary>
     /// The value of one attribute of an entity. An unset value reads as DBNull; a list attribute
-    /// holds a List&lt;object&gt;. Setting a value marks the entity as edited.
+    /// holds a List&lt;object&gt;. Setting a value other than the one held marks the entity as edited.
     /// </summary>
     public class AttributeValue
     {
@@ -25,7 +26,11 @@ namespace Brimeto.MGISSDK.Data.Common
             get { return _value; }
             set
             {
-                _value = value ?? DBNull.Value;
+                object newValue = value ?? DBNull.Value;
+                // A list is the same value while it holds the same items.
+                if (Equals(_value, newValue) || (_value is IList && newValue is IList && ((IList)_value).Cast<object>().SequenceEqual(((IList)newValue).Cast<object>())))
+                    return;
+                _value = newValue;
                 if (Owner != null)
                     Owner.OnValueChanged();
             }

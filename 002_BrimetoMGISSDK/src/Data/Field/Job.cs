@@ -73,14 +73,17 @@ namespace Brimeto.MGISSDK.Data.Field
         }
 
         /// <summary>
-        /// Counts the entities of the job, and those of them whose work is done (stored, or
-        /// completed).
+        /// Counts the features of the job (entities of forms no relationship leads to: inspections
+        /// and sub-inspections are work on a feature, not work of their own), and those of them
+        /// whose work is done: inspected (an inspection of it stored), updated on the device, or
+        /// completed.
         /// </summary>
         public void GetWorkStatistics(out long workNeeded, out long workComplete)
         {
-            workNeeded = _entities.Count;
-            workComplete = _entities.Count(e => e.WorkStatus == WorkStatus.Stored || e.WorkStatus == WorkStatus.Changed ||
-                                               e.WorkStatus == WorkStatus.WorkStatusCompleted);
+            var inspected = new HashSet<Guid>(_entities.Where(e => e.WorkStatus == WorkStatus.Stored).SelectMany(e => e.OriginRelationships).Select(r => r.OriginID));
+            List<Entity> features = _entities.Where(e => !Project.RelationshipDefinitions.Any(r => r.DestinationID == e.DefinitionID)).ToList();
+            workNeeded = features.Count;
+            workComplete = features.Count(e => inspected.Contains(e.ID) || e.UpdateStatus == UpdateStatus.Updated || e.WorkStatus == WorkStatus.WorkStatusCompleted);
         }
 
         /// <summary>
