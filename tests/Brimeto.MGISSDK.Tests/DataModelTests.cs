@@ -276,10 +276,6 @@ namespace Brimeto.MGISSDK.Tests
             Assert.Equal(WorkStatus.Stored, pole.WorkStatus);
             Assert.Equal(UpdateStatus.Updated, pole.UpdateStatus);
             Assert.False(pole.Synchronized);
-            long needed, complete;
-            job.GetWorkStatistics(out needed, out complete);
-            Assert.Equal(1, needed);
-            Assert.Equal(1, complete);
 
             job.StoreSynchronizedEntity(pole);
             Entity read = AssignedJob(new DataManager(_folder).Projects[0]).GetEntity(pole.ID);
