@@ -112,6 +112,16 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
+        public void Forms_Job1_AutoFieldValues_AreStoredAndSent()
+        {
+            Entity entity = SaveTreeSurvey(OpenNewTreeSurvey(), "T-13", "7");
+            Assert.Equal(Advanced, entity.AttributeSet.GetAttribute("Surveyor").Value);
+            Assert.IsType<DateTime>(entity.AttributeSet.GetAttribute("Recorded").Value);
+            string sent = Path.Combine(_serverData, "projects", ApplicationController.Instance.DataManager.CurrentProject.ID.ToString(), "Entities", entity.ID + ".xml");
+            Assert.Contains(Advanced, File.ReadAllText(sent));
+        }
+
+        [Fact]
         public void Forms_Job2_FeatureList_SearchFilterSort_InspectionStoredChangesTheStatus_SyncSendsIt()
         {
             SaveTreeSurvey(OpenNewTreeSurvey(), "T-10", "3");
@@ -249,7 +259,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Forms_Job4_Inspector_FromHomeToInspectionList_InspectionWithASubInspectionCreatedAndEdited()
+        public void Forms_Job4_Inspector_FromHomeToInspectionList_InspectionWithASubInspectionCreatedAndEdited_InspectingEachFeatureCompletesTheJob()
         {
             _host.View.NavigateTo("FILoginView");
             var login = ViewModel<FILoginViewModel>();
@@ -267,6 +277,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             var types = ViewModel<FeatureTypesListViewModel>();
             types.ItemSelectedCommand.Execute(types.FeatureTypesList.Single(t => t.Name == "Tree survey"));
             Entity tree = SaveTreeSurvey(ViewModel<FormViewModel>(), "T-12", "6");
+            Assert.Equal("0 / 1", home.JobStatus);
 
             Assert.Equal("FIInspectionListView", View);
             var inspections = ViewModel<FIInspectionListViewModel>();
@@ -285,6 +296,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             inspection.Save();
             inspection.Close();
             WaitUntilSent(parent);
+            Assert.Equal("1 / 1", home.JobStatus);
 
             Entity stored = tree.GetDestinationRelatedEntities().Single();
             Entity child = stored.GetDestinationRelatedEntities().Single();
@@ -302,6 +314,10 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             WaitUntilSent(child);
             Assert.Equal("South limb", child.AttributeSet.GetAttribute("Branch").Value);
             Assert.Equal(WorkStatus.Stored, child.WorkStatus);
+            // Opening the stored inspection's sub-inspection left the inspection unchanged.
+            Assert.Equal("1 / 1", home.JobStatus);
+            home.DoStartupActions();
+            Assert.Contains("CONFIRM Complete task", _output.ToString());
         }
 
         [Fact]

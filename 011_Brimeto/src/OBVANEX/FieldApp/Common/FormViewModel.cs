@@ -405,7 +405,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       // Save(false) is used for cached child forms. Their values were already written to the
       // entity before caching, and their dialog is closed.
       if(isDialogOpen)
-        SaveValuesToEntity();
+        SaveValuesToEntity(true);
 
       // If the parent form is a new feature, the child cannot be linked to a stored parent yet. A
       // shallow copy is kept in _formCache, and SaveSubForms later calls Save(false) on it when
@@ -494,7 +494,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
     #region Private functions
 
-    private void SaveValuesToEntity()
+    /// <summary>
+    /// On the form's save (saveAutoFields) the auto-field handler finishes its fields first, so
+    /// their values are stored; opening a sub-inspection leaves them to the form's own save.
+    /// </summary>
+    private void SaveValuesToEntity(bool saveAutoFields)
     {
       // Make sure we are no longer listening for auto field triggers. Very easy to forget
       // this and it causes huge working of the application because of the running totals we
@@ -510,6 +514,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         _entity.Geometry = geometry;
         _entity.EstimatedAccuracy = ea;
       }
+      if (saveAutoFields)
+        _autoFieldHandler.Save(geometry);
       SaveElementValues();
     }
 
@@ -1038,7 +1044,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
           element.Tag = relationShipstepDef;
           element.Visible = useValues.Visible;
           element.Required = useValues.Required;
-          element.ReadOnly = useValues.ReadOnly;
+          element.ReadOnly = useValues.ReadOnly || pageIsReadOnly;
           element.ValueChanged += element_ValueChanged;
           element.Activated += OnActivatedChanged;
           element.Deactivated += OnActivatedChanged;
@@ -1196,9 +1202,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
           FieldActionStepEvaluator evaluator = new FieldActionStepEvaluator(stepDefinition);
           List<string> stepErrors = new List<string>();
           object newValue = evaluator.EvaluateValueExpression(_entity, _editedValues, stepErrors);
-          // A single error is neither logged nor treated as a failure, and its result value is
-          // still taken. Only two or more errors drop the result.
-          if (stepErrors.Count > 1)
+          if (stepErrors.Count > 0)
           {
             string errors = stepErrors.Aggregate((i, j) => i + "\r\n" + j);
             Log.Instance.ErrorFormat("StepLogic.Execute() returned errors: {0}", errors);
@@ -1231,7 +1235,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         FieldActionStepEvaluator evaluator = new FieldActionStepEvaluator(stepDefinition);
         List<string> stepErrors = new List<string>();
         attributeUse = evaluator.EvaluateUsageExpression(_entity, _editedValues, stepErrors);
-        if (stepErrors.Count > 0)
+        if (stepErrors.Count > 1)
         {
           string errors = stepErrors.Aggregate((i, j) => i + "\r\n" + j);
           Log.Instance.ErrorFormat("StepLogic.Execute() returned errors: {0}", errors);
@@ -2057,7 +2061,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       var relDefn = _job.Project.GetRelationshipDefinition(step.RelationshipDefinitionID);
       // The parent's values are written to its entity before navigating. UpdateOriginAttribute
       // reads the parent key from this entity.
-      SaveValuesToEntity();
+      SaveValuesToEntity(false);
       _lastOpenedSubInspectionElement = subinspectonElement;
       // Only one level of nesting is tracked. Any earlier parent is dropped.
       _openForms.Clear();
