@@ -175,7 +175,12 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 ApplicationController.Instance.PositionSource = Source;
                 Source.Connect();
                 var accept = _listener.AcceptTcpClientAsync();
-                Assert.True(accept.Wait(10000), "the puck was not connected");
+                // The workflow refuses a request while it still finishes the last connection: asked again.
+                for (int tries = 0; !accept.Wait(200); tries++)
+                {
+                    Assert.True(tries < 50, "the puck was not connected");
+                    Source.Connect();
+                }
                 _client = accept.Result;
                 Send(Host.Nmea("PGLNX,ID," + model));
                 while (Host.Take(_states) != ConnectionState.Connected) { }
