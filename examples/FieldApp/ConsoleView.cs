@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Input;
+using Brimeto.OBVANEX.Elements;
 using Brimeto.OBVANEX.FieldApp.Common;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Views;
@@ -20,7 +21,7 @@ namespace FieldApp
     public class ConsoleView : INavigationService
     {
         public const string Usage =
-            "show | set <Property> <value> | set <List>[i] <value> | do <Command> [text | number | <Collection>[i]] | open <View> | watch | back | wait <ms> | js <callback-url> | quit";
+            "show | set <Property> <value> | set <List>[i][.<List>[j]] <value> | do <Command> [text | number | <Collection>[i]] | open <View> | watch | back | wait <ms> | js <callback-url> | quit";
 
         private readonly Dictionary<string, Type> _viewModels;
         private readonly Stack<KeyValuePair<string, ViewModelBaseEx>> _views = new Stack<KeyValuePair<string, ViewModelBaseEx>>();
@@ -175,7 +176,13 @@ namespace FieldApp
                     Console.WriteLine("  " + property.Name + ":");
                     int index = 0;
                     foreach (object item in (IEnumerable)value)
+                    {
                         Console.WriteLine("    [" + index++ + "] " + Describe(item));
+                        // A group's elements, shown in it as the form view shows them.
+                        if (item is GroupElement)
+                            for (int child = 0; child < ((GroupElement)item).ChildElements.Count; child++)
+                                Console.WriteLine("      .ChildElements[" + child + "] " + Describe(((GroupElement)item).ChildElements[child]));
+                    }
                 }
                 else
                 {
@@ -213,6 +220,8 @@ namespace FieldApp
             if (name.EndsWith("]"))
             {
                 object item = Argument(viewModel, name);
+                if (item is Element && SetElement(viewModel, (Element)item, text))
+                    return;
                 PropertyInfo value = item.GetType().GetProperty("StringValue") ?? item.GetType().GetProperty("BooleanValue") ?? item.GetType().GetProperty("Value");
                 value.SetValue(item, value.PropertyType == typeof(object) ? text : Convert(text, value.PropertyType));
                 return;
@@ -221,6 +230,53 @@ namespace FieldApp
             if (property == null || !property.CanWrite)
                 throw new ArgumentException("No settable property " + name);
             property.SetValue(viewModel, Convert(text, property.PropertyType));
+        }
+
+        /// <summary>
+        /// A form element takes what its control on the Android view gives it: a choice element
+        /// (a list or a sub-inspection) the choice whose shown text matches, as a tap on the list;
+        /// a date element its date; a photo or signature element an image file as the camera's or
+        /// drawing screen's result. False for an element that takes its text or flag as other
+        /// items do.
+        /// </summary>
+        private static bool SetElement(ViewModelBaseEx viewModel, Element element, string text)
+        {
+            var list = element as ListElement;
+            var subInspections = element as SubInspectionElement;
+            if (list != null || subInspections != null)
+            {
+                List<string> shown = list != null ? list.StringChoices : subInspections.StringChoices;
+                int index = shown.IndexOf(text);
+                if (index < 0)
+                    throw new ArgumentException("No choice " + text + " (" + string.Join(" | ", shown) + ")");
+                element.Value = list != null ? list.ObjectChoices[index] : subInspections.ObjectChoices[index];
+            }
+            else if (element is DateTimeElement)
+                ((DateTimeElement)element).DateTimeValue = DateTime.Parse(text, CultureInfo.InvariantCulture);
+            else if (element is ImageElement)
+            {
+                var images = (ImageElement)element;
+                if (!images.AllowMultipleImages)
+                    images.Items.Clear();
+                images.Items.Add(new ImageElementItem(Capture(text)));
+                images.RaiseValueChanged();
+            }
+            else if (element is SignatureElement)
+                ((SignatureElement)element).Item = new ImageElementItem(Capture(text));
+            else
+                return false;
+            return true;
+        }
+
+        /// <summary>
+        /// The camera's or drawing screen's result: a new copy of the image file, which the form
+        /// moves to its binary objects when it is saved.
+        /// </summary>
+        private static string Capture(string file)
+        {
+            string photo = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Path.GetExtension(file));
+            File.Copy(file, photo);
+            return photo;
         }
 
         /// <summary>
@@ -246,16 +302,22 @@ namespace FieldApp
             method.Invoke(viewModel, value == null ? new object[0] : new[] { Convert(value, method.GetParameters()[0].ParameterType) });
         }
 
-        private static object Argument(ViewModelBaseEx viewModel, string argument)
+        /// <summary>
+        /// An item of a list (<c>Elements[2]</c>, or <c>Elements[2].ChildElements[0]</c> in a
+        /// group), a number or text.
+        /// </summary>
+        private static object Argument(object owner, string argument)
         {
             int open = argument.IndexOf('[');
-            if (open > 0 && argument.EndsWith("]"))
+            int close = argument.IndexOf(']');
+            if (open > 0 && close > open && argument.EndsWith("]"))
             {
-                PropertyInfo collection = viewModel.GetType().GetProperty(argument.Substring(0, open));
+                PropertyInfo collection = owner.GetType().GetProperty(argument.Substring(0, open));
                 if (collection != null)
                 {
-                    int index = int.Parse(argument.Substring(open + 1, argument.Length - open - 2));
-                    return ((IEnumerable)collection.GetValue(viewModel)).Cast<object>().ElementAt(index);
+                    int index = int.Parse(argument.Substring(open + 1, close - open - 1));
+                    object item = ((IEnumerable)collection.GetValue(owner)).Cast<object>().ElementAt(index);
+                    return close == argument.Length - 1 ? item : Argument(item, argument.Substring(close + 2));
                 }
             }
             double number;
@@ -297,14 +359,15 @@ namespace FieldApp
         }
 
         /// <summary>
-        /// An item of a list: its text, number and flag properties.
+        /// An item of a list: its text, number and flag properties, and its lists of texts (the
+        /// choices of a choice element).
         /// </summary>
         private static string Describe(object item)
         {
             if (item == null || item is string || item.GetType().IsPrimitive)
                 return Format(item);
             IEnumerable<string> values = item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .Where(p => p.GetIndexParameters().Length == 0 && (p.PropertyType == typeof(string) || p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(Guid)))
+                .Where(p => p.GetIndexParameters().Length == 0 && (p.PropertyType == typeof(string) || p.PropertyType == typeof(List<string>) || p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(Guid)))
                 .OrderBy(p => p.Name)
                 .Select(p => p.Name + "=" + Format(Get(item, p)));
             return string.Join("; ", values);
@@ -316,6 +379,8 @@ namespace FieldApp
                 return "(null)";
             if (value is byte[])
                 return "(" + ((byte[])value).Length + " bytes)";
+            if (value is List<string>)
+                return string.Join(" | ", (List<string>)value);
             return System.Convert.ToString(value, CultureInfo.InvariantCulture).Replace("\r", "").Replace("\n", " / ");
         }
     }
