@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Windows.Input;
 using Brimeto.OBVANEX.Elements;
 using Brimeto.OBVANEX.FieldApp.Common;
+using Brimeto.OBVANEX.Resources;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Views;
 
@@ -64,6 +65,20 @@ namespace FieldApp
             _views.Push(new KeyValuePair<string, ViewModelBaseEx>(pageKey, viewModel));
             Console.WriteLine("VIEW " + pageKey);
             viewModel.Initialize(parameter);
+            Shown(viewModel);
+        }
+
+        /// <summary>
+        /// What a view sets when it shows: the settings view the rows that hang on the receiver
+        /// (the real-time configurations, then their NTRIP credentials).
+        /// </summary>
+        private static void Shown(ViewModelBaseEx viewModel)
+        {
+            var settings = viewModel as SettingsViewModel;
+            if (settings == null)
+                return;
+            settings.SetMobileConfigurationSelectionElementVisiblity();
+            settings.SetAuthenticationGroupVisibility();
         }
 
         public void GoBack()
@@ -79,6 +94,8 @@ namespace FieldApp
             }
             left.Cleanup();
             Console.WriteLine("VIEW " + (CurrentPageKey ?? "(none)"));
+            if (Current != null)
+                Shown(Current);
         }
 
         public string ReadLine()
@@ -236,11 +253,16 @@ namespace FieldApp
         /// A form element takes what its control on the Android view gives it: a choice element
         /// (a list or a sub-inspection) the choice whose shown text matches, as a tap on the list;
         /// a date element its date; a photo or signature element an image file as the camera's or
-        /// drawing screen's result. False for an element that takes its text or flag as other
-        /// items do.
+        /// drawing screen's result. A read-only form, or a read-only or hidden element, takes no
+        /// edit. False for an element that takes its text or flag as other items do.
         /// </summary>
         private static bool SetElement(ViewModelBaseEx viewModel, Element element, string text)
         {
+            var form = viewModel as FormViewModel;
+            if (form != null && form.IsReadOnly)
+                throw new InvalidOperationException("The form is read-only");
+            if (element.ReadOnly || !element.Visible)
+                throw new InvalidOperationException(element.Caption + " is read-only or hidden");
             var list = element as ListElement;
             var subInspections = element as SubInspectionElement;
             if (list != null || subInspections != null)
@@ -280,12 +302,40 @@ namespace FieldApp
         }
 
         /// <summary>
+        /// The checks of the Android views' save: a read-only form has no save; a form's values, the
+        /// settings' NTRIP credentials or the antenna height that fail are shown as an alert and
+        /// nothing is saved.
+        /// </summary>
+        private static bool SaveChecked(ViewModelBaseEx viewModel)
+        {
+            var form = viewModel as FormViewModel;
+            var settings = viewModel as SettingsViewModel;
+            var antenna = viewModel as AntennaSettingsViewModel;
+            if (form != null && form.IsReadOnly)
+                throw new InvalidOperationException("A read-only form has no save");
+            var errors = new List<string>();
+            string message = null;
+            if (form != null && !form.ValidateElementValues(errors))
+                message = string.Join("\n", errors);
+            if (settings != null)
+                settings.IsValidMobileConfiguration(out message);
+            if (antenna != null)
+                antenna.IsValidAntennaHeight(out message);
+            if (message == null)
+                return true;
+            viewModel.AlertService.Show(TerraFlexStrings.ErrorsOccurred, message);
+            return false;
+        }
+
+        /// <summary>
         /// Runs a command of the view model; a public method of that name stands for the view's
         /// own calls into its view model.
         /// </summary>
         private void Do(ViewModelBaseEx viewModel, string name, string argument)
         {
             object value = argument == null ? null : Argument(viewModel, argument);
+            if (name == "Save" && !SaveChecked(viewModel))
+                return;
             PropertyInfo property = viewModel.GetType().GetProperty(name) ?? viewModel.GetType().GetProperty(name + "Command");
             if (property != null && typeof(ICommand).IsAssignableFrom(property.PropertyType))
             {
