@@ -22,7 +22,7 @@ namespace FieldApp
     public class ConsoleView : INavigationService
     {
         public const string Usage =
-            "show | set <Property> <value> | set <List>[i][.<List>[j]] <value> | do <Command> [text | number | <Collection>[i]] | open <View> | watch | back | wait <ms> | js <callback-url> | quit";
+            "show [<Part>] | set <Property> <value> | set <List>[i][.<List>[j]] <value> | do <Command> [text | number | <Collection>[i]] | do <Part>.<Method> | open <View> | watch | back | wait <ms> | js <callback-url> | quit";
 
         private readonly Dictionary<string, Type> _viewModels;
         private readonly Stack<KeyValuePair<string, ViewModelBaseEx>> _views = new Stack<KeyValuePair<string, ViewModelBaseEx>>();
@@ -69,12 +69,16 @@ namespace FieldApp
         }
 
         /// <summary>
-        /// What a view sets when it shows: the settings view the rows that hang on the receiver
-        /// (the real-time configurations, then their NTRIP credentials).
+        /// What a view sets when it shows: the form view its position row (which the form's checks
+        /// mark when the geometry fails), the settings view the rows that hang on the receiver (the
+        /// real-time configurations, then their NTRIP credentials).
         /// </summary>
         private static void Shown(ViewModelBaseEx viewModel)
         {
+            var form = viewModel as FormViewModel;
             var settings = viewModel as SettingsViewModel;
+            if (form != null && form.PositionElement == null)
+                form.PositionElement = new PositionElement();
             if (settings == null)
                 return;
             settings.SetMobileConfigurationSelectionElementVisiblity();
@@ -164,7 +168,9 @@ namespace FieldApp
             ViewModelBaseEx viewModel = Current;
             if (viewModel == null)
                 throw new InvalidOperationException("No view is shown");
-            if (verb == "show")
+            if (verb == "show" && parts.Length > 1)
+                Console.WriteLine("  " + parts[1] + ": " + Describe(Part(parts[1])));
+            else if (verb == "show")
                 Show(viewModel);
             else if (verb == "watch")
                 Watch(viewModel);
@@ -334,22 +340,45 @@ namespace FieldApp
         private void Do(ViewModelBaseEx viewModel, string name, string argument)
         {
             object value = argument == null ? null : Argument(viewModel, argument);
-            if (name == "Save" && !SaveChecked(viewModel))
+            object target = viewModel;
+            int dot = name.LastIndexOf('.');
+            if (dot > 0)
+            {
+                target = Part(name.Substring(0, dot));
+                name = name.Substring(dot + 1);
+            }
+            else if (name == "Save" && !SaveChecked(viewModel))
                 return;
-            PropertyInfo property = viewModel.GetType().GetProperty(name) ?? viewModel.GetType().GetProperty(name + "Command");
+            PropertyInfo property = target.GetType().GetProperty(name) ?? target.GetType().GetProperty(name + "Command");
             if (property != null && typeof(ICommand).IsAssignableFrom(property.PropertyType))
             {
-                var command = (ICommand)property.GetValue(viewModel);
+                var command = (ICommand)property.GetValue(target);
                 if (!command.CanExecute(value))
                     throw new InvalidOperationException(name + " can't run now");
                 command.Execute(value);
                 return;
             }
-            MethodInfo method = viewModel.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            MethodInfo method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (value == null ? 0 : 1));
             if (method == null)
                 throw new ArgumentException("No command " + name);
-            method.Invoke(viewModel, value == null ? new object[0] : new[] { Convert(value, method.GetParameters()[0].ParameterType) });
+            method.Invoke(target, value == null ? new object[0] : new[] { Convert(value, method.GetParameters()[0].ParameterType) });
+        }
+
+        /// <summary>
+        /// A part a view model hands its view (<c>do GeometryCollector.CollectVertex</c>: the form's
+        /// geometry collector, as the form view's capture buttons use it); a view shown over the
+        /// form, as the map capture view, reaches the form's.
+        /// </summary>
+        private object Part(string name)
+        {
+            foreach (KeyValuePair<string, ViewModelBaseEx> view in _views)
+            {
+                PropertyInfo property = view.Value.GetType().GetProperty(name);
+                if (property != null)
+                    return property.GetValue(view.Value);
+            }
+            throw new ArgumentException("No part " + name);
         }
 
         /// <summary>

@@ -181,7 +181,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
             Assert.Equal("HomeView", View);
             DataManager dataManager = ApplicationController.Instance.DataManager;
             Assert.Equal(WaterNetwork, dataManager.CurrentProject.ID);
-            Assert.Equal(new[] { "Hydrant", "Valve" }, dataManager.CurrentProject.EntityDefinitions.Select(d => d.Name));
+            Assert.Equal(new[] { "Hydrant", "Valve", "Pipe" }, dataManager.CurrentProject.EntityDefinitions.Select(d => d.Name));
             Assert.Equal(3, dataManager.CurrentProject.Jobs.Count);
             Assert.Equal(1, dataManager.CurrentProject.Jobs.Single(j => j.ID == HydrantJob).GetEntityCount());
             Assert.True(File.Exists(Path.Combine(_folder, "app", "Data", "Projects", WaterNetwork.ToString(), "Project.xml")));
