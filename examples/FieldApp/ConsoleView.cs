@@ -7,7 +7,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Input;
+using Brimeto.OBVANEX.Elements;
 using Brimeto.OBVANEX.FieldApp.Common;
+using Brimeto.OBVANEX.Resources;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Views;
 
@@ -20,7 +22,7 @@ namespace FieldApp
     public class ConsoleView : INavigationService
     {
         public const string Usage =
-            "show | set <Property> <value> | set <List>[i] <value> | do <Command> [text | number | <Collection>[i]] | open <View> | watch | back | wait <ms> | js <callback-url> | quit";
+            "show [<Part>] | set <Property> <value> | set <List>[i][.<List>[j]] <value> | do <Command> [text | number | <Collection>[i]] | do <Part>.<Method> | open <View> | watch | back | wait <ms> | js <callback-url> | quit";
 
         private readonly Dictionary<string, Type> _viewModels;
         private readonly Stack<KeyValuePair<string, ViewModelBaseEx>> _views = new Stack<KeyValuePair<string, ViewModelBaseEx>>();
@@ -63,6 +65,24 @@ namespace FieldApp
             _views.Push(new KeyValuePair<string, ViewModelBaseEx>(pageKey, viewModel));
             Console.WriteLine("VIEW " + pageKey);
             viewModel.Initialize(parameter);
+            Shown(viewModel);
+        }
+
+        /// <summary>
+        /// What a view sets when it shows: the form view its position row (which the form's checks
+        /// mark when the geometry fails), the settings view the rows that hang on the receiver (the
+        /// real-time configurations, then their NTRIP credentials).
+        /// </summary>
+        private static void Shown(ViewModelBaseEx viewModel)
+        {
+            var form = viewModel as FormViewModel;
+            var settings = viewModel as SettingsViewModel;
+            if (form != null && form.PositionElement == null)
+                form.PositionElement = new PositionElement();
+            if (settings == null)
+                return;
+            settings.SetMobileConfigurationSelectionElementVisiblity();
+            settings.SetAuthenticationGroupVisibility();
         }
 
         public void GoBack()
@@ -78,6 +98,8 @@ namespace FieldApp
             }
             left.Cleanup();
             Console.WriteLine("VIEW " + (CurrentPageKey ?? "(none)"));
+            if (Current != null)
+                Shown(Current);
         }
 
         public string ReadLine()
@@ -146,7 +168,9 @@ namespace FieldApp
             ViewModelBaseEx viewModel = Current;
             if (viewModel == null)
                 throw new InvalidOperationException("No view is shown");
-            if (verb == "show")
+            if (verb == "show" && parts.Length > 1)
+                Console.WriteLine("  " + parts[1] + ": " + Describe(Part(parts[1])));
+            else if (verb == "show")
                 Show(viewModel);
             else if (verb == "watch")
                 Watch(viewModel);
@@ -175,7 +199,13 @@ namespace FieldApp
                     Console.WriteLine("  " + property.Name + ":");
                     int index = 0;
                     foreach (object item in (IEnumerable)value)
+                    {
                         Console.WriteLine("    [" + index++ + "] " + Describe(item));
+                        // A group's elements, shown in it as the form view shows them.
+                        if (item is GroupElement)
+                            for (int child = 0; child < ((GroupElement)item).ChildElements.Count; child++)
+                                Console.WriteLine("      .ChildElements[" + child + "] " + Describe(((GroupElement)item).ChildElements[child]));
+                    }
                 }
                 else
                 {
@@ -213,6 +243,8 @@ namespace FieldApp
             if (name.EndsWith("]"))
             {
                 object item = Argument(viewModel, name);
+                if (item is Element && SetElement(viewModel, (Element)item, text))
+                    return;
                 PropertyInfo value = item.GetType().GetProperty("StringValue") ?? item.GetType().GetProperty("BooleanValue") ?? item.GetType().GetProperty("Value");
                 value.SetValue(item, value.PropertyType == typeof(object) ? text : Convert(text, value.PropertyType));
                 return;
@@ -224,38 +256,147 @@ namespace FieldApp
         }
 
         /// <summary>
+        /// A form element takes what its control on the Android view gives it: a choice element
+        /// (a list or a sub-inspection) the choice whose shown text matches, as a tap on the list;
+        /// a date element its date; a photo or signature element an image file as the camera's or
+        /// drawing screen's result. A read-only form, or a read-only or hidden element, takes no
+        /// edit. False for an element that takes its text or flag as other items do.
+        /// </summary>
+        private static bool SetElement(ViewModelBaseEx viewModel, Element element, string text)
+        {
+            var form = viewModel as FormViewModel;
+            if (form != null && form.IsReadOnly)
+                throw new InvalidOperationException("The form is read-only");
+            if (element.ReadOnly || !element.Visible)
+                throw new InvalidOperationException(element.Caption + " is read-only or hidden");
+            var list = element as ListElement;
+            var subInspections = element as SubInspectionElement;
+            if (list != null || subInspections != null)
+            {
+                List<string> shown = list != null ? list.StringChoices : subInspections.StringChoices;
+                int index = shown.IndexOf(text);
+                if (index < 0)
+                    throw new ArgumentException("No choice " + text + " (" + string.Join(" | ", shown) + ")");
+                element.Value = list != null ? list.ObjectChoices[index] : subInspections.ObjectChoices[index];
+            }
+            else if (element is DateTimeElement)
+                ((DateTimeElement)element).DateTimeValue = DateTime.Parse(text, CultureInfo.InvariantCulture);
+            else if (element is ImageElement)
+            {
+                var images = (ImageElement)element;
+                if (!images.AllowMultipleImages)
+                    images.Items.Clear();
+                images.Items.Add(new ImageElementItem(Capture(text)));
+                images.RaiseValueChanged();
+            }
+            else if (element is SignatureElement)
+                ((SignatureElement)element).Item = new ImageElementItem(Capture(text));
+            else
+                return false;
+            return true;
+        }
+
+        /// <summary>
+        /// The camera's or drawing screen's result: a new copy of the image file, which the form
+        /// moves to its binary objects when it is saved.
+        /// </summary>
+        private static string Capture(string file)
+        {
+            string photo = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Path.GetExtension(file));
+            File.Copy(file, photo);
+            return photo;
+        }
+
+        /// <summary>
+        /// The checks of the Android views' save: a read-only form has no save; a form's values, the
+        /// settings' NTRIP credentials or the antenna height that fail are shown as an alert and
+        /// nothing is saved.
+        /// </summary>
+        private static bool SaveChecked(ViewModelBaseEx viewModel)
+        {
+            var form = viewModel as FormViewModel;
+            var settings = viewModel as SettingsViewModel;
+            var antenna = viewModel as AntennaSettingsViewModel;
+            if (form != null && form.IsReadOnly)
+                throw new InvalidOperationException("A read-only form has no save");
+            var errors = new List<string>();
+            string message = null;
+            if (form != null && !form.ValidateElementValues(errors))
+                message = string.Join("\n", errors);
+            if (settings != null)
+                settings.IsValidMobileConfiguration(out message);
+            if (antenna != null)
+                antenna.IsValidAntennaHeight(out message);
+            if (message == null)
+                return true;
+            viewModel.AlertService.Show(TerraFlexStrings.ErrorsOccurred, message);
+            return false;
+        }
+
+        /// <summary>
         /// Runs a command of the view model; a public method of that name stands for the view's
         /// own calls into its view model.
         /// </summary>
         private void Do(ViewModelBaseEx viewModel, string name, string argument)
         {
             object value = argument == null ? null : Argument(viewModel, argument);
-            PropertyInfo property = viewModel.GetType().GetProperty(name) ?? viewModel.GetType().GetProperty(name + "Command");
+            object target = viewModel;
+            int dot = name.LastIndexOf('.');
+            if (dot > 0)
+            {
+                target = Part(name.Substring(0, dot));
+                name = name.Substring(dot + 1);
+            }
+            else if (name == "Save" && !SaveChecked(viewModel))
+                return;
+            PropertyInfo property = target.GetType().GetProperty(name) ?? target.GetType().GetProperty(name + "Command");
             if (property != null && typeof(ICommand).IsAssignableFrom(property.PropertyType))
             {
-                var command = (ICommand)property.GetValue(viewModel);
+                var command = (ICommand)property.GetValue(target);
                 if (!command.CanExecute(value))
                     throw new InvalidOperationException(name + " can't run now");
                 command.Execute(value);
                 return;
             }
-            MethodInfo method = viewModel.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            MethodInfo method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (value == null ? 0 : 1));
             if (method == null)
                 throw new ArgumentException("No command " + name);
-            method.Invoke(viewModel, value == null ? new object[0] : new[] { Convert(value, method.GetParameters()[0].ParameterType) });
+            method.Invoke(target, value == null ? new object[0] : new[] { Convert(value, method.GetParameters()[0].ParameterType) });
         }
 
-        private static object Argument(ViewModelBaseEx viewModel, string argument)
+        /// <summary>
+        /// A part a view model hands its view (<c>do GeometryCollector.CollectVertex</c>: the form's
+        /// geometry collector, as the form view's capture buttons use it); a view shown over the
+        /// form, as the map capture view, reaches the form's.
+        /// </summary>
+        private object Part(string name)
+        {
+            foreach (KeyValuePair<string, ViewModelBaseEx> view in _views)
+            {
+                PropertyInfo property = view.Value.GetType().GetProperty(name);
+                if (property != null)
+                    return property.GetValue(view.Value);
+            }
+            throw new ArgumentException("No part " + name);
+        }
+
+        /// <summary>
+        /// An item of a list (<c>Elements[2]</c>, or <c>Elements[2].ChildElements[0]</c> in a
+        /// group), a number or text.
+        /// </summary>
+        private static object Argument(object owner, string argument)
         {
             int open = argument.IndexOf('[');
-            if (open > 0 && argument.EndsWith("]"))
+            int close = argument.IndexOf(']');
+            if (open > 0 && close > open && argument.EndsWith("]"))
             {
-                PropertyInfo collection = viewModel.GetType().GetProperty(argument.Substring(0, open));
+                PropertyInfo collection = owner.GetType().GetProperty(argument.Substring(0, open));
                 if (collection != null)
                 {
-                    int index = int.Parse(argument.Substring(open + 1, argument.Length - open - 2));
-                    return ((IEnumerable)collection.GetValue(viewModel)).Cast<object>().ElementAt(index);
+                    int index = int.Parse(argument.Substring(open + 1, close - open - 1));
+                    object item = ((IEnumerable)collection.GetValue(owner)).Cast<object>().ElementAt(index);
+                    return close == argument.Length - 1 ? item : Argument(item, argument.Substring(close + 2));
                 }
             }
             double number;
@@ -297,14 +438,15 @@ namespace FieldApp
         }
 
         /// <summary>
-        /// An item of a list: its text, number and flag properties.
+        /// An item of a list: its text, number and flag properties, and its lists of texts (the
+        /// choices of a choice element).
         /// </summary>
         private static string Describe(object item)
         {
             if (item == null || item is string || item.GetType().IsPrimitive)
                 return Format(item);
             IEnumerable<string> values = item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .Where(p => p.GetIndexParameters().Length == 0 && (p.PropertyType == typeof(string) || p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(Guid)))
+                .Where(p => p.GetIndexParameters().Length == 0 && (p.PropertyType == typeof(string) || p.PropertyType == typeof(List<string>) || p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(Guid)))
                 .OrderBy(p => p.Name)
                 .Select(p => p.Name + "=" + Format(Get(item, p)));
             return string.Join("; ", values);
@@ -316,6 +458,8 @@ namespace FieldApp
                 return "(null)";
             if (value is byte[])
                 return "(" + ((byte[])value).Length + " bytes)";
+            if (value is List<string>)
+                return string.Join(" | ", (List<string>)value);
             return System.Convert.ToString(value, CultureInfo.InvariantCulture).Replace("\r", "").Replace("\n", " / ");
         }
     }
