@@ -54,7 +54,8 @@ namespace FieldApp
         /// FieldApp [--data FOLDER] [--server SCHEME://HOST:PORT] [--inspector] [--receiver ID]: the
         /// data, log and settings live in FOLDER (default ~/FieldApp); --server sets the server in the
         /// settings; --inspector starts at the inspector's sign-in; --receiver connects the puck of
-        /// that identifier (a device of the stand-in's device file, $BLUETOOTH_DEVICES).
+        /// that identifier (a device of the stand-in's device file, $BLUETOOTH_DEVICES) unless the
+        /// start already selected it as the stored receiver.
         /// </summary>
         public static int Main(string[] args)
         {
@@ -71,7 +72,8 @@ namespace FieldApp
             }
             FieldAppHost host = FieldAppHost.Start(data, server, Console.In);
             Console.WriteLine("Commands: " + ConsoleView.Usage);
-            if (receiver != null)
+            DeviceInfo stored = SettingsManager.Instance.PositionSourceDeviceInfo;
+            if (receiver != null && (stored == null || stored.Identifier != receiver))
                 Services.Get<IPositionSourceSelector>().SelectBranelorPositionSource(new DeviceInfo { Identifier = receiver, Name = receiver });
             if (SignInRememberedUser(inspector))
                 ViewNavigator.ShowHome();

@@ -171,6 +171,10 @@ namespace Brimeto.BRANELOR.GalneNix.Oyster.GNSS
             catch (ObjectDisposedException)
             {
             }
+            catch (ArgumentNullException) when (!IsCurrent(stream))
+            {
+                // Mono's FileStream closed by Disconnect under a read on this thread.
+            }
 
             bool identified = IsConnected;
             if (EndSession(stream))
