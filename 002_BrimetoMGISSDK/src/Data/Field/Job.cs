@@ -13,7 +13,10 @@ namespace Brimeto.MGISSDK.Data.Field
     /// </summary>
     public class Job
     {
-        private readonly List<Entity> _entities = new List<Entity>();
+        // Copied on each change (under the lock), so a list read on one thread stays whole while
+        // another (the sync) stores entities.
+        private List<Entity> _entities = new List<Entity>();
+        private readonly object _entitiesLock = new object();
         private Session _currentSession;
 
         [XmlAttribute]
@@ -153,11 +156,16 @@ namespace Brimeto.MGISSDK.Data.Field
 
         internal void Attach(Entity entity)
         {
-            int index = _entities.FindIndex(e => e.ID == entity.ID);
-            if (index < 0)
-                _entities.Add(entity);
-            else
-                _entities[index] = entity;
+            lock (_entitiesLock)
+            {
+                var entities = new List<Entity>(_entities);
+                int index = entities.FindIndex(e => e.ID == entity.ID);
+                if (index < 0)
+                    entities.Add(entity);
+                else
+                    entities[index] = entity;
+                _entities = entities;
+            }
             entity.Job = this;
             entity.JobID = ID;
             if (Project != null)
