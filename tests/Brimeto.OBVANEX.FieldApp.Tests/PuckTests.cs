@@ -271,6 +271,8 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 var settings = new SettingsViewModel();
                 settings.Initialize(null);
                 puck.Source.RealtimeStatusRtxReceived += subscriptions.Add;
+                // The receiver's report at its identification (no subscription) comes first.
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => puck.Source.RealtimeStatusRtx != null, 10000));
                 var expired = DateTime.UtcNow.AddDays(-1);
                 var valid = DateTime.UtcNow.AddYears(1);
 
