@@ -31,7 +31,19 @@ namespace FieldApp
             // licence is refused before the choice is stored).
             DeviceInfo device = SettingsManager.Instance.PositionSourceDeviceInfo;
             if (SettingsManager.Instance.PositionSourceType == PositionSourceType.BRANELOR && device != null)
-                selector.SelectBranelorPositionSource(device);
+            {
+                try
+                {
+                    selector.SelectBranelorPositionSource(device);
+                }
+                catch (AdapterNotAvailableException ex)
+                {
+                    // As ReceiverMonitor: without an adapter the start goes on with the internal
+                    // receiver for this run, and the remembered receiver stays in the settings.
+                    Log.Instance.Error("Bluetooth Adapter unavailable.", ex);
+                    selector.UseInternalPositionSource();
+                }
+            }
             else
                 selector.SelectInternalPositionSource();
         }
@@ -97,6 +109,15 @@ namespace FieldApp
         public void SelectInternalPositionSource()
         {
             Select(_internal, PositionSourceType.Internal, SettingsManager.InternalReceiverName, null);
+        }
+
+        /// <summary>
+        /// The internal receiver for this run alone: the receiver the settings keep is not replaced.
+        /// </summary>
+        public void UseInternalPositionSource()
+        {
+            ApplicationController.Instance.PositionSource = _internal;
+            _internal.Connect();
         }
 
         public void SelectBranelorPositionSource(DeviceInfo deviceInfo)
