@@ -257,8 +257,8 @@ namespace FieldApp
 
         /// <summary>
         /// A form element takes what its control on the Android view gives it: a choice element
-        /// (a list or a sub-inspection) the choice whose shown text matches, as a tap on the list;
-        /// a date element its date; a photo or signature element an image file as the camera's or
+        /// (a list or a sub-inspection) the choice whose shown text matches, as a tap on the list
+        /// (a multi-select list the list of the values of several, as its checked rows); a date element its date; a photo or signature element an image file as the camera's or
         /// drawing screen's result. A read-only form, or a read-only or hidden element, takes no
         /// edit. False for an element that takes its text or flag as other items do.
         /// </summary>
@@ -271,13 +271,16 @@ namespace FieldApp
                 throw new InvalidOperationException(element.Caption + " is read-only or hidden");
             var list = element as ListElement;
             var subInspections = element as SubInspectionElement;
-            if (list != null || subInspections != null)
+            if (list != null && list.AllowMultiSelect)
+                list.Value = Choices(text).Select(choice => Pick(list, choice)).ToList();
+            else if (list != null)
+                list.Value = Pick(list, text);
+            else if (subInspections != null)
             {
-                List<string> shown = list != null ? list.StringChoices : subInspections.StringChoices;
-                int index = shown.IndexOf(text);
+                int index = subInspections.StringChoices.IndexOf(text);
                 if (index < 0)
-                    throw new ArgumentException("No choice " + text + " (" + string.Join(" | ", shown) + ")");
-                element.Value = list != null ? list.ObjectChoices[index] : subInspections.ObjectChoices[index];
+                    throw new ArgumentException("No choice " + text + " (" + string.Join(" | ", subInspections.StringChoices) + ")");
+                element.Value = subInspections.ObjectChoices[index];
             }
             else if (element is DateTimeElement)
                 ((DateTimeElement)element).DateTimeValue = DateTime.Parse(text, CultureInfo.InvariantCulture);
@@ -294,6 +297,65 @@ namespace FieldApp
             else
                 return false;
             return true;
+        }
+
+        /// <summary>
+        /// The value of the list's choice whose shown text matches; on a list that allows a value of
+        /// its own, another text is that value, as the list view's other-value entry gives it.
+        /// </summary>
+        private static object Pick(ListElement list, string text)
+        {
+            int index = list.StringChoices.IndexOf(text);
+            if (index >= 0)
+                return list.ObjectChoices[index];
+            if (!list.AllowNonDomainValues)
+                throw new ArgumentException("No choice " + text + " (" + string.Join(" | ", list.StringChoices) + ")");
+            if (list.OtherMaximumLength > 0 && text.Length > list.OtherMaximumLength)
+                text = text.Substring(0, list.OtherMaximumLength);
+            list.OtherTextValue = text;
+            return text;
+        }
+
+        /// <summary>
+        /// The texts of several choices, as a multi-select list shows them: <c>a | b</c>.
+        /// </summary>
+        private static IEnumerable<string> Choices(string text)
+        {
+            return text.Split('|').Select(choice => choice.Trim()).Where(choice => choice.Length > 0);
+        }
+
+        /// <summary>
+        /// The filter view's option groups (<c>do UpdateFilter Not updated | Updated ; Meter</c>):
+        /// the statuses ticked, then the forms of the current project shown; without the forms the
+        /// forms' filter stays as it is.
+        /// </summary>
+        private static OptionGroupList Filter(string text)
+        {
+            string[] groups = text.Split(';');
+            var options = new OptionGroupList();
+            options[OptionGroupType.Status] = Ticked(groups[0], new[]
+            {
+                new Option(OptionType.NotUpdated, TerraFlexStrings.NotUpdated, Guid.Empty, false),
+                new Option(OptionType.Updated, TerraFlexStrings.Updated, Guid.Empty, false),
+                new Option(OptionType.Collected, TerraFlexStrings.Collected, Guid.Empty, false),
+            });
+            if (groups.Length > 1)
+                options[OptionGroupType.Layer] = Ticked(groups[1], ApplicationController.Instance.DataManager.CurrentProject.EntityDefinitions
+                    .Select(form => new Option(OptionType.UserLayer, form.Name, form.ID, false)));
+            return options;
+        }
+
+        private static List<Option> Ticked(string text, IEnumerable<Option> shown)
+        {
+            List<Option> options = shown.ToList();
+            foreach (string name in Choices(text))
+            {
+                Option option = options.FirstOrDefault(o => o.Name == name);
+                if (option == null)
+                    throw new ArgumentException("No choice " + name + " (" + string.Join(" | ", options.Select(o => o.Name)) + ")");
+                option.Selected = true;
+            }
+            return options;
         }
 
         /// <summary>
@@ -411,6 +473,8 @@ namespace FieldApp
                 return value;
             string text = value.ToString();
             Type target = Nullable.GetUnderlyingType(type) ?? type;
+            if (target == typeof(OptionGroupList))
+                return Filter(text);
             if (target.IsEnum)
                 return Enum.Parse(target, text, true);
             if (target == typeof(Guid))
