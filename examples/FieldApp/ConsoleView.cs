@@ -258,9 +258,10 @@ namespace FieldApp
         /// <summary>
         /// A form element takes what its control on the Android view gives it: a choice element
         /// (a list or a sub-inspection) the choice whose shown text matches, as a tap on the list
-        /// (a multi-select list the list of the values of several, as its checked rows); a date element its date; a photo or signature element an image file as the camera's or
-        /// drawing screen's result. A read-only form, or a read-only or hidden element, takes no
-        /// edit. False for an element that takes its text or flag as other items do.
+        /// (a multi-select list the list of the values of several, as its checked rows); a date
+        /// element its date; a photo or signature element an image file as the camera's or drawing
+        /// screen's result. A read-only form, or a read-only or hidden element, takes no edit.
+        /// False for an element that takes its text or flag as other items do.
         /// </summary>
         private static bool SetElement(ViewModelBaseEx viewModel, Element element, string text)
         {

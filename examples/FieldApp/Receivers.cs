@@ -14,7 +14,8 @@ namespace FieldApp
     /// <summary>
     /// The receivers' part of the boot: the position sources, the SSI driver manager (whose
     /// licence check refuses the app), the host's position source selector with the stored
-    /// receiver chosen (the internal one when none is stored), and the receiver list joined to Bluetooth discovery.
+    /// receiver chosen (the internal one when none is stored, or without a Bluetooth adapter),
+    /// and the receiver list joined to Bluetooth discovery.
     /// </summary>
     public static class Receivers
     {
