@@ -193,6 +193,20 @@ namespace Brimeto.OBVANEX.WindowsMobile.Tests
             Assert.Equal(start, Pick(wide, new DateTime(1700, 1, 1)));
         }
 
+        [Fact]
+        public void DateElementShownOnAPageCanBeCleared()
+        {
+            var form = new MvxMainForm();
+            var view = new MvxWindowsMobileDialogView();
+            var date = new DateElement("Date", new DateTime(2000, 1, 1), DateElementFormat.Short);
+            view.AddElements(new Element[] { new PageElement("Feature"), date });
+            view.ShowView();
+
+            date.DateTimeValue = null;
+            Assert.Null(date.DateTimeValue);
+            form.Dispose();
+        }
+
         private static UIPanel Stack(PickListDialog dialog)
         {
             return (UIPanel)dialog.Controls.OfType<UIElementPanelControl>().Single().Children[0];

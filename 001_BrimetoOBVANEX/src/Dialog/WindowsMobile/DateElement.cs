@@ -79,6 +79,10 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
                     _valueDateTimeBox.Text = _dateTimeValue.Value.ToLongDateString();
                 }
+                else if (_valueDateTimeBox != null)
+                {
+                    _valueDateTimeBox.Text = string.Empty;
+                }
             }
         }
 
