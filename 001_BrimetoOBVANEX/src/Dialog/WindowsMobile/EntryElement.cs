@@ -351,7 +351,8 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                 // The hint is stripped before it is appended again, so a value that already ends
                 // in the unit does not get it twice. For example, "12.5 m" becomes "12.5" and then
                 // "12.5 m" again.
-                _valueTextBox.Text = _valueTextBox.Text.Replace(Hint, "").Trim();
+                if (NumberType == NumericFormat.Length || NumberType == NumericFormat.Angle)
+                    _valueTextBox.Text = _valueTextBox.Text.Replace(Hint, "").Trim();
                 if (NumberType == NumericFormat.Length)
                     _valueTextBox.Text += " " + Hint;
                 else if (NumberType == NumericFormat.Angle)
