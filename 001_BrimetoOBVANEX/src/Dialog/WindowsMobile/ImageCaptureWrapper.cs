@@ -16,6 +16,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
         private static NamedEvent _startEvent;
         private static NamedEvent _finishedEvent;
         private static NamedEvent _exitEvent;
+        private static Process _process;
 
         public static string ImageCaptureExeFileName { get; set; }
 
@@ -63,13 +64,19 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                     _exitEvent = new NamedEvent(true, false, "Brimeto.TerraFlex.ImageCapture.Exit", out createdNew);
                 }
 
-                // launch app
-                if (createdNew)
+                // launch app (again if it was told to exit or has exited)
+                bool exitRequested = _exitEvent.Wait(0);
+                if (exitRequested && _process != null)
                 {
+                    _process.WaitForExit();
+                }
+                if (createdNew || exitRequested || (_process != null && _process.HasExited))
+                {
+                    _exitEvent.Reset();
                     ProcessStartInfo psInfo = new ProcessStartInfo();
                     psInfo.FileName = ImageCaptureExeFileName;
                     psInfo.UseShellExecute = true;
-                    Process.Start(psInfo);
+                    _process = Process.Start(psInfo);
                 }
 
                 // signal the app to start, then wait until done
