@@ -278,7 +278,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
                         // Positive value is how many pixels the next element plus a 5 pixel margin
                         // overflows the visible content area; zero or less means it already fits.
-                        int value1 = _activeElement.NextElement.UIElement.ActualLocation.Y + tempElement.NextElement.UIElement.Height + Display.ScaleY(5) - scrollPosition.Y - _currentPageStackPanel.ContentSize.Height;
+                        int value1 = tempElement.NextElement.UIElement.ActualLocation.Y + tempElement.NextElement.UIElement.Height + Display.ScaleY(5) - scrollPosition.Y - _currentPageStackPanel.ContentSize.Height;
 
                         if (tempElement.NextElement.groupElement != null&&tempElement.NextElement.groupElement.UIElement!=null)
                         {
