@@ -564,11 +564,24 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
         {
             if (_listElement.Value != null)
             {
-                // A saved value missing from StringChoices is treated as custom Other text.
-                if (!_listElement.StringChoices.Contains(_listElement.Value.ToString()))
+                // A saved value that is neither a shown choice nor the value of one is custom Other text.
+                if (!_listElement.StringChoices.Contains(_listElement.Value.ToString()) && !SavedValueMatchesObjectChoice(_listElement.Value))
                 {
                     _previousSelection = rdo;
                     _keyboardShouldBeVisible = true;
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private bool SavedValueMatchesObjectChoice(object savedValue)
+        {
+            for (int i = 0; i < _listElement.StringChoices.Count; i++)
+            {
+                object choice = _listElement.ObjectChoices[i];
+                if (choice != null && choice.ToString() == savedValue.ToString())
+                {
                     return true;
                 }
             }
@@ -626,7 +639,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                 if (!_listElement.StringChoices.Contains(saved))
                 {
 
-                    if (_type == PickListType.SingleOther)
+                    if (_type == PickListType.SingleOther && !SavedValueMatchesObjectChoice(_listElement.Value))
                     {
                         return _listElement.Value.ToString();
                     }
