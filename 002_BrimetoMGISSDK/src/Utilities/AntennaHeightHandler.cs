@@ -56,6 +56,7 @@ namespace Brimeto.MGISSDK.Utilities
         {
             _defaultAntennaType = antennaType;
             _defaultMeasurementMethod = measurementMethod;
+            _adjustedHeight = null;
         }
 
         public string AntennaType
