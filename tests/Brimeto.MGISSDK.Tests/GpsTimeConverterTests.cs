@@ -32,6 +32,9 @@ namespace Brimeto.MGISSDK.Tests
             // The inverse of the first two cases above.
             Assert.Equal(Week1694 + 7 * 86400 + 14, GpsTimeConverter.FromUtc(new DateTime(2012, 6, 30, 23, 59, 59)));
             Assert.Equal(Week1694 + 7 * 86400 + 16, GpsTimeConverter.FromUtc(new DateTime(2012, 7, 1, 0, 0, 0)));
+            // The leap seconds of 2015 and 2017 make it 18 s since.
+            DateTime today = new DateTime(2026, 12, 16);
+            Assert.Equal((today - new DateTime(1980, 1, 6)).TotalSeconds + 18, GpsTimeConverter.FromUtc(today));
         }
     }
 }

@@ -43,6 +43,8 @@ namespace Brimeto.MGISSDK.Utilities
                 new LeapSecondCorrection(1, 1, 2006, 14),    
                 new LeapSecondCorrection(1, 1, 2009, 15),    
                 new LeapSecondCorrection(1, 7, 2012, 16),    
+                new LeapSecondCorrection(1, 7, 2015, 17),
+                new LeapSecondCorrection(1, 1, 2017, 18),
             };
 
         private class LeapSecondCorrection
