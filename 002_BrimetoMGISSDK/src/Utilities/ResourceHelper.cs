@@ -66,6 +66,8 @@ namespace Brimeto.MGISSDK.Utilities
 			{
 				// The stream is disposed right after the Bitmap is built from it.
 				bitmap = new Bitmap(stream);
+				if (!Platform.IsWindowsMobile)
+					bitmap = new Bitmap(bitmap);
 			}
 
 			// Certain versions of Windows Mobile will not load resources that are
@@ -81,8 +83,8 @@ namespace Brimeto.MGISSDK.Utilities
 			// image to 32-bit depth (due to issues noted above)
 			else 
 			{
-				// The copy is a new Bitmap. The loaded bitmap is not disposed here.
-				return new Bitmap(bitmap);
+				// The copy was made above, while the stream was open. The loaded bitmap is not disposed here.
+				return bitmap;
 			}
 		}
 
