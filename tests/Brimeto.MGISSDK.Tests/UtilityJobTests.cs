@@ -19,6 +19,8 @@ namespace Brimeto.MGISSDK.Tests
 
             Assert.DoesNotContain("p@ssw0rd", encrypted);
             Assert.Equal(secret, StringEncryptor.DecryptString(encrypted));
+            // Letters outside ASCII come back as they were.
+            Assert.Equal("Kennwort für Straße", StringEncryptor.DecryptString(StringEncryptor.EncryptString("Kennwort für Straße")));
         }
 
         [Fact]

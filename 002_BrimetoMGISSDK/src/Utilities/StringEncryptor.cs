@@ -19,7 +19,7 @@ namespace Brimeto.MGISSDK.Utilities
             try
             {
                 System.Text.ASCIIEncoding ASCIIenc = new System.Text.ASCIIEncoding();
-                Byte[] TextBytes = ASCIIenc.GetBytes(TextToEncrypt);
+                Byte[] TextBytes = Encoding.UTF8.GetBytes(TextToEncrypt);
                 Byte[] Key = ASCIIenc.GetBytes(m_EncKey);
                 Byte[] InitVarBytes = ASCIIenc.GetBytes(m_EncIV);
 
@@ -31,7 +31,7 @@ namespace Brimeto.MGISSDK.Utilities
                 System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
                 System.IO.BinaryWriter binaryWriter = new System.IO.BinaryWriter(memoryStream);
 
-                binaryWriter.Write(TextToEncrypt.Length);
+                binaryWriter.Write(TextBytes.Length);
 
                 CryptoStream encryptionStream = new CryptoStream(memoryStream, Encryptor, CryptoStreamMode.Write);
                 encryptionStream.Write(TextBytes, 0, TextBytes.Length);
@@ -75,7 +75,7 @@ namespace Brimeto.MGISSDK.Utilities
                 Byte[] PlainTextBytes = new Byte[CypherTextBytes.GetLength(0)];
                 decryptionStream.Read(PlainTextBytes, 0, CypherTextByteLength);
 
-                string PlainText = ASCIIenc.GetString(PlainTextBytes, 0, CypherTextByteLength);
+                string PlainText = Encoding.UTF8.GetString(PlainTextBytes, 0, CypherTextByteLength);
 
                 return PlainText;
             }
