@@ -234,8 +234,8 @@ namespace GNSSServerProxy
             }
 
 			Boolean triggeredEvent = false;
-			// The loop ends only when the end event is set, by Stop, a failed Send or a failed
-			// read below.
+			// The loop ends only when the end event is set, by Stop, a failed Send, a remote
+			// close or a failed read below.
 			while (endEvent != null && (endEvent.WaitOne(0, false) == false))
 			{
 				try
@@ -243,6 +243,12 @@ namespace GNSSServerProxy
                     NetworkStream networkStream = _stream;
                     if (networkStream != null && !networkStream.DataAvailable)
 					{
+						TcpClient socket = _socket;
+						if (socket != null && socket.Client.Poll(0, SelectMode.SelectRead) && !networkStream.DataAvailable)
+						{
+							endEvent.Set();  //Readable with nothing to read means the remote end has closed.
+							continue;
+						}
 						if (!triggeredEvent)
 						{
                             triggeredEvent = true;  //We only want to fire off the event once per idle message.

@@ -180,8 +180,8 @@ namespace GNSSServer.Tests
         }
 
         /// <summary>
-        /// A client that is killed leaves its socket closed without a word; the server notices at
-        /// its next pings and serves the next client.
+        /// A client that is killed leaves its socket closed without a word; the server notices the
+        /// close and serves the next client.
         /// </summary>
         [Fact]
         public void NextClientIsServedAfterAClientIsKilled()
@@ -222,6 +222,8 @@ namespace GNSSServer.Tests
 
                 receiver.Connection.Send(PacketFrame.ToTerminatePacket(new Guid(PacketFrame.TERMINATE_SERVER_GUID)));
                 Assert.True(server.WaitForExit(15000));
+                // The client sees the server's end of the socket close and lets its connection go.
+                WaitFor(() => receiver.Connection == null);
             }
             Assert.Contains("Server has finished.", ServerLog);
         }
