@@ -1446,8 +1446,23 @@ namespace Interop.ActiveGNSS
 		/// </summary>
 	    public void Dispose()
 	    {
-	        // This runs the finalization cleanup at once, on the calling thread.
-	        Finalize();
+	        // This unadvises every sink and releases the connection point at once, on the calling thread.
+	        System.Threading.Monitor.Enter(this);
+	        try
+	        {
+	            if (m_ConnectionPoint != null)
+	            {
+	                foreach (IGNSSReceiverEvents_SinkHelper helper in m_aEventSinkHelpers)
+	                    m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+	                Marshal.ReleaseComObject(m_ConnectionPoint);
+	                m_ConnectionPoint = null;
+	                m_aEventSinkHelpers = null;
+	            }
+	        }
+	        finally
+	        {
+	            System.Threading.Monitor.Exit(this);
+	        }
 		    // Finalization is then suppressed, so the same cleanup is not run a second time by the
 		    // finalizer.
 		    GC.SuppressFinalize(this);
