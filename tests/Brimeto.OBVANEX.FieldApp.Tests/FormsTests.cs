@@ -352,6 +352,24 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
+        public void AutoField_CreatedTime_IsSetWhenTheFeatureIsCreated_KeptWhenItIsEdited()
+        {
+            var definition = new EntityDefinition { ID = Guid.NewGuid(), Name = "Point", GeometryType = Brimeto.MGISSDK.Geometries.GeometryType.Point };
+            var entity = new Job { ID = Guid.NewGuid() }.CreateNewEntity(definition);
+            var created = new DateTimeElement("Created", null, null, null, null);
+            var handler = new AutoFieldHandler();
+            handler.AddAutoField(AutoFieldType.CreatedDateTimeUtc, created, entity, true);
+            handler.Save(null);
+            Assert.NotNull(created.DateTimeValue);
+
+            var stored = new DateTime(2020, 5, 4, 3, 2, 1);
+            var edited = new DateTimeElement("Created", stored, null, null, null);
+            handler.AddAutoField(AutoFieldType.CreatedDateTimeUtc, edited, entity, false);
+            handler.Save(null);
+            Assert.Equal(stored, edited.DateTimeValue);
+        }
+
+        [Fact]
         public void Thumbnail_CropsAPhotoToASquare_FitsASignatureTurnedByItsOrientation()
         {
             Directory.CreateDirectory(_folder);

@@ -155,7 +155,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                     AreaUnits areaUnits = GeometryAreaAutoFieldTypeToAreaUnits(autoFieldType);
                     var geoArea = (EntryElement)AddElement(element);
                     geoArea.Hint = " " + AreaConverter.FormatUnits(areaUnits);
-                    geoArea.NumberType = EntryElement.NumericFormat.Integer;
+                    geoArea.NumberType = EntryElement.NumericFormat.Decimal;
                     geoArea.NumericDetails = new AreaDetails {Units = areaUnits, DecimalPlaces = 2 };
                     // Like the length fields, the area is computed only in Save.
                     AddUpdateOnSaveElement(autoFieldType, element);
@@ -173,9 +173,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
                 case AutoFieldType.CreatedDateTimeLocal:
                     AddElement(element);
-                    // While creating, the element is only tracked; for an existing feature the
-                    // time is refreshed in Save.
-                    if (!isCreating)
+                    // While creating, the time is set in Save; an existing feature keeps its
+                    // stored creation time.
+                    if (isCreating)
                     {
                         AddUpdateOnSaveElement(autoFieldType, element);
                     }
@@ -184,7 +184,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
                 case AutoFieldType.CreatedDateTimeUtc:
                     AddElement(element);
-                    if (!isCreating)
+                    if (isCreating)
                     {
                         AddUpdateOnSaveElement(autoFieldType, element);
                     }
