@@ -249,9 +249,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             _name = EntityLabelHelper.GetAliasName(definition, false);
             Id = definition.ID;
-            // Starts as completed so unassigned rows get a completed work status in their image
+            // Starts as none so unassigned rows get no work status in their image
             // data.
-            var workStatus = Brimeto.MGISSDK.Data.Common.WorkStatus.WorkStatusCompleted;
+            var workStatus = Brimeto.MGISSDK.Data.Common.WorkStatus.WorkStatusNone;
 
             if (entityId.HasValue == false)
             {
