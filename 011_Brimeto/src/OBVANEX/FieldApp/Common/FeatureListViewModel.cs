@@ -576,6 +576,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
         private void applicationController_JobOpened(object sender, ObjectEventArgs e)
         {
+            _freshLoad = true;
             LoadFeatureList();
         }
 
