@@ -99,6 +99,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         /// field keeps the worst value.
         /// </summary>
         private float? _worstDop;
+        private float? _lastWorstDop;
 
         protected DopAutoFieldHandler()
         {
@@ -110,6 +111,24 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             base.Reset();
             
             _worstDop = null;
+        }
+
+        public override void GeometryCleared()
+        {
+            base.GeometryCleared();
+            _worstDop = null;
+        }
+
+        public override void GeometryCheckPointSet()
+        {
+            base.GeometryCheckPointSet();
+            _lastWorstDop = _worstDop;
+        }
+
+        public override void GeometryCheckPointReverted()
+        {
+            base.GeometryCheckPointReverted();
+            _worstDop = _lastWorstDop;
         }
 
         public override void OnGnssPosition(GnssPosition gnssPosition)
