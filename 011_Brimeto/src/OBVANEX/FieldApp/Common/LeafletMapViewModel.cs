@@ -109,9 +109,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			Entity entity =
 				ApplicationController.Instance.DataManager.CurrentJob.GetEntity(featureId);
 
-			// The item is built even when GetEntity returns null; IsItemSelected then reports
-			// false, but the property getters below only check _featureListItem for null.
-			_featureListItem = new FeatureListItem(entity, 0, true);
+			// No item is built when GetEntity returns null; IsItemSelected then reports false
+			// and the property getters below see a null _featureListItem.
+			_featureListItem = entity == null ? null : new FeatureListItem(entity, 0, true);
 			IsItemSelected = entity != null;
 			// Raising after IsItemSelected is set lets bindings see the new selection flag and
 			// details together, and forwards the item to MapModel.
