@@ -73,7 +73,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             // of that flag combination.
             Defaults.Add("FeatureStatusFilter", (FeatureStatus.NotUpdated | FeatureStatus.Updated | FeatureStatus.Collected).ToString());
 
-            Defaults.Add("PositionSourceName", InternalReceiverName);
+            Defaults.Add("PositionSource", InternalReceiverName);
             Defaults.Add("PositionSourceType", PositionSourceType.Internal);
 
             // The store takes keys and values as two parallel arrays. Both are copied from the
