@@ -782,7 +782,7 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
                 + zOrder + ", '"
                 + GetHexColorString(polygonSymbol.FillColor, true) + "', "
                 + polygonSymbol.OutlineWidth + ", '"
-                + GetHexColorString(polygonSymbol.FillColor, true)
+                + GetHexColorString(polygonSymbol.OutlineColor, true)
                 + "');";
 
             InvokeScript(script);
