@@ -391,6 +391,13 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 hydrant.Geometry = new PointGeometry(new Coordinate(16.3740 * Radians, 48.2080 * Radians));
                 controller.StoreEntity(controller.DataManager.CurrentJob, hydrant, false);
                 Assert.Contains(page.Scripts, s => s.StartsWith("javascript:UpdateExistingFeature('" + hydrant.ID + "',true,", StringComparison.Ordinal) && s.Contains("48.208"));
+
+                // One whose geometry the form clears keeps its feature without one: the extents
+                // are those of the valve alone.
+                hydrant.Geometry = null;
+                controller.StoreEntity(controller.DataManager.CurrentJob, hydrant, false);
+                Assert.True(model.Extents.Contains(new Coordinate(16.3748, 48.2082)));
+                Assert.Equal(0.0, model.Extents.Width);
             }
         }
 

@@ -651,7 +651,10 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 				{
 					foreach (var feature in layer.Features)
 					{
-						extents.Union(feature.Geometry.BoundingBox);
+						if (feature.Geometry != null)
+						{
+							extents.Union(feature.Geometry.BoundingBox);
+						}
 					}
 				}
 				if (_collectedGeometry.Line != null)
@@ -742,6 +745,10 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 		private void applicationController_EntityEntityCancelled(Entity entity, bool isNew)
 		{
 			// find the entity in the correct layer and restore it
+			if (!_layers.ContainsKey(entity.Definition.Name))
+			{
+				return;
+			}
 			MapFeature feature = _layers[entity.Definition.Name].Features.Find(f => f.FeatureId == entity.ID);
 
 			if (feature != null)
@@ -756,6 +763,10 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 		private void applicationController_EntityChanged(Entity entity)
 		{
 			// find the entity in the correct layer and update it
+			if (!_layers.ContainsKey(entity.Definition.Name))
+			{
+				return;
+			}
 			MapFeature feature = _layers[entity.Definition.Name].Features.Find(f => f.FeatureId == entity.ID);
 			// An entity that gains geometry during the edit has no feature yet, so one is added.
 			if (feature == null && entity.Geometry != null)
@@ -819,7 +830,7 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 					}
 
 					// select the feature on the map
-					RaiseFeatureClick(new MapFeature("",entity.Geometry,entity));
+					RaiseFeatureClick(new MapFeature("",mapGeometry,entity));
 				}
 			}
 		}
