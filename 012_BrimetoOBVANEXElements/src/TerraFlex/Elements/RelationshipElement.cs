@@ -100,6 +100,12 @@ namespace TerraFlex.Elements
             }
         }
 
+        public event EventHandler<string> DeleteClicked
+        {
+            add { _deleteClicked += value; }
+            remove { _deleteClicked -= value; }
+        }
+
         public virtual void OnDeleteClicked(string reference)
         {
             EventHandler<string> eventHandler = _deleteClicked;
@@ -149,7 +155,7 @@ namespace TerraFlex.Elements
         {
             // Without a display text handler, the raw value is returned as both key and text.
             if (_displayTextHandler is null)
-                return new Dictionary<string, string>() { { StringValue, StringValue } };
+                return new Dictionary<string, string>() { { StringValue ?? string.Empty, StringValue } };
 
             // When this is a query relation and someone handles OnQueryRelations, the query result
             // overwrites the stored value before display texts are looked up, so reading display
