@@ -133,7 +133,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Job1_SignIn_ShowsHomeWithOrganizationAndEdition_ErrorsStayOnLogin_TrialIsRefused()
+        public void SignIn_ShowsHomeWithOrganizationAndEdition_ErrorsStayOnLogin_TrialIsRefused()
         {
             var login = ViewModel<LoginViewModel>();
             SignIn("", "x");
@@ -160,7 +160,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Job2_InspectorSignIn_GoesToTheInspectorHome_LogOffReturnsToTheInspectorSignIn()
+        public void InspectorSignIn_GoesToTheInspectorHome_LogOffReturnsToTheInspectorSignIn()
         {
             _host.View.NavigateTo("FILoginView");
             var login = ViewModel<FILoginViewModel>();
@@ -183,7 +183,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Job3_ProjectList_SelectingAProjectOpensItsDownloadedFormsAndJobs_BasicHidesJobs()
+        public void ProjectList_SelectingAProjectOpensItsDownloadedFormsAndJobs_BasicHidesJobs()
         {
             SignInAndSync(Advanced, "advanced-pass");
             Assert.Equal("ProjectListView", View);
@@ -209,7 +209,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Job4_CompleteJob_RefusedInTrialMode_ElseSentAndRecordedByTheServer_TheListKeepsNoSelectionOfIt()
+        public void CompleteJob_RefusedInTrialMode_ElseSentAndRecordedByTheServer_TheListKeepsNoSelectionOfIt()
         {
             SignInAndSync(Advanced, "advanced-pass");
             ViewModel<ProjectListViewModel>().ItemSelected.Execute("Water Network");
@@ -239,7 +239,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Job4_HomesCollectedFormCount_FollowsOpeningAJobAndRemovingForms()
+        public void HomesCollectedFormCount_FollowsOpeningAJobAndRemovingForms()
         {
             var home = SignInAndSync(Advanced, "advanced-pass");
             ViewModel<ProjectListViewModel>().ItemSelected.Execute("Water Network");
@@ -254,7 +254,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Job5_SyncFromHome_FetchesMapCaches_LosesTheServerAndRecovers_OldDataExchangeLogsOff()
+        public void SyncFromHome_FetchesMapCaches_LosesTheServerAndRecovers_OldDataExchangeLogsOff()
         {
             Directory.CreateDirectory(Path.Combine(_serverData, "mapcaches"));
             using (var zip = new ZipArchive(File.Create(Path.Combine(_serverData, "mapcaches", "Vienna.zip")), ZipArchiveMode.Create))
@@ -319,7 +319,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Job6_About_ShowsTheVersions_LogOffReturnsToLogin()
+        public void About_ShowsTheVersions_LogOffReturnsToLogin()
         {
             var home = SignInAndSync(Advanced, "advanced-pass");
             home.ShowAboutCommand.Execute(null);

@@ -50,7 +50,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Forms_Job1_NewFeature_FillsAutoFields_FollowsItsRule_RefusesBadValues_SaveStoresCancelDrops()
+        public void Forms_NewFeature_FillsAutoFields_FollowsItsRule_RefusesBadValues_SaveStoresCancelDrops()
         {
             FormViewModel form = OpenNewTreeSurvey();
             Job job = ApplicationController.Instance.DataManager.CurrentJob;
@@ -112,7 +112,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Forms_Job1_AutoFieldValues_AreStoredAndSent()
+        public void Forms_AutoFieldValues_AreStoredAndSent()
         {
             Entity entity = SaveTreeSurvey(OpenNewTreeSurvey(), "T-13", "7");
             Assert.Equal(Advanced, entity.AttributeSet.GetAttribute("Surveyor").Value);
@@ -122,7 +122,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Forms_Job2_FeatureList_SearchFilterSort_InspectionStoredChangesTheStatus_SyncSendsIt()
+        public void Forms_FeatureList_SearchFilterSort_InspectionStoredChangesTheStatus_SyncSendsIt()
         {
             SaveTreeSurvey(OpenNewTreeSurvey(), "T-10", "3");
             ApplicationController.Instance.CreateNewFeature(ApplicationController.Instance.GetRecentEntityDefinitions()[0].ID);
@@ -180,7 +180,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Forms_Job3_PhotoAndSignature_AreStoredAsBinaryObjects_TheListShowsTheThumbnail()
+        public void Forms_PhotoAndSignature_AreStoredAsBinaryObjects_TheListShowsTheThumbnail()
         {
             FormViewModel form = OpenNewTreeSurvey();
             string photo = Path.Combine(_folder, "IMG00001.jpg");
@@ -225,7 +225,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Forms_Job3_PhotoOfASyncedFeature_ShowsAsAThumbnailWhenAnotherDeviceOpensItsForm()
+        public void Forms_PhotoOfASyncedFeature_ShowsAsAThumbnailWhenAnotherDeviceOpensItsForm()
         {
             Guid id = SaveTreeSurvey(OpenNewTreeSurveyWithAPhoto(), "T-12", "6").ID;
 
@@ -246,7 +246,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Forms_Job3_PhotoGoneFromTheDevice_TheFeatureIsSentWithoutIt_TheSyncSaysSo()
+        public void Forms_PhotoGoneFromTheDevice_TheFeatureIsSentWithoutIt_TheSyncSaysSo()
         {
             FormViewModel form = OpenNewTreeSurveyWithAPhoto();
             ImageElementItem photo = ((ImageElement)form.GetElement("Photo")).Items.Single();
@@ -259,7 +259,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void Forms_Job4_Inspector_FromHomeToInspectionList_InspectionWithASubInspectionCreatedAndEdited_InspectingEachFeatureCompletesTheJob()
+        public void Forms_Inspector_FromHomeToInspectionList_InspectionWithASubInspectionCreatedAndEdited_InspectingEachFeatureCompletesTheJob()
         {
             _host.View.NavigateTo("FILoginView");
             var login = ViewModel<FILoginViewModel>();
