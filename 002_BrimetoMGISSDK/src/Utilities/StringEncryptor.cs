@@ -68,14 +68,14 @@ namespace Brimeto.MGISSDK.Utilities
                 System.IO.MemoryStream memoryStream = new MemoryStream(CypherTextBytes);
                 System.IO.BinaryReader binaryReader = new System.IO.BinaryReader(memoryStream);
 
-                int CypherTextByteLength = binaryReader.ReadInt32();
+                int PlainTextByteLength = binaryReader.ReadInt32();
 
                 CryptoStream decryptionStream = new CryptoStream(memoryStream, Decryptor, CryptoStreamMode.Read);
 
                 Byte[] PlainTextBytes = new Byte[CypherTextBytes.GetLength(0)];
-                decryptionStream.Read(PlainTextBytes, 0, CypherTextByteLength);
+                decryptionStream.Read(PlainTextBytes, 0, PlainTextByteLength);
 
-                string PlainText = Encoding.UTF8.GetString(PlainTextBytes, 0, CypherTextByteLength);
+                string PlainText = Encoding.UTF8.GetString(PlainTextBytes, 0, PlainTextByteLength);
 
                 return PlainText;
             }
