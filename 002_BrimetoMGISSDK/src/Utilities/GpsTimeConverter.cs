@@ -118,8 +118,8 @@ namespace Brimeto.MGISSDK.Utilities
         {
             // No leap seconds or time zone are applied here. The result is ahead of UTC by the
             // table offset, and its Kind is Unspecified.
-            DateTime localDateTime = _midnight6Jan1980.AddSeconds(gpsTime);
-            return localDateTime;
+            DateTime gpsDateTime = _midnight6Jan1980.AddSeconds(gpsTime);
+            return gpsDateTime;
         }
         #endregion AsDateTime
 
@@ -150,8 +150,8 @@ namespace Brimeto.MGISSDK.Utilities
 
             // Because AsDateTime is used, this string is on the raw GPS scale. It shows neither
             // the UTC time nor the local time.
-            DateTime localDateTime = AsDateTime((double)gpsTime);
-            return localDateTime.ToString(format);
+            DateTime gpsDateTime = AsDateTime((double)gpsTime);
+            return gpsDateTime.ToString(format);
         }
         #endregion AsString
 
