@@ -24,19 +24,19 @@ namespace Brimeto.MGISSDK.Utilities
         /// </summary>
         private static Dictionary<DistanceUnits, double> _distanceUnitsPerMeterMap = new Dictionary<DistanceUnits, double>()
         {
-            {DistanceUnits.Centimeters, 100},
-            {DistanceUnits.Chains, 0.04970969537898672},
-            {DistanceUnits.Feet, 3.2808398950131235},
-            {DistanceUnits.Inches, 39.37007874015748},
-            {DistanceUnits.Kilometers, 0.001},
-            {DistanceUnits.Links, 4.9709695378986725},
+            {DistanceUnits.Centimeters, Constants.CentimetersPerMeter},
+            {DistanceUnits.Chains, Constants.ChainsPerMeter},
+            {DistanceUnits.Feet, Constants.FeetPerMeter},
+            {DistanceUnits.Inches, Constants.InchesPerMeter},
+            {DistanceUnits.Kilometers, Constants.KilometersPerMeter},
+            {DistanceUnits.Links, Constants.LinksPerMeter},
             {DistanceUnits.Meters, 1},
-            {DistanceUnits.Miles, 0.000621371192237334},
-            {DistanceUnits.Millimeters, 1000},
-            {DistanceUnits.NamibianMeters, 0.999986403685},
-            {DistanceUnits.NauticalMiles, 0.0005399568034557236},
-            {DistanceUnits.USSurveyFeet, 3.28083333333},
-            {DistanceUnits.Yards, 1.0936132983377078},
+            {DistanceUnits.Miles, Constants.MilesPerMeter},
+            {DistanceUnits.Millimeters, Constants.MillimetersPerMeter},
+            {DistanceUnits.NamibianMeters, Constants.NamibianMetersPerMeter},
+            {DistanceUnits.NauticalMiles, Constants.NauticalMilesPerMeter},
+            {DistanceUnits.USSurveyFeet, Constants.USSurveyFeetPerMeter},
+            {DistanceUnits.Yards, Constants.YardsPerMeter},
         };
 
         /// <summary>
@@ -449,7 +449,7 @@ namespace Brimeto.MGISSDK.Utilities
             {
                 // The system path converts with the international foot, not the US survey foot.
                 // Every non-Metric value of UnitSystem lands in this branch.
-                double displayFeet = distance * 3.2808398950131235;
+                double displayFeet = distance * Constants.FeetPerMeter;
                 double displayInches = displayFeet * 12;
 
                 if (displayFeet == 0)
@@ -462,7 +462,7 @@ namespace Brimeto.MGISSDK.Utilities
                 else if (Round(displayFeet) >= 5280)
                 {
                     distanceUnits = DistanceUnits.Miles;
-                    double miles = distance * 0.000621371192237334;
+                    double miles = distance * Constants.MilesPerMeter;
                     significantFigures = (digitsOfPrecision == -1) ? 2 : digitsOfPrecision;
                     distanceString = FormatNumber(miles, significantFigures);
                 }
