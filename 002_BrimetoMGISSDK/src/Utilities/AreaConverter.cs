@@ -13,8 +13,8 @@ namespace Brimeto.MGISSDK.Utilities
         private static readonly Dictionary<AreaUnits, double> _areaUnitsPerSquareMeterMap = new Dictionary<AreaUnits, double>()
         {
             {AreaUnits.SquareMeters, 1},
-            {AreaUnits.SquareKilometers, 1e-6},
-            {AreaUnits.SquareMiles, 0.000621371192237334 * 0.000621371192237334},
+            {AreaUnits.SquareKilometers, Constants.SquareKilometersPerSquareMeter},
+            {AreaUnits.SquareMiles, Constants.MilesPerMeter * Constants.MilesPerMeter},
         };
 
         /// <summary>
