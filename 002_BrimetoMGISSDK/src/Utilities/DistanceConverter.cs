@@ -770,12 +770,12 @@ namespace Brimeto.MGISSDK.Utilities
                 string decimalSeparatorString = numberFormat.NumberDecimalSeparator;
 
                 // 12345              or      123.45
-                string value = @"(?<value>[\+\-]?\d+(" + Regex.Escape(decimalSeparatorString) + @"\d*)?)";
+                string valuePattern = @"(?<value>[\+\-]?\d+(" + Regex.Escape(decimalSeparatorString) + @"\d*)?)";
 
                 // The units group takes any run of non-whitespace characters and may be empty.
                 // Validation is left to the symbol lookup in Parse.
-                string words = @"(?<units>\S*)"; // Allow any characters for the units - the conversion will either succeed or not succeed
-                string format = @"^" + value + @"\s*" + words + @"$";
+                string unitsPattern = @"(?<units>\S*)"; // Allow any characters for the units - the conversion will either succeed or not succeed
+                string format = @"^" + valuePattern + @"\s*" + unitsPattern + @"$";
 
                 _distanceRegex = new Regex(format);
             }
