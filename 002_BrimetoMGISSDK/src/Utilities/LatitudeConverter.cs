@@ -192,12 +192,12 @@ namespace Brimeto.MGISSDK.Utilities
                 // The symbols are escaped and placed inside a character class. This works for
                 // one-character symbols; each character of a longer symbol would be matched on its
                 // own.
-                string separatorString = Regex.Escape(Punctuation.GetNorthSymbol(culture)) + Regex.Escape(Punctuation.GetSouthSymbol(culture));
+                string hemisphereSymbols = Regex.Escape(Punctuation.GetNorthSymbol(culture)) + Regex.Escape(Punctuation.GetSouthSymbol(culture));
 
                 // The angle is everything up to an optional trailing hemisphere letter, and the
                 // letter can appear only at the end. Text with a letter in the middle does not
                 // match and gives NaN.
-                string format = @"^(?<angle>[^" + separatorString + @"]*)\s*(?<hemisphere>[" + separatorString + @"]?)$";
+                string format = @"^(?<angle>[^" + hemisphereSymbols + @"]*)\s*(?<hemisphere>[" + hemisphereSymbols + @"]?)$";
 
                 _latitudeRegex = new Regex(format);
             }

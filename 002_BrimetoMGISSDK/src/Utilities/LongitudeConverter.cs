@@ -185,11 +185,11 @@ namespace Brimeto.MGISSDK.Utilities
             {
                 _regexCulture = culture;
 
-                string separatorString = Regex.Escape(Punctuation.GetEastSymbol(culture)) + Regex.Escape(Punctuation.GetWestSymbol(culture));
+                string hemisphereSymbols = Regex.Escape(Punctuation.GetEastSymbol(culture)) + Regex.Escape(Punctuation.GetWestSymbol(culture));
 
                 // Same shape as the latitude pattern: the angle text cannot contain either
                 // hemisphere letter, and at most one letter may follow it at the end.
-                string format = @"^(?<angle>[^" + separatorString + @"]*)\s*(?<hemisphere>[" + separatorString + @"]?)$";
+                string format = @"^(?<angle>[^" + hemisphereSymbols + @"]*)\s*(?<hemisphere>[" + hemisphereSymbols + @"]?)$";
 
                 _longitudeRegex = new Regex(format);
             }
