@@ -151,7 +151,7 @@ namespace Brimeto.MGISSDK.Utilities
             // No cache so do it the hard way
 
             // Form strings for match
-            string cc = string.Format("CharCode={0}", antennaCode);
+            string charCodeLine = string.Format("CharCode={0}", antennaCode);
 
             // Open the file
             StreamReader astore = GetAntennaIniStreamReader();
@@ -171,7 +171,7 @@ namespace Brimeto.MGISSDK.Utilities
                 // read through to find antenna record
                 while ((line = astore.ReadLine()) != null)
                 {
-                    if (line.Trim() == cc)
+                    if (line.Trim() == charCodeLine)
                     {
                         found = true;
                         break;
@@ -231,7 +231,7 @@ namespace Brimeto.MGISSDK.Utilities
             }
 
             // Form strings for match
-            string section = string.Format("CharCode={0}",antennaCode);
+            string charCodeLine = string.Format("CharCode={0}",antennaCode);
 
             // Open the file
             StreamReader file = GetAntennaIniStreamReader();
@@ -270,7 +270,7 @@ namespace Brimeto.MGISSDK.Utilities
                         startLines.Add(line);
 
                         // Check if we have match?
-                        if (line.Trim() == section)
+                        if (line.Trim() == charCodeLine)
                         {
                             found = true;
                             break;
