@@ -139,7 +139,7 @@ namespace Brimeto.MGISSDK.Utilities
         public void StartUpdaterApplication(ApplicationType appType)
         {
             // The updater is expected in the same folder as this assembly.
-            string appPath = Path.Combine(Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath), "OBVANEXFieldUpdater.exe");
+            string updaterPath = Path.Combine(Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath), "OBVANEXFieldUpdater.exe");
             Log.Instance.Info("Starting Updater utility");
             try
             {
@@ -158,7 +158,7 @@ namespace Brimeto.MGISSDK.Utilities
                         psi.Arguments = "";
                         break;
                 }
-                psi.FileName = appPath;
+                psi.FileName = updaterPath;
                 psi.UseShellExecute = false;
                 Process.Start(psi);
             }
