@@ -261,7 +261,7 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 		}
 
 		/// <summary>
-		/// Get CNIB(Coordinate Id Block) for lat/long WGS84.
+		/// Get CSIB (Coordinate System Information Block) for lat/long WGS84.
 		/// </summary>
 		/// <returns>Byte array of the block</returns>
 		public byte[] GetLatLongWgs84CSIB()
@@ -295,7 +295,7 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 		// Main function to generate coordinate system for CoordinateSystem class
 		// This function generates new coordinate info systems(CSIB)
 		/// <summary>
-		/// Get CNIB(Coordinate Id Block).
+		/// Get CSIB (Coordinate System Information Block).
 		/// </summary>
 		/// <param name="siteName">Site name, nullable</param>
 		/// <param name="systemName">Coordinate System name, nullable - no datum/geoid but can have geoid</param>
