@@ -119,8 +119,7 @@ namespace Brimeto.MGISSDK.Utilities
 			using(Stream stream = GetResourceStream(resourceName))
 			{
 				// The icon is built before the using block disposes the stream.
-				Icon icon = new Icon(stream);
-				return icon;
+				return new Icon(stream);
 			}
 		}
 
