@@ -61,10 +61,10 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
             // Ratio above 1 means the screen is taller than 320 scaled pixels; such screens keep
             // the default touch scroll friction and sensitivity.
-            double widthRatio = (double)Display.ScreenHeight / (double)Display.ScaleY(320);
+            double heightRatio = (double)Display.ScreenHeight / (double)Display.ScaleY(320);
 
 
-            if (widthRatio > 1) //if the devcace has a resolution higher than 240 x 320
+            if (heightRatio > 1) //if the devcace has a resolution higher than 240 x 320
             {
                 this._isLargerScreen = true;
             }
@@ -278,36 +278,36 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
                         // Positive value is how many pixels the next element plus a 5 pixel margin
                         // overflows the visible content area; zero or less means it already fits.
-                        int value1 = tempElement.NextElement.UIElement.ActualLocation.Y + tempElement.NextElement.UIElement.Height + Display.ScaleY(5) - scrollPosition.Y - _currentPageStackPanel.ContentSize.Height;
+                        int nextElementOverflow = tempElement.NextElement.UIElement.ActualLocation.Y + tempElement.NextElement.UIElement.Height + Display.ScaleY(5) - scrollPosition.Y - _currentPageStackPanel.ContentSize.Height;
 
                         if (tempElement.NextElement.groupElement != null&&tempElement.NextElement.groupElement.UIElement!=null)
                         {
-                            value1 += tempElement.NextElement.groupElement.UIElement.Location.Y;
+                            nextElementOverflow += tempElement.NextElement.groupElement.UIElement.Location.Y;
                         }
-                        if (value1 <= 0)
+                        if (nextElementOverflow <= 0)
                         {
                             break;
                         }
                       
-                        int num2 = scrollPosition.Y + value1;
+                        int targetScrollY = scrollPosition.Y + nextElementOverflow;
 
-                        int value2 = _activeElement.UIElement.ActualLocation.Y;
+                        int activeElementTop = _activeElement.UIElement.ActualLocation.Y;
 
                         if (tempElement.groupElement != null && tempElement.groupElement.UIElement != null)
                         {
-                            value2 += tempElement.groupElement.UIElement.Location.Y;
+                            activeElementTop += tempElement.groupElement.UIElement.Location.Y;
                         }
                         // Never scroll past the top of the active element, so it stays visible
                         // while the next one is brought in.
-                        if (value2 - num2 < 0)
+                        if (activeElementTop - targetScrollY < 0)
                         {
-                            num2 = value2;
+                            targetScrollY = activeElementTop;
                         }
                         // If the active element is taller than its parent, align to its overflow
                         // instead, since both cannot fit.
                         if (_activeElement.UIElement.Height < _activeElement.UIElement.Parent.Height)
                         {
-                            _currentPageStackPanel.SetScrollPosition(new Point(scrollPosition.X, num2), 400);
+                            _currentPageStackPanel.SetScrollPosition(new Point(scrollPosition.X, targetScrollY), 400);
                         }
                         else
                         {
