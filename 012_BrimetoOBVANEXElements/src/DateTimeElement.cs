@@ -93,12 +93,12 @@ namespace Brimeto.OBVANEX.Elements
                     this._value = DateTime.Now;
                 }
 
-                string value2 = this.Format(this._value.Value);
+                string formattedValue = this.Format(this._value.Value);
                 // StringValue is reassigned only when the text differs, so setting an equal time
                 // does not change the displayed text.
-                if (value2 != StringValue)
+                if (formattedValue != StringValue)
                 {
-                    StringValue = value2;
+                    StringValue = formattedValue;
                 }
             }
         }
