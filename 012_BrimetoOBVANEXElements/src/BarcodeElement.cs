@@ -51,12 +51,12 @@ namespace Brimeto.OBVANEX.Elements
             AllowMultipleBarcodes = multipleBarcodes;
             // A null list is replaced by an empty one so HasItems and indexing stay valid; a
             // non-null list is kept as given, not copied.
-            var i = items;
+            var itemList = items;
             if (items == null)
             {
-                i = new List<string>();
+                itemList = new List<string>();
             }
-            Items = i;
+            Items = itemList;
         }
 
         #endregion Public Constructors
