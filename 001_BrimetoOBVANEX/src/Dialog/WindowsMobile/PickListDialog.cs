@@ -647,8 +647,8 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                     {
                         // Only the first entry outside StringChoices is loaded into the box. Any
                         // further custom entries are not shown.
-                        var singleValue = _listElement.Value as List<object>;
-                        foreach (object current in singleValue)
+                        var savedValues = _listElement.Value as List<object>;
+                        foreach (object current in savedValues)
                         {
                             if (!_listElement.StringChoices.Contains(current.ToString()))
                             {
@@ -666,10 +666,10 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
         private void IncrementPreferredHeight(int controlHeight)
         {
-            var totalVerticalMargins = controlHeight + _margin;
+            var heightWithMargin = controlHeight + _margin;
             // Accumulates each item's height plus its margin and caps the total at the max. For
             // example, 200 + 30 + 6 with a max of 220 gives 220.
-            _dialogPreferredHeight = Math.Min(_dialogPreferredHeight + totalVerticalMargins, _dialogMaxHeight);
+            _dialogPreferredHeight = Math.Min(_dialogPreferredHeight + heightWithMargin, _dialogMaxHeight);
         }
 
         private void UpdateElementHeight()
