@@ -88,9 +88,9 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
         {
             get
             {
-                var value = ValueControl;
-                if (value != null)
-                    return value.Text;
+                var control = ValueControl;
+                if (control != null)
+                    return control.Text;
                 return string.Empty;
             }
         }
@@ -156,7 +156,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
         protected override void CreateElementContent(UIPanel contentPanel)
         {
             bool hasCaptionText = !string.IsNullOrEmpty(Caption);
-            var valueleft = 7;
+            var valueleft = DialogLayout.ElementContentXMargin;
 
             #region Caption Label text
             var width = contentPanel.Width;
@@ -168,22 +168,22 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                 // Extra caption lines are the caption pixel width divided by the panel width less
                 // 14 pixels of margin, e.g. 500 / (240 - 14) = 2 extra lines.
                 _extraLines = GetLabelWidth(_labelControl.Text) / (contentPanel.Width - 14);
-                // The value sits 23 pixels down below a single-line caption and 16 pixels lower
-                // per extra caption line, e.g. 2 extra lines give 55.
-                _valueTop = 23 + (16 * _extraLines);
-                //16 is the height of each label line - expand the control to account for this new height
-                _labelControl.Size = new Size(_labelControl.Size.Width, 16 + (16 * _extraLines));
+                // The value sits ValueTopWithLabel (23) pixels down below a single-line caption and
+                // LabelHeight (16) pixels lower per extra caption line, e.g. 2 extra lines give 55.
+                _valueTop = DialogLayout.ValueTopWithLabel + (DialogLayout.LabelHeight * _extraLines);
+                //LabelHeight is the height of each label line - expand the control to account for this new height
+                _labelControl.Size = new Size(_labelControl.Size.Width, DialogLayout.LabelHeight + (DialogLayout.LabelHeight * _extraLines));
             }
             else if(SimpleTextOnly)
             {
                 //In this mode the main text is all positioned lower down the page
                 _extraLines = GetSimpleformattingLineCount(contentPanel);
-                // Plain text starts at the top and is inset 20 pixels on each side.
+                // Plain text starts at the top and is inset SimpleFormattingMargin (20) pixels on each side.
                 _valueTop = 0;
-                valueleft = 20;
+                valueleft = DialogLayout.SimpleFormattingMargin;
             }
             else
-                _valueTop = 5; //the value text is located at the top of the panel
+                _valueTop = DialogLayout.ValueTopWithoutLabel; //the value text is located at the top of the panel
             #endregion
 
             #region value - added to panel
@@ -204,13 +204,13 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
             if (!hasCaptionText)
             {
-                contentPanel.Height = 32;
+                contentPanel.Height = DialogLayout.DefaultElementHeight;
                 return;
             }
 
-            // A captioned element is 50 pixels tall plus 16 per extra caption line, e.g. 2 extra
-            // lines give 82.
-            contentPanel.Height = _extraLines == 0 ? 50 : 50 + (16 * _extraLines);
+            // A captioned element is StringElementHeight (50) pixels tall plus LabelHeight (16) per
+            // extra caption line, e.g. 2 extra lines give 82.
+            contentPanel.Height = _extraLines == 0 ? DialogLayout.StringElementHeight : DialogLayout.StringElementHeight + (DialogLayout.LabelHeight * _extraLines);
         }
 
         private int GetSimpleformattingLineCount(UIPanel contentPanel)
@@ -222,7 +222,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
             // A throwaway label measures the text without touching the real value control.
             var completeWidth = GetLabelWidth(label.Text);
-            var rowWidth = contentPanel.Width - (2 * 20);
+            var rowWidth = contentPanel.Width - (2 * DialogLayout.SimpleFormattingMargin);
 
             var valueDivision = (double)completeWidth / rowWidth;
             // The row count is rounded up, e.g. 2.1 rows becomes 3 and an exact 2.0 stays 2.
