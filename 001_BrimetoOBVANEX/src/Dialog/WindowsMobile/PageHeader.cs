@@ -203,16 +203,16 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
         /// the highlighted copy and its underline bar; false does the reverse. Set _currentIndex
         /// before calling with false.
         /// </summary>
-        private void ToggleHeader(bool select)
+        private void ToggleHeader(bool deselect)
         {
             if ((_currentIndex >= 0) && (_currentIndex < _headerCtrls.Count))
             {
                 UIButton btnRegular = (UIButton) _headerCtrls[_currentIndex];
-                btnRegular.Visible = select;
+                btnRegular.Visible = deselect;
                 UIButton btnSelected = (UIButton) _headerCtrlsSelected[_currentIndex];
-                btnSelected.Visible = !select;
+                btnSelected.Visible = !deselect;
                 UILabel btnSelectedBar = (UILabel) _headerCtrlBarsSelected[_currentIndex];
-                btnSelectedBar.Visible = !select;
+                btnSelectedBar.Visible = !deselect;
                 uiGPPage.Refresh();
             }
         }
