@@ -224,10 +224,10 @@ namespace Brimeto.MGISSDK.Controls
 		{
 			// Color cells before (and including) cellsComplete solid, those afterwards
 			// blank
-			Color incompleteCellColor = _showSingleCell ? BackColor : this.CellColor;
+			Color priorCompleteCellColor = _showSingleCell ? BackColor : this.CellColor;
 			int i = 0;
 			for (; i < _cellsComplete - 1; ++i)
-				_cells[i].Color = incompleteCellColor;
+				_cells[i].Color = priorCompleteCellColor;
 			if (_cellsComplete > 0) _cells[_cellsComplete - 1].Color = this.CellColor;
 			for (i = _cellsComplete; i < _totalCells; ++i)
 				_cells[i].Color = BackColor;
