@@ -421,8 +421,8 @@ namespace Brimeto.MGISSDK.Controls
 
 			// Create a pen to draw the border around the window.
 			Pen p = new Pen(Color.Black, Display.ScaleX(1));
-			Brush b1 = new SolidBrush(ForeColor);
-			Brush b2 = new SolidBrush(Color.Blue);
+			Brush textBrush = new SolidBrush(ForeColor);
+			Brush linkBrush = new SolidBrush(Color.Blue);
 			// The border is inset by half the pen width because the stroke is centred on the
 			// rectangle edge. With a 2 px pen and Width 140, the rectangle runs from x 1 to 138
 			// and the stroke stays inside.
@@ -434,7 +434,7 @@ namespace Brimeto.MGISSDK.Controls
 
 			SizeF title = g.MeasureString(_titleText, _titleFont);
 			SizeF body = g.MeasureString(_bodyText, Font);
-			int space2 = _leftMargin;
+			int textLeft = _leftMargin;
 
 			// Determine where we should draw some of this guy...
 			int imageWidth = (_imageList == null) ? 0 : _imageList.ImageSize.Width;
@@ -444,11 +444,11 @@ namespace Brimeto.MGISSDK.Controls
 				DrawImage(g, _imageIndex, _imageMargin, _topMargin);
 				// The text shifts past the image. With a margin of 3 and a 16 px image, the text
 				// starts at x 22.
-				space2 = _imageMargin + imageWidth + _imageMargin;
+				textLeft = _imageMargin + imageWidth + _imageMargin;
 			}
 			
-			g.DrawString(_titleText, _titleFont, b1, space2, _topMargin);
-			g.DrawString(_bodyText, Font, b1, space2, _topMargin + title.Height);
+			g.DrawString(_titleText, _titleFont, textBrush, textLeft, _topMargin);
+			g.DrawString(_bodyText, Font, textBrush, textLeft, _topMargin + title.Height);
 
 			if (!ShowImageLeftOfText && _imageIndex != -1)
 			{
@@ -461,14 +461,14 @@ namespace Brimeto.MGISSDK.Controls
 
 			foreach (TooltipHyperlink link in _hyperlinks)
 			{
-				g.DrawString(link.Text, _hyperlinkFont, b2, _leftMargin, y);
+				g.DrawString(link.Text, _hyperlinkFont, linkBrush, _leftMargin, y);
 				SizeF size = g.MeasureString(link.Text, _hyperlinkFont);
 				int width = (int)size.Width;
 				// Each row also gets one extra scaled pixel, mirrored in SetWindowSize so the
 				// window height matches what is drawn.
 				int height = (int)size.Height + Display.ScaleY(1);
 
-				link.TextRect = new Rectangle(space2, y, width, height);
+				link.TextRect = new Rectangle(textLeft, y, width, height);
 
 				if (link.ImageIndex != -1)
 				{
@@ -479,8 +479,8 @@ namespace Brimeto.MGISSDK.Controls
 
 			}		
 	
-			b1.Dispose();
-			b2.Dispose();
+			textBrush.Dispose();
+			linkBrush.Dispose();
 			p.Dispose();			
 			
 			base.OnPaint(e);
@@ -626,9 +626,9 @@ namespace Brimeto.MGISSDK.Controls
 					// the same gap above the point that it had below. With a local Y of 300, an
 					// offset of 10 and a height of 60: r.Y is 310, newY is 310 - 60 - 20 = 230, so
 					// the bottom sits at 290.
-					int y = Display.ScaleY(Math.Abs(this.YOffset)*2);
+					int flipOffset = Display.ScaleY(Math.Abs(this.YOffset)*2);
 	
-					int newY = r.Y - r.Height - y;
+					int newY = r.Y - r.Height - flipOffset;
 					if (newY < parentRect.Top)
 					{
 						// This clamps to the parent's top, which may overlap the anchor point.
