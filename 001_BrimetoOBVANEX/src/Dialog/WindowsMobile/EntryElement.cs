@@ -156,8 +156,8 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
                 //Resizing
 
-                int imageWidth = (int) (image.Width/Display.ScaleX(1));
-                int imageHeight = (int) (image.Height/Display.ScaleY(1));
+                int imageWidth = image.Width/Display.ScaleX(1);
+                int imageHeight = image.Height/Display.ScaleY(1);
                 
                 // The sensor panel width is the image width plus 15 of padding plus the separator
                 // width. For example, 32 + 15 + 1 = 48.
@@ -188,7 +188,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
             // are shown in full.
             if(this != null)
             if (_valueTextBox.Text != "" && Numeric == false)
-                _valueTextBox.Text = FitText(_valueTextBox.Text, _valueTextBox as UIControl, Display.ScaleX(1));
+                _valueTextBox.Text = FitText(_valueTextBox.Text, _valueTextBox, Display.ScaleX(1));
         }
 
         private void rangeSensorPanel_Click(object sender, UIMouseEventArgs e)
@@ -285,11 +285,11 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                 _expanded = true;
                 var control = new Control();
                 var graph = control.CreateGraphics();
-                int heightOfTextbox = graph.MeasureString(_valueTextBox.Text, _valueTextBox.Font).ToSize().Height;
+                int textLineHeight = graph.MeasureString(_valueTextBox.Text, _valueTextBox.Font).ToSize().Height;
                 // The box grows by one measured text height per extra line. For example, an
                 // original height of 20, a measured height of 16 and 3 lines give 20 + 16 * 2 =
                 // 52.
-                _valueTextBox.Height = _originalValueHeight + ((heightOfTextbox) * (lineCount -1));
+                _valueTextBox.Height = _originalValueHeight + ((textLineHeight) * (lineCount -1));
                 // The content panel grows by the same amount as the text box, so the space around
                 // the text box stays as it was.
                 this.ContentPanel.Height = _originalContentPanelHeight + _valueTextBox.Height - _originalValueHeight;
@@ -373,7 +373,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                     ContentHeightChanged();
                     string value = _valueTextBox.Text;
                     // After collapsing to one line, the text is cut to fit again.
-                    _valueTextBox.Text = FitText(value, _valueTextBox as UIControl, 1);
+                    _valueTextBox.Text = FitText(value, _valueTextBox, 1);
                 }
                 
             }
