@@ -106,18 +106,18 @@ namespace Brimeto.OBVANEX
                                         exitEvent
 									};
 
-			int number;
-			while ((number = OpenNETCF.Threading.EventWaitHandle.WaitAny(events)) != 0)
+			int signaledIndex;
+			while ((signaledIndex = OpenNETCF.Threading.EventWaitHandle.WaitAny(events)) != 0)
 			{
 				// Fire appropriate event that was triggered.
-				if (number == 1)    
+				if (signaledIndex == 1)    
 				{
                     // Manual-reset events are cleared before handling so one signal fires only one
                     // event.
                     startEvent.Reset();
                     FireEvent(IPCEventType.Start, exitEvent);
 				}
-				else if (number == 2)  // Shutdown
+				else if (signaledIndex == 2)  // Shutdown
 				{
 					exitEvent.Reset();
 					// Exit is reported, but the loop continues until _endThreadEvent is set.
