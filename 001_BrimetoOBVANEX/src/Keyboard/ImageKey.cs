@@ -49,7 +49,7 @@ namespace Brimeto.OBVANEX.Keyboard
             // Magenta pixels become transparent, so the key face shows through behind the icon.
             ia.SetColorKey(Color.Magenta, Color.Magenta);
 
-            GraphicsUnit imgscale = GraphicsUnit.Pixel;
+            GraphicsUnit graphicsUnit = GraphicsUnit.Pixel;
 
             Rectangle rect = new Rectangle();
             // The image is centred at its native pixel size and is not scaled. For example, a
@@ -58,7 +58,7 @@ namespace Brimeto.OBVANEX.Keyboard
             rect.Y = KeyRect.Y + (KeyRect.Height - img.Height) / 2;
             rect.Width = img.Width;
             rect.Height = img.Height;
-            g.DrawImage(img, rect, 0, 0, img.Width, img.Height, imgscale, ia);
+            g.DrawImage(img, rect, 0, 0, img.Width, img.Height, graphicsUnit, ia);
         }
         #endregion
     }

@@ -137,9 +137,9 @@ namespace Brimeto.OBVANEX.Keyboard
 
         private void DrawHighlight(System.Drawing.Graphics g)
         {
-            using (Pen p3 = new Pen(KeyColorScheme.LightBorder))
+            using (Pen highlightPen = new Pen(KeyColorScheme.LightBorder))
             {
-                g.DrawLines(p3, new Point[]
+                g.DrawLines(highlightPen, new Point[]
                             {
                                 new Point(KeyRect.X + Brimeto.MGISSDK.Utilities.Display.ScaleX(2), KeyRect.Y + Brimeto.MGISSDK.Utilities.Display.ScaleY(1)),
                                 new Point(KeyRect.X + KeyRect.Width - Brimeto.MGISSDK.Utilities.Display.ScaleX(2), KeyRect.Y + Brimeto.MGISSDK.Utilities.Display.ScaleY(1)),
@@ -155,7 +155,7 @@ namespace Brimeto.OBVANEX.Keyboard
 
                 // This short diagonal fills the bottom-right corner step that the polyline above
                 // skips.
-                g.DrawLine(p3,
+                g.DrawLine(highlightPen,
                         KeyRect.X + KeyRect.Width - Brimeto.MGISSDK.Utilities.Display.ScaleX(2),
                         KeyRect.Y + KeyRect.Height - Brimeto.MGISSDK.Utilities.Display.ScaleY(3),
                         KeyRect.X + KeyRect.Width - Brimeto.MGISSDK.Utilities.Display.ScaleX(3),
