@@ -87,12 +87,12 @@ namespace TerraFlex.Elements
 
                 var v = value.ToString()!;
                 
-                var unknownVariable = _translationManager.GetTranslationFromId("unknownValue");
+                var unknownText = _translationManager.GetTranslationFromId("unknownValue");
 
                 // Text such as "X - <unknown>" gets its unknown suffix stripped so it can match
                 // the key "X" again. The suffix is the one ParseKeyValue adds for keys missing
                 // from the dictionary.
-                if (v.Contains(unknownVariable))
+                if (v.Contains(unknownText))
                 {
                     v = RemoveUnknownItemFromOtherValue(v);
                 }
