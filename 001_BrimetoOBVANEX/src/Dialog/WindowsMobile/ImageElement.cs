@@ -44,10 +44,10 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
             if (_cameraIcon == null)
             {
-                _cameraIcon = (Bitmap)_resourceHelper.GetBitmapResource("ic_camera.png");
+                _cameraIcon = _resourceHelper.GetBitmapResource("ic_camera.png");
             }
 
-            _plusBitmap = (Bitmap)_resourceHelper.GetBitmapResource("ic_add_photo.png");
+            _plusBitmap = _resourceHelper.GetBitmapResource("ic_add_photo.png");
 
             Size thumbnailSize = ThumbnailCache.Instance.GetSize(ThumbnailType.ImageElement);
             // Thumbnail height is divided by the display scale to give unscaled units; grid sizes
@@ -75,13 +75,13 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
             AddLabelToPanel(contentPanel);
             AddIconToPanel(contentPanel, _cameraIcon);
 
-            // Each full label width beyond the available width adds one 16-pixel line, e.g. a
+            // Each full label width beyond the available width adds one LabelHeight (16-pixel) line, e.g. a
             // 500-wide label in a 240 panel (226 usable) gives 2 extra lines.
             _extraLines = GetLabelWidth(_labelControl.Text) / (contentPanel.Width - 14);
-            _valueTop = (23 + (16 * _extraLines));
+            _valueTop = (DialogLayout.ValueTopWithLabel + (DialogLayout.LabelHeight * _extraLines));
 
             _labelControl.Size = 
-                new Size(_labelControl.Size.Width, (16 + (16 * _extraLines)));
+                new Size(_labelControl.Size.Width, (DialogLayout.LabelHeight + (DialogLayout.LabelHeight * _extraLines)));
 
             _contentSeparator = new UIPanel();
             _contentSeparator.BackColor = ColorScheme.ElementInternalDivider;
