@@ -61,13 +61,14 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
         protected override void CreateElementContent(UIPanel contentPanel)
         {
-            // The heading panel has a fixed height of 22 and the label is placed 7 in from each
-            // side, so the label width is panel width minus 14.
+            // The heading panel has a fixed height of GroupHeadingHeight (22) and the label is
+            // placed ElementContentXMargin (7) in from each side, so the label width is panel
+            // width minus 14.
             UIPanel groupHeadingPanel = new UIPanel();
             groupHeadingPanel.AutoSize = false;
             groupHeadingPanel.HorizontalAlignment = HAlignment.Left;
             groupHeadingPanel.VerticalAlignment = VAlignment.Top;
-            groupHeadingPanel.Size = new Size(DialogLayout.ElementContentWidth, 22);
+            groupHeadingPanel.Size = new Size(DialogLayout.ElementContentWidth, DialogLayout.GroupHeadingHeight);
             groupHeadingPanel.Margin = new Thickness(DialogLayout.ElementFrameTotalXMargin, 0);
 
             if (ReadOnly)
@@ -95,8 +96,8 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
             _uiLabel.AutoSize = false;
             _uiLabel.HorizontalAlignment = HAlignment.Left;
             _uiLabel.VerticalAlignment = VAlignment.Top;
-            _uiLabel.Size = new Size(groupHeadingPanel.Width - 14, 16);
-            _uiLabel.Location = new Point(7, 3);
+            _uiLabel.Size = new Size(groupHeadingPanel.Width - 14, DialogLayout.LabelHeight);
+            _uiLabel.Location = new Point(DialogLayout.ElementContentXMargin, DialogLayout.GroupLabelTop);
             _uiLabel.TextAlignment = Alignment.CenterMiddle;
             _uiLabel.IsFocusable = false;
             _uiLabel.Enabled = !ReadOnly;
