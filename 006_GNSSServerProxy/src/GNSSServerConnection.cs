@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Net;
+using System.Net.Sockets;
 using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
@@ -47,9 +48,9 @@ namespace GNSSServerProxy
             // Create folder in My Documents to save log file
             StringBuilder path = new StringBuilder(256);
             // CSIDL 5 is My Documents.
-            Native.SHGetSpecialFolderPath(IntPtr.Zero, path, 5, false);
-            string strTPSFolderPath = "GNSSServer4";
-            string pathTPSFolder = Path.Combine(path.ToString(), strTPSFolderPath);
+            Native.SHGetSpecialFolderPath(IntPtr.Zero, path, Native.CSIDL_MY_DOCUMENTS, false);
+            string serverFolderName = "GNSSServer4";
+            string pathTPSFolder = Path.Combine(path.ToString(), serverFolderName);
             if (!Directory.Exists(pathTPSFolder))
                 Directory.CreateDirectory(pathTPSFolder);
 
@@ -131,7 +132,7 @@ namespace GNSSServerProxy
                     // The ping carries this assembly's version.
                     _connection.Send(PacketFrame.ToPingVersionPacket(Assembly.GetExecutingAssembly().GetName().Version));
                 }
-                else if (10061 != socketError)  // There is a problem with the connection
+                else if ((int)SocketError.ConnectionRefused != socketError)  // There is a problem with the connection
                 {
                     Logger.Instance.LogDebug(string.Format("Connection: Unable to establish a connection due to error: {0}", socketError));
                     running = false;
@@ -153,7 +154,7 @@ namespace GNSSServerProxy
                             if (false == found)
                             {
                                 StringBuilder path = new StringBuilder(256);
-                                Native.SHGetSpecialFolderPath(IntPtr.Zero, path, 38, false);
+                                Native.SHGetSpecialFolderPath(IntPtr.Zero, path, Native.CSIDL_PROGRAM_FILES, false);
                                 executablePath = path.ToString();
                                 executableFile = Path.Combine(executablePath, "GNSSServer4", "GNSSServer.exe");
                                 found = File.Exists(executableFile);
