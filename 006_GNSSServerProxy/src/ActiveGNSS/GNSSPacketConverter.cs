@@ -485,7 +485,7 @@ namespace GNSSServerProxy.ActiveGNSS
                 using (System.IO.MemoryStream mStream = new System.IO.MemoryStream())
                 {
                     // write type
-                    PacketFrame.Write(mStream, (byte)1);
+                    PacketFrame.Write(mStream, (byte)SettingsChangeID.ReceiverSettings);
 
                     // write flags
                     PacketFrame.Write(mStream, (byte)dataObject.ChangeReasonFlags);
@@ -520,7 +520,7 @@ namespace GNSSServerProxy.ActiveGNSS
                 using (System.IO.MemoryStream mStream = new System.IO.MemoryStream())
                 {
                     // write type
-                    PacketFrame.Write(mStream, (byte)2);
+                    PacketFrame.Write(mStream, (byte)SettingsChangeID.RealtimeSettings);
 
                     // write flags
                     PacketFrame.Write(mStream, (byte)dataObject.ChangeReasonFlags);
@@ -606,18 +606,18 @@ namespace GNSSServerProxy.ActiveGNSS
         {
             if (data == null || data.Length == 0) return null;
 
-            DebugOperationResponse debugOpsrData = new DebugOperationResponse();
+            DebugOperationResponse debugOpsData = new DebugOperationResponse();
             try
             {
                 int frameIndex = 2;
-                debugOpsrData.Type = (DebugOperationResponse.OperationType)PacketFrame.GetByte(data, ref frameIndex);
+                debugOpsData.Type = (DebugOperationResponse.OperationType)PacketFrame.GetByte(data, ref frameIndex);
             }
             catch (Exception exc)
             {
-                debugOpsrData = null;
+                debugOpsData = null;
                 Logger.Instance.LogFatal(exc);
             }
-            return debugOpsrData;
+            return debugOpsData;
         }
 
         /// <summary>
@@ -1237,11 +1237,11 @@ namespace GNSSServerProxy.ActiveGNSS
                 int frequencyCount = PacketFrame.GetByte(data, ref frameIndex);
                 // The array length comes straight from the one-byte count, so at most 255 doubles
                 // are read. If fewer are present, the read throws and the method returns null.
-                Array array = Array.CreateInstance(typeof(double), frequencyCount);
+                Array frequencies = Array.CreateInstance(typeof(double), frequencyCount);
                 for (int index = 0; index < frequencyCount; index++)
-                    array.SetValue(PacketFrame.GetDouble(data, ref frameIndex), index);
+                    frequencies.SetValue(PacketFrame.GetDouble(data, ref frameIndex), index);
 
-                rtkFrequencyList = new RTKRadioFrequencyListWrapper(array);
+                rtkFrequencyList = new RTKRadioFrequencyListWrapper(frequencies);
             }
             catch (Exception exc)
             {
@@ -1259,26 +1259,26 @@ namespace GNSSServerProxy.ActiveGNSS
         {
             if (data == null || data.Length == 0) return null;
 
-            RTCStatusITRFEpoch rtkStatusITRF = new RTCStatusITRFEpoch();
+            RTCStatusITRFEpoch itrfEpochStatus = new RTCStatusITRFEpoch();
             try
             {
                 int frameIndex = 2;
 
                 // The status layout repeats the settings fields up to the tectonic plate, then
                 // adds three velocity doubles instead of ApplyFlag.
-                rtkStatusITRF.FrameFlag = PacketFrame.GetByte(data, ref frameIndex);
-                rtkStatusITRF.Epoch = PacketFrame.GetInt16(data, ref frameIndex);
-                rtkStatusITRF.TectonicPlate = PacketFrame.GetByte(data, ref frameIndex);
-                rtkStatusITRF.VelocityX = PacketFrame.GetDouble(data, ref frameIndex);
-                rtkStatusITRF.VelocityY = PacketFrame.GetDouble(data, ref frameIndex);
-                rtkStatusITRF.VelocityZ = PacketFrame.GetDouble(data, ref frameIndex);
+                itrfEpochStatus.FrameFlag = PacketFrame.GetByte(data, ref frameIndex);
+                itrfEpochStatus.Epoch = PacketFrame.GetInt16(data, ref frameIndex);
+                itrfEpochStatus.TectonicPlate = PacketFrame.GetByte(data, ref frameIndex);
+                itrfEpochStatus.VelocityX = PacketFrame.GetDouble(data, ref frameIndex);
+                itrfEpochStatus.VelocityY = PacketFrame.GetDouble(data, ref frameIndex);
+                itrfEpochStatus.VelocityZ = PacketFrame.GetDouble(data, ref frameIndex);
             }
             catch (Exception exc)
             {
-                rtkStatusITRF = null;
+                itrfEpochStatus = null;
                 Logger.Instance.LogFatal(exc);
             }
-            return rtkStatusITRF;
+            return itrfEpochStatus;
         }
 
         /// <summary>
