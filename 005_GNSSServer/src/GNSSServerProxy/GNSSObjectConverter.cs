@@ -495,11 +495,11 @@ namespace GNSSServerProxy {
 		public static Fake.RTKRadioApplicationType ToFakeRTKApplication(Real.RTKRadioApplicationType application) {
 			return (Fake.RTKRadioApplicationType)(int)application;
 		}
-		public static Real.RTKRadioFlagType ToRTKFlags(Fake.RTKRadioFlagType application) {
-			return (Real.RTKRadioFlagType)(int)application;
+		public static Real.RTKRadioFlagType ToRTKFlags(Fake.RTKRadioFlagType flags) {
+			return (Real.RTKRadioFlagType)(int)flags;
 		}
-		public static Fake.RTKRadioFlagType ToFakeRTKFlags(Real.RTKRadioFlagType application) {
-			return (Fake.RTKRadioFlagType)(int)application;
+		public static Fake.RTKRadioFlagType ToFakeRTKFlags(Real.RTKRadioFlagType flags) {
+			return (Fake.RTKRadioFlagType)(int)flags;
 		}
 		public static Real.RTKRadioModeType ToRTKMode(Fake.RTKRadioModeType mode) {
 			return (Real.RTKRadioModeType)(int)mode;
