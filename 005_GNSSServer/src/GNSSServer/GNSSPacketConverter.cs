@@ -46,36 +46,36 @@ namespace GNSSServer
             return packet;
         }
 
-        public static byte[] ToPacket(ReceiverCapabilities status)
+        public static byte[] ToPacket(ReceiverCapabilities capabilities)
         {
             // This input is not a COM object and is never released, unlike the interop-backed
             // overloads below.
-            if (status == null) return null;
+            if (capabilities == null) return null;
 
             byte[] packet = null;
             try
             {
                 MemoryStream memoryStream = new MemoryStream();
-                PacketFrame.Write(memoryStream, status.ReceiverIdentification);
-                PacketFrame.Write(memoryStream, status.ReceiverManufacturer);
-                PacketFrame.Write(memoryStream, status.ReceiverChipset);
-                PacketFrame.Write(memoryStream, status.ReceiverSerialNumber);
-                PacketFrame.Write(memoryStream, status.ReceiverVersion);
+                PacketFrame.Write(memoryStream, capabilities.ReceiverIdentification);
+                PacketFrame.Write(memoryStream, capabilities.ReceiverManufacturer);
+                PacketFrame.Write(memoryStream, capabilities.ReceiverChipset);
+                PacketFrame.Write(memoryStream, capabilities.ReceiverSerialNumber);
+                PacketFrame.Write(memoryStream, capabilities.ReceiverVersion);
                 // For a bool, BitConverter.GetBytes yields one byte, either 0 or 1. Other fields
                 // take the native width of their type, such as 4 for int and 8 for double.
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(status.GNSSCapable));
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(status.L2Capable));
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(status.PowerLevelCapable));
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes(capabilities.GNSSCapable));
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes(capabilities.L2Capable));
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes(capabilities.PowerLevelCapable));
                 // Enums are narrowed to one byte, so any value above 255 would wrap.
-                PacketFrame.Write(memoryStream, (Byte)status.DeviceProtocol);
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(status.BluetoothCapable));
-                PacketFrame.Write(memoryStream, (Byte)status.ConnectedPort);
-                PacketFrame.Write(memoryStream, (Byte)status.ExternalPorts);
-                PacketFrame.Write(memoryStream, (Byte)status.L1Channels);
-                PacketFrame.Write(memoryStream, (Byte)status.L2Channels);
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(status.ExternalAntennaCapable));
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes(status.HasInternalAntenna));
-                PacketFrame.Write(memoryStream, (Byte)status.AccuracyLevel);
+                PacketFrame.Write(memoryStream, (Byte)capabilities.DeviceProtocol);
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes(capabilities.BluetoothCapable));
+                PacketFrame.Write(memoryStream, (Byte)capabilities.ConnectedPort);
+                PacketFrame.Write(memoryStream, (Byte)capabilities.ExternalPorts);
+                PacketFrame.Write(memoryStream, (Byte)capabilities.L1Channels);
+                PacketFrame.Write(memoryStream, (Byte)capabilities.L2Channels);
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes(capabilities.ExternalAntennaCapable));
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes(capabilities.HasInternalAntenna));
+                PacketFrame.Write(memoryStream, (Byte)capabilities.AccuracyLevel);
 
                 packet = PacketFrame.CreatePacket(PacketID.ReceiverCapabilities, memoryStream.ToArray());
             }
@@ -207,21 +207,21 @@ namespace GNSSServer
                 // has a fixed field order that the reader depends on.
                 PacketFrame.Write(memoryStream, (Byte)svCount);
 
-                for (int count = 0; count < svCount; count++)
+                for (int index = 0; index < svCount; index++)
                 {
-                    PacketFrame.Write(memoryStream, (Byte)dataObject.SatelliteDetails[count].SatelliteNumber);
-                    PacketFrame.Write(memoryStream, (Byte)dataObject.SatelliteDetails[count].System);
-                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[count].Elevation));
-                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[count].Azimuth));
-                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[count].IsTracked));
-                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[count].IsUsed));
-                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[count].IsDisabled));
-                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[count].IsSBAS));
-                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[count].IsHealthy));
-                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[count].HasEphemeris));
-                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[count].IODE));
-                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[count].SNRL1));
-                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[count].SNRL2));
+                    PacketFrame.Write(memoryStream, (Byte)dataObject.SatelliteDetails[index].SatelliteNumber);
+                    PacketFrame.Write(memoryStream, (Byte)dataObject.SatelliteDetails[index].System);
+                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[index].Elevation));
+                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[index].Azimuth));
+                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[index].IsTracked));
+                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[index].IsUsed));
+                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[index].IsDisabled));
+                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[index].IsSBAS));
+                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[index].IsHealthy));
+                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[index].HasEphemeris));
+                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[index].IODE));
+                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[index].SNRL1));
+                    PacketFrame.Write(memoryStream, BitConverter.GetBytes(dataObject.SatelliteDetails[index].SNRL2));
                 }
 
                 packet = PacketFrame.CreatePacket(PacketID.Constellation, memoryStream.ToArray());
@@ -672,31 +672,31 @@ namespace GNSSServer
                 // The RTC bit is always set, even though RTCSettings itself may be null. Only the
                 // other nine bits depend on whether their sub-settings exist. For example, with
                 // only External and SBAS present, the mask is 0x01 | 0x02 | 0x80 = 0x83.
-                RealtimeSettingsMask rtcType = RealtimeSettingsMask.RealtimeSettingsMask_RTC;
+                RealtimeSettingsMask settingsMask = RealtimeSettingsMask.RealtimeSettingsMask_RTC;
                 if (dataObject.ExternalSettings != null)
-                    rtcType |= RealtimeSettingsMask.RealtimeSettingsMask_External;
+                    settingsMask |= RealtimeSettingsMask.RealtimeSettingsMask_External;
                 if (dataObject.ReceiverPortSettings != null)
-                    rtcType |= RealtimeSettingsMask.RealtimeSettingsMask_ReceiverPort;
+                    settingsMask |= RealtimeSettingsMask.RealtimeSettingsMask_ReceiverPort;
                 if (dataObject.SerialPortSettings != null)
-                    rtcType |= RealtimeSettingsMask.RealtimeSettingsMask_SerialPort;
+                    settingsMask |= RealtimeSettingsMask.RealtimeSettingsMask_SerialPort;
                 if (dataObject.DirectDialSettings != null)
-                    rtcType |= RealtimeSettingsMask.RealtimeSettingsMask_DirectDial;
+                    settingsMask |= RealtimeSettingsMask.RealtimeSettingsMask_DirectDial;
                 if (dataObject.InternetSettings != null)
-                    rtcType |= RealtimeSettingsMask.RealtimeSettingsMask_Internet;
+                    settingsMask |= RealtimeSettingsMask.RealtimeSettingsMask_Internet;
                 if (dataObject.OmniSTARSettings != null)
-                    rtcType |= RealtimeSettingsMask.RealtimeSettingsMask_OmniSTAR;
+                    settingsMask |= RealtimeSettingsMask.RealtimeSettingsMask_OmniSTAR;
                 if (dataObject.SBASSettings != null)
-                    rtcType |= RealtimeSettingsMask.RealtimeSettingsMask_SBAS;
+                    settingsMask |= RealtimeSettingsMask.RealtimeSettingsMask_SBAS;
                 if (dataObject.RTKRadioSettings != null)
-                    rtcType |= RealtimeSettingsMask.RealtimeSettingsMask_RTKRadio;
+                    settingsMask |= RealtimeSettingsMask.RealtimeSettingsMask_RTKRadio;
                 if (dataObject.ITRFEpochSettings != null)
-                    rtcType |= RealtimeSettingsMask.RealtimeSettingsMask_ITRFEpoch;
+                    settingsMask |= RealtimeSettingsMask.RealtimeSettingsMask_ITRFEpoch;
 
                 MemoryStream memoryStream = new MemoryStream();
                 // The mask is written first as two bytes from BitConverter, so the reader knows
                 // which of the blocks below follow. Bit 0x100 does not fit in one byte, which is
                 // why the mask is a UInt16.
-                PacketFrame.Write(memoryStream, BitConverter.GetBytes((UInt16)rtcType));
+                PacketFrame.Write(memoryStream, BitConverter.GetBytes((UInt16)settingsMask));
                 // The sub-blocks below must stay in the same order as the mask bits, because a
                 // reader can only find a block by its position. Each nested ToPacket releases its
                 // own COM object and returns null when the setting is absent; a null block is
@@ -1182,18 +1182,18 @@ namespace GNSSServer
         public static ReplayFileOperation ToReplayFileOperation(byte[] data)
         {
             if (data == null || data.Length == 0) return null;
-            ReplayFileOperation openFileOperation = new ReplayFileOperation();
+            ReplayFileOperation replayFileOperation = new ReplayFileOperation();
             try
             {
                 int index = 2;
-                openFileOperation.ReplayFile = PacketFrame.GetString(data, ref index);
+                replayFileOperation.ReplayFile = PacketFrame.GetString(data, ref index);
             }
             catch (Exception ex)
             {
-                openFileOperation = null;
+                replayFileOperation = null;
                 Logger.Instance.LogFatal(ex);
             }
-            return openFileOperation;
+            return replayFileOperation;
         }
 
         public static AddRecogniserOperation ToAddRecogniserOperation(byte[] data)
