@@ -22,7 +22,8 @@ namespace GNSSServerProxy.ActiveGNSS
     const long _pingResponseTimerInterval = 10 * 1000; // 10 seconds
     /// <summary>
     /// Timeout.Infinite is -1. Used as a wait time it blocks until the event is set. Used as a
-    /// timer period (lines 1902 and 1918) it makes the timer fire only once.
+    /// timer period (for _pingResponseTimer in OnIdleTimerExpired and _idleTimer in
+    /// OnConnectionIdle) it makes the timer fire only once.
     /// </summary>
     const int _maximumResponseInterval = Timeout.Infinite; // infinite, a fixed limit interferes with onboard changes if the receiver is busy
 
@@ -59,7 +60,7 @@ namespace GNSSServerProxy.ActiveGNSS
     RealtimeSettings _realtimeSettings = null;
     RTCCapabilities _rtcCapabilities = null;
     RTCStatus _rtcStatus = null;
-    RTCCorrectionCollection _rtcCollectionDetails = null;
+    RTCCorrectionCollection _rtcCorrectionDetails = null;
     RTCStatusOmniSTAR _rtcOmniSTARStatus = null;
     RTCStatusExternal _rtcExternalStatus = null;
     RTCStatusSBAS _sbasStatus = null;
@@ -607,10 +608,10 @@ namespace GNSSServerProxy.ActiveGNSS
     {
       get
       {
-        if (_rtcCollectionDetails == null)
-          _rtcCollectionDetails = new RTCCorrectionCollection();
+        if (_rtcCorrectionDetails == null)
+          _rtcCorrectionDetails = new RTCCorrectionCollection();
 
-        return _rtcCollectionDetails;
+        return _rtcCorrectionDetails;
       }
     }
 
@@ -1042,7 +1043,7 @@ namespace GNSSServerProxy.ActiveGNSS
       _receiverCapabilities = null;
       _rtcCapabilities = null;
       _rtcStatus = null;
-      _rtcCollectionDetails = null;
+      _rtcCorrectionDetails = null;
       _rtcOmniSTARStatus = null;
       _rtcExternalStatus = null;
       _sbasStatus = null;
@@ -1545,12 +1546,12 @@ namespace GNSSServerProxy.ActiveGNSS
     }
 
     void HandleDataObject(
-      DeviceTime status)
+      DeviceTime deviceTime)
     {
-      if (status == null)
+      if (deviceTime == null)
         return;
 
-      _deviceTime = status;
+      _deviceTime = deviceTime;
 
       if (OnDeviceTime != null)
       {
@@ -1559,12 +1560,12 @@ namespace GNSSServerProxy.ActiveGNSS
     }
 
     void HandleDataObject(
-      Constellation status)
+      Constellation constellation)
     {
-      if (status == null)
+      if (constellation == null)
         return;
 
-      _constellation = status;
+      _constellation = constellation;
 
       if (OnConstellation != null)
       {
@@ -1573,12 +1574,12 @@ namespace GNSSServerProxy.ActiveGNSS
     }
 
     void HandleDataObject(
-      PositionVelocity status)
+      PositionVelocity position)
     {
-      if (status == null)
+      if (position == null)
         return;
 
-      _position = status;
+      _position = position;
 
       if (OnPosition != null)
       {
@@ -1587,12 +1588,12 @@ namespace GNSSServerProxy.ActiveGNSS
     }
 
     void HandleDataObject(
-      RTCCapabilities status)
+      RTCCapabilities capabilities)
     {
-      if (status == null)
+      if (capabilities == null)
         return;
 
-      _rtcCapabilities = status;
+      _rtcCapabilities = capabilities;
 
       if (OnRTCCapabilities != null)
       {
@@ -1672,16 +1673,16 @@ namespace GNSSServerProxy.ActiveGNSS
     }
 
     void HandleDataObject(
-      RTCCorrectionCollection status)
+      RTCCorrectionCollection corrections)
     {
-      if (status == null)
+      if (corrections == null)
         return;
 
-      _rtcCollectionDetails = status;
+      _rtcCorrectionDetails = corrections;
 
       if (OnRTCCorrectionDetails != null)
       {
-        this.OnRTCCorrectionDetails(_rtcCollectionDetails);
+        this.OnRTCCorrectionDetails(_rtcCorrectionDetails);
       }
     }
 
@@ -1728,12 +1729,12 @@ namespace GNSSServerProxy.ActiveGNSS
     }
 
     void HandleDataObject(
-      RTKRadioErrorInfo status)
+      RTKRadioErrorInfo errorInfo)
     {
-      if (status == null)
+      if (errorInfo == null)
         return;
 
-      _rtkErrorInfo = status;
+      _rtkErrorInfo = errorInfo;
 
       if (OnRTKRadioErrorInfo != null)
       {
@@ -1742,12 +1743,12 @@ namespace GNSSServerProxy.ActiveGNSS
     }
 
     void HandleDataObject(
-      RTKRadioFrequency status)
+      RTKRadioFrequency frequency)
     {
-      if (status == null)
+      if (frequency == null)
         return;
 
-      _rtkRadioFrequency = status;
+      _rtkRadioFrequency = frequency;
 
       if (OnRTKRadioFrequency != null)
       {
