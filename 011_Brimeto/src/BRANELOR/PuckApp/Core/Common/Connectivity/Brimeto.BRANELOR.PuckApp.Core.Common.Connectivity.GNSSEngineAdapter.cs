@@ -419,9 +419,9 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common.Connectivity
                 // The field is cleared before Uninitialise runs, so any engine event raised during
                 // teardown already routes straight to the publisher instead of into a filter that
                 // is being dismantled.
-                IGNSSEngineAdapterFilter temp = _filter;
+                IGNSSEngineAdapterFilter oldFilter = _filter;
                 _filter = null;
-                temp.Uninitialise();
+                oldFilter.Uninitialise();
             }
 
             // A null argument leaves no filter installed; every property then reads from the
@@ -502,9 +502,9 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common.Connectivity
             {
                 // As in InstallFilter, the field is cleared first so that events raised during
                 // Uninitialise bypass the filter.
-                IGNSSEngineAdapterFilter temp = _filter;
+                IGNSSEngineAdapterFilter oldFilter = _filter;
                 _filter = null;
-                temp.Uninitialise();
+                oldFilter.Uninitialise();
             }
 
             // Handlers are removed before the engine and publisher are disposed, while both fields
@@ -512,17 +512,17 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common.Connectivity
             this.UnsubscribeFromEvents();
 
             // get rid of the receiver
-            GNSSEngine temp2 = _gnssEngine;
+            GNSSEngine engine = _gnssEngine;
             // Each field is set to null before Dispose is called on it, so a second call to this
             // method would fail here with a null reference; it is meant to run once.
             _gnssEngine = null;
-            temp2.Dispose();
+            engine.Dispose();
 
             // The publisher is disposed last, so a filter that is uninitialising can still publish
             // through it.
-            GNSSEngineAdapterPublisher temp3 = _publisher;
+            GNSSEngineAdapterPublisher publisher = _publisher;
             _publisher = null;
-            temp3.Dispose();
+            publisher.Dispose();
 
             // Finished with this object
             System.GC.SuppressFinalize(this);
