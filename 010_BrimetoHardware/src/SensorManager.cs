@@ -308,7 +308,7 @@ namespace Brimeto.Hardware
             m_ManagerThread.Join();
             // This is called only after the thread has ended, so the native handle is not
             // released while the thread is still reading events.
-            ClientDeinit( m_SharedDataID );
+            ClientDeinit( m_ClientID );
         }
         #endregion
 
@@ -725,7 +725,7 @@ namespace Brimeto.Hardware
         private Thread m_ManagerThread;
         private bool m_ThreadGo;
 
-        private int m_SharedDataID = -1;
+        private int m_ClientID = -1;
 
         class SensorListenerHandler
         {
@@ -735,19 +735,19 @@ namespace Brimeto.Hardware
             public uint[] m_SensorFreq;
             public int[] m_LastAccuracy;
 
-            public SensorListenerHandler( ISensorEventListener p, Sensor sensor, int delay )
+            public SensorListenerHandler( ISensorEventListener listener, Sensor sensor, int delay )
             {
-                m_EventListener = p;
+                m_EventListener = listener;
                 SensorImpl impl = (SensorImpl)sensor;
                 m_SensorMask = impl.SensorMask;
 
                 // Each table has 32 slots, one per bit of the uint mask, indexed by sensor index.
-                m_RollingCount = new uint[ 32 ];
-                m_SensorFreq = new uint[ 32 ];
-                m_LastAccuracy = new int[ 32 ];
+                m_RollingCount = new uint[ DEFINES.MAX_NUM_SENSORS ];
+                m_SensorFreq = new uint[ DEFINES.MAX_NUM_SENSORS ];
+                m_LastAccuracy = new int[ DEFINES.MAX_NUM_SENSORS ];
                 // -1 is never a real accuracy, so the first delivered event always also triggers
                 // OnAccuracyChanged.
-                for( int i=0; i < 32; i++ )
+                for( int i=0; i < DEFINES.MAX_NUM_SENSORS; i++ )
                     m_LastAccuracy[ i ] = -1;
 
                 AddSensor( impl, delay );
@@ -782,7 +782,7 @@ namespace Brimeto.Hardware
         {
             m_ListenerVector = new List<SensorListenerHandler>();
 
-            m_SharedDataID = ClientInit();
+            m_ClientID = ClientInit();
 
             m_SensorCount = ClientGetSensorCount();
             m_Sensors = new SensorImpl[ m_SensorCount ];
@@ -818,7 +818,7 @@ namespace Brimeto.Hardware
                     while( true )
                     {
                         // 1st have to get all the data from the sensor dll...
-                        pData = ClientGetNextEventData( m_SharedDataID );
+                        pData = ClientGetNextEventData( m_ClientID );
 
                         if( pData == IntPtr.Zero || m_ThreadGo == false )
                         {
@@ -837,29 +837,29 @@ namespace Brimeto.Hardware
 
                         lock( this )
                         {
-                            foreach( SensorListenerHandler p in m_ListenerVector )
+                            foreach( SensorListenerHandler handler in m_ListenerVector )
                             {
                                 // A listener's mask bits are by sensor index, so bit n selects
                                 // native sensor n.
-                                if( 0 != ( ( 1 << sed.sensor_index ) & p.m_SensorMask ) )
+                                if( 0 != ( ( 1 << sed.sensor_index ) & handler.m_SensorMask ) )
                                 {
                                     int sensorIndex = sed.sensor_index;
 
                                     // Delivery happens only when the counter is a multiple of the
                                     // divisor, so count 0 (the first event) is always delivered.
-                                    if( p.m_RollingCount[ sensorIndex ] % p.m_SensorFreq[ sensorIndex ] == 0 )
+                                    if( handler.m_RollingCount[ sensorIndex ] % handler.m_SensorFreq[ sensorIndex ] == 0 )
                                     {
-                                        p.m_EventListener.OnSensorChanged( evt );
+                                        handler.m_EventListener.OnSensorChanged( evt );
 
-                                        if( p.m_LastAccuracy[ sensorIndex ] != evt.Accuracy )
-                                            p.m_EventListener.OnAccuracyChanged( evt.Sensor, evt.Accuracy );
+                                        if( handler.m_LastAccuracy[ sensorIndex ] != evt.Accuracy )
+                                            handler.m_EventListener.OnAccuracyChanged( evt.Sensor, evt.Accuracy );
 
-                                        p.m_LastAccuracy[ sensorIndex ] = evt.Accuracy;
+                                        handler.m_LastAccuracy[ sensorIndex ] = evt.Accuracy;
                                     }
 
                                     // The counter advances on every matching event, delivered or
                                     // not, which gives the 1-in-N spacing.
-                                    p.m_RollingCount[ sensorIndex ]++;
+                                    handler.m_RollingCount[ sensorIndex ]++;
                                 }
                             }
                         }
@@ -878,7 +878,7 @@ namespace Brimeto.Hardware
             if( m_bDisposed == true )
                 return;
 
-            ClientSetSensorMask( m_SharedDataID, 0U );
+            ClientSetSensorMask( m_ClientID, 0U );
         }
 
         //------------------------------------------------------------------------------
@@ -891,12 +891,12 @@ namespace Brimeto.Hardware
 
             // This must be called under lock(this), as every caller does, since it walks the same
             // list the dispatch thread iterates.
-            foreach( SensorListenerHandler globalMask in m_ListenerVector )
+            foreach( SensorListenerHandler handler in m_ListenerVector )
             {
-                mask |= globalMask.m_SensorMask;
+                mask |= handler.m_SensorMask;
             }
 
-            ClientSetSensorMask( m_SharedDataID, mask );
+            ClientSetSensorMask( m_ClientID, mask );
         }
 
         //------------------------------------------------------------------------------
@@ -912,9 +912,9 @@ namespace Brimeto.Hardware
         }
 
         //------------------------------------------------------------------------------
-        private static bool CloseHandle( IntPtr hPort )
+        private static bool CloseHandle( IntPtr hObject )
         {
-            return Convert.ToBoolean( CECloseHandle( hPort ) );
+            return Convert.ToBoolean( CECloseHandle( hObject ) );
         }
 
         //------------------------------------------------------------------------------
