@@ -45,13 +45,13 @@ namespace Brimeto.Hardware
             if (key != null)
             {
                 byte[] bytes = (byte[])key.GetValue("LKP");
-                // 36 bytes is 4 for tow plus four 8-byte doubles. Any other length, or a missing
-                // value, leaves every field zero, so all getters return 0.
+                // 36 bytes is 4 for gpsWeek plus four 8-byte doubles. Any other length, or a
+                // missing value, leaves every field zero, so all getters return 0.
                 if (bytes != null && bytes.Length == 36)
                 {
                     BinaryReader br = new BinaryReader(new MemoryStream(bytes));
-                    uint tow = br.ReadUInt32();
-                    double tow_sub = br.ReadDouble();
+                    uint gpsWeek = br.ReadUInt32();
+                    double secondsOfWeek = br.ReadDouble();
                     // The native call takes degrees, so latitude and longitude are converted here;
                     // hae is passed unconverted.
                     double lat = br.ReadDouble() * 180 / Math.PI;   // From registry in radians
@@ -59,9 +59,10 @@ namespace Brimeto.Hardware
                     double hae = br.ReadDouble();
 
                     DateTime gpsEpoch = new DateTime(1980, 1, 6);
-                    // tow is scaled by 604800, the seconds in one week, and tow_sub adds seconds.
-                    // For tow 2 and tow_sub 10 that is 1,209,610 seconds after the GPS epoch.
-                    gpsEpoch = gpsEpoch.AddSeconds(tow * 604800.0 + tow_sub);
+                    // gpsWeek is scaled by 604800, the seconds in one week, and secondsOfWeek adds
+                    // seconds. For gpsWeek 2 and secondsOfWeek 10 that is 1,209,610 seconds after
+                    // the GPS epoch.
+                    gpsEpoch = gpsEpoch.AddSeconds(gpsWeek * 604800.0 + secondsOfWeek);
 
                     WMM_CalculateGeoMagNative(ref m_GeoMagEls, lat, lon, hae, gpsEpoch.Year, gpsEpoch.Month, gpsEpoch.Day);
                 }
