@@ -52,11 +52,11 @@ namespace Brimeto.Hardware
 
                     // Pinning keeps the garbage collector from moving the buffer while its address
                     // is in use. The handle is released right after the copy.
-                    GCHandle pinnedStruct = GCHandle.Alloc(structBytes, GCHandleType.Pinned);
+                    GCHandle pinnedBytes = GCHandle.Alloc(structBytes, GCHandleType.Pinned);
                     // PtrToStructure copies the bytes into a new managed value, so nothing refers
                     // to the buffer once the handle is freed.
-                    parameters = (SCameraParameters)Marshal.PtrToStructure(pinnedStruct.AddrOfPinnedObject(), typeof(SCameraParameters));
-                    pinnedStruct.Free();
+                    parameters = (SCameraParameters)Marshal.PtrToStructure(pinnedBytes.AddrOfPinnedObject(), typeof(SCameraParameters));
+                    pinnedBytes.Free();
                 }
                 // Closed whether or not the value was found.
                 key.Close();

@@ -38,9 +38,9 @@ namespace Brimeto.Hardware
                 {
                     Array.Copy(registryBytes, structBytes, registryBytes.Length);
 
-                    GCHandle pinnedStruct = GCHandle.Alloc(structBytes, GCHandleType.Pinned);
-                    parameters = (SSensorParameters)Marshal.PtrToStructure(pinnedStruct.AddrOfPinnedObject(), typeof(SSensorParameters));
-                    pinnedStruct.Free();
+                    GCHandle pinnedBytes = GCHandle.Alloc(structBytes, GCHandleType.Pinned);
+                    parameters = (SSensorParameters)Marshal.PtrToStructure(pinnedBytes.AddrOfPinnedObject(), typeof(SSensorParameters));
+                    pinnedBytes.Free();
                 }
                 key.Close();                
             }
