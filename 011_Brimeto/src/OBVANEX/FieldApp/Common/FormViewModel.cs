@@ -889,19 +889,19 @@ namespace Brimeto.OBVANEX.FieldApp.Common
               // decimal range would throw and be caught below, leaving the element null.
               decimal? numericValue = value == null ? (decimal?)null : (decimal?)Convert.ChangeType(value, TypeCode.Decimal, CultureInfo.CurrentCulture);
               element = _elementFactory.CreateNumericElement(label, numericValue);
-              var measurement = EntityLabelHelper.GetUnitLabel(stepDefinition);
+              var unitLabel = EntityLabelHelper.GetUnitLabel(stepDefinition);
               var numeric = element as EntryElement;
               // The cast assumes the numeric factory returns an EntryElement. Any other type makes
               // numeric null and throws here.
               numeric.IsMeasurement = false;
-              var measureUnit = stepDefinition as MeasurementAttributeStepDefinition;
-              if (measureUnit == null) 
+              var measurementStep = stepDefinition as MeasurementAttributeStepDefinition;
+              if (measurementStep == null) 
                 break;
               // The unit label is set as the hint. GetStorageValue and the validators strip it
               // from the text, for example "12.5 m" becomes "12.5".
-              numeric.Hint = measurement;
+              numeric.Hint = unitLabel;
               numeric.IsMeasurement = true;
-              switch (measureUnit.MeasurementType)
+              switch (measurementStep.MeasurementType)
               {
                 case MeasurementType.Distance:
                   numeric.NumberType = EntryElement.NumericFormat.Distance;
@@ -1086,15 +1086,15 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             }
           }
           // Cached children of this entity through the same relationship definition.
-          foreach (var key in _formCache.Values)
+          foreach (var cachedForm in _formCache.Values)
           {
-            if (key._parentRelationshipDefId == relDefn.ID && key._parentEntityId == _entity.ID)
+            if (cachedForm._parentRelationshipDefId == relDefn.ID && cachedForm._parentEntityId == _entity.ID)
             {
               values.Add(displayName + " " + (itemNumber++));
               // A relationship object is built only to carry the cached child's entity. It is not
               // added to the job.
               var dummyRelationship = new Relationship(_dataManager, _dataManager.CurrentJob, relDefn);
-              dummyRelationship.Destination = key._entity;
+              dummyRelationship.Destination = cachedForm._entity;
               dummyRelationship.Origin = _entity;
               objValues.Add(new SubInspectionElementItem(step, dummyRelationship));
             }
@@ -1521,9 +1521,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             break;
 
           case DomainType.CodedValue:
-            // The direct cast already throws on a wrong type, so the trailing "as" never yields
-            // null.
-            CodedValueDomain codedValueDomain = (CodedValueDomain)attributeDefinition.EditDomain as CodedValueDomain;
+            CodedValueDomain codedValueDomain = (CodedValueDomain)attributeDefinition.EditDomain;
             foreach (CodedValue codedValue in codedValueDomain.CodedValues)
             {
               stringValues.Add(codedValue.Description);
