@@ -42,13 +42,13 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             get
             {
-                var res = new List<string>();
+                var projectNames = new List<string>();
                 foreach (var project in _dataManager.Projects)
                 {
-                    res.Add(project.Name);
+                    projectNames.Add(project.Name);
                 }
-                res.Sort();
-                return res;
+                projectNames.Sort();
+                return projectNames;
             }
         }
 
@@ -351,11 +351,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             {
                 return _removeFormsCommand ?? (_removeFormsCommand = new RelayCommand(() =>
                     {
-                        string message, shortMessage;
+                        string title, message;
                         bool canContinue;
-                        _applicationController.GetRemoveFormsMessage(out message, out shortMessage, out canContinue);
+                        _applicationController.GetRemoveFormsMessage(out title, out message, out canContinue);
 
-                        ShowRemoveFormsMessage(message, shortMessage, canContinue);
+                        ShowRemoveFormsMessage(title, message, canContinue);
                     }));
             }
         }
@@ -420,16 +420,16 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             {
                 return _removeCurrentProjectCommand ?? (_removeCurrentProjectCommand = new RelayCommand(() =>
                     {
-                        string message, shortMessage;
-                        bool canDelete;
-                        _applicationController.GetProjectDeleteMessage(out message, out shortMessage, out canDelete);
-                        if (canDelete)
+                        string title, message;
+                        bool canContinue;
+                        _applicationController.GetProjectDeleteMessage(out title, out message, out canContinue);
+                        if (canContinue)
                         {
-                            AlertService.Confirm(message, shortMessage, DoRemoveCurrentProject);
+                            AlertService.Confirm(title, message, DoRemoveCurrentProject);
                         }
                         else
                         {
-                            AlertService.Show(message, shortMessage);
+                            AlertService.Show(title, message);
                         }
                     }));
             }
