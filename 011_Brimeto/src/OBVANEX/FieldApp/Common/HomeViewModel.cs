@@ -178,9 +178,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			{
 				// This requires a current job. UpdateAllJobInfo raises change notifications for it
 				// only when a non-default job is open.
-				long unfinished, completed;
-				_dataManager.CurrentJob.GetWorkStatistics(out unfinished, out completed);
-				return new JobProgressRatio(completed, unfinished);
+				long workNeeded, completed;
+				_dataManager.CurrentJob.GetWorkStatistics(out workNeeded, out completed);
+				return new JobProgressRatio(completed, workNeeded);
 			}
 		}
 
@@ -444,7 +444,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			_applicationController.UserLoggedIn += applicationController_UserLoggedIn;
 			_applicationController.ProjectOpened += applicationController_ProjectOpened;
 			_applicationController.ProjectClosed += applicationController_ProjectClosed;
-			_applicationController.ProjectsChanged += _applicationController_ProjectsChanged;
+			_applicationController.ProjectsChanged += applicationController_ProjectsChanged;
 
 			_applicationController.JobOpened += applicationController_JobOpened;
 			_applicationController.JobClosed += applicationController_JobClosed;
@@ -473,7 +473,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			_applicationController.UserLoggedIn -= applicationController_UserLoggedIn;
 			_applicationController.ProjectOpened -= applicationController_ProjectOpened;
 			_applicationController.ProjectClosed -= applicationController_ProjectClosed;
-			_applicationController.ProjectsChanged -= _applicationController_ProjectsChanged;
+			_applicationController.ProjectsChanged -= applicationController_ProjectsChanged;
 
 			_applicationController.JobOpened -= applicationController_JobOpened;
 			_applicationController.JobClosed -= applicationController_JobClosed;
@@ -541,7 +541,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			UpdateAllProjectInfo();
 		}
 
-		void _applicationController_ProjectsChanged(bool projectsAdded)
+		void applicationController_ProjectsChanged(bool projectsAdded)
 		{
 			// Only additions turn the indicator on. It is cleared by the user selecting a project
 			// or by initial selection.
@@ -862,11 +862,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			else
 			{
 				JobName = _dataManager.CurrentJob.Name;
-				long unfinished;
+				long workNeeded;
 				long completed;
-				_dataManager.CurrentJob.GetWorkStatistics(out unfinished, out completed);
+				_dataManager.CurrentJob.GetWorkStatistics(out workNeeded, out completed);
 				IsNotDefaultJob = true;
-				EntitiesThatNeededWork = unfinished;
+				EntitiesThatNeededWork = workNeeded;
 				EntitiesCompleted = completed;
 
 				// No work needed counts as done. This also keeps the division below from being by
@@ -879,7 +879,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 				{
 					// The cast to float keeps the division from truncating to 0. For example, 3
 					// completed out of 8 gives 0.375 * 100, which truncates to 37. Completed above
-					// unfinished would give a value over 100.
+					// work needed would give a value over 100.
 					PercentDone = (int)((float)EntitiesCompleted / EntitiesThatNeededWork * 100);
 				}
 				JobStatus = TerraFlexStrings.CountOfFormsUpdatedFormat(EntitiesCompleted, EntitiesThatNeededWork);
