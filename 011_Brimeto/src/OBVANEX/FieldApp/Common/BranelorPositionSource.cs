@@ -338,7 +338,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         }
 
 
-        private void receiverWorkflow_ReceiverDisconnect(ReceiverWorkflow param1, BasicWorkflowEventArgs param2)
+        private void receiverWorkflow_ReceiverDisconnect(ReceiverWorkflow receiverWorkflow, BasicWorkflowEventArgs e)
         {
             Services.Get<IMainThreadInvoker>().BeginInvokeOnMainThread(() =>
             {
@@ -346,7 +346,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             });
         }
 
-        private void receiverWorkflow_ReceiverFailed(ReceiverWorkflow receiverWorflow, FailedWorkflowEventArgs e)
+        private void receiverWorkflow_ReceiverFailed(ReceiverWorkflow receiverWorkflow, FailedWorkflowEventArgs e)
         {
             Services.Get<IMainThreadInvoker>().BeginInvokeOnMainThread(() =>
             {
