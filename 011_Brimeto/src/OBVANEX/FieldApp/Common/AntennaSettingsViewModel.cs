@@ -341,7 +341,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			}
 			// The limits are raw numbers compared with the parsed value; the message formats them
 			// in the current units with 0 and 2 decimals.
-			if (value < 0 || value > MaximumAntennaHeight)
+			if (value < MinimumAntennaHeight || value > MaximumAntennaHeight)
 			{
 				DistanceUnits units = _heightConverter.Units;
 				errorMessage = TerraFlexStrings.InvalidAntennaHeightRangeFormat(DistanceConverter.Format(MinimumAntennaHeight, units, 0), DistanceConverter.Format(MaximumAntennaHeight, units,2));
