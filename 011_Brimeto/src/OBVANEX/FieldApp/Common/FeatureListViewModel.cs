@@ -4,6 +4,7 @@ using System.Linq;
 using GalaSoft.MvvmLight.Command;
 using Brimeto.MGISSDK.Data.Field;
 using Brimeto.MGISSDK.Positions;
+using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.FieldApp.Common.Utilities;
 using Brimeto.OBVANEX.Resources;
 using Brimeto.OBVANEX.Utilities;
@@ -776,7 +777,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             if (double.IsNaN(navigationInfo.Turn) || !NavigationInfoIsValid)
                 NavigationArrowRotation = float.NaN;
             else
-                NavigationArrowRotation = (float)(navigationInfo.Turn * 57.29577951308232); // convert to degrees (180/PI)
+                NavigationArrowRotation = (float)(navigationInfo.Turn * Constants.DegreesPerRadian); // convert to degrees
 
             // check whether the edition supports it and we have a valid distance
             ShowNavigation = _applicationController.Edition.SupportsNavigation && !string.IsNullOrEmpty(NavigationDistanceText);

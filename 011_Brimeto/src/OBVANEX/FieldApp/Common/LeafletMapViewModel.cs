@@ -209,9 +209,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 			}
 			else
 			{
-				// Turn is in radians; 57.2957... is 180/pi, so a turn of 1.5708 gives about 90
+				// Turn is in radians; DegreesPerRadian is 180/pi, so a turn of 1.5708 gives about 90
 				// degrees.
-				NavigationArrowRotation = (float) (57.29577951308232 * navigationInfo.Turn);
+				NavigationArrowRotation = (float) (Constants.DegreesPerRadian * navigationInfo.Turn);
 			}
 
 			// Must run after NavigationDistanceText is set, because it reads the value just
