@@ -576,19 +576,19 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             Services.Get<IMainThreadInvoker>().BeginInvokeOnMainThread(() =>
             {
                 var satellites = e.SatelliteContainer.Satellites;
-                double completeSNR = 0;
+                double strongestSbasSnr = 0;
                 int satelliteNumber = 0;
                 foreach (ISatellite satellite in satellites)
                 {
                     // Picks the SBAS satellite with the strongest SNR1. If there is no SBAS
                     // satellite, the reported number and SNR stay at 0.
-                    if (satellite.SatelliteType == SatelliteType.Sbas && satellite.SNR1 > completeSNR)
+                    if (satellite.SatelliteType == SatelliteType.Sbas && satellite.SNR1 > strongestSbasSnr)
                     {
-                        completeSNR = satellite.SNR1;
+                        strongestSbasSnr = satellite.SNR1;
                         satelliteNumber = satellite.Number;
                     }
                 }
-                var realtimeStatusSbas = new RealtimeStatusSbas { SatelliteNumber = satelliteNumber, SNR = completeSNR };
+                var realtimeStatusSbas = new RealtimeStatusSbas { SatelliteNumber = satelliteNumber, SNR = strongestSbasSnr };
                 OnRealtimeStatusSbas(realtimeStatusSbas);
             });
         }
@@ -605,7 +605,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             // no usable velocity heading. The change in heading is scaled by 180/π, so a change is
             // reported only when it exceeds 2 degrees. This keeps compass jitter from flooding
             // heading listeners.
-            if (IsConnected && _usingCompassHeading && Math.Abs(trueHeading - MostRecentHeading) * (180.0 / Math.PI) > 2.0)
+            if (IsConnected && _usingCompassHeading && Math.Abs(trueHeading - MostRecentHeading) * Constants.DegreesPerRadian > 2.0)
             {
                 OnNewHeading(trueHeading);
             }
