@@ -124,10 +124,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
             // Copied to a local so an unsubscribe between the null check and the call cannot leave
             // a null delegate.
-            var ftemp = FeatureTypesListChanged;
-            if (ftemp != null)
+            var handler = FeatureTypesListChanged;
+            if (handler != null)
             {
-                ftemp(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
             }
         }
 
