@@ -69,8 +69,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             _applicationController.GeometryCollector.PointDigitized += GeometryCollector_PointDigitized;
             _applicationController.GeometryCollector.OffsetApplied += GeometryCollector_OffsetApplied;
             _applicationController.GeometryCollector.GeometryChanged += GeometryCollector_GeometryChanged;
-            _applicationController.GeometryCollector.GeometryCheckPointSet += GeometryCollected_GeometryCheckPointSet;
-            _applicationController.GeometryCollector.GeometryCheckPointReverted += GeometryCollected_GeometryCheckPointReverted;
+            _applicationController.GeometryCollector.GeometryCheckPointSet += GeometryCollector_GeometryCheckPointSet;
+            _applicationController.GeometryCollector.GeometryCheckPointReverted += GeometryCollector_GeometryCheckPointReverted;
         }
 
         /// <summary>
@@ -291,12 +291,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             }
         }
 
-        private void GeometryCollected_GeometryCheckPointSet(object sender, EventArgs e)
+        private void GeometryCollector_GeometryCheckPointSet(object sender, EventArgs e)
         {
             _gnssAutoFieldHandlers.ForEach(h => h.GeometryCheckPointSet());
         }
 
-        private void GeometryCollected_GeometryCheckPointReverted(object sender, EventArgs e)
+        private void GeometryCollector_GeometryCheckPointReverted(object sender, EventArgs e)
         {
             _gnssAutoFieldHandlers.ForEach(h => h.GeometryCheckPointReverted());
         }
@@ -392,8 +392,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             _applicationController.GeometryCollector.PointDigitized -= GeometryCollector_PointDigitized;
             _applicationController.GeometryCollector.OffsetApplied -= GeometryCollector_OffsetApplied;
             _applicationController.GeometryCollector.GeometryChanged -= GeometryCollector_GeometryChanged;
-            _applicationController.GeometryCollector.GeometryCheckPointSet -= GeometryCollected_GeometryCheckPointSet;
-            _applicationController.GeometryCollector.GeometryCheckPointReverted -= GeometryCollected_GeometryCheckPointReverted;
+            _applicationController.GeometryCollector.GeometryCheckPointSet -= GeometryCollector_GeometryCheckPointSet;
+            _applicationController.GeometryCollector.GeometryCheckPointReverted -= GeometryCollector_GeometryCheckPointReverted;
         }
 
         private void Clear()
