@@ -23,9 +23,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
     {
       // Initialize expects an ImageReviewViewModelData; any other non-null argument throws
       // InvalidCastException, and null throws on the next line.
-      var s = (ImageReviewViewModelData) data;
-      this.Filename = s.Filename;
-      this.ImageIndex = s.ImageIndex;
+      var viewModelData = (ImageReviewViewModelData) data;
+      this.Filename = viewModelData.Filename;
+      this.ImageIndex = viewModelData.ImageIndex;
     }
   }
 }
