@@ -57,11 +57,11 @@ namespace Brimeto.OBVANEX.DataExchange
             ScalingLogic scalingLogic)
         {
             var unscaledBitmap = DecodeFile(pathname, dstWidth, dstHeight, scalingLogic);
-            var b = CreateScaledBitmap(unscaledBitmap, dstWidth, dstHeight, scalingLogic);
+            var scaledBitmap = CreateScaledBitmap(unscaledBitmap, dstWidth, dstHeight, scalingLogic);
             // The scaled bitmap is a separate copy drawn on a canvas, so the decoded source can be
             // freed here.
             unscaledBitmap.Recycle();
-            return b;
+            return scaledBitmap;
         }
 
         private static Bitmap RotateBitmap(String fileName, Bitmap bitmap)
