@@ -9,7 +9,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
   {
     #region Private Fields
 
-    private IBluetoothDeviceDiscovery _blueToothGenericInterface;
+    private IBluetoothDeviceDiscovery _deviceDiscovery;
     private BluetoothAdapter _bluetoothAdapter;
     private readonly List<BluetoothDevice> _deviceList = new List<BluetoothDevice>();
     private ApplicationController _applicationController = ApplicationController.Instance;
@@ -18,7 +18,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
     public BluetoothReceiver(IBluetoothDeviceDiscovery blueToothGenericInterface)
     
     {
-      _blueToothGenericInterface = blueToothGenericInterface;
+      _deviceDiscovery = blueToothGenericInterface;
       _bluetoothAdapter = BluetoothAdapter.DefaultAdapter;
     }
 
@@ -47,14 +47,14 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         BluetoothDevice device = (BluetoothDevice)intent.GetParcelableExtra(BluetoothDevice.ExtraDevice);
 
         // Devices without a name show their address, which also serves as the identifier.
-        _blueToothGenericInterface.AddDevice(new DeviceInfo(device.Name ?? device.Address, device.Address, "", DateTime.Now));
+        _deviceDiscovery.AddDevice(new DeviceInfo(device.Name ?? device.Address, device.Address, "", DateTime.Now));
       }
       else if (BluetoothAdapter.ActionDiscoveryFinished == action)
       {
-        _blueToothGenericInterface.IsDiscovering = false;
+        _deviceDiscovery.IsDiscovering = false;
       }
       else if (BluetoothAdapter.ActionDiscoveryStarted == action)
-      { _blueToothGenericInterface.IsDiscovering = true; 
+      { _deviceDiscovery.IsDiscovering = true; 
       }
 
     }
