@@ -124,12 +124,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       {
         var ssiPositionSource = _applicationController.PositionSource as SsiPositionSource;
 
-        var idid = ssiPositionSource.BluetoothCommunicator as IBluetoothIdentification;
-        if (idid != null)
+        var bluetoothIdentification = ssiPositionSource.BluetoothCommunicator as IBluetoothIdentification;
+        if (bluetoothIdentification != null)
         {
           // SingleOrDefault throws if two recent entries share an identifier.
-          return _recentDevices.SingleOrDefault(d => d.Identifier == idid.DeviceID)
-            ?? new DeviceInfo(idid.DeviceName, idid.DeviceID, "", DateTime.Now);
+          return _recentDevices.SingleOrDefault(d => d.Identifier == bluetoothIdentification.DeviceID)
+            ?? new DeviceInfo(bluetoothIdentification.DeviceName, bluetoothIdentification.DeviceID, "", DateTime.Now);
         }
       }
       else if (_applicationController.PositionSource is BranelorPositionSource)
@@ -269,8 +269,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
       if (_recentDevices.Count != 0)
       {
-        var periodicalHeading = new ReceiverListHeading(OBVANEX.Resources.TerraFlexStrings.RecentlyConnected, this, false);
-        _receiverList.Add(periodicalHeading);
+        var recentHeading = new ReceiverListHeading(OBVANEX.Resources.TerraFlexStrings.RecentlyConnected, this, false);
+        _receiverList.Add(recentHeading);
       }
 
       foreach (var device in _recentDevices)
