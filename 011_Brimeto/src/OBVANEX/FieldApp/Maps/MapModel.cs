@@ -177,7 +177,7 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 			_applicationController.EntityEditStarted += applicationController_EntityEditStarted;
 			_applicationController.EntityAdded += applicationController_EntityAdded;
 			_applicationController.EntityChanged += applicationController_EntityChanged;
-			_applicationController.EntityCancelled += applicationController_EntityEntityCancelled;
+			_applicationController.EntityCancelled += applicationController_EntityCancelled;
 			_applicationController.PositionSourceChanged += applicationController_PositionSourceChanged;
 			_applicationController.SelectedEntityChanged += applicationController_SelectedEntityChanged;
 
@@ -219,7 +219,7 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 			_applicationController.EntityEditStarted -= applicationController_EntityEditStarted;
 			_applicationController.EntityAdded -= applicationController_EntityAdded;
 			_applicationController.EntityChanged -= applicationController_EntityChanged;
-			_applicationController.EntityCancelled -= applicationController_EntityEntityCancelled;
+			_applicationController.EntityCancelled -= applicationController_EntityCancelled;
 			_applicationController.PositionSourceChanged -= applicationController_PositionSourceChanged;
 			_applicationController.SelectedEntityChanged -= applicationController_SelectedEntityChanged;
 
@@ -533,8 +533,8 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 			{
 				try
 				{
-					Point worldToDevice = _spatialFrame.WorldToDevice(TransformToMapProjection(_mostRecentPosition));
-					if (_keepInViewHelper.IsAutoPanRequired(worldToDevice))
+					Point screenLocation = _spatialFrame.WorldToDevice(TransformToMapProjection(_mostRecentPosition));
+					if (_keepInViewHelper.IsAutoPanRequired(screenLocation))
 					{
 						_settingsManager.KeepMyLocationInView = false;
 					}
@@ -742,7 +742,7 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 			}
 		}
 
-		private void applicationController_EntityEntityCancelled(Entity entity, bool isNew)
+		private void applicationController_EntityCancelled(Entity entity, bool isNew)
 		{
 			// find the entity in the correct layer and restore it
 			if (!_layers.ContainsKey(entity.Definition.Name))
