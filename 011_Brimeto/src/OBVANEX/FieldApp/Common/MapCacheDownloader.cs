@@ -389,7 +389,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             var newFileName = Path.GetFileNameWithoutExtension(zipFile) + ".gpkg";
             var newLocalFile = Path.Combine(_applicationController.MapCacheFolder, newFileName);
             var startTime = DateTime.Now;
-            var minutes = startTime.Ticks;
+            var startTicks = startTime.Ticks;
 
             try
             {
@@ -421,7 +421,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
                 // The format divides by 1,000,000 through the two commas, so 52,400,000 bytes logs
                 // as "52.4M".
-                Log.Instance.Info($"Unzipping {_syncState.CurrentFile.FileSize.ToString("#,###,,.#M")} took {(DateTime.Now.Ticks - minutes)/10000000.0}s");
+                Log.Instance.Info($"Unzipping {_syncState.CurrentFile.FileSize.ToString("#,###,,.#M")} took {(DateTime.Now.Ticks - startTicks)/10000000.0}s");
             }
             catch (Exception ex)
             {
