@@ -76,10 +76,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 {
                     return 0;
                 }
-                // Both tick values are cast to int, so the subtraction still gives the right
-                // elapsed time after TickCount wraps. Example: a connection made at tick 5000,
-                // read at tick 65000, gives 60 seconds.
-                return ((int)System.Environment.TickCount - (int)_tickCountWhenConnected) / 1000;
+                // TickCount is already an int and the stored value is cast to int, so the
+                // subtraction still gives the right elapsed time after TickCount wraps. Example: a
+                // connection made at tick 5000, read at tick 65000, gives 60 seconds.
+                return (System.Environment.TickCount - (int)_tickCountWhenConnected) / 1000;
             }
         }
 
