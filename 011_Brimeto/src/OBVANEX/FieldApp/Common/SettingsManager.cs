@@ -264,7 +264,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
         public bool ConnectOnWifiOnly
         {
-            get { return (bool)GetBoolValue("ConnectOnWifiOnly"); }
+            get { return GetBoolValue("ConnectOnWifiOnly"); }
             set { SetBoolValue("ConnectOnWifiOnly", value); }
         }
         #endregion
@@ -351,7 +351,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             get
             {
-                return (bool)GetBoolValue("KeepMyLocationInView");
+                return GetBoolValue("KeepMyLocationInView");
             }
             set
             {
@@ -895,26 +895,26 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             // NOTE: Using .NET method of determining culture supported INI files.
 
-            string countrySpecific = "";
-            var uiCulture = System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName.ToLower();
-            switch (uiCulture)
+            string languageSuffix = "";
+            var uiLanguage = System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName.ToLower();
+            switch (uiLanguage)
             {
                 case "fr":
-                    countrySpecific = ".French.utf8";
+                    languageSuffix = ".French.utf8";
                     break;
                 case "es":
-                    countrySpecific = ".Spanish.utf8";
+                    languageSuffix = ".Spanish.utf8";
                     break;
                 case "de":
-                    countrySpecific = ".German.utf8";
+                    languageSuffix = ".German.utf8";
                     break;
             }
 
             // Only the language-specific tables are read as UTF-8. The base table is read with the
             // default encoding.
-            var encoding = countrySpecific.Contains(".utf8") ? Encoding.UTF8 : Encoding.Default;
+            var encoding = languageSuffix.Contains(".utf8") ? Encoding.UTF8 : Encoding.Default;
             var assembly = Assembly.GetExecutingAssembly();
-            var resourceName = "Brimeto.OBVANEX.FieldApp.Common.INI.Antenna.ini" + countrySpecific;
+            var resourceName = "Brimeto.OBVANEX.FieldApp.Common.INI.Antenna.ini" + languageSuffix;
 
             // The resource name is the base name plus the language suffix, so adding a language
             // needs a matching embedded resource.
