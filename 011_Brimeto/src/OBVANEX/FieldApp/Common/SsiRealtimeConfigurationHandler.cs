@@ -31,7 +31,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         public void ApplyRealtimeConfiguration(RealtimeConfiguration realtimeConfiguration, MGISSDK.Positions.GnssPosition mostRecentPosition)
         {
             Log.Instance.InfoFormat("SsiRealtimeConfig applying config");
-            SurveySettings mySettings = null;
+            SurveySettings surveySettings = null;
 
             IList<IRtkFeature> features = new List<IRtkFeature>();
             string correctionDatum = null;
@@ -53,7 +53,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
             Log.Instance.DebugFormat("Ssi choice one = {0}", realtimeConfiguration.SourceChoice1);
 
-            // Any exception thrown while building settings is only logged, mySettings keeps
+            // Any exception thrown while building settings is only logged, surveySettings keeps
             // whatever value it had, and a null value means no survey is started.
             try
             {
@@ -70,7 +70,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                         }
                     }
                 }
-                // A first choice with no matching case leaves mySettings null, so no survey is
+                // A first choice with no matching case leaves surveySettings null, so no survey is
                 // started.
                 switch (realtimeConfiguration.SourceChoice1)
                 {
@@ -84,7 +84,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
                             // Only an NTRIP server yields settings; for other server types the
                             // communicator has still been replaced, but no survey starts.
-                            if ((RtcInternetServerType)externalInternetConfiguration.ServerType == RtcInternetServerType.RtcInternetServerNtrip)
+                            if (externalInternetConfiguration.ServerType == RtcInternetServerType.RtcInternetServerNtrip)
                             {
                                 var correctionDataSource = _rtkSurvey.CreateCorrectionDataSource(CorrectionDataSourceType.Crd);
                                 var crdSource = correctionDataSource as ICorrectionDataSourceNTRIPSettings;
@@ -101,7 +101,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                                 // The password is masked in the log.
                                 Log.Instance.DebugFormat("Config settings: MP '{0}', PW '{1}', SA '{2}', SP '{3}', Usr '{4}'",
                                     crdSource.MountPoint, "****", crdSource.ServerAddress, crdSource.ServerPort.ToString(), crdSource.User);
-                                mySettings = new SurveySettings(linkParameter, correctionDataSource, features);
+                                surveySettings = new SurveySettings(linkParameter, correctionDataSource, features);
                             }
                             // The correction datum is kept even when no settings were built, but
                             // it is only applied if a survey starts.
@@ -119,7 +119,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                             var tectPlates = rtxsource.GetTectonicPlates(new Coordinates(mostRecentPosition.Longitude, mostRecentPosition.Latitude, mostRecentPosition.Altitude));
 
                             rtxsource.TectonicPlate = tectPlates.First().TectonicPlate;
-                            mySettings = new SurveySettings(linkParameter, correctionDataSource, features);
+                            surveySettings = new SurveySettings(linkParameter, correctionDataSource, features);
                             break;
                         }
                     case RtcRealtimeSourceType.RtcRealtimeSourceSatelliteRtx:
@@ -130,14 +130,14 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                             var tectPlates = rtxsource.GetTectonicPlates(new Coordinates(mostRecentPosition.Longitude, mostRecentPosition.Latitude, mostRecentPosition.Altitude));
 
                             rtxsource.TectonicPlate = tectPlates.First().TectonicPlate;
-                            mySettings = new SurveySettings(linkParameter, correctionDataSource, features);
+                            surveySettings = new SurveySettings(linkParameter, correctionDataSource, features);
                             break;
                         }
 					case RtcRealtimeSourceType.RtcRealtimeSourceSsi:
 						{
 							var linkParameter = _rtkSurvey.CreateLinkParameter(LinkParameterType.TherionCellModem);
 							var correctionDataSource = _rtkSurvey.CreateCorrectionDataSource(CorrectionDataSourceType.Therion);
-							mySettings = new SurveySettings(linkParameter, correctionDataSource, features);
+							surveySettings = new SurveySettings(linkParameter, correctionDataSource, features);
 
 							break;
 						}
@@ -149,7 +149,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 Log.Instance.ErrorFormat(ex.StackTrace);
             }
 
-            if (mySettings != null)
+            if (surveySettings != null)
             {
                 try
                 {
@@ -157,7 +157,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                     // The survey is started asynchronously, and EndStartSurvey runs in
                     // OnConnectionCompleted. The datum is set right after the start request is
                     // made, not after the connection completes.
-                    _rtkSurvey.BeginStartSurvey(mySettings, OnConnectionCompleted);
+                    _rtkSurvey.BeginStartSurvey(surveySettings, OnConnectionCompleted);
                     _realtimeCoordinateTransformer.CorrectionDatum = correctionDatum;
                 }
                 catch (Exception e)
