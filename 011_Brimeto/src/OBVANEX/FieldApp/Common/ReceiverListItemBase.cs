@@ -122,8 +122,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
     {
       get
       {
-        var l = string.Empty;
-        return l;
+        return string.Empty;
       }
     }
     
