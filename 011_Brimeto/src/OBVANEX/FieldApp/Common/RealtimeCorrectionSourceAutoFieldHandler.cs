@@ -53,10 +53,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 case CorrectionStatus.Time.Realtime:
                     // The position source may not report realtime status; without it the source
                     // falls back to None.
-                    var deviceInfo = ApplicationController.Instance.PositionSource as IRealtimeStatusProvider;
-                    if (deviceInfo != null && deviceInfo.RealtimeStatus != null)
+                    var realtimeStatusProvider = ApplicationController.Instance.PositionSource as IRealtimeStatusProvider;
+                    if (realtimeStatusProvider != null && realtimeStatusProvider.RealtimeStatus != null)
                     {
-                        switch (deviceInfo.RealtimeStatus.Source)
+                        switch (realtimeStatusProvider.RealtimeStatus.Source)
                         {
                             case RealtimeSourceType.Sbas:
                                 index = _realtimeCorrectionSource.IndexOf(TerraFlexStrings.Sbas);
