@@ -20,7 +20,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
     private bool _jobCompleted;
     private bool _jobHasPendingDelete;
     private bool _jobRequiresDownload;
-    private int _precentDone;
+    private int _percentDone;
 
     private RelayCommand _openJobCommand;
     private RelayCommand _closeJobCommand;
@@ -120,18 +120,18 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         // A job with no work counted reads as fully done rather than dividing by zero.
         if (_workNeededCompleting == 0)
         {
-          _precentDone = 100;
+          _percentDone = 100;
         }
         else
         {
           // Float division truncated toward zero, e.g. 2 of 3 gives 66, not 67.
-          _precentDone = (int) (((float) _workComplete / (float) _workNeededCompleting) * 100);
+          _percentDone = (int) (((float) _workComplete / (float) _workNeededCompleting) * 100);
         }
-        return _precentDone;
+        return _percentDone;
       }
       set
       {
-        Set(() => PercentDone, ref _precentDone, value);
+        Set(() => PercentDone, ref _percentDone, value);
       }
     }
 

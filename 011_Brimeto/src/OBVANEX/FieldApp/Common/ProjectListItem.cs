@@ -92,10 +92,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		{
 			get
 			{
-				_josbCount = this._project.Jobs.Count;
-				if (_josbCount > 0)
-					return (_josbCount - 1).ToString();
-				return _josbCount.ToString();
+				_jobsCount = this._project.Jobs.Count;
+				if (_jobsCount > 0)
+					return (_jobsCount - 1).ToString();
+				return _jobsCount.ToString();
 			}
 		}
 
@@ -124,7 +124,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		}
 
 		private long _count = -1;
-		private int _josbCount;
+		private int _jobsCount;
 
 		public ProjectListItem(Project project)
 		{
