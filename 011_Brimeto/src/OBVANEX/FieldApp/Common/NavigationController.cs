@@ -96,14 +96,14 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                     Coordinate coordinate = Coordinate.Null;
                     double distance = double.MaxValue;
                     double coordinateDistance;
-                    foreach (Coordinate currCoord in mGeom.Coordinates)
+                    foreach (Coordinate vertex in mGeom.Coordinates)
                     {
                         // Coordinates are passed in Y, X order, meaning latitude before longitude.
-                        coordinateDistance = AngleUtilities.ApproximateDistanceBetween(currCoord.Y, currCoord.X, currentCoord.Y, currentCoord.X);
+                        coordinateDistance = AngleUtilities.ApproximateDistanceBetween(vertex.Y, vertex.X, currentCoord.Y, currentCoord.X);
                         // The strict comparison keeps the first of several equally near vertices.
                         if (coordinateDistance < distance)
                         {
-                            coordinate = currCoord;
+                            coordinate = vertex;
                             distance = coordinateDistance;
                         }
                     }
