@@ -384,12 +384,12 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
                 {
                     // int.Parse throws on a missing or non-numeric part. In that case neither
                     // SyncCallbackDequeue call below is made.
-                    int tileR = int.Parse(commands[3], CultureInfo.InvariantCulture);
-                    int tileC = int.Parse(commands[4], CultureInfo.InvariantCulture);
+                    int tileRow = int.Parse(commands[3], CultureInfo.InvariantCulture);
+                    int tileColumn = int.Parse(commands[4], CultureInfo.InvariantCulture);
                     int zoom = int.Parse(commands[5], CultureInfo.InvariantCulture);
 
                     // The catalog takes zoom, column, row.
-                    Tile tile = _mapModel.GeoPackageCatalog.GetTile(zoom, tileC, tileR);
+                    Tile tile = _mapModel.GeoPackageCatalog.GetTile(zoom, tileColumn, tileRow);
                     if (tile != null)
                     {
                         string tileBase64 = Convert.ToBase64String(tile.Data);
