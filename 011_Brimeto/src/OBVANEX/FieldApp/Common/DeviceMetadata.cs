@@ -88,9 +88,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 lock (_nameLock)
                 {
 
-                    var cache = _deviceNameCache;
-                    cache[identifier] = name;
-                    _deviceNameCache = cache;
+                    _deviceNameCache[identifier] = name;
 
                     return true;
                 }
