@@ -61,7 +61,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
             // Ratio above 1 means the screen is taller than 320 scaled pixels; such screens keep
             // the default touch scroll friction and sensitivity.
-            double heightRatio = (double)Display.ScreenHeight / (double)Display.ScaleY(320);
+            double heightRatio = (double)Display.ScreenHeight / Display.ScaleY(320);
 
 
             if (heightRatio > 1) //if the devcace has a resolution higher than 240 x 320
@@ -226,8 +226,8 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
             }
             else if (element is PageElement)
             {
-                PageElement pageElment = element as PageElement;
-                pageElment.PageHeaderCaptionChanged += new PageElement.PageHeaderCaptionChangedEventHandler(pageElement_PageHeaderCaptionChanged);
+                PageElement pageElement = element as PageElement;
+                pageElement.PageHeaderCaptionChanged += new PageElement.PageHeaderCaptionChangedEventHandler(pageElement_PageHeaderCaptionChanged);
             }
 
             element.Click += new EventHandler(element_Click);
@@ -311,7 +311,6 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                         }
                         else
                         {
-                            Point point = _currentPageStackPanel.ScrollPosition;
                             _currentPageStackPanel.SetScrollPosition(new Point(scrollPosition.X, tempElement.UIElement.Location.Y + (_activeElement.UIElement.Height - _activeElement.UIElement.Parent.Height)), 400);
                         }                    
 
