@@ -175,8 +175,7 @@ namespace Brimeto.MGISSDK.Controls
 			// Color the next cell in the flashing color, if indicated, or the background color
 			if (cellToFlash < _totalCells)
 			{
-				Color flashCellColor = flashState ? flashColor : BackColor;
-				_cells[cellToFlash].Color = flashCellColor;
+				_cells[cellToFlash].Color = flashState ? flashColor : BackColor;
 				UpdateBitmap();
 			}
 		}
@@ -275,19 +274,19 @@ namespace Brimeto.MGISSDK.Controls
 
 		private Rectangle DrawCell(int i, Color cellColor)
 		{
-			int halfCommonBoundary;
+			int cellGap;
 			if (_continuousCells)
-				halfCommonBoundary = 0;
+				cellGap = 0;
 			else
 			{
 				// Gap between cells shrinks as cells get narrower: width per cell up to 10 gives
 				// 1, up to 25 gives 2, wider gives 3, before scaling.
 				if (Width / _totalCells <= 10)
-					halfCommonBoundary = Display.ScaleX(1);
+					cellGap = Display.ScaleX(1);
 				else if (Width / _totalCells <= 25)
-					halfCommonBoundary = Display.ScaleX(2);
+					cellGap = Display.ScaleX(2);
 				else
-					halfCommonBoundary = Display.ScaleX(3);
+					cellGap = Display.ScaleX(3);
 			}
 
 			// Divide the available space among the cells, and calculate the
@@ -295,12 +294,12 @@ namespace Brimeto.MGISSDK.Controls
 			int xOffset = Display.ScaleX(3);
 			// Adding one gap to the span lets the last cell's trailing gap fall outside the
 			// border: Width 240, offset 3, gap 2, 10 cells gives 23.6 each.
-			float cellWidth = (float)(Width - 2 * xOffset + halfCommonBoundary) / _totalCells;
+			float cellWidth = (float)(Width - 2 * xOffset + cellGap) / _totalCells;
 			int x1 = xOffset + (int)(i * cellWidth);
 			int x2 = xOffset + (int)((i + 1) * cellWidth);
 
 			// Create the box representing the extent of the cell being drawn
-			int cellBoundsWidth = x2 - x1 - halfCommonBoundary;
+			int cellBoundsWidth = x2 - x1 - cellGap;
 			int y = Display.ScaleY(3);
 			int cellTop = y;
 			int cellBoundsHeight = Height - 2 * y; ;
