@@ -188,11 +188,11 @@ namespace Brimeto.Hardware
             {
                 // Each listener has exactly one handler. Registering a further sensor adds it to
                 // that handler's mask. Registering the same sensor again only updates its rate.
-                SensorListenerHandler pHandle = m_ListenerVector.Find( p => p.m_EventListener == listener );
+                SensorListenerHandler handler = m_ListenerVector.Find( p => p.m_EventListener == listener );
 
-                if( pHandle != null )
+                if( handler != null )
                 {
-                    pHandle.AddSensor( impl, sensorDelay );
+                    handler.AddSensor( impl, sensorDelay );
                 }
                 else
                 {
@@ -219,17 +219,17 @@ namespace Brimeto.Hardware
             
             lock( this )
             {
-                SensorListenerHandler handle = m_ListenerVector.Find( p => p.m_EventListener == listener );
+                SensorListenerHandler handler = m_ListenerVector.Find( p => p.m_EventListener == listener );
 
-                if( handle != null )
+                if( handler != null )
                 {
                     SensorImpl impl = (SensorImpl)sensor;
-                    handle.RemoveSensor( impl );
+                    handler.RemoveSensor( impl );
 
                     // A handler whose mask has dropped to zero is removed, so the dispatch loop no
                     // longer visits it.
-                    if( handle.m_SensorMask == 0 )
-                        m_ListenerVector.Remove( handle );
+                    if( handler.m_SensorMask == 0 )
+                        m_ListenerVector.Remove( handler );
                 }
 
                 HandleGlobalSensorMask();
@@ -247,11 +247,11 @@ namespace Brimeto.Hardware
             
             lock( this )
             {
-                SensorListenerHandler handle = m_ListenerVector.Find( p => p.m_EventListener == listener );
+                SensorListenerHandler handler = m_ListenerVector.Find( p => p.m_EventListener == listener );
                 
-                if( handle != null )
+                if( handler != null )
                 {
-                    m_ListenerVector.Remove( handle );
+                    m_ListenerVector.Remove( handler );
                 }
 
                 // This recomputes the mask even when the listener was never registered. Doing so
@@ -732,7 +732,7 @@ namespace Brimeto.Hardware
             public ISensorEventListener m_EventListener;
             public uint m_SensorMask;
             public uint[] m_RollingCount;
-            public uint[] m_SensorFreq;
+            public uint[] m_SensorDivisor;
             public int[] m_LastAccuracy;
 
             public SensorListenerHandler( ISensorEventListener listener, Sensor sensor, int delay )
@@ -743,7 +743,7 @@ namespace Brimeto.Hardware
 
                 // Each table has 32 slots, one per bit of the uint mask, indexed by sensor index.
                 m_RollingCount = new uint[ DEFINES.MAX_NUM_SENSORS ];
-                m_SensorFreq = new uint[ DEFINES.MAX_NUM_SENSORS ];
+                m_SensorDivisor = new uint[ DEFINES.MAX_NUM_SENSORS ];
                 m_LastAccuracy = new int[ DEFINES.MAX_NUM_SENSORS ];
                 // -1 is never a real accuracy, so the first delivered event always also triggers
                 // OnAccuracyChanged.
@@ -760,17 +760,17 @@ namespace Brimeto.Hardware
                 // example, Game (20000 µs) with a 10000 µs MinDelay gives 2, so every 2nd event is
                 // delivered. Rates faster than MinDelay give 0, which is raised to 1, meaning
                 // every event.
-                m_SensorFreq[ sensorImpl.SensorIndex ] = (uint)delay / (uint)sensorImpl.MinDelay;
+                m_SensorDivisor[ sensorImpl.SensorIndex ] = (uint)delay / (uint)sensorImpl.MinDelay;
 
-                if( m_SensorFreq[ sensorImpl.SensorIndex ] < 1 )
-                    m_SensorFreq[ sensorImpl.SensorIndex ] = 1;
+                if( m_SensorDivisor[ sensorImpl.SensorIndex ] < 1 )
+                    m_SensorDivisor[ sensorImpl.SensorIndex ] = 1;
             }
 
             public void RemoveSensor( SensorImpl sensorImpl )
             {
                 m_SensorMask &= ~sensorImpl.SensorMask;
                 // The counter is reset so a later re-add starts by delivering the first event.
-                m_SensorFreq[ sensorImpl.SensorIndex ] = 0;
+                m_SensorDivisor[ sensorImpl.SensorIndex ] = 0;
                 m_RollingCount[ sensorImpl.SensorIndex ] = 0;
             }
         }
@@ -847,7 +847,7 @@ namespace Brimeto.Hardware
 
                                     // Delivery happens only when the counter is a multiple of the
                                     // divisor, so count 0 (the first event) is always delivered.
-                                    if( handler.m_RollingCount[ sensorIndex ] % handler.m_SensorFreq[ sensorIndex ] == 0 )
+                                    if( handler.m_RollingCount[ sensorIndex ] % handler.m_SensorDivisor[ sensorIndex ] == 0 )
                                     {
                                         handler.m_EventListener.OnSensorChanged( evt );
 
