@@ -12,7 +12,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 {
     public class EntryElement:StringElement
     { 
-        private TextBox _junkTextBox;
+        private TextBox _lineCountTextBox;
         private bool _expanded = false;
         private const int EM_GETLINECOUNT = 186;
         private UITextBox _valueTextBox = null;
@@ -224,10 +224,9 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                 _originalContentPanelHeight = ContentPanel.Height;
                 _originalValueHeight = _valueTextBox.Height;
             }
-            string valueOld = StringValue;
             // Puts the full stored value back in place of the shortened, ellipsis-cut display
             // text.
-            _valueTextBox.Text = valueOld;
+            _valueTextBox.Text = StringValue;
             ShowEllipsis = false;
             if (_valueTextBox.PasswordChar == 0)
             {
@@ -260,26 +259,26 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
         /// since the line of the last character counts lines after wrapping. The box is created once, so it keeps
         /// the width the value box had at first use.
         /// </summary>
-        private int GetLineCount
+        private int LineCount
         {
             get
             {
-                if (_junkTextBox == null)
+                if (_lineCountTextBox == null)
                 {
-                    _junkTextBox = new TextBox();
-                    _junkTextBox.Width = _valueTextBox.Width;
-                    _junkTextBox.WordWrap = true;
-                    _junkTextBox.Multiline = true;
-                    _junkTextBox.Font = _valueTextBox.Font;
+                    _lineCountTextBox = new TextBox();
+                    _lineCountTextBox.Width = _valueTextBox.Width;
+                    _lineCountTextBox.WordWrap = true;
+                    _lineCountTextBox.Multiline = true;
+                    _lineCountTextBox.Font = _valueTextBox.Font;
                 }
-                _junkTextBox.Text = _valueTextBox.Text;
-                return _junkTextBox.GetLineFromCharIndex(_junkTextBox.Text.Length) + 1;
+                _lineCountTextBox.Text = _valueTextBox.Text;
+                return _lineCountTextBox.GetLineFromCharIndex(_lineCountTextBox.Text.Length) + 1;
             }
         }
 
         private void ResizeMultilineTextBox()
         {
-            int lineCount = GetLineCount;
+            int lineCount = LineCount;
             if (lineCount > 1)
             {
                 _expanded = true;
@@ -317,14 +316,14 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
             }
         }
 
-        private string FitText(string text, UIControl lbl, int scale)
+        private string FitText(string text, UIControl valueControl, int scale)
         {
             ShowEllipsis = false;
             Control control = new Control();
             var graph = control.CreateGraphics();
             // The usable width is the control width times the scale, minus 10 for margins. For
             // example, 200 * 2 - 10 = 390.
-            float strWidth = graph.MeasureString(text, lbl.Font).Width , areaWidth = lbl.Width * scale - 10;  // Account for margins
+            float strWidth = graph.MeasureString(text, valueControl.Font).Width , areaWidth = valueControl.Width * scale - 10;  // Account for margins
             string fitText = text;
             if (strWidth > areaWidth)
             {
@@ -332,7 +331,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                 int maxLen = (int)(fitText.Length * areaWidth / strWidth);  // should be an approximation
                 fitText = fitText.Substring(0, maxLen - 3) + "...";
                 // The guess is trimmed one character at a time until the measured text fits.
-                while(graph.MeasureString(fitText, lbl.Font).Width  > areaWidth)
+                while(graph.MeasureString(fitText, valueControl.Font).Width  > areaWidth)
                 {
                     fitText = fitText.Substring(0, maxLen-- - 3) + "...";
                 }
@@ -371,9 +370,8 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                     _valueTextBox.Height = _originalValueHeight;
                     this.ContentPanel.Height = this._originalContentPanelHeight;
                     ContentHeightChanged();
-                    string value = _valueTextBox.Text;
                     // After collapsing to one line, the text is cut to fit again.
-                    _valueTextBox.Text = FitText(value, _valueTextBox, 1);
+                    _valueTextBox.Text = FitText(_valueTextBox.Text, _valueTextBox, 1);
                 }
                 
             }
