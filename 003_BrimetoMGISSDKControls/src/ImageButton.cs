@@ -425,15 +425,15 @@ namespace Brimeto.MGISSDK.Controls
 			else
 			{
 				// Button icon
-				Image drawIcon = null;
+				Image iconImage = null;
 				if (!Enabled && _disabledIcon != null)
-					drawIcon = _disabledIcon;
+					iconImage = _disabledIcon;
 				else if (AppearsPressed && _pressedIcon != null)
-					drawIcon = _pressedIcon;
+					iconImage = _pressedIcon;
 				else
-					drawIcon = _normalIcon;
-				if (drawIcon != null)
-					DrawImage(g, drawIcon, _iconPos.X, _iconPos.Y, _drawIconTransparent, _iconTransparentColor);
+					iconImage = _normalIcon;
+				if (iconImage != null)
+					DrawImage(g, iconImage, _iconPos.X, _iconPos.Y, _drawIconTransparent, _iconTransparentColor);
 			}
 
 			// Button text
@@ -468,12 +468,11 @@ namespace Brimeto.MGISSDK.Controls
 				ia.SetColorKey(transparentColor, transparentColor);
 
 			// Setup parameters for drawing the entire image
-			GraphicsUnit graphicsUnit = GraphicsUnit.Pixel;
 			int w = image.Width;
 			int h = image.Height;
 			Rectangle destArea = new Rectangle(x, y, w, h);
 
-			g.DrawImage(image, destArea, 0, 0, w, h, graphicsUnit, ia);
+			g.DrawImage(image, destArea, 0, 0, w, h, GraphicsUnit.Pixel, ia);
 		}
 		/// <summary>
 		/// Explicit coordinates win; only the axes left null are computed from the control size.
