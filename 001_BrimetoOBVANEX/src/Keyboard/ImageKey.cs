@@ -49,8 +49,6 @@ namespace Brimeto.OBVANEX.Keyboard
             // Magenta pixels become transparent, so the key face shows through behind the icon.
             ia.SetColorKey(Color.Magenta, Color.Magenta);
 
-            GraphicsUnit graphicsUnit = GraphicsUnit.Pixel;
-
             Rectangle rect = new Rectangle();
             // The image is centred at its native pixel size and is not scaled. For example, a
             // 16-wide image on a 23-wide key sits at an offset of (23 - 16) / 2 = 3.
@@ -58,7 +56,7 @@ namespace Brimeto.OBVANEX.Keyboard
             rect.Y = KeyRect.Y + (KeyRect.Height - img.Height) / 2;
             rect.Width = img.Width;
             rect.Height = img.Height;
-            g.DrawImage(img, rect, 0, 0, img.Width, img.Height, graphicsUnit, ia);
+            g.DrawImage(img, rect, 0, 0, img.Width, img.Height, GraphicsUnit.Pixel, ia);
         }
         #endregion
     }
