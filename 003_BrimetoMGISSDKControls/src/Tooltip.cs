@@ -432,8 +432,8 @@ namespace Brimeto.MGISSDK.Controls
 			Rectangle r = new Rectangle(space, space, Width - (2 * space) - 1, Height - (space * 2) - 1);
 			g.DrawRectangle(p, r);
 
-			SizeF title = g.MeasureString(_titleText, _titleFont);
-			SizeF body = g.MeasureString(_bodyText, Font);
+			SizeF titleSize = g.MeasureString(_titleText, _titleFont);
+			SizeF bodySize = g.MeasureString(_bodyText, Font);
 			int textLeft = _leftMargin;
 
 			// Determine where we should draw some of this guy...
@@ -448,7 +448,7 @@ namespace Brimeto.MGISSDK.Controls
 			}
 			
 			g.DrawString(_titleText, _titleFont, textBrush, textLeft, _topMargin);
-			g.DrawString(_bodyText, Font, textBrush, textLeft, _topMargin + title.Height);
+			g.DrawString(_bodyText, Font, textBrush, textLeft, _topMargin + titleSize.Height);
 
 			if (!ShowImageLeftOfText && _imageIndex != -1)
 			{
@@ -457,7 +457,7 @@ namespace Brimeto.MGISSDK.Controls
 			
 
 			// Now draw the hyperlinks.
-			int y = (int)(_topMargin + title.Height + body.Height + Display.ScaleY(1));
+			int y = (int)(_topMargin + titleSize.Height + bodySize.Height + Display.ScaleY(1));
 
 			foreach (TooltipHyperlink link in _hyperlinks)
 			{
