@@ -247,10 +247,9 @@ namespace Brimeto.OBVANEX
             // get event to show on form's UI thread
             if (this.InvokeRequired)
             {
-                SetIPCEventCallback d = new SetIPCEventCallback(OnIPCEvent);
                 // Invoke blocks the monitor thread until the handler finishes, so a second Start
                 // is not handled while a capture dialog is still open.
-                this.Invoke(d, new object[] { eventType });
+                this.Invoke(new SetIPCEventCallback(OnIPCEvent), new object[] { eventType });
             }
             else
             {
@@ -294,8 +293,8 @@ namespace Brimeto.OBVANEX
 
                         // Aspect ratios choose which side fills the box: a 2048x1536 image (1.33)
                         // in a 240x294 box (0.82) is wider, so it scales to 240x180.
-                        float aspect = (float)inputImageInfo.Width / (float)inputImageInfo.Height;
-                        float targetAspect = (float)pictureBox.Width / (float)pictureBox.Height;
+                        float aspect = (float)inputImageInfo.Width / inputImageInfo.Height;
+                        float targetAspect = (float)pictureBox.Width / pictureBox.Height;
 
                         uint width, height;
                         if (aspect > targetAspect)
@@ -554,14 +553,14 @@ namespace Brimeto.OBVANEX
             if (!string.IsNullOrEmpty(_existingImageFileName))
             {
                 // Parse the image filename for the image number
-                string filenameSubstring = Path.GetFileNameWithoutExtension(_existingImageFileName);
-                if (filenameSubstring.Length > 3)
+                string baseFileName = Path.GetFileNameWithoutExtension(_existingImageFileName);
+                if (baseFileName.Length > 3)
                 {
                     try
                     {
                         // The first three characters are skipped as a prefix; a suffix that does
                         // not parse leaves the count at 0, so numbering starts at 1.
-                        imageNumber = Int32.Parse(filenameSubstring.Substring(3));
+                        imageNumber = Int32.Parse(baseFileName.Substring(3));
                     }
                     catch
                     { 
