@@ -21,10 +21,10 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
         {
             SuspendLayout();
 
-            var buffer = Display.ScaleX(5);
+            var margin = Display.ScaleX(5);
 
-            _dateTimePicker.Size = new System.Drawing.Size(Display.ScreenWidth - 2*buffer, Display.ScaleY(218));
-            _dateTimePicker.Location = new System.Drawing.Point(buffer, (Display.ScreenHeight - _dateTimePicker.Height)/2);
+            _dateTimePicker.Size = new System.Drawing.Size(Display.ScreenWidth - 2*margin, Display.ScaleY(218));
+            _dateTimePicker.Location = new System.Drawing.Point(margin, (Display.ScreenHeight - _dateTimePicker.Height)/2);
             _dateTimePicker.BorderStyle = BorderStyle.FixedSingle;
             _dateTimePicker.Name = "dateTimePicker";
             _dateTimePicker.TabIndex = 0;
