@@ -90,7 +90,7 @@ namespace Brimeto.MGISSDK.Utilities
                     retVal = (this.PromptUserToInstallUpdate(isReminder, restartRequired) == DialogResult.Yes);
                     Log.Instance.Info(string.Format("User prompted to install software update: response = {0}", retVal));
                     //Note that a new _lastUpdateNotificationDateTime is only returned in the overloaded version of this method
-                    //with the out parameter for New_lastUpdateNotificationDateTime.
+                    //with the out parameter for newUpdateNotificationDateTime.
                 }
                 else
                 {
