@@ -84,7 +84,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                     ColorScheme.ElementBackgroundEnd, FillDirection.Horizontal);
             }
             groupHeadingPanel.BorderColor = ColorScheme.ElementBorder;
-            groupHeadingPanel.BorderThickness = 1;
+            groupHeadingPanel.BorderThickness = DialogLayout.ElementBorderThickness;
 
             // Kept so the ReadOnly setter can recolour the heading without rebuilding it.
             _parentGroupHeadingPanel = groupHeadingPanel;
@@ -96,7 +96,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
             _uiLabel.AutoSize = false;
             _uiLabel.HorizontalAlignment = HAlignment.Left;
             _uiLabel.VerticalAlignment = VAlignment.Top;
-            _uiLabel.Size = new Size(groupHeadingPanel.Width - 14, DialogLayout.LabelHeight);
+            _uiLabel.Size = new Size(groupHeadingPanel.Width - 2 * DialogLayout.ElementContentXMargin, DialogLayout.LabelHeight);
             _uiLabel.Location = new Point(DialogLayout.ElementContentXMargin, DialogLayout.GroupLabelTop);
             _uiLabel.TextAlignment = Alignment.CenterMiddle;
             _uiLabel.IsFocusable = false;
