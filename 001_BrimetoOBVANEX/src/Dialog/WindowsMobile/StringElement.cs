@@ -167,7 +167,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
                 // Extra caption lines are the caption pixel width divided by the panel width less
                 // 14 pixels of margin, e.g. 500 / (240 - 14) = 2 extra lines.
-                _extraLines = GetLabelWidth(_labelControl.Text) / (contentPanel.Width - 14);
+                _extraLines = GetLabelWidth(_labelControl.Text) / (contentPanel.Width - 2 * DialogLayout.ElementContentXMargin);
                 // The value sits ValueTopWithLabel (23) pixels down below a single-line caption and
                 // LabelHeight (16) pixels lower per extra caption line, e.g. 2 extra lines give 55.
                 _valueTop = DialogLayout.ValueTopWithLabel + (DialogLayout.LabelHeight * _extraLines);
