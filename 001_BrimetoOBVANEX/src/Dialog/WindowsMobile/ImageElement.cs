@@ -77,7 +77,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
             // Each full label width beyond the available width adds one LabelHeight (16-pixel) line, e.g. a
             // 500-wide label in a 240 panel (226 usable) gives 2 extra lines.
-            _extraLines = GetLabelWidth(_labelControl.Text) / (contentPanel.Width - 14);
+            _extraLines = GetLabelWidth(_labelControl.Text) / (contentPanel.Width - 2 * DialogLayout.ElementContentXMargin);
             _valueTop = (DialogLayout.ValueTopWithLabel + (DialogLayout.LabelHeight * _extraLines));
 
             _labelControl.Size = 
@@ -86,14 +86,14 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
             _contentSeparator = new UIPanel();
             _contentSeparator.BackColor = ColorScheme.ElementInternalDivider;
             _contentSeparator.AutoSize = false;
-            _contentSeparator.Size = new Size(contentPanel.Width, 1);
+            _contentSeparator.Size = new Size(contentPanel.Width, DialogLayout.SeparatorLineThickness);
             _contentSeparator.Location = _extraLines == 0 ? new Point(0, 32) : new Point(0, _valueTop + 6);
 
             _imageGrid = new UIUniformGrid();
             _imageGrid.BackColor = Color.White;
             _imageGrid.CellPadding = new Thickness(3);
-            _imageGrid.Size = new Size(contentPanel.Width - 14, _gridRowHeight);
-            _imageGrid.Location = _extraLines == 0 ? new Point(7, 38) : new Point(7, _valueTop + 12);
+            _imageGrid.Size = new Size(contentPanel.Width - 2 * DialogLayout.ElementContentXMargin, _gridRowHeight);
+            _imageGrid.Location = _extraLines == 0 ? new Point(DialogLayout.ElementContentXMargin, 38) : new Point(DialogLayout.ElementContentXMargin, _valueTop + 12);
             _imageGrid.HorizontalAlignment = HAlignment.Left;
             _imageGrid.VerticalAlignment = VAlignment.Top;
             _imageGrid.Rows = 1;
