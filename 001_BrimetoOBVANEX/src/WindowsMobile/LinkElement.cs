@@ -22,8 +22,8 @@ namespace Brimeto.OBVANEX.WindowsMobile
             _linkControl = new UILinkLabel();
             _linkControl.AutoSize = false;
             _linkControl.WordWrap = true;
-            _linkControl.Width = contentPanel.Width - 14;
-            _linkControl.Location = new Point(7, contentPanel.BorderThickness);
+            _linkControl.Width = contentPanel.Width - 2 * DialogLayout.ElementContentXMargin;
+            _linkControl.Location = new Point(DialogLayout.ElementContentXMargin, contentPanel.BorderThickness);
             _linkControl.HorizontalAlignment = HAlignment.Left;
             _linkControl.VerticalAlignment = VAlignment.Middle;
             _linkControl.TextAlignment = Resco.Drawing.Alignment.CenterMiddle;
@@ -34,7 +34,7 @@ namespace Brimeto.OBVANEX.WindowsMobile
 
             // Each extra wrapped line adds 6 to the label height, and the panel is sized to the
             // label plus 12.
-            int extraLines = GetLabelWidth(_linkControl.Text) / (contentPanel.Width - 14);
+            int extraLines = GetLabelWidth(_linkControl.Text) / (contentPanel.Width - 2 * DialogLayout.ElementContentXMargin);
             _linkControl.Height = extraLines != 0 ? (contentPanel.Height - (contentPanel.BorderThickness * 2) + (6 * extraLines)) :
                 (contentPanel.Height - (contentPanel.BorderThickness * 2));
             _linkControl.MouseDown += new UIMouseEventHandler(Link_Click);
