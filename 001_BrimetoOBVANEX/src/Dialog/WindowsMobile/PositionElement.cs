@@ -171,7 +171,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                                                Height = contentPanel.Height,
                                                Width = contentPanel.Width - 36, 
                                                BorderColor = ColorScheme.ElementBorder,
-                                               BorderThickness = 1,
+                                               BorderThickness = DialogLayout.ElementBorderThickness,
                                            };
                 // Clicks on the inner panel are forwarded so the row still responds like a normal
                 // element.
