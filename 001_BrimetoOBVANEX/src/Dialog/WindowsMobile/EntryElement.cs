@@ -150,7 +150,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                 UIPanel separator = new UIPanel();
                 separator.BackColor = ColorScheme.ElementInternalDivider;
                 separator.AutoSize = false;
-                separator.Size = new Size(1, separatorHeight);
+                separator.Size = new Size(DialogLayout.SeparatorLineThickness, separatorHeight);
                 separator.Location = new Point(5, 3);
                 separator.IsHitTestVisible = false;             
 
