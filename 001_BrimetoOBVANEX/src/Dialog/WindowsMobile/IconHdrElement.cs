@@ -38,7 +38,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
                 _pictureimg = AddImageToPanel(contentPanel, _pictureBitmap);
                 // Height keeps the bitmap's aspect ratio at the panel width, e.g. a 200x50 bitmap
                 // in a 240-wide panel gives height 60.
-                double ratio = (double)contentPanel.Width / (double)_pictureBitmap.Width;
+                double ratio = (double)contentPanel.Width / _pictureBitmap.Width;
                 contentPanel.Height = (int)(_pictureBitmap.Height * ratio);
             }
             catch (Exception ex)
