@@ -139,7 +139,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
 
                 // Column width is the regular caption's measured width plus a margin on each side.
                 // For example, a 60 px caption with a 12 px margin gives 60 + 24 = 84 px.
-                colWidth = Convert.ToDouble(regularCtrl.DesiredSize.Width + margin*2);
+                colWidth = regularCtrl.DesiredSize.Width + margin*2;
                 uiGPPage.Columns.Add(new GridLinePosition(colWidth, GridLineValueType.Pixels, true));
                 index++;
             }
