@@ -61,8 +61,7 @@ namespace Brimeto.OBVANEX.Dialog.Common
 		{
 			DateTime now = DateTime.Now;
 			// A unique part follows the time, so two calls in the same second return different paths.
-			string fileName = Path.Combine(this._tempFolder, string.Format("{0}-{1}-{2:N}.jpg", prefix, now.ToString("yyyyMMdd-HHmmss"), Guid.NewGuid()));
-			return fileName;
+			return Path.Combine(this._tempFolder, string.Format("{0}-{1}-{2:N}.jpg", prefix, now.ToString("yyyyMMdd-HHmmss"), Guid.NewGuid()));
 		}
 
 		public bool ThumbnailExists(ThumbnailType type, string imageFileName)
@@ -89,8 +88,7 @@ namespace Brimeto.OBVANEX.Dialog.Common
 					// source never leaves a thumbnail on disk.
 					return null; // Do not cache if the source image file does not exist
 				}
-				Bitmap thumbnail = _handler.CreateThumbnail(type, source, thumbnailFileName);
-				return thumbnail;
+				return _handler.CreateThumbnail(type, source, thumbnailFileName);
 			}
 		}
 		public Bitmap GetThumbnail(ThumbnailType type, string imageFileName)
@@ -104,8 +102,7 @@ namespace Brimeto.OBVANEX.Dialog.Common
 				// An existing thumbnail is returned unless the source file has changed since.
 				if (File.Exists(thumbnailFileName) && File.GetLastWriteTime(thumbnailFileName) >= File.GetLastWriteTime(imageFileName))
 				{
-					Bitmap img = _handler.FromFile(thumbnailFileName);
-					return img;
+					return _handler.FromFile(thumbnailFileName);
 				}
 
 				if (!File.Exists(imageFileName))
@@ -113,8 +110,7 @@ namespace Brimeto.OBVANEX.Dialog.Common
 					return null; // Do not cache if the source image file does not exist
 				}
 
-				Bitmap thumbnail = _handler.CreateThumbnail(type, imageFileName, thumbnailFileName);
-				return thumbnail;
+				return _handler.CreateThumbnail(type, imageFileName, thumbnailFileName);
 			}
 		}
 		public string GetThumbnailFileName(ThumbnailType type, string imageFileName)
