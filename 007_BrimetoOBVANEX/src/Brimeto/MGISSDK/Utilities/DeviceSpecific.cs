@@ -58,8 +58,7 @@ namespace Brimeto.MGISSDK.Utilities
             }
             else
             {
-                string cameraKey1 = @"HKEY_CURRENT_USER\Software\Microsoft\Pictures\Camera\USER";
-                string directory = Registry.GetValue(cameraKey1, "DefaultDir", null) as string;
+                string directory = Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Pictures\Camera\USER", "DefaultDir", null) as string;
                 // The registry directory is used only when it is present and exists on the device,
                 // so a stale setting falls back to the folder path found above.
                 if (string.IsNullOrEmpty(directory) == false && Directory.Exists(directory))
