@@ -47,8 +47,7 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
             uiDateTimeRoller.Width = uiElementPanelControl1.Width;
             uiDateTimeRoller.Location = new System.Drawing.Point(0, uiDateTimeRoller.Location.Y);
             uiGridPanelButtons.Width = uiElementPanelControl1.Width;
-            var yvalue = uiElementPanelControl1.Height - uiGridPanelButtons.Height ;
-            uiGridPanelButtons.Location = new System.Drawing.Point(0, yvalue);
+            uiGridPanelButtons.Location = new System.Drawing.Point(0, uiElementPanelControl1.Height - uiGridPanelButtons.Height);
         }
 
         #region Event Handlers
@@ -71,9 +70,8 @@ namespace Brimeto.OBVANEX.Dialog.WindowsMobile
         private void uiButtonToday_Click(object sender, Resco.UIElements.UIMouseEventArgs e)
         {
             // Today returns the current date and time straight away, without moving the roller.
-            DateTime today = System.DateTime.Now;
             if (DateTimePickerClicked != null)
-                DateTimePickerClicked(this, new DateTimePickerClickedEventArgs(today));
+                DateTimePickerClicked(this, new DateTimePickerClickedEventArgs(System.DateTime.Now));
         }
 
         /// <summary>
