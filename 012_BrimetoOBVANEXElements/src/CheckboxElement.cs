@@ -47,9 +47,7 @@ namespace Brimeto.OBVANEX.Elements
                 // Null stays null rather than becoming false; other values go through
                 // Convert.ToBoolean, so the string "True" maps to true and an unconvertible string
                 // throws FormatException.
-                var result = value != null ? new bool?(Convert.ToBoolean(value, CultureInfo.InvariantCulture)) : new bool?();
-
-                BooleanValue = result;
+                BooleanValue = value != null ? new bool?(Convert.ToBoolean(value, CultureInfo.InvariantCulture)) : new bool?();
             }
         }
 
