@@ -15,8 +15,8 @@ namespace GNSSServerProxy.ActiveGNSS
             CorrectionType = CorrectionType.CorrectionType_Uncorrected;
             CorrectionSourceType = CorrectionSourceType.CorrectionSourceType_Unknown;
             FrequencyAlgorithm = FrequencyAlgorithmType.FrequencyAlgorithmType_NotApplicable;
-            // 1 matches the FrequencyType_L1 bit, so a new fix reads as L1 only.
-            FrequencyMask = 1;
+            // A new fix reads as L1 only.
+            FrequencyMask = (int)FrequencyType.FrequencyType_L1;
             OccupationType = OccupationType.OccupationType_Unknown;
             EngineType = EngineType.EngineType_None;
             RTXPositionType = RTXType.RTXType_None;
