@@ -369,7 +369,6 @@ namespace Brimeto.MGISSDK.Utilities
             }
 
             double displayDistance;
-            const double centimetersPerMeter = 100;
 
             int significantFigures;
 
@@ -377,7 +376,7 @@ namespace Brimeto.MGISSDK.Utilities
             if (system == UnitSystem.Metric)
             {
                 displayDistance = distance;
-                double displayCentimeters = displayDistance * centimetersPerMeter;
+                double displayCentimeters = displayDistance * Constants.CentimetersPerMeter;
 
                 // Zero has its own branch because Log10(0) is negative infinity. With default
                 // precision it prints as "0 m".
@@ -389,18 +388,18 @@ namespace Brimeto.MGISSDK.Utilities
 
                 }
                 // Kilometers for any distance >= 1000
-                else if (Round(displayDistance) >= 1000)
+                else if (Round(displayDistance) >= Constants.MetersPerKilometer)
                 {
                     distanceUnits = DistanceUnits.Kilometers;
 
                     // Distance in kilometers
-                    double kilometers = (distance / 1000);
+                    double kilometers = (distance / Constants.MetersPerKilometer);
                     significantFigures = (digitsOfPrecision == -1) ? 2 : digitsOfPrecision;
                     distanceString = FormatNumber(kilometers, significantFigures);
                     
                 }
                 // Distance in meters if the value is at least 1.00 meters
-                else if (Round(displayCentimeters) >= 100)
+                else if (Round(displayCentimeters) >= Constants.CentimetersPerMeter)
                 {                    
                     distanceUnits = DistanceUnits.Meters;
 
@@ -450,7 +449,7 @@ namespace Brimeto.MGISSDK.Utilities
                 // The system path converts with the international foot, not the US survey foot.
                 // Every non-Metric value of UnitSystem lands in this branch.
                 double displayFeet = distance * Constants.FeetPerMeter;
-                double displayInches = displayFeet * 12;
+                double displayInches = displayFeet * Constants.InchesPerFoot;
 
                 if (displayFeet == 0)
                 {
@@ -459,7 +458,7 @@ namespace Brimeto.MGISSDK.Utilities
                     distanceString = FormatNumber(displayFeet, significantFigures);
                 }
                 // Miles for any distance >= 5280 feet (1 mile)
-                else if (Round(displayFeet) >= 5280)
+                else if (Round(displayFeet) >= Constants.FeetPerMile)
                 {
                     distanceUnits = DistanceUnits.Miles;
                     double miles = distance * Constants.MilesPerMeter;
@@ -641,8 +640,7 @@ namespace Brimeto.MGISSDK.Utilities
             string format = "F" + decimals.ToString();
             // The value was already rounded with Math.Round (banker's rounding). The "F" format
             // then only pads or trims to the chosen decimals.
-            string displayValueString = displayValue.ToString(format);
-            return displayValueString;
+            return displayValue.ToString(format);
         }
 
         static private double Round(double value)
@@ -675,9 +673,8 @@ namespace Brimeto.MGISSDK.Utilities
         {
             // With a unit system set, text without units is read as meters or international feet.
             // A unit written in the text always overrides this default.
-            double distance = System.HasValue ? Parse(text, System.Value == UnitSystem.Metric ? DistanceUnits.Meters : DistanceUnits.Feet) 
+            return System.HasValue ? Parse(text, System.Value == UnitSystem.Metric ? DistanceUnits.Meters : DistanceUnits.Feet) 
                 : Parse(text, Units);
-            return distance;
         }
 
         #endregion Instance Methods
