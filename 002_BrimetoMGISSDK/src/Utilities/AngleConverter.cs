@@ -185,7 +185,7 @@ namespace Brimeto.MGISSDK.Utilities
             {
                 // The last part is rounded first and carried upwards, so 59.9999' never shows as 60'.
                 int decimals = digitsOfPrecision < 0 ? (formatOption == AngleFormatOption.Minutes ? 6 : 4) : digitsOfPrecision;
-                double scale = formatOption == AngleFormatOption.Minutes ? 60 : 3600;
+                double scale = formatOption == AngleFormatOption.Minutes ? Constants.MinutesPerDegree : Constants.SecondsPerDegree;
                 double last = Math.Round(degrees * scale, decimals, MidpointRounding.AwayFromZero);
                 double wholeDegrees = Math.Floor(last / scale);
                 last -= wholeDegrees * scale;
@@ -254,9 +254,9 @@ namespace Brimeto.MGISSDK.Utilities
                 if (sexagesimal)
                 {
                     if (match.Groups["minutes"].Success)
-                        value += double.Parse(match.Groups["minutes"].Value, cultureToUse) / 60;
+                        value += double.Parse(match.Groups["minutes"].Value, cultureToUse) / Constants.MinutesPerDegree;
                     if (match.Groups["seconds"].Success)
-                        value += double.Parse(match.Groups["seconds"].Value, cultureToUse) / 3600;
+                        value += double.Parse(match.Groups["seconds"].Value, cultureToUse) / Constants.SecondsPerDegree;
                     defaultUnits = AngleUnits.Degrees;
                 }
             }
