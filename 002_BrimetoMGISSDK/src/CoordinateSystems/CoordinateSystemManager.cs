@@ -283,8 +283,7 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 				CSDLib.ICSIB csib = (CSDLib.ICSIB)CreateLicensedObject("Brimeto.CoordinateSystemDatabase.CSIB", false);
 				// Datum and geoid arguments are null because the cloned template already holds the
 				// WGS84 datum. Units are fixed to meters, degrees and ellipsoid heights.
-				object csibData = csib.Write(coordinateSystemRecord, null, null);
-				byte[] csibBytes = (byte[])csibData;
+				byte[] csibBytes = (byte[])csib.Write(coordinateSystemRecord, null, null);
 
 				Marshal.ReleaseComObject(csib);
 				return csibBytes;
@@ -400,7 +399,7 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 					{
 						// Without a geoid the clone's geoid is cleared, so the block carries no
 						// geoid reference. HeightMode below switches to ellipsoid heights.
-						coordinateSystemRecord.Geoid = (CSDLib.IGeoidRecord)null;
+						coordinateSystemRecord.Geoid = null;
 					}
 				}
 
@@ -416,8 +415,7 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 				CSDLib.ICSIB csib = (CSDLib.ICSIB)CreateLicensedObject("Brimeto.CoordinateSystemDatabase.CSIB", false);
 				// datumRecord and geoidRecord stay null in the site and lat/long cases, where the
 				// record itself carries them.
-				object csibData = csib.Write(coordinateSystemRecord, datumRecord, geoidRecord);
-				byte[] csibBytes = (byte[])csibData;
+				byte[] csibBytes = (byte[])csib.Write(coordinateSystemRecord, datumRecord, geoidRecord);
 
 				// The CSIB writer is released on success only. The byte array returned by Write no
 				// longer depends on it.
@@ -552,17 +550,17 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 			Marshal.ReleaseComObject(csib);
 		}
 
-        private void AddRequiredSupportFilesForRecord(CSDLib.IRecord iRecord, ref List<string> requiredSupportFiles)
+        private void AddRequiredSupportFilesForRecord(CSDLib.IRecord record, ref List<string> requiredSupportFiles)
         {
-            if (iRecord != null)
+            if (record != null)
             {
-                CSDLib.IRequiredSupportFiles requiredSupportFiles_ = (CSDLib.IRequiredSupportFiles)iRecord;
-                if (requiredSupportFiles_ != null)
+                CSDLib.IRequiredSupportFiles supportFilesSource = (CSDLib.IRequiredSupportFiles)record;
+                if (supportFilesSource != null)
                 {
                     string path;
                     // Returned file names are joined to the folder reported in path. A null list
                     // adds nothing.
-                    string[] files = (string[])requiredSupportFiles_.GetRequiredSupportFiles(true, false, out path);
+                    string[] files = (string[])supportFilesSource.GetRequiredSupportFiles(true, false, out path);
                     if (files != null)
                     {
                         foreach (string file in files)
@@ -622,14 +620,14 @@ namespace Brimeto.MGISSDK.CoordinateSystems
             {
                 // Only grid geoids whose grid file exists in the data folder are listed. Other
                 // geoid record types are never listed, and a missing folder gives an empty array.
-                foreach (CSDLib.IRecord iRecord in GetRecords(_database.Geoids))
+                foreach (CSDLib.IRecord record in GetRecords(_database.Geoids))
                 {
-                    CSDLib.IGridGeoidRecord gridGeoidRecord = iRecord as CSDLib.IGridGeoidRecord;
+                    CSDLib.IGridGeoidRecord gridGeoidRecord = record as CSDLib.IGridGeoidRecord;
                     if (gridGeoidRecord != null)
                     {
                         string gridFileName = System.IO.Path.Combine(geoidGridFolder, gridGeoidRecord.GridFileName);
                         if (System.IO.File.Exists(gridFileName))
-                            geoidCollection.Add(iRecord.Name);
+                            geoidCollection.Add(record.Name);
                     }
                 }
             }
