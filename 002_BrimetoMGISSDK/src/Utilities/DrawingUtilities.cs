@@ -155,7 +155,7 @@ namespace Brimeto.MGISSDK.Utilities
 			{
 				// The slope is negated here, and the intercept below uses the negated slope. This
 				// gives the line as y = b - m*x.
-				double m = ((double)(point2.Y - point1.Y) / (double)(point2.X - point1.X)) * -1; // Slope
+				double m = ((double)(point2.Y - point1.Y) / (point2.X - point1.X)) * -1; // Slope
 				// Example: from (0,0) to (10,10), m is -1 and b is 0. Clipping at Left = 5 gives y
 				// = 0 - 5*(-1) = 5.
 				double b = point1.Y + point1.X * m; // Intercept
