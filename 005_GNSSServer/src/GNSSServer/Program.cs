@@ -13,46 +13,46 @@ namespace GNSSServer
     {
         static void Main(string[] args)
         {
-            StringBuilder strFolder = new StringBuilder(256);
+            StringBuilder documentsFolder = new StringBuilder(256);
             Native.SHGetSpecialFolderPath(IntPtr.Zero,
-                strFolder,
+                documentsFolder,
                 (int)Native.CSIDL.CSIDL_PERSONAL,
                 false);
 
 			// Falls back to the assembly name when no title attribute is set.
-			string strName = Assembly.GetExecutingAssembly().GetName().Name;
+			string title = Assembly.GetExecutingAssembly().GetName().Name;
 			object[] nameAttributes = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(AssemblyTitleAttribute), false);
 			if (nameAttributes.Length > 0)
 			{
 				AssemblyTitleAttribute titleAttribute = (AssemblyTitleAttribute)nameAttributes[0];
-				strName = titleAttribute.Title;
+				title = titleAttribute.Title;
 			}
 
 			// The log lives in a folder under the user's documents, named after the title.
-			string strFilePath = Path.Combine(strFolder.ToString(), strName);
-            if (!Directory.Exists(strFilePath))
+			string logFolder = Path.Combine(documentsFolder.ToString(), title);
+            if (!Directory.Exists(logFolder))
             {
-                Directory.CreateDirectory(strFilePath);
+                Directory.CreateDirectory(logFolder);
             }
-            string strFile = Path.Combine(strFilePath, strName + ".log");
-            Logger.Instance = new FileLogger(strFile);
+            string logFile = Path.Combine(logFolder, title + ".log");
+            Logger.Instance = new FileLogger(logFile);
 
-            bool bNewMutex = false;
+            bool createdNew = false;
             // The mutex is named after the assembly, not the title, so renaming the title keeps
             // the single-instance check.
             NamedMutex namedMutex = new NamedMutex(true,
                 Assembly.GetExecutingAssembly().GetName().Name,
-                out bNewMutex);
+                out createdNew);
 
             // A second copy only logs and exits without touching the receiver.
-            if (!bNewMutex)
+            if (!createdNew)
             {
                 Logger.Instance.LogDebug("Server instance is already running.");
             }
             else
             {
                 // check for component version mismatch
-                Version ver = null;
+                Version referenceVersion = null;
                 // The first assembly sets the reference version; every later one must match it
                 // exactly.
                 foreach (Assembly asm in new Assembly[] 
@@ -64,12 +64,12 @@ namespace GNSSServer
                     Logger.Instance.LogDebug(string.Format("{0}: {1}",
                         asm.GetName().Name,
                         asm.GetName().Version.ToString()));
-                    if (null == ver)
+                    if (null == referenceVersion)
                     {
-                        ver = asm.GetName().Version;
+                        referenceVersion = asm.GetName().Version;
                         continue;
                     }
-                    if (asm.GetName().Version.CompareTo(ver) != 0)
+                    if (asm.GetName().Version.CompareTo(referenceVersion) != 0)
                     {
                         Logger.Instance.LogDebug(
                             string.Format("Version mismatch detected in {0}.dll",
@@ -83,13 +83,13 @@ namespace GNSSServer
                 GNSSReceiver receiver = new GNSSReceiver();
                 // The receiver library reports its version as a string, compared against the full
                 // four-part version text of this assembly.
-                string strVersion = (receiver as IGNSSReceiver).Version;
+                string receiverVersion = receiver.Version;
                 // Releases the COM object at once, since it was needed only for the version query.
                 Marshal.ReleaseComObject(receiver);
                 receiver = null;
                 Logger.Instance.LogDebug(string.Format("ActiveGNSS: {0}",
-                    strVersion));
-                if (strVersion != Assembly.GetExecutingAssembly().GetName().Version.ToString())
+                    receiverVersion));
+                if (receiverVersion != Assembly.GetExecutingAssembly().GetName().Version.ToString())
                 {
                     Logger.Instance.LogDebug(
                         "Version mismatch detected in ActiveGNSS.dll");
