@@ -91,8 +91,7 @@ namespace Brimeto.MGISSDK.Utilities
         {
             // The offset is chosen from the given date and added, the reverse of ToUtc. The
             // DateTime Kind is ignored, so a local-time argument is treated as if it were UTC.
-            double gpsTime = utcDateTime.AddSeconds(UtcCorrection(utcDateTime)).Subtract(_midnight6Jan1980).TotalSeconds;
-            return gpsTime;
+            return utcDateTime.AddSeconds(UtcCorrection(utcDateTime)).Subtract(_midnight6Jan1980).TotalSeconds;
         }
         #endregion FromUtc
 
@@ -118,8 +117,7 @@ namespace Brimeto.MGISSDK.Utilities
         {
             // No leap seconds or time zone are applied here. The result is ahead of UTC by the
             // table offset, and its Kind is Unspecified.
-            DateTime gpsDateTime = _midnight6Jan1980.AddSeconds(gpsTime);
-            return gpsDateTime;
+            return _midnight6Jan1980.AddSeconds(gpsTime);
         }
         #endregion AsDateTime
 
