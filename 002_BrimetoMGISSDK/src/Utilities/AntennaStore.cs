@@ -56,19 +56,19 @@ namespace Brimeto.MGISSDK.Utilities
             List<AntennaDefinition> list = new List<AntennaDefinition>();
 
             // Open the files
-            StreamReader astore = GetAntennaIniStreamReader();
-            StreamReader rastore = GetReceiverAntennaIniStreamReader();
+            StreamReader antennaReader = GetAntennaIniStreamReader();
+            StreamReader receiverAntennaReader = GetReceiverAntennaIniStreamReader();
 
             // Make sure they exist
-            if (astore == null || rastore == null)
+            if (antennaReader == null || receiverAntennaReader == null)
             {
-                if (astore != null) astore.Dispose();
-                if (rastore != null) rastore.Dispose();
+                if (antennaReader != null) antennaReader.Dispose();
+                if (receiverAntennaReader != null) receiverAntennaReader.Dispose();
                 return list.AsReadOnly();
             }
 
-            using (astore)
-            using (rastore)
+            using (antennaReader)
+            using (receiverAntennaReader)
             {
                 // Get the list of available sections
                 List<string> antennaNames = null;
@@ -76,11 +76,11 @@ namespace Brimeto.MGISSDK.Utilities
                 // No receiver name, use the mapping list
                 if (string.IsNullOrEmpty(receiverName))
                 {
-                    // Both readers open at the start of their files. In the [Mapping] case astore
+                    // Both readers open at the start of their files. In the [Mapping] case antennaReader
                     // is read forward past that section, then rewound for ReadAntennaDefinitions.
-                    antennaNames = GetAntennaNames(astore, "[Mapping]");
-                    astore.BaseStream.Seek(0, SeekOrigin.Begin);
-                    astore.DiscardBufferedData();
+                    antennaNames = GetAntennaNames(antennaReader, "[Mapping]");
+                    antennaReader.BaseStream.Seek(0, SeekOrigin.Begin);
+                    antennaReader.DiscardBufferedData();
 
                     // need to strip off anything after the , in the name
                     for (int i = 0; i < antennaNames.Count; i++)
@@ -93,7 +93,7 @@ namespace Brimeto.MGISSDK.Utilities
                 }
                 else
                 {
-                    antennaNames = GetAntennaNames(rastore, string.Format("[{0}]", receiverName));
+                    antennaNames = GetAntennaNames(receiverAntennaReader, string.Format("[{0}]", receiverName));
                 }
 
                 // none found
@@ -101,7 +101,7 @@ namespace Brimeto.MGISSDK.Utilities
                     return list.AsReadOnly();
 
                 // step through the file again to retrieve install of the relview
-                list = ReadAntennaDefinitions(astore, antennaNames);
+                list = ReadAntennaDefinitions(antennaReader, antennaNames);
             }
 
             // Store new stuff
@@ -154,22 +154,22 @@ namespace Brimeto.MGISSDK.Utilities
             string charCodeLine = string.Format("CharCode={0}", antennaCode);
 
             // Open the file
-            StreamReader astore = GetAntennaIniStreamReader();
+            StreamReader antennaReader = GetAntennaIniStreamReader();
 
             // Check file exists
-            if (astore == null)
+            if (antennaReader == null)
             {
                 return null;
             }
 
             // find what is required...
-            using (astore)
+            using (antennaReader)
             {
                 string line = null;
                 bool found = false;
 
                 // read through to find antenna record
-                while ((line = astore.ReadLine()) != null)
+                while ((line = antennaReader.ReadLine()) != null)
                 {
                     if (line.Trim() == charCodeLine)
                     {
@@ -183,7 +183,7 @@ namespace Brimeto.MGISSDK.Utilities
                     return null;
 
                 // Read through file to see if we can find it
-                while ((line = astore.ReadLine()) != null)
+                while ((line = antennaReader.ReadLine()) != null)
                 {
                     // Have we gone too far
                     if (line.StartsWith("["))
@@ -395,8 +395,7 @@ namespace Brimeto.MGISSDK.Utilities
                         header = ReadLinesToNextSection(file, properties);
 
                         // Extract out info
-                        AntennaDefinition ad = ExtractAntennaInfo(line, properties);
-                        defs.Add(ad);
+                        defs.Add(ExtractAntennaInfo(line, properties));
                     }
                 }
             }
@@ -452,21 +451,21 @@ namespace Brimeto.MGISSDK.Utilities
                 }
 
                 // Get the attributes
-                string[] atts = p.Split("=".ToCharArray());
+                string[] keyValue = p.Split("=".ToCharArray());
 
                 // Split worked
-                if (atts.Count() == 2)
+                if (keyValue.Count() == 2)
                 {
                     // Check for useful ones
-                    if (atts[0] == "Name")
-                        ad.DisplayName = atts[1].Trim();
-                    else if (atts[0] == "CharCode")
-                        ad.CharCode= atts[1].Trim();
-                    else if (atts[0] == "Internal")
-                        ad.Internal = atts[1].Trim() == "1" ? true : false;
-                    else if (atts[0].StartsWith("MeasMethod"))
+                    if (keyValue[0] == "Name")
+                        ad.DisplayName = keyValue[1].Trim();
+                    else if (keyValue[0] == "CharCode")
+                        ad.CharCode= keyValue[1].Trim();
+                    else if (keyValue[0] == "Internal")
+                        ad.Internal = keyValue[1].Trim() == "1" ? true : false;
+                    else if (keyValue[0].StartsWith("MeasMethod"))
                     {
-                        MeasurementMethod? method = GetMethodFromString(atts[1]);
+                        MeasurementMethod? method = GetMethodFromString(keyValue[1]);
                         if (method.HasValue)
                             methods.Add(method.Value);
                     }
@@ -487,13 +486,13 @@ namespace Brimeto.MGISSDK.Utilities
         {
             try
             {
-                MeasurementMethod mm;
-                string[] vars = methodStr.Split(",".ToCharArray());
-                mm.Radial = double.Parse(vars[0], CultureInfo.InvariantCulture);
-                mm.Vertical = double.Parse(vars[1], CultureInfo.InvariantCulture);
-                mm.Tape = double.Parse(vars[2], CultureInfo.InvariantCulture);
-                mm.Name = vars[3].Trim(" \"".ToCharArray());
-                return mm;
+                MeasurementMethod method;
+                string[] fields = methodStr.Split(",".ToCharArray());
+                method.Radial = double.Parse(fields[0], CultureInfo.InvariantCulture);
+                method.Vertical = double.Parse(fields[1], CultureInfo.InvariantCulture);
+                method.Tape = double.Parse(fields[2], CultureInfo.InvariantCulture);
+                method.Name = fields[3].Trim(" \"".ToCharArray());
+                return method;
             }
             catch (Exception)
             {
