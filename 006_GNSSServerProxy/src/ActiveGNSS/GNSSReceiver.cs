@@ -1308,16 +1308,16 @@ namespace GNSSServerProxy.ActiveGNSS
 
       Version clientVersion = Assembly.GetExecutingAssembly().GetName().Version;
 
-      string sv = serverVersion.ToString();
-      string cv = clientVersion.ToString();
-      int index = sv.IndexOf('.');
-      int server_major_version = int.Parse(sv.Substring(0, index)); ;
-      index = cv.IndexOf('.');
-      int client_major_version = int.Parse(cv.Substring(0, index)); ;
+      string serverVersionText = serverVersion.ToString();
+      string clientVersionText = clientVersion.ToString();
+      int index = serverVersionText.IndexOf('.');
+      int serverMajorVersion = int.Parse(serverVersionText.Substring(0, index)); ;
+      index = clientVersionText.IndexOf('.');
+      int clientMajorVersion = int.Parse(clientVersionText.Substring(0, index)); ;
 
       // Only major versions must match. A server at 3.5 and a client at 3.1 are accepted, but 4.0
       // against 3.1 disconnects.
-      if (client_major_version == server_major_version)
+      if (clientMajorVersion == serverMajorVersion)
       {
         Logger.Instance.LogDebug("Received valid ping from server, sending ping response...");
         this.Connection.Send(PacketFrame.ToPingVersionResponsePacket(serverVersion));
@@ -1351,17 +1351,17 @@ namespace GNSSServerProxy.ActiveGNSS
 
         Version clientVersion = Assembly.GetExecutingAssembly().GetName().Version;
 
-        string sv = serverVersion.ToString();
-        string cv = clientVersion.ToString();
-        int index = sv.IndexOf('.');
+        string serverVersionText = serverVersion.ToString();
+        string clientVersionText = clientVersion.ToString();
+        int index = serverVersionText.IndexOf('.');
         // This is the same major-version extraction as in HandlePingVersionData. Both places must
         // stay in step, or a ping and its response could judge the same pair of versions
         // differently.
-        int server_major_version = int.Parse(sv.Substring(0, index)); ;
-        index = cv.IndexOf('.');
-        int client_major_version = int.Parse(cv.Substring(0, index)); ;
+        int serverMajorVersion = int.Parse(serverVersionText.Substring(0, index)); ;
+        index = clientVersionText.IndexOf('.');
+        int clientMajorVersion = int.Parse(clientVersionText.Substring(0, index)); ;
 
-        if (client_major_version == server_major_version)
+        if (clientMajorVersion == serverMajorVersion)
         {
           Logger.Instance.LogDebug("Received valid ping response from server.");
 
@@ -1369,10 +1369,10 @@ namespace GNSSServerProxy.ActiveGNSS
           // connection do not raise OnVersionInfo again.
           if (OnVersionInfo != null && !_havePublishedVersionInfo)
           {
-            List<string> lstVersions = new List<string>(2);
-            lstVersions.Add("GNSSServer: " + sv);
-            lstVersions.Add("GNSSServerProxy: " + cv);
-            this.OnVersionInfo(lstVersions);
+            List<string> versions = new List<string>(2);
+            versions.Add("GNSSServer: " + serverVersionText);
+            versions.Add("GNSSServerProxy: " + clientVersionText);
+            this.OnVersionInfo(versions);
 
             _havePublishedVersionInfo = true;
           }
@@ -1819,9 +1819,7 @@ namespace GNSSServerProxy.ActiveGNSS
 
       // The concrete change type is chosen by name. Renaming either class silently drops its
       // updates.
-      string type = settingsChange.GetType().Name;
-
-      switch (type)
+      switch (settingsChange.GetType().Name)
       {
         case "ReceiverSettingsChange":
           this.HandleDataObject(settingsChange as ReceiverSettingsChange);
