@@ -16,7 +16,7 @@ namespace Brimeto.MGISSDK.Utilities
         private string _configuredAntennaType = "E";
         private string _defaultMeasurementMethod = string.Empty;
         private string _configuredMeasurementMethod = string.Empty;
-        private string _cacheType = string.Empty;
+        private string _cachedMethodKey = string.Empty;
         private double _tape = 0;
         private double _radial = 0;
         private double _vertical = 0;
@@ -132,12 +132,12 @@ namespace Brimeto.MGISSDK.Utilities
                 return height;
 
             // See if we need to find the method (cache check)
-            if(_cacheType != AntennaType + MeasurementMethod)
+            if(_cachedMethodKey != AntennaType + MeasurementMethod)
             {
                 // Find the data
                 AntennaStore store = new AntennaStore();
                 // The store lookup only runs when the type and method pair differ from the last
-                // one found. A failed lookup leaves _cacheType alone, so the next call searches
+                // one found. A failed lookup leaves _cachedMethodKey alone, so the next call searches
                 // again.
                 MeasurementMethod? method = store.GetMeasurementMethod(AntennaType, MeasurementMethod);
 
@@ -146,24 +146,24 @@ namespace Brimeto.MGISSDK.Utilities
                     return height;
 
                 // Store this method
-                _cacheType = AntennaType + MeasurementMethod;
+                _cachedMethodKey = AntennaType + MeasurementMethod;
                 _radial = method.Value.Radial;
                 _tape = method.Value.Tape;
                 _vertical = method.Value.Vertical;
             }
             
             // Calc the height, A² = C² - B²
-            double f = Math.Pow((height + _tape), 2) - Math.Pow(_radial, 2);
+            double adjustedHeight = Math.Pow((height + _tape), 2) - Math.Pow(_radial, 2);
             // Pythagoras on slant length (height + tape) and radial. For example, height 1.5, tape
             // 0.1 and radial 0.12 give sqrt(2.56 - 0.0144) ≈ 1.5955, plus vertical. A non-positive
             // value falls back to the raw height, with no vertical offset.
-            if (f > 0)
-                f = Math.Sqrt(f) + _vertical;
+            if (adjustedHeight > 0)
+                adjustedHeight = Math.Sqrt(adjustedHeight) + _vertical;
             else
-                f = height;
+                adjustedHeight = height;
 
-            _adjustedHeight = f;
-            return f;
+            _adjustedHeight = adjustedHeight;
+            return adjustedHeight;
         }
     }
 }

@@ -65,8 +65,8 @@ namespace Brimeto.MGISSDK.Utilities
             if (!method.HasValue)
                 return height;
 
-            double f = Math.Pow(height + method.Value.Tape, 2) - Math.Pow(method.Value.Radial, 2);
-            return f > 0 ? Math.Sqrt(f) + method.Value.Vertical : height;
+            double verticalSquared = Math.Pow(height + method.Value.Tape, 2) - Math.Pow(method.Value.Radial, 2);
+            return verticalSquared > 0 ? Math.Sqrt(verticalSquared) + method.Value.Vertical : height;
         }
 
         private void SetAndNotify(ref string field, string value)
