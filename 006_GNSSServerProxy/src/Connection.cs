@@ -88,17 +88,17 @@ namespace GNSSServerProxy
 			if (_socket != null) return result;
 
 			IPEndPoint endPoint = null;
-			TcpClient clientObject = null;
+			TcpClient client = null;
 			try
 			{
 				endPoint = new IPEndPoint(serverAddress, serverPort);
-				clientObject = new TcpClient(endPoint.AddressFamily);
-				clientObject.Connect(endPoint);
+				client = new TcpClient(endPoint.AddressFamily);
+				client.Connect(endPoint);
 				result = true;
 			}
 			catch (SocketException ex)
 			{
-				clientObject = null;
+				client = null;
 				endPoint = null;
 				Logger.Instance.LogFatal(ex);
 				// errorCode is set only for SocketException; other exceptions, such as an
@@ -107,7 +107,7 @@ namespace GNSSServerProxy
 			}
 			if (result)
 			{
-                _socket = clientObject;
+                _socket = client;
 				_stream = _socket.GetStream();
 				result = Start();
 			}
@@ -156,11 +156,11 @@ namespace GNSSServerProxy
 			bool result = false;
 			try
 			{
-                LockedWaitHandle eventObject = _endThreadEvent;
+                LockedWaitHandle endEvent = _endThreadEvent;
                 // Clears an end signal left by an earlier link so a reused Connection's new reader
                 // loop does not exit at once.
-                if (eventObject != null)
-					eventObject.Reset();
+                if (endEvent != null)
+					endEvent.Reset();
 
 				//Set up a thread to handle incoming connection data
 				_threadObject = new Thread(HandleStream);
@@ -323,11 +323,11 @@ namespace GNSSServerProxy
 			if (!disposing) return;
 			// Stop runs first because the reader thread checks the handle being closed below.
 			Stop();
-            LockedWaitHandle eventObject = _endThreadEvent;
-            if (eventObject != null)
+            LockedWaitHandle endEvent = _endThreadEvent;
+            if (endEvent != null)
             {
-                eventObject.Close();
-                eventObject = null;
+                endEvent.Close();
+                endEvent = null;
             }
             _threadObject = null;
 		}
