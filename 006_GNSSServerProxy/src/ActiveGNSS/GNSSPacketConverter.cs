@@ -856,36 +856,36 @@ namespace GNSSServerProxy.ActiveGNSS
                 // are not checked against each other.
                 constellation.SatellitesUsed = PacketFrame.GetByte(data, ref frameIndex);
                 byte satelliteCount = PacketFrame.GetByte(data, ref frameIndex);
-                SVDetails svD = null;
+                SVDetails svDetails = null;
                 int countSNRs = 0;
                 // The loop count comes from one byte, so at most 255 satellites are read. A short
                 // packet makes the read throw, and the whole constellation is then discarded as
                 // null.
                 for (int index = 0; index < satelliteCount; index++)
                 {
-                    svD = new SVDetails();
-                    svD.SatelliteNumber = PacketFrame.GetByte(data, ref frameIndex);
-                    svD.System = (SystemType)PacketFrame.GetByte(data, ref frameIndex);
-                    svD.Elevation = PacketFrame.GetDouble(data, ref frameIndex);
-                    svD.Azimuth = PacketFrame.GetDouble(data, ref frameIndex);
-                    svD.IsTracked = PacketFrame.GetBool(data, ref frameIndex);
-                    svD.IsUsed = PacketFrame.GetBool(data, ref frameIndex);
-                    svD.IsDisabled = PacketFrame.GetBool(data, ref frameIndex);
-                    svD.IsSBAS = PacketFrame.GetBool(data, ref frameIndex);
-                    svD.IsHealthy = PacketFrame.GetBool(data, ref frameIndex);
-                    svD.HasEphemeris = PacketFrame.GetBool(data, ref frameIndex);
-                    svD.IODE = PacketFrame.GetInt32(data, ref frameIndex);
+                    svDetails = new SVDetails();
+                    svDetails.SatelliteNumber = PacketFrame.GetByte(data, ref frameIndex);
+                    svDetails.System = (SystemType)PacketFrame.GetByte(data, ref frameIndex);
+                    svDetails.Elevation = PacketFrame.GetDouble(data, ref frameIndex);
+                    svDetails.Azimuth = PacketFrame.GetDouble(data, ref frameIndex);
+                    svDetails.IsTracked = PacketFrame.GetBool(data, ref frameIndex);
+                    svDetails.IsUsed = PacketFrame.GetBool(data, ref frameIndex);
+                    svDetails.IsDisabled = PacketFrame.GetBool(data, ref frameIndex);
+                    svDetails.IsSBAS = PacketFrame.GetBool(data, ref frameIndex);
+                    svDetails.IsHealthy = PacketFrame.GetBool(data, ref frameIndex);
+                    svDetails.HasEphemeris = PacketFrame.GetBool(data, ref frameIndex);
+                    svDetails.IODE = PacketFrame.GetInt32(data, ref frameIndex);
                     // Each satellite always carries exactly two SNR doubles. No per-satellite
                     // count is sent, so the sender must write exactly two.
                     countSNRs = 2;
-                    svD.SNRs = Array.CreateInstance(typeof(double), countSNRs);
+                    svDetails.SNRs = Array.CreateInstance(typeof(double), countSNRs);
                     for (int snrsIndex = 0; snrsIndex < countSNRs; snrsIndex++)
-                        svD.SNRs.SetValue(PacketFrame.GetDouble(data, ref frameIndex), snrsIndex);
+                        svDetails.SNRs.SetValue(PacketFrame.GetDouble(data, ref frameIndex), snrsIndex);
 
                     // Entries are added in packet order, so the satellite order matches the
                     // sender's.
-                    constellation.SatelliteDetails.Add(svD);
-                    svD = null;
+                    constellation.SatelliteDetails.Add(svDetails);
+                    svDetails = null;
                 }
             }
             catch (Exception exc)
