@@ -88,10 +88,9 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common
 
             lock (_nameLock)
             {
-                var dict = _deviceNameCache;
-                dict[identifier] = name;
+                _deviceNameCache[identifier] = name;
                 // Reassigning the settings property writes the updated name table back to storage.
-                _settings.KnownDeviceCache = _deviceNameCache = dict;
+                _settings.KnownDeviceCache = _deviceNameCache;
                 return true;
             }
         }
