@@ -126,7 +126,7 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
             Android.Util.DisplayMetrics metrics = Android.App.Application.Context.Resources.DisplayMetrics;
             // The page gets the device pixel density, so sizes on the page can be scaled to
             // physical pixels.
-            SetScreenDensity((double)metrics.Density);
+            SetScreenDensity(metrics.Density);
 
                 // Show the map
             ShowMap();
@@ -711,11 +711,9 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 
         void SetBaseMap()
         {
-            var baseMapProvider = this.MapModel.BaseMapProvider;
-
             // Only Google needs a second argument, the map type. Other providers are named by
             // their enum text alone.
-            if (baseMapProvider == BaseMapProvider.Google)
+            if (this.MapModel.BaseMapProvider == BaseMapProvider.Google)
             {
                 InvokeScript(string.Format("javascript:UseMapProvider('{0}','{1}')", this.MapModel.BaseMapProvider.ToString(), this.MapModel.GoogleMapType.ToString()));
             }
@@ -1103,9 +1101,8 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 
         static string GetLatLongCoordString(Coordinate latLng)
         {
-            double y = latLng.Y;
             // Output is latitude first, then longitude, matching Leaflet's [lat, lng] order.
-            return GetLatLongCoordString(y.ToString()) + ", " + GetLatLongCoordString(latLng.X.ToString());
+            return GetLatLongCoordString(latLng.Y.ToString()) + ", " + GetLatLongCoordString(latLng.X.ToString());
         }
 
         static string GetLatLongCoordString(double latLongCoord)
