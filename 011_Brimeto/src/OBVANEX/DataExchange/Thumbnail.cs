@@ -126,8 +126,8 @@ namespace Brimeto.OBVANEX.DataExchange
         {
             if (scalingLogic == ScalingLogic.Fit)
             {
-                float srcAspect = (float) srcWidth/(float) srcHeight;
-                float dstAspect = (float) dstWidth/(float) dstHeight;
+                float srcAspect = (float) srcWidth/srcHeight;
+                float dstAspect = (float) dstWidth/dstHeight;
 
                 if (srcAspect > dstAspect)
                 {
@@ -140,8 +140,8 @@ namespace Brimeto.OBVANEX.DataExchange
             }
             else
             {
-                float srcAspect = (float) srcWidth/(float) srcHeight;
-                float dstAspect = (float) dstWidth/(float) dstHeight;
+                float srcAspect = (float) srcWidth/srcHeight;
+                float dstAspect = (float) dstWidth/dstHeight;
 
                 if (srcAspect > dstAspect)
                 {
