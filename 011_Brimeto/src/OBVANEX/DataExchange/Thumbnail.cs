@@ -42,14 +42,14 @@ namespace Brimeto.OBVANEX.DataExchange
 
         private static string CreateThumbnail(string imageFileName, Size size)
         {
-            var bitMap = CreateScaledBitmap(imageFileName, size.Width, size.Height, IsSignature(imageFileName) ? ScalingLogic.Fit : ScalingLogic.Crop);
+            var thumbnailBitmap = CreateScaledBitmap(imageFileName, size.Width, size.Height, IsSignature(imageFileName) ? ScalingLogic.Fit : ScalingLogic.Crop);
             var thumbnailFile = ThumbnailFileName(imageFileName);
             using (FileStream stream = new FileStream(thumbnailFile, FileMode.Create))
             {
-                bitMap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
+                thumbnailBitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
             }
             // Frees the native pixels right after writing; only the file path leaves this method.
-            bitMap.Recycle();
+            thumbnailBitmap.Recycle();
             return thumbnailFile;
         }
 
