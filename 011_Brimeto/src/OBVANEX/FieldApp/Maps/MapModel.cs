@@ -728,11 +728,11 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 		private void applicationController_EntityEditStarted(Entity entity, bool isNew)
 		{
 			// hide it on the map
-			var entityLayer = entity.Definition.Name;
+			var layerName = entity.Definition.Name;
 			// Entities whose definition has no layer are ignored here.
-			if (_layers.ContainsKey(entityLayer))
+			if (_layers.ContainsKey(layerName))
 			{
-				var feature = _layers[entityLayer].Features.Find(f => f.FeatureId == entity.ID);
+				var feature = _layers[layerName].Features.Find(f => f.FeatureId == entity.ID);
 				if (feature != null)
 				{
 					feature.BeingEdited = true;
@@ -1247,8 +1247,7 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 				{
 					CoordinateCollection coordinates = collectedGeometry.Line.Coordinates;
 					Coordinate coordinate = coordinates[coordinates.Count - 1];
-					Coordinate transformedCoordinate = TransformToMapProjection(coordinate);
-					_collectedGeometry.Line.Coordinates.Add(transformedCoordinate);
+					_collectedGeometry.Line.Coordinates.Add(TransformToMapProjection(coordinate));
 				}
 				else
 				{
@@ -1287,7 +1286,6 @@ namespace Brimeto.OBVANEX.FieldApp.Maps
 
 			if (_collectedGeometry.Point != null && _collectedGeometry.Point.IsValid)
 			{
-				Coordinate coord = _collectedGeometry.Point.Coordinate;
 				AddFeature(new MapFeature(CollectedPointLayerName, _collectedGeometry.Point, null, _collectedGeometry.PointIsDraggable) { IsCollectedLayer = true });
 			}
 		}
