@@ -15,8 +15,7 @@ namespace FenraLor.API.Common.Base
         {
             // The relation name is matched ignoring case. Returns null when no link matches;
             // SingleOrDefault throws if two links share the relation name.
-            var uri = resource.Links.Where(l => l.Rel.Equals(rel, StringComparison.OrdinalIgnoreCase)).Select(l => l.HRef).SingleOrDefault();
-            return uri;
+            return resource.Links.Where(l => l.Rel.Equals(rel, StringComparison.OrdinalIgnoreCase)).Select(l => l.HRef).SingleOrDefault();
         }
     }
 }
