@@ -166,12 +166,12 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common.Connectivity
             Log.Instance<ReceiverWorkflowManagerContext>(this).InfoFormat("Changing state from {0} to {1}, transitionCount: {2}", previous, _currentState, _transitionCount);
             // The cast cannot give null here, because the lookup holds the state and the type
             // constraint guarantees it is a TState.
-            var enabled = (TState)_currentState;
-            if(enabled != null)
+            var enteredState = (TState)_currentState;
+            if(enteredState != null)
             {
                 // Entered runs outside the housekeeping lock, and states often call ChangeTo from
                 // it, so nested transitions do not deadlock on that lock.
-                enabled.Entered();
+                enteredState.Entered();
             }
         }
 
@@ -191,10 +191,10 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common.Connectivity
             Log.Instance<ReceiverWorkflowManagerContext>(this).InfoFormat("Changing state from {0} to {1} with parameter {2}, transitionCount: {3}", previous, _currentState, parameter, _transitionCount);
             // Same nested-transition rule as the parameterless overload; the parameter is handed
             // to the new state only through Entered.
-            var enabled = (TState)_currentState;
-            if(enabled != null)
+            var enteredState = (TState)_currentState;
+            if(enteredState != null)
             {
-                enabled.Entered(parameter);
+                enteredState.Entered(parameter);
             }
         }
 
