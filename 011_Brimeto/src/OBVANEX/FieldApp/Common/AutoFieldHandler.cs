@@ -91,12 +91,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                     break;
                 case AutoFieldType.DateTimeSystemCurrentLocal:
                 case AutoFieldType.DateTimeSystemCurrentUTC:
-                    DateTimeElement de = (DateTimeElement)AddElement(element);
+                    DateTimeElement dateTimeElement = (DateTimeElement)AddElement(element);
                     // An existing value is kept, so reopening a feature does not overwrite its
                     // stored time.
-                    if (!de.DateTimeValue.HasValue)
+                    if (!dateTimeElement.DateTimeValue.HasValue)
                     {
-                        de.DateTimeValue = (autoFieldType == AutoFieldType.DateTimeSystemCurrentLocal) ? DateTime.Now : DateTime.UtcNow;
+                        dateTimeElement.DateTimeValue = (autoFieldType == AutoFieldType.DateTimeSystemCurrentLocal) ? DateTime.Now : DateTime.UtcNow;
                     }
                     break;
 
@@ -122,13 +122,13 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 case AutoFieldType.EstimatedAverageAccuracy10cm:
                 case AutoFieldType.EstimatedAverageAccuracy20cm:
                 case AutoFieldType.EstimatedAverageAccuracy30cm:
-                    DistanceUnits du = EstimatedAccuracyAutoFieldTypeToDistanceUnits(autoFieldType);
+                    DistanceUnits accuracyUnits = EstimatedAccuracyAutoFieldTypeToDistanceUnits(autoFieldType);
                     var avgAccuracyElement = (EntryElement)AddElement(element);
-                    avgAccuracyElement.Hint = " " + DistanceConverter.FormatUnits(du);
+                    avgAccuracyElement.Hint = " " + DistanceConverter.FormatUnits(accuracyUnits);
                     avgAccuracyElement.NumberType = EntryElement.NumericFormat.Decimal;
                     // The handler gets the units and the entity's current accuracy so an edited
                     // feature shows its stored accuracy before new positions arrive.
-                    _estimatedAccuracyAutoFieldHandler.AddDistanceUnits(du);
+                    _estimatedAccuracyAutoFieldHandler.AddDistanceUnits(accuracyUnits);
                     _estimatedAccuracyAutoFieldHandler.AddElement(avgAccuracyElement);
                     _estimatedAccuracyAutoFieldHandler.GeometryType = entity.Definition.GeometryType;
                     _estimatedAccuracyAutoFieldHandler.SetEstimatedAccuracy(entity.EstimatedAccuracy.AverageHorizontal, entity.EstimatedAccuracy.WorstHorizontal);
@@ -332,18 +332,18 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                     case AutoFieldType.GeometryLengthMetricCenti:
                     case AutoFieldType.GeometryLengthUSSurvey:
                     case AutoFieldType.GeometryLengthUSFoot:
-                        EntryElement le = (EntryElement)element;
+                        EntryElement lengthElement = (EntryElement)element;
                         // A point or empty geometry has no length, so the value is set to null
                         // rather than zero.
                         if (geometry == null || geometry.GetCoordinates().Count == 0 || geometry.GeometryType == GeometryType.Point)
                         {
-                            le.Value = null;
+                            lengthElement.Value = null;
                         }
                         else
                         {
                             // Geometry length
                             var length = DistanceAreaCalculator.ApproximateGeometryLength(geometry);
-                            FormViewModel.UpdateNumericEntryValue(le, length);
+                            FormViewModel.UpdateNumericEntryValue(lengthElement, length);
                         }
                         break;
 
@@ -351,17 +351,17 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                     case AutoFieldType.GeometryAreaMetricSquareMeter:
                     case AutoFieldType.GeometryAreaMetricSquareKilometers:
                     case AutoFieldType.GeometryAreaUSSurvey:
-                        EntryElement ae = (EntryElement)element;
+                        EntryElement areaElement = (EntryElement)element;
                         // Only a polygon has an area; everything else leaves the field null.
                         if (geometry == null || geometry.GetCoordinates().Count == 0 || geometry.GeometryType != GeometryType.Polygon)
                         {
-                            ae.Value = null;
+                            areaElement.Value = null;
                         }
                         else
                         {
                             // Geometry area
                             var area = DistanceAreaCalculator.ApproximatePolygonArea((PolygonGeometry)geometry);
-                            FormViewModel.UpdateNumericEntryValue(ae, area);
+                            FormViewModel.UpdateNumericEntryValue(areaElement, area);
                         }
                         break;
                 }
