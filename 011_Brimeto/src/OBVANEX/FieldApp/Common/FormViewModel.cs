@@ -362,10 +362,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       bool scrollElementToViewNotYetDone = true;
       Element errorElement = null;
 
-      string requiredGeometryMessage;
-      if (!ValidateCollectedGeometry(out requiredGeometryMessage))
+      string geometryErrorMessage;
+      if (!ValidateCollectedGeometry(out geometryErrorMessage))
       {
-        errors.Add(requiredGeometryMessage);
+        errors.Add(geometryErrorMessage);
         if (_positionElement != null)
         {
           _positionElement.ScrollElementIntoView();
@@ -486,8 +486,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       StepDefinition stepDef = element.Tag as StepDefinition;
       if (stepDef == null)
         return null;
-      var stepMeasurementDef = stepDef as MeasurementAttributeStepDefinition;
-      return stepMeasurementDef;
+      return stepDef as MeasurementAttributeStepDefinition;
     }
 
     #endregion
@@ -504,15 +503,15 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       // this and it causes huge working of the application because of the running totals we
       // also use.
       _autoFieldHandler.ClearEventHandlers();
-      EstimatedAccuracy ea;
+      EstimatedAccuracy estimatedAccuracy;
       // GeometryHasChanged is read before End(), since End finishes the collection. Geometry and
       // accuracy are replaced only when they changed.
       bool changed = _geometryCollector.GeometryHasChanged;
-      Geometry geometry = _geometryCollector.End(out ea);
+      Geometry geometry = _geometryCollector.End(out estimatedAccuracy);
       if (changed)
       {
         _entity.Geometry = geometry;
-        _entity.EstimatedAccuracy = ea;
+        _entity.EstimatedAccuracy = estimatedAccuracy;
       }
       if (saveAutoFields)
         _autoFieldHandler.Save(geometry);
@@ -558,15 +557,15 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         var fieldActionType = _entity.IsNew ? FieldActionType.Administrator : FieldActionType.Inspector;
         if(Entity.Definition.ApplicationData == "Subinspection" && fieldActionType == FieldActionType.Administrator )
         {
-          var subInspectionField = fieldActionDefinitions[0].Clone();
-          subInspectionField.ActionType = FieldActionType.Administrator;
-          return subInspectionField;
+          var administratorDefinition = fieldActionDefinitions[0].Clone();
+          administratorDefinition.ActionType = FieldActionType.Administrator;
+          return administratorDefinition;
         }
         if (Entity.Definition.ApplicationData == "Feature" && fieldActionType == FieldActionType.Administrator)
         {
-          var subInspectionField = fieldActionDefinitions[0].Clone();
-          subInspectionField.ActionType = FieldActionType.Administrator;
-          return subInspectionField;
+          var administratorDefinition = fieldActionDefinitions[0].Clone();
+          administratorDefinition.ActionType = FieldActionType.Administrator;
+          return administratorDefinition;
         }
         return fieldActionDefinitions.FirstOrDefault(fieldActionDefn => fieldActionDefn.ActionType == fieldActionType);
       }
@@ -855,8 +854,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
           var allowValuesOutsideRange = false;
           if (attributeDef.EditDomain is ValueListDomain && ((ValueListDomain)attributeDef.EditDomain).AttributeType == AttributeType.String)
           {
-            var list = ((ValueListDomain)attributeDef.EditDomain);
-            allowValuesOutsideRange = list.AllowNonDomainValues;
+            allowValuesOutsideRange = ((ValueListDomain)attributeDef.EditDomain).AllowNonDomainValues;
           }
           // Multi-valued domain attributes may be stored as a single scalar. Wrapping it in a list
           // gives the list element one shape for both cases.
@@ -887,7 +885,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             case AttributeType.SmallInteger:
               // All numeric types go to decimal using the current culture. A double outside the
               // decimal range would throw and be caught below, leaving the element null.
-              decimal? numericValue = value == null ? (decimal?)null : (decimal?)Convert.ChangeType(value, TypeCode.Decimal, CultureInfo.CurrentCulture);
+              decimal? numericValue = value == null ? null : (decimal?)Convert.ChangeType(value, TypeCode.Decimal, CultureInfo.CurrentCulture);
               element = _elementFactory.CreateNumericElement(label, numericValue);
               var unitLabel = EntityLabelHelper.GetUnitLabel(stepDefinition);
               var numeric = element as EntryElement;
@@ -907,8 +905,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                   numeric.NumberType = EntryElement.NumericFormat.Distance;
                   numeric.NumericDetails = new DistanceDetails
                   {
-                    Units = ((MeasurementAttributeStepDefinition)stepDefinition).DistanceUnits,
-                    DecimalPlaces = ((AttributeStepDefinition)stepDefinition).AttributeDefinition.EditScale
+                    Units = measurementStep.DistanceUnits,
+                    DecimalPlaces = attributeDef.EditScale
                   };
                   break;
 
@@ -916,7 +914,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                   numeric.NumberType = EntryElement.NumericFormat.Angle;
                   numeric.NumericDetails = new AngleDetails
                   {
-                    DecimalPlaces = ((AttributeStepDefinition)stepDefinition).AttributeDefinition.EditScale
+                    DecimalPlaces = attributeDef.EditScale
                   };
                   break;                  
               }
@@ -1015,33 +1013,31 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       return element;
     }
 
-    private Element CreateElement(RelationshipStepDefinition relationShipstepDef, bool pageIsReadOnly)
+    private Element CreateElement(RelationshipStepDefinition relationshipStepDefinition, bool pageIsReadOnly)
     {
-      // elementFac is read but not used. Creation goes through _elementFactory.
-      ElementFactory elementFac = _applicationController.ElementFactory;
       Element element = null;
 
 
       try
       {
-        AttributeUseValues useValues = GetAttributeUseValues(relationShipstepDef);
+        AttributeUseValues useValues = GetAttributeUseValues(relationshipStepDefinition);
 
         // append required marker to label
-        string label = GetAlias(relationShipstepDef);
+        string label = GetAlias(relationshipStepDefinition);
         if (useValues.Required)
           label += " *";
 
         List<string> stringValues;
         List<SubInspectionElementItem> objValues;
-        GetSubinspectionValues(relationShipstepDef, out stringValues, out objValues);
+        GetSubinspectionValues(relationshipStepDefinition, out stringValues, out objValues);
         // The "{0}" argument is left in the formatted result, so the element can fill in each item
         // later.
-        string buttonMethod = TerraFlexStrings.FI_SubInspectionDoneFormat("{0}");
-        element = _elementFactory.CreateSubInspectionElement(label, buttonMethod, stringValues, objValues);
+        string valueFormat = TerraFlexStrings.FI_SubInspectionDoneFormat("{0}");
+        element = _elementFactory.CreateSubInspectionElement(label, valueFormat, stringValues, objValues);
 
         if (element != null)
         {
-          element.Tag = relationShipstepDef;
+          element.Tag = relationshipStepDefinition;
           element.Visible = useValues.Visible;
           element.Required = useValues.Required;
           element.ReadOnly = useValues.ReadOnly || pageIsReadOnly;
@@ -1053,7 +1049,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       catch (Exception e)
       {
         element = null;
-        String message = String.Format("Error getting relationship value: Relationship={0}", relationShipstepDef.Name);
+        String message = String.Format("Error getting relationship value: Relationship={0}", relationshipStepDefinition.Name);
         Log.Instance.Error(message, e);
       }
       return element;
@@ -1076,8 +1072,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
           // Stored relationships for this entity are numbered first, then cached unsaved children
           // of the same relationship definition. For example two stored and one cached give items
           // 1, 2, 3, followed by the "new" entry.
-          ReadOnlyCollection<Relationship> existantRelationships = _job.GetRelatedOriginsForEntity(_entity.ID);
-          foreach (var rel in existantRelationships)
+          ReadOnlyCollection<Relationship> existingRelationships = _job.GetRelatedOriginsForEntity(_entity.ID);
+          foreach (var rel in existingRelationships)
           {
             if (rel.RelationshipDefinition == relDefn)
             {
@@ -1099,8 +1095,6 @@ namespace Brimeto.OBVANEX.FieldApp.Common
               objValues.Add(new SubInspectionElementItem(step, dummyRelationship));
             }
           }
-          FieldActionDefinition fieldActionDefn = fieldActionDefinition.Clone();
-          fieldActionDefn.ActionType = FieldActionType.Administrator;
           // We need to make sure that the order of the
           // list in which value and objValue is populated is the
           // same.
@@ -1155,8 +1149,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         }
       }
 
-      ImageElementItem imageE = new ImageElementItem(imageValue, fileName, blank);
-      return imageE;
+      return new ImageElementItem(imageValue, fileName, blank);
     }
 
     private void GetInitialCalculatedValue(AttributeStepDefinition attributeStepDefinition, ref object value)
@@ -1180,11 +1173,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       {
         // Use the attribute value expression because in rule expressions you
         // should check that the value is not null before setting it manually.
-        var tempValue = GetAttributeValue(attributeStepDefinition);
+        var calculatedValue = GetAttributeValue(attributeStepDefinition);
         // A null or DBNull result keeps the stored value rather than clearing it.
-        if (tempValue != null && !(tempValue is DBNull))
+        if (calculatedValue != null && !(calculatedValue is DBNull))
         {
-          value = tempValue;
+          value = calculatedValue;
         }
       }
     }
@@ -1195,7 +1188,6 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       if (stepDefinition is AttributeStepDefinition)
       {
         AttributeStepDefinition attributeStepDefinition = stepDefinition as AttributeStepDefinition;
-        AttributeUse attributeUse = attributeStepDefinition.AttributeDefinition.EditUse;
         var expression = attributeStepDefinition.ValueExpression;
         if (expression != null)
         {
@@ -1342,10 +1334,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       {
         if( element is PageElement )
           continue;
-        GroupElement groupE = element as GroupElement;
-        if (groupE != null)
+        GroupElement groupElement = element as GroupElement;
+        if (groupElement != null)
         {
-          foreach (Element childElement in groupE.ChildElements)
+          foreach (Element childElement in groupElement.ChildElements)
           {
             SaveElementValue(childElement);
           }
@@ -1480,8 +1472,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         return value;
       }
 
-      object storageValue = AttributeDefinition.ConvertValueType(value, attributeDefinition.StorageType);
-      return storageValue;
+      return AttributeDefinition.ConvertValueType(value, attributeDefinition.StorageType);
     }
 
     private bool HasValueDomain(AttributeDefinition attributeDefinition)
@@ -1783,11 +1774,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
           stepElement.Visible = newUseValues.Visible;
         }
-        GroupElement tempGroup = stepElement as GroupElement;
-        if(tempGroup != null)
+        GroupElement groupElement = stepElement as GroupElement;
+        if(groupElement != null)
         {
           stepElement.Collapsed = newUseValues.Collapsed;
-          SetChildElementsVisibility(tempGroup);
+          SetChildElementsVisibility(groupElement);
         }
 
         PageElement tempPage = stepElement as PageElement;
@@ -1946,18 +1937,16 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       if (attributeDef == null)
         return false;
       String attributeName = attributeDef.Name;
-      object value = elementValue;
 
       try
       {
-        value = GetStorageValue(element, attributeDef, value);
+        elementValue = GetStorageValue(element, attributeDef, elementValue);
       }
       catch (Exception e)
       {
-        String message = String.Format("Error setting attribute value: Attribute={0}, Value={1}", attributeName, value);
+        String message = String.Format("Error setting attribute value: Attribute={0}, Value={1}", attributeName, elementValue);
         Log.Instance.Error(message, e);
       }
-      elementValue = value;
 
       // Keyed by step name. CreateElement looks values up by attribute name, so the two must
       // match.
@@ -2019,28 +2008,28 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         foreach (var element in _elementDict.Values)
         {
           // Our new thumbnail manifests point us a local files.
-          ImageElement imgE = element as ImageElement;
-          if (imgE != null)
+          ImageElement imageElement = element as ImageElement;
+          if (imageElement != null)
           {
-            foreach (var updItem in imgE.Items)
+            foreach (var item in imageElement.Items)
             {
-              if (updItem.Value == info.UserToken)
+              if (item.Value == info.UserToken)
               {
-                updItem.FileName = info.FileName;
-                updItem.ImageNeedsDownloading = false;
-                imgE.RaiseImageDownloaded(updItem);
+                item.FileName = info.FileName;
+                item.ImageNeedsDownloading = false;
+                imageElement.RaiseImageDownloaded(item);
                 break;
               }
             }
           }
 
           // Our new thumbnail manifests point us a local files.
-          SignatureElement sigE = element as SignatureElement;
-          if (sigE != null && sigE.Item != null && sigE.Item.Value == info.UserToken)
+          SignatureElement signatureElement = element as SignatureElement;
+          if (signatureElement != null && signatureElement.Item != null && signatureElement.Item.Value == info.UserToken)
           {
-            sigE.Item.FileName = info.FileName;
-            sigE.Item.ImageNeedsDownloading = false;
-            sigE.RaiseImageDownloaded();
+            signatureElement.Item.FileName = info.FileName;
+            signatureElement.Item.ImageNeedsDownloading = false;
+            signatureElement.RaiseImageDownloaded();
             // This break leaves the loop over all elements once a signature matches. Image matches
             // only leave the inner loop.
             break;
@@ -2050,9 +2039,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
     }
     #endregion
 
-    private void OpenSubInspection(SubInspectionElement subinspectonElement)
+    private void OpenSubInspection(SubInspectionElement subInspectionElement)
     {
-      var value = subinspectonElement.Value as SubInspectionElementItem;
+      var value = subInspectionElement.Value as SubInspectionElementItem;
       if (value == null)
         return;
       var step = value.Step as RelationshipStepDefinition;
@@ -2060,7 +2049,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       // The parent's values are written to its entity before navigating. UpdateOriginAttribute
       // reads the parent key from this entity.
       SaveValuesToEntity(false);
-      _lastOpenedSubInspectionElement = subinspectonElement;
+      _lastOpenedSubInspectionElement = subInspectionElement;
       // Only one level of nesting is tracked. Any earlier parent is dropped.
       _openForms.Clear();
       _openForms.Push(this);
