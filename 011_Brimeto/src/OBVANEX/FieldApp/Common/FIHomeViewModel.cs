@@ -328,14 +328,14 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 return _selectProjectCommand ??
                        (_selectProjectCommand = new RelayCommand(() =>
                            {
-                                string informationMessage;
-                                string helpMessage;
+                                string title;
+                                string message;
 
-                                bool canSelectProject = _applicationController.CanSelectProject(out informationMessage, out helpMessage);
+                                bool canSelectProject = _applicationController.CanSelectProject(out title, out message);
 
                                 if (!canSelectProject)
                                 {
-                                    AlertService.Show(informationMessage, helpMessage);
+                                    AlertService.Show(title, message);
                                     return;
                                 }
 
@@ -954,7 +954,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                     // Integer truncation, not rounding: 2 of 3 completed gives 66.666 -> 66, so
                     // 100 is shown only when every entity is done. The float cast avoids integer
                     // division, which would give 0 until the job is finished.
-                    PercentDone = (int)((float)EntitiesCompleted / (float)EntitiesThatNeededWork * 100);
+                    PercentDone = (int)((float)EntitiesCompleted / EntitiesThatNeededWork * 100);
                 }
                 JobStatus = EntitiesCompleted + " / " + EntitiesThatNeededWork;
 
@@ -966,8 +966,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
         private void UpdateCollectedFormCount()
         {
-            var fiFeatureCount = GetFIFeatureCount();
-            CollectedFormCount = fiFeatureCount;
+            CollectedFormCount = GetFIFeatureCount();
         }
 
 
@@ -975,24 +974,24 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             // Stays empty, not "0", when no project or no job is open, so the count display is
             // blank in that case.
-            var noOfFIFeature = String.Empty;
+            var featureCount = String.Empty;
 
             if (_dataManager.CurrentProject != null && _dataManager.CurrentJob != null)
             {
-                var relationShipDefinitions = _dataManager.CurrentProject.RelationshipDefinitions;
+                var relationshipDefinitions = _dataManager.CurrentProject.RelationshipDefinitions;
                 // Every definition that is the destination of a relationship counts as a
                 // non-feature (child) definition. Distinct() is needed because ToDictionary throws
                 // on duplicate keys when several relationships share a destination.
-                var nonFeatureDefIds = relationShipDefinitions.Select(r =>  r.DestinationID).Distinct().ToDictionary(s => s, s => s);
+                var nonFeatureDefIds = relationshipDefinitions.Select(r =>  r.DestinationID).Distinct().ToDictionary(s => s, s => s);
 
-                var totalEntities = _dataManager.CurrentJob.Entities;
+                var jobEntities = _dataManager.CurrentJob.Entities;
                 // Counts only entities of the current job whose definition is never a relationship
                 // destination. Example: definitions A, B, C with relationships A->B and A->C give
                 // nonFeatureDefIds {B, C}, so only entities of A are counted.
-                var featureEntityCount = totalEntities.Where(e => !nonFeatureDefIds.ContainsKey(e.DefinitionID)).Count();
-                noOfFIFeature = featureEntityCount.ToString();
+                var featureEntityCount = jobEntities.Where(e => !nonFeatureDefIds.ContainsKey(e.DefinitionID)).Count();
+                featureCount = featureEntityCount.ToString();
             }
-            return noOfFIFeature;
+            return featureCount;
         }
 
         private void UpdateSyncStatusAndCount()
