@@ -96,23 +96,23 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             if (_dataManager.CurrentProject == null) return; // No project is open.
             if (_dataManager.CurrentJob == null) return; // No job is open.
 
-            var ent = _dataManager.CurrentJob.GetEntity(_entityId);
-            var allEntDefList = _dataManager.CurrentProject.GetDestinationRelatedEntityDefinitions(ent.Definition);
+            var feature = _dataManager.CurrentJob.GetEntity(_entityId);
+            var inspectionDefinitions = _dataManager.CurrentProject.GetDestinationRelatedEntityDefinitions(feature.Definition);
 
-            var dests = ent.GetDestinationRelatedEntities();
+            var inspections = feature.GetDestinationRelatedEntities();
             // Sorting by name orders both the assigned entries and the unassigned block, since
             // both come from this loop.
-            allEntDefList.Sort((e1, e2) => e1.Name.CompareTo(e2.Name));
-            var formEntry = new InspectionTypeData(InspectionType.Feature, TerraFlexStrings.FI_FeatureInfo, ent);
+            inspectionDefinitions.Sort((e1, e2) => e1.Name.CompareTo(e2.Name));
+            var formEntry = new InspectionTypeData(InspectionType.Feature, TerraFlexStrings.FI_FeatureInfo, feature);
             FeatureTypesList.Add(formEntry);
 
             List<InspectionTypeData> unassigned = new List<InspectionTypeData>();
 
-            foreach (var definition in allEntDefList)
+            foreach (var definition in inspectionDefinitions)
             {
                 // A definition with two related inspections yields two rows; one with none goes to
                 // the unassigned block instead.
-                var entityList = dests.Where(s => s.DefinitionID == definition.ID).ToList();
+                var entityList = inspections.Where(s => s.DefinitionID == definition.ID).ToList();
                 if (entityList.Count > 0)
                 {
                     foreach (var e in entityList)
@@ -190,12 +190,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                     return;
                 }
 
-                var ent = _dataManager.CurrentJob.GetEntity(_entityId);
+                var feature = _dataManager.CurrentJob.GetEntity(_entityId);
                 // Single throws unless exactly one relationship links the feature's definition to
                 // the chosen inspection definition.
-                var relDef = _dataManager.CurrentProject.RelationshipDefinitions.Single(rel => rel.DestinationID == data.Id && rel.OriginID == ent.Definition.ID);
+                var relationshipDefinition = _dataManager.CurrentProject.RelationshipDefinitions.Single(rel => rel.DestinationID == data.Id && rel.OriginID == feature.Definition.ID);
 
-                ViewNavigator.ShowFormCreate(data.Id, ent.ID, relDef.ID);
+                ViewNavigator.ShowFormCreate(data.Id, feature.ID, relationshipDefinition.ID);
             }
             else
             {
