@@ -569,9 +569,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 // Rolling shifts every backup up by one number: the highest slot (for example
                 // "app.log.5" when MaxSizeRollBackups is 5) is deleted first so that "app.log.4"
                 // can move into it without File.Move failing on an existing target.
-                string moveFileName = string.Format("{0}.{1}", LogFileName, MaxSizeRollBackups);
-                if (File.Exists(moveFileName))
-                    File.Delete(moveFileName);
+                string oldestBackupFileName = string.Format("{0}.{1}", LogFileName, MaxSizeRollBackups);
+                if (File.Exists(oldestBackupFileName))
+                    File.Delete(oldestBackupFileName);
                 // The loop runs from the highest index down so that each move targets a slot that
                 // was just vacated; counting upward would move "app.log.1" onto the still-present
                 // "app.log.2".
