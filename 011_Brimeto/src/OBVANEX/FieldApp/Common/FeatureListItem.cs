@@ -175,11 +175,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             }
             else
             {
-                GnssPosition pos = positionSource.MostRecentPosition;
+                GnssPosition position = positionSource.MostRecentPosition;
 
-                if (pos != null)
+                if (position != null)
                 {
-                    Coordinate roverPosition = new Coordinate(pos.Longitude, pos.Latitude, pos.AntennaAdjustedAltitude);
+                    Coordinate roverPosition = new Coordinate(position.Longitude, position.Latitude, position.AntennaAdjustedAltitude);
 
                     // The target is picked relative to the rover only once, so it stays fixed
                     // while the rover moves.
