@@ -183,8 +183,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
     /// </summary>
     public class EstimatedAccuracyAutoFieldHandler : GnssAutoFieldHandler
     {
-        private double? _lastWorstHorizonatalAccuracy;
-        private double? _worstHorizonatalAccuracy;
+        private double? _lastWorstHorizontalAccuracy;
+        private double? _worstHorizontalAccuracy;
         /// <summary>
         /// One unit per element, matched by index; every element needs a unit added or formatting
         /// fails with an out-of-range index.
@@ -205,8 +205,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             base.Reset();
             {
-                _lastWorstHorizonatalAccuracy = null;
-                _worstHorizonatalAccuracy = null;
+                _lastWorstHorizontalAccuracy = null;
+                _worstHorizontalAccuracy = null;
                 _distanceUnits.Clear();
             }
         }
@@ -232,19 +232,19 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             base.GeometryCleared();
             // The checkpoint copy is kept so a revert after clearing can restore the worst value.
-            _worstHorizonatalAccuracy = null;
+            _worstHorizontalAccuracy = null;
         }
 
         public override void GeometryCheckPointSet()
         {
             base.GeometryCheckPointSet();
-            _lastWorstHorizonatalAccuracy = _worstHorizonatalAccuracy;
+            _lastWorstHorizontalAccuracy = _worstHorizontalAccuracy;
         }
 
         public override void GeometryCheckPointReverted()
         {
             base.GeometryCheckPointReverted();
-            _worstHorizonatalAccuracy = _lastWorstHorizonatalAccuracy;
+            _worstHorizontalAccuracy = _lastWorstHorizontalAccuracy;
         }
 
         public void SetEstimatedAccuracy(double? pointAccuracy, double? lineAccuracy)
@@ -259,9 +259,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 case GeometryType.Area:
                     // Unlike the DOP handler, an equal value passes and is rewritten; a null
                     // accuracy keeps the worst value.
-                    if (!lineAccuracy.HasValue || (_worstHorizonatalAccuracy.HasValue && lineAccuracy < _worstHorizonatalAccuracy))
+                    if (!lineAccuracy.HasValue || (_worstHorizontalAccuracy.HasValue && lineAccuracy < _worstHorizontalAccuracy))
                         return;
-                      _worstHorizonatalAccuracy = lineAccuracy;
+                      _worstHorizontalAccuracy = lineAccuracy;
                       value = lineAccuracy;
                     break;
             }
