@@ -179,34 +179,34 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         public static RealtimeSourceType ConvertRtcRealtimeSourceType(RtcRealtimeSourceType rtcSourceType)
         {
             // Source types not listed in the switch map to None.
-            RealtimeSourceType rtn = RealtimeSourceType.None;
+            RealtimeSourceType realtimeSourceType = RealtimeSourceType.None;
 
             switch (rtcSourceType)
             {
                 case RtcRealtimeSourceType.None:
-                    rtn = RealtimeSourceType.None;
+                    realtimeSourceType = RealtimeSourceType.None;
                     break;
                 case RtcRealtimeSourceType.Networked:
-                    rtn = RealtimeSourceType.Internet;
+                    realtimeSourceType = RealtimeSourceType.Internet;
                     break;
                 case RtcRealtimeSourceType.SerialPort:
-                    rtn = RealtimeSourceType.SerialPort;
+                    realtimeSourceType = RealtimeSourceType.SerialPort;
                     break;
                 case RtcRealtimeSourceType.RtxInternet:
-                    rtn = RealtimeSourceType.RtxInternet;
+                    realtimeSourceType = RealtimeSourceType.RtxInternet;
                     break;
                 case RtcRealtimeSourceType.OmniStar:
-                    rtn = RealtimeSourceType.OmniStar;
+                    realtimeSourceType = RealtimeSourceType.OmniStar;
                     break;
                 case RtcRealtimeSourceType.Sbas:
-                    rtn = RealtimeSourceType.Sbas;
+                    realtimeSourceType = RealtimeSourceType.Sbas;
                     break;
                 case RtcRealtimeSourceType.RtxSatellite:
-                    rtn = RealtimeSourceType.RtxSatellite;
+                    realtimeSourceType = RealtimeSourceType.RtxSatellite;
                     break;
             }
 
-            return rtn;
+            return realtimeSourceType;
         }
         #endregion
     }
