@@ -323,19 +323,19 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 {
                     // The Bluetooth link is passed through ExternalSettings. The communicator must
                     // be set through BluetoothCommunicator, which also switches ConnectionType.
-                    IConnectionParameterExternalSettings connectParm = (IConnectionParameterExternalSettings)_sensor.CreateConnectionParameter(ConnectionParameterType.ExternalSettings);
-                    connectParm.Communicator = _bluetoothCommunicator;
+                    IConnectionParameterExternalSettings connectionParameter = (IConnectionParameterExternalSettings)_sensor.CreateConnectionParameter(ConnectionParameterType.ExternalSettings);
+                    connectionParameter.Communicator = _bluetoothCommunicator;
 
-                    parameters.Add(connectParm);
+                    parameters.Add(connectionParameter);
 
                     _sensor.BeginConnect(new ConnectionSettings(ConnectionType.Bluetooth, parameters), OnConnectionCompleted);
                 }
                 else if (_connectionType == ConnectionType.AndroidService)
                 {
-                    IConnectionParameterAndroidServiceSettings connectParm = (IConnectionParameterAndroidServiceSettings)_sensor.CreateConnectionParameter(ConnectionParameterType.AndroidServiceSettings);
-                    connectParm.AndroidServiceConnectionSettingsProvider = AndroidServiceSettings;
+                    IConnectionParameterAndroidServiceSettings connectionParameter = (IConnectionParameterAndroidServiceSettings)_sensor.CreateConnectionParameter(ConnectionParameterType.AndroidServiceSettings);
+                    connectionParameter.AndroidServiceConnectionSettingsProvider = AndroidServiceSettings;
 
-                    parameters.Add(connectParm);
+                    parameters.Add(connectionParameter);
 
                     _sensor.BeginConnect(new ConnectionSettings(_connectionType, parameters), OnConnectionCompleted);
 
