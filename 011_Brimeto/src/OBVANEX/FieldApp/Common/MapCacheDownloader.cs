@@ -26,7 +26,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         private const long EventFilterTime = 10000000;
 
         private readonly WebClient _webClient = new WebClient();
-        private long _currentTime = DateTime.Now.Ticks;
+        private long _lastProgressReportTicks = DateTime.Now.Ticks;
         private ApplicationController _applicationController;
         private Thread _workerThread;
         private MapCacheSyncState _syncState = null;
@@ -388,8 +388,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             // names without extension.
             var newFileName = Path.GetFileNameWithoutExtension(zipFile) + ".gpkg";
             var newLocalFile = Path.Combine(_applicationController.MapCacheFolder, newFileName);
-            var startTime = DateTime.Now;
-            var startTicks = startTime.Ticks;
+            var startTicks = DateTime.Now.Ticks;
 
             try
             {
@@ -473,10 +472,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         private void WebClient_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
             // Reports at most once a second, except the final update when all bytes have arrived.
-            if ((_currentTime + EventFilterTime) < DateTime.Now.Ticks || e.BytesReceived == _syncState.CurrentFile.FileSize)
+            if ((_lastProgressReportTicks + EventFilterTime) < DateTime.Now.Ticks || e.BytesReceived == _syncState.CurrentFile.FileSize)
             {
                 _stuckDownloadTimer.Change(120000, 120000); // 2 minutes
-                _currentTime = DateTime.Now.Ticks;
+                _lastProgressReportTicks = DateTime.Now.Ticks;
 
                 if (MapCacheStatusChanged != null)
                 {
