@@ -12,7 +12,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
     /// </summary>
     public class TCPCommunicator : ITCPCommunicator
     {
-        private TcpClient _socket;
+        private TcpClient _tcpClient;
 
         /// <summary>
         /// The thread that is spun up to listen for incoming TCP traffic from the connected device.
@@ -105,16 +105,16 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             try
             {
-                this._socket = new TcpClient();
+                this._tcpClient = new TcpClient();
                 Log.Instance.DebugFormat("Connect TcpCommunicator {0} - {1}:{2}", GetHashCode(), IpAddress, Port);
-                this._socket.Connect(IpAddress, Port);
-                if (this._socket.Connected)
+                this._tcpClient.Connect(IpAddress, Port);
+                if (this._tcpClient.Connected)
                 {
-                    this._stream = new System.IO.BufferedStream(this._socket.GetStream());
+                    this._stream = new System.IO.BufferedStream(this._tcpClient.GetStream());
                     // Timeouts of 15 seconds are set after the stream is wrapped; they apply to
                     // the socket's blocking reads and writes.
-                    this._socket.ReceiveTimeout = 15000;
-                    this._socket.SendTimeout = 15000;
+                    this._tcpClient.ReceiveTimeout = 15000;
+                    this._tcpClient.SendTimeout = 15000;
 
                     // The flag is cleared only after the thread object exists and just before it
                     // starts, so the loop is not cancelled at birth.
@@ -160,9 +160,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             try
             {
                 this._tcpListenerThreadCanceled = true;
-                if (this._socket != null)
+                if (this._tcpClient != null)
                 {
-                    this._socket.Close();
+                    this._tcpClient.Close();
                 }
                 disconnected = true;
             }
@@ -203,9 +203,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             try
             {
-                if (this._socket != null)
+                if (this._tcpClient != null)
                 {
-                    if (this._socket.Connected)
+                    if (this._tcpClient.Connected)
                     {
                         this._stream.Write(message, 0, message.Length);
                         this._stream.Flush();
@@ -234,11 +234,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 				}
 				try
 				{
-					if (this._socket != null && this._socket.Connected)
+					if (this._tcpClient != null && this._tcpClient.Connected)
 					{
 						// Polls without waiting, so the loop spins when no data has arrived. A
 						// closed connection also polls readable, and its read gives 0 bytes.
-						if (this._socket.Client.Poll(0, SelectMode.SelectRead))
+						if (this._tcpClient.Client.Poll(0, SelectMode.SelectRead))
 						{
 							int bytesRead = this._stream.Read(buf, 0, 4096);
 						    this._stream.Flush();
