@@ -200,12 +200,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		void applicationController_JobOpened(object sender, ObjectEventArgs e)
 		{
 			// Find the JobListItem with this job as it's job
-			JobListItem jli = _jobList.SingleOrDefault(i => i.Job.ID == ((Job) e.Object).ID);
-			if (jli != null)
+			JobListItem jobListItem = _jobList.SingleOrDefault(i => i.Job.ID == ((Job) e.Object).ID);
+			if (jobListItem != null)
 			{
-				CurrentJobListItemIndex = _jobList.IndexOf(jli);
-				CurrentJobListItem = jli;
-				jli.JobIsSelected = true;
+				CurrentJobListItemIndex = _jobList.IndexOf(jobListItem);
+				CurrentJobListItem = jobListItem;
+				jobListItem.JobIsSelected = true;
 			}
 		}
 
@@ -226,20 +226,20 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		void applicationController_EntityAdded(Entity entity)
 		{
 			// Find the JobListItem with this entity's job as it's job
-			JobListItem jli = _jobList.SingleOrDefault(i => i.Job.ID == entity.JobID);
-			if (jli != null)
+			JobListItem jobListItem = _jobList.SingleOrDefault(i => i.Job.ID == entity.JobID);
+			if (jobListItem != null)
 			{
-				jli.UpdateStatistics();
+				jobListItem.UpdateStatistics();
 			}
 		}
 
 		void applicationController_EntityChanged(Entity entity)
 		{
 			// Find the JobListItem with this entity's job as it's job
-			JobListItem jli = _jobList.SingleOrDefault(i => i.Job.ID == entity.JobID);
-			if (jli != null)
+			JobListItem jobListItem = _jobList.SingleOrDefault(i => i.Job.ID == entity.JobID);
+			if (jobListItem != null)
 			{
-				jli.UpdateStatistics();
+				jobListItem.UpdateStatistics();
 			}
 		}
 
@@ -263,11 +263,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		/// </summary>
 		private void applicationController_JobEntitiesDownloaded(System.Guid jobID)
 		{
-			JobListItem jli = _jobList.SingleOrDefault(i => i.Job.ID == jobID);
-			if (jli != null)
+			JobListItem jobListItem = _jobList.SingleOrDefault(i => i.Job.ID == jobID);
+			if (jobListItem != null)
 			{
-				JobListItem copy = new JobListItem(jli.Job);
-				_jobList[_jobList.IndexOf(jli)] = copy;
+				_jobList[_jobList.IndexOf(jobListItem)] = new JobListItem(jobListItem.Job);
 			}
 		}
 
