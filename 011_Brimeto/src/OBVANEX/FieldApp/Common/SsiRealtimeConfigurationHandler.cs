@@ -61,10 +61,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 foreach (LinkParameterType linkType in _rtkSurvey.ListSupportedLinkParameterTypes())
                 {
                     Log.Instance.DebugFormat("ListSupportedCorrectionDataSourceTypes supported types: for {0}", linkType.ToString());
-                    foreach (CorrectionDataSourceType corType in _rtkSurvey.ListSupportedCorrectionDataSourceTypes(linkType))
+                    foreach (CorrectionDataSourceType correctionDataSourceType in _rtkSurvey.ListSupportedCorrectionDataSourceTypes(linkType))
                     {
-                        Log.Instance.DebugFormat("ListSupportedRtkFeatureTypes supported types for {0}", corType.ToString());
-                        foreach (RtkFeatureType rtkType in _rtkSurvey.ListSupportedRtkFeatureTypes(corType))
+                        Log.Instance.DebugFormat("ListSupportedRtkFeatureTypes supported types for {0}", correctionDataSourceType.ToString());
+                        foreach (RtkFeatureType rtkType in _rtkSurvey.ListSupportedRtkFeatureTypes(correctionDataSourceType))
                         {
                             Log.Instance.DebugFormat(rtkType.ToString());
                         }
@@ -112,13 +112,13 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                         {
                             var linkParameter = CreateInternetLinkParameter();
                             var correctionDataSource = _rtkSurvey.CreateCorrectionDataSource(CorrectionDataSourceType.RTX);
-                            var rtxsource = (ICorrectionDataSourceRtxSettings)correctionDataSource;
+                            var rtxSettings = (ICorrectionDataSourceRtxSettings)correctionDataSource;
                             // The tectonic plate is taken from the most recent position, so that
                             // position must not be null; if no plate is returned, First() throws
                             // and the exception is caught above.
-                            var tectPlates = rtxsource.GetTectonicPlates(new Coordinates(mostRecentPosition.Longitude, mostRecentPosition.Latitude, mostRecentPosition.Altitude));
+                            var tectonicPlates = rtxSettings.GetTectonicPlates(new Coordinates(mostRecentPosition.Longitude, mostRecentPosition.Latitude, mostRecentPosition.Altitude));
 
-                            rtxsource.TectonicPlate = tectPlates.First().TectonicPlate;
+                            rtxSettings.TectonicPlate = tectonicPlates.First().TectonicPlate;
                             surveySettings = new SurveySettings(linkParameter, correctionDataSource, features);
                             break;
                         }
@@ -126,10 +126,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                         {
                             var linkParameter = _rtkSurvey.CreateLinkParameter(LinkParameterType.Satellite);
                             var correctionDataSource = _rtkSurvey.CreateCorrectionDataSource(CorrectionDataSourceType.RTX);
-                            var rtxsource = (ICorrectionDataSourceRtxSettings)correctionDataSource;
-                            var tectPlates = rtxsource.GetTectonicPlates(new Coordinates(mostRecentPosition.Longitude, mostRecentPosition.Latitude, mostRecentPosition.Altitude));
+                            var rtxSettings = (ICorrectionDataSourceRtxSettings)correctionDataSource;
+                            var tectonicPlates = rtxSettings.GetTectonicPlates(new Coordinates(mostRecentPosition.Longitude, mostRecentPosition.Latitude, mostRecentPosition.Altitude));
 
-                            rtxsource.TectonicPlate = tectPlates.First().TectonicPlate;
+                            rtxSettings.TectonicPlate = tectonicPlates.First().TectonicPlate;
                             surveySettings = new SurveySettings(linkParameter, correctionDataSource, features);
                             break;
                         }
