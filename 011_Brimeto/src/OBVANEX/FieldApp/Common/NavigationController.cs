@@ -92,23 +92,23 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 }
                 else
                 {
-                    MultiCoordinateGeometry mGeom = (MultiCoordinateGeometry)geometry;
-                    Coordinate coordinate = Coordinate.Null;
-                    double distance = double.MaxValue;
+                    MultiCoordinateGeometry multiCoordinateGeometry = (MultiCoordinateGeometry)geometry;
+                    Coordinate nearestVertex = Coordinate.Null;
+                    double nearestDistance = double.MaxValue;
                     double coordinateDistance;
-                    foreach (Coordinate vertex in mGeom.Coordinates)
+                    foreach (Coordinate vertex in multiCoordinateGeometry.Coordinates)
                     {
                         // Coordinates are passed in Y, X order, meaning latitude before longitude.
                         coordinateDistance = AngleUtilities.ApproximateDistanceBetween(vertex.Y, vertex.X, currentCoord.Y, currentCoord.X);
                         // The strict comparison keeps the first of several equally near vertices.
-                        if (coordinateDistance < distance)
+                        if (coordinateDistance < nearestDistance)
                         {
-                            coordinate = vertex;
-                            distance = coordinateDistance;
+                            nearestVertex = vertex;
+                            nearestDistance = coordinateDistance;
                         }
                     }
 
-                    targetCoordinate = coordinate;
+                    targetCoordinate = nearestVertex;
                 }
             }
 
@@ -184,8 +184,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 // A NaN distance means the info is already cleared, so nothing is raised again.
                 if(!Double.IsNaN(_navigationInfo.Distance))
                 {
-                    NavigationInfo info = new NavigationInfo();
-                    OnNewNavigationInfo(info);
+                    OnNewNavigationInfo(new NavigationInfo());
                 }
             }
             else
