@@ -470,7 +470,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         {
             if (_mobileConfigurationSelectionElement != null)
             {
-                bool setGroup = false;
+                bool showAuthenticationGroup = false;
                 // The list's visibility stands for receiver support, so
                 // SetMobileConfigurationSelectionElementVisiblity should be called before this.
                 var receiverSupportsRTX = _mobileConfigurationSelectionElement.Visible;
@@ -479,11 +479,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                     var mobileConfigurationID = _mobileConfigurationsNameToIdMap[_mobileConfigurationSelectionElement.StringValue];
                     var mobileConfig = FieldSystemConfiguration.GetFieldConfigurationByID(_applicationController.DataManager, mobileConfigurationID);
                     _authenticationGroup.Visible = AuthenticationGroupIsVisible(mobileConfig);
-                    setGroup = AuthenticationGroupIsVisible(mobileConfig);
+                    showAuthenticationGroup = AuthenticationGroupIsVisible(mobileConfig);
                 }
-                _authenticationGroup.Visible = setGroup;
-                _usernameElement.Visible = setGroup;
-                _passwordElement.Visible = setGroup;
+                _authenticationGroup.Visible = showAuthenticationGroup;
+                _usernameElement.Visible = showAuthenticationGroup;
+                _passwordElement.Visible = showAuthenticationGroup;
             }
         }
 
@@ -540,7 +540,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                     decimal rounded = Convert.ToDecimal(entryString);
                     // With 2 digits, 1.005 becomes 1.01, because midpoints round away from zero.
                     rounded = Math.Round(rounded, _heightConverter.DigitsOfPrecision, MidpointRounding.AwayFromZero); //Silently round, no error
-                    entryElement.Value = rounded.ToString((IFormatProvider)System.Globalization.CultureInfo.CurrentCulture);
+                    entryElement.Value = rounded.ToString(System.Globalization.CultureInfo.CurrentCulture);
                 }
                 catch (Exception)
                 {
@@ -654,12 +654,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         /// </summary>
         public static Dictionary<Guid, string> GetMobileConfigurationsIdToNameMap()
         {
-            var mobileConfigurationsIdToNameMap = new Dictionary<Guid, string>();
             var dataManager = ApplicationController.Instance.DataManager;
             var fieldSystemConfigurationsMap = FieldSystemConfiguration.ReadAllFieldConfigurations(dataManager).ToDictionary(fieldSystemConfiguration => fieldSystemConfiguration.ID);
             var mobileConfigIdsList = new ReadOnlyCollection<Guid>(fieldSystemConfigurationsMap.Keys.ToList());
-            mobileConfigurationsIdToNameMap = mobileConfigIdsList.Where(configurationID => fieldSystemConfigurationsMap.ContainsKey(configurationID)).Select(configurationID => fieldSystemConfigurationsMap[configurationID].ID).ToDictionary(configurationID => configurationID, configurationID => fieldSystemConfigurationsMap[configurationID].Name);
-            return mobileConfigurationsIdToNameMap;
+            return mobileConfigIdsList.Where(configurationID => fieldSystemConfigurationsMap.ContainsKey(configurationID)).Select(configurationID => fieldSystemConfigurationsMap[configurationID].ID).ToDictionary(configurationID => configurationID, configurationID => fieldSystemConfigurationsMap[configurationID].Name);
         }
 
         /// <summary>
