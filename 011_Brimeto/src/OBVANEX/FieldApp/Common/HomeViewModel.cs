@@ -977,10 +977,10 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
 		public RelayCommand SelectProjectCommand
 		{
-			get { return _selectProject ?? (_selectProject = new RelayCommand(SelectProject)); }
+			get { return _selectProjectCommand ?? (_selectProjectCommand = new RelayCommand(SelectProject)); }
 		}
 
-		private RelayCommand _selectProject;
+		private RelayCommand _selectProjectCommand;
 
 		private void SelectProject()
 		{
@@ -1151,12 +1151,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
 		public void DoStartupActions()
 		{
-			var xferVersion = _applicationController.DataExchangeVersion;
+			var dataExchangeVersion = _applicationController.DataExchangeVersion;
 			// An empty version skips the check. Only a reported version below "3.0" blocks the app
 			// and forces a sign-out. The return leaves sync suspended and not started.
-			if (!string.IsNullOrEmpty(xferVersion))
+			if (!string.IsNullOrEmpty(dataExchangeVersion))
 			{
-				_incompatibleDataExchange = VersionNumberComparer.IsVersionLessThan(xferVersion, "3.0");
+				_incompatibleDataExchange = VersionNumberComparer.IsVersionLessThan(dataExchangeVersion, "3.0");
 				if (_incompatibleDataExchange)
 				{
 					var error = TerraFlexStrings.IncompatibleCommsVersionFormat(_applicationController.DataExchangeVersion);
