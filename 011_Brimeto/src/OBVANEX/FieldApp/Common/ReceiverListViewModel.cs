@@ -232,14 +232,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 
     private void AddAvailableDevice(DeviceInfo deviceReceiver)
     {
-      var newItem = new ReceiverListItem(deviceReceiver, this);
-      _receiverList.Add(newItem);
+      _receiverList.Add(new ReceiverListItem(deviceReceiver, this));
     }
 
     public void AddRecentDevice(DeviceInfo deviceReceiver, string name, string model)
     {
-      var newItem = new ReceiverListItem(deviceReceiver, this);
-      _receiverList.Add(newItem);
+      _receiverList.Add(new ReceiverListItem(deviceReceiver, this));
     }
     public void ClearRecentList()
     {
@@ -276,9 +274,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       foreach (var device in _recentDevices)
       {
         // Recent devices that the catalog cannot create are left out of the list.
-        var item = _catalog.Create(device.Identifier);
+        var supportedDevice = _catalog.Create(device.Identifier);
 
-        if (item != null && !ContainsDevice(device))
+        if (supportedDevice != null && !ContainsDevice(device))
           AddRecentDevice(device, device.Name, device.ModelType);
       }
 
