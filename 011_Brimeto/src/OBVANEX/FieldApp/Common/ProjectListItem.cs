@@ -10,7 +10,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		private readonly Project _project;
 		private byte[] _projectImage;
 		private bool _noImage;
-		private bool _checked;
+		private bool _blurImageChecked;
 		private byte[] _blurImage;
 
 		public Project Project
@@ -52,20 +52,20 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		}
 
 		/// <summary>
-		/// _checked makes the file check run once, so a missing blur image is not looked up again
+		/// _blurImageChecked makes the file check run once, so a missing blur image is not looked up again
 		/// on every read.
 		/// </summary>
 		public byte[] BlurImage
 		{
 			get
 			{
-				if (!_checked)
+				if (!_blurImageChecked)
 				{
 					if (ImageHelper.ProjectBlurImageFileExists(ID))
 					{
 						_blurImage = ImageHelper.GetProjectBlurImageData(ID);
 					}
-					_checked = true;
+					_blurImageChecked = true;
 				}
 				return _blurImage;
 			}
