@@ -125,7 +125,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         else
         {
           // Float division truncated toward zero, e.g. 2 of 3 gives 66, not 67.
-          _percentDone = (int) (((float) _workComplete / (float) _workNeededCompleting) * 100);
+          _percentDone = (int) (((float) _workComplete / _workNeededCompleting) * 100);
         }
         return _percentDone;
       }
@@ -158,7 +158,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       // Unlike the PercentDone getter, this has no zero guard: 0 of 0 gives NaN, whose int cast is
       // unspecified. The getter recomputes from the fields anyway, so this assignment only raises
       // the change notification.
-      PercentDone = (int)(((float)workComplete / (float)workNeededCompleting)*100);
+      PercentDone = (int)(((float)workComplete / workNeededCompleting)*100);
       JobName = _job.Name;
       JobDescription = _job.Notes;
       JobStatus = OBVANEX.Resources.TerraFlexStrings.OfTotalFormUpdatedFormat(workNeededCompleting, workComplete);

@@ -104,7 +104,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 				if( _workNeededCompleting == 0 )
 					return 100;
 
-				return (Int32) (((float) _workComplete / (float) _workNeededCompleting) * 100.0f);
+				return (Int32) (((float) _workComplete / _workNeededCompleting) * 100.0f);
 			}
 		}
 
