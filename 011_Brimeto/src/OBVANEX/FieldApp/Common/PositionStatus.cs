@@ -76,7 +76,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 double horizontalAccuracy = position.HorizontalAccuracy;
 
                 // if the required accuracy is unspecified, assume 50m.
-                double requiredAccuracyValue = requiredAccuracy == null ? (double)50 : requiredAccuracy.Value;
+                double requiredAccuracyValue = requiredAccuracy == null ? 50.0 : requiredAccuracy.Value;
 
                 positionStatus.AccuracyIsBad = (horizontalAccuracy > requiredAccuracyValue);
                 // Above 50 m the value is shown as "!" whatever the required accuracy, and the
