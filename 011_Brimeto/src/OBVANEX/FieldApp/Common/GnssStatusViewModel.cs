@@ -789,11 +789,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             }
 
             // Update elapsed time.
-            int hours = (int)(timeConnectedInSeconds / 3600.0);
-            timeConnectedInSeconds -= hours * 3600.0;
+            int hours = (int)(timeConnectedInSeconds / Constants.SecondsPerHour);
+            timeConnectedInSeconds -= hours * Constants.SecondsPerHour;
 
-            int minutes = (int)(timeConnectedInSeconds / 60.0);
-            timeConnectedInSeconds -= minutes * 60.0;
+            int minutes = (int)(timeConnectedInSeconds / Constants.SecondsPerMinute);
+            timeConnectedInSeconds -= minutes * Constants.SecondsPerMinute;
 
             int seconds = (int)timeConnectedInSeconds;
 
