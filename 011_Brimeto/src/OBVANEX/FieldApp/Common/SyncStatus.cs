@@ -238,9 +238,8 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 sb.AppendLine(waitingMsg);
             }
 
-            string rtn = sb.ToString();
             // For example, "A\r\n\r\nB\r\n" becomes "A\r\n\r\nB".
-            return rtn.TrimEnd('\r', '\n');
+            return sb.ToString().TrimEnd('\r', '\n');
         }
 
         #region PRIVATE MEMBERS
