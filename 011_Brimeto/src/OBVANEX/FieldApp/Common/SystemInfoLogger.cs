@@ -8,11 +8,9 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 		/// </summary>
 		public static string GetSystemInfo()
 		{
-			string systemInfo;
-
 			// Placeholders {0} to {21} must stay in step with the argument list below; adding a
 			// line means adding its argument in the same position.
-			systemInfo = string.Format("System Info:\n" +
+			return string.Format("System Info:\n" +
 				"BOARD         : {0}\n" +
 				"BOOTLOADER    : {1}\n" +
 				"BRAND         : {2}\n" +
@@ -58,8 +56,6 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 				Android.OS.Build.VERSION.Incremental,
 				Android.OS.Build.VERSION.Release,
 				System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
-
-			return systemInfo;
 		}
 
 		public static void LogSystemInfo()
