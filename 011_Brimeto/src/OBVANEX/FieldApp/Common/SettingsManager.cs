@@ -389,8 +389,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 string featureStatusFilter = GetStringValue("FeatureStatusFilter");
                 try
                 {
-                    FeatureStatus result = (FeatureStatus) Enum.Parse(typeof(FeatureStatus), featureStatusFilter, true);
-                    return result;
+                    return (FeatureStatus) Enum.Parse(typeof(FeatureStatus), featureStatusFilter, true);
                 }
                 catch
                 {
@@ -699,8 +698,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 var xmlSerializer = new XmlSerializer(typeof(DeviceInfo), new XmlRootAttribute("deviceinfo"));
                 using (var reader = new StringReader(xml))
                 {
-                    var deviceInfo = (DeviceInfo)xmlSerializer.Deserialize(reader);
-                    return deviceInfo;
+                    return (DeviceInfo)xmlSerializer.Deserialize(reader);
                 }
             }
 
