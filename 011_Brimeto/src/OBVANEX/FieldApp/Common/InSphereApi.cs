@@ -96,8 +96,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
 					using (StreamReader reader = new StreamReader(response.GetResponseStream()))
 					{
 						string geoResourceAsJson = reader.ReadToEnd();
-						var geoResource = JsonConvert.DeserializeObject<TGeoResource>(geoResourceAsJson);
-						return geoResource;
+						return JsonConvert.DeserializeObject<TGeoResource>(geoResourceAsJson);
 					}
 				}
 			}
