@@ -13,12 +13,12 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         public double Distance { get; set; }
 
         /// <summary>
-        /// Angle from true north in degrees
+        /// Angle from true north in radians, in the range [0, 2*pi)
         /// </summary>
         public double Bearing { get; set; }
 
         /// <summary>
-        /// Angle from current heading in degrees
+        /// Angle from current heading in radians, in the range [0, 2*pi)
         /// </summary>
         public double Turn { get; set; }
         public Color? Color { get; set; }
