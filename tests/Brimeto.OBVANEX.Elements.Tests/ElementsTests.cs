@@ -128,6 +128,16 @@ namespace Brimeto.OBVANEX.Elements.Tests
         }
 
         [Fact]
+        public void QueryRelationshipElementShowsTheQueriedRecordsThroughItsDisplayTextHandler()
+        {
+            var element = new RelationshipElement("Valve", "old", new List<string> { "Valves" }, RelationshipType.OneToMany, "Id", new List<string> { "Name" }, true, "Pipes", "P1", false);
+            element.OnQueryRelations += (sourceId, sourceTable, relationsTo, type) => sourceId + "-V7";
+            element.OnDisplayTextChanged += (relationsTo, indexName, value, columns) => new Dictionary<string, string> { { value, relationsTo[0] + " " + value } };
+
+            Assert.Equal("Valves P1-V7", element.GetDisplayTextDictionary()["P1-V7"]);
+        }
+
+        [Fact]
         public void RequiredElementReportsItsErrorStateOnlyWhenItChanges()
         {
             var element = new StringElement("Name") { Required = true };

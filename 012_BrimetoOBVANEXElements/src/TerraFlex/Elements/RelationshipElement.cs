@@ -64,6 +64,12 @@ namespace TerraFlex.Elements
 
         public event QueryRelations OnQueryRelations;
 
+        public event DisplayTextChanged OnDisplayTextChanged
+        {
+            add { _displayTextHandler += value; }
+            remove { _displayTextHandler -= value; }
+        }
+
         public event EventHandler<bool> AddNewClicked;
 
         public virtual void OnAddNewClicked()
