@@ -109,6 +109,7 @@ namespace Brimeto.MGISSDK.Tests
                 Assert.Equal("", manager.GetDefinedZoneForSite("Nowhere"));
                 Assert.Equal("WGS 1984", manager.GetDefinedDatumForZone("UTM", "33 North"));
                 Assert.Equal("", manager.GetDefinedDatumForZone("UTM", "Nowhere"));
+                Assert.Equal("", manager.GetDefinedDatumForZone("Nowhere", "33 North"));
             }
         }
 

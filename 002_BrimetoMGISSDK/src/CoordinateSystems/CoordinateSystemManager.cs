@@ -750,6 +750,8 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 					// below.
 					_lastZoneRecord = null;	// clear the zone record
 				}
+				else
+					_lastZoneRecord = null;
 			}
 			else
 			{
