@@ -114,6 +114,41 @@ namespace Brimeto.MGISSDK.Tests
         }
 
         [Fact]
+        public void ZoneIsLookedUpInTheGroupAskedForAfterItsZonesAreListed()
+        {
+            // Two zone groups, each with a zone "33 North" on its own datum.
+            string file = Path.Combine(Path.GetTempPath(), "mgissdk-csd-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllLines(file, new[]
+            {
+                "datum\tWGS 1984\tWorld Geodetic System 1984\t6378137\t6356752.314245",
+                "datum\tETRS 1989\tGeodetic Reference System 1980\t6378137\t6356752.314140",
+                "zonegroup\tUTM",
+                "zone\tUTM\t33 North\tWGS 1984\tTransverseMercator\t0\t15\t0.9996\t500000\t0",
+                "zonegroup\tETRS",
+                "zone\tETRS\t33 North\tETRS 1989\tTransverseMercator\t0\t15\t0.9996\t500000\t0",
+            });
+            CoordinateSystemManager manager;
+            try
+            {
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(CoordinateSystemDatabaseFixture.ShareKey))
+                    key.SetValue(CoordinateSystemDatabaseFixture.DatabaseValue, file);
+                manager = new CoordinateSystemManager();
+            }
+            finally
+            {
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(CoordinateSystemDatabaseFixture.ShareKey))
+                    key.SetValue(CoordinateSystemDatabaseFixture.DatabaseValue, _database.DatabaseFile);
+                File.Delete(file);
+            }
+            using (manager)
+            {
+                Assert.Equal("WGS 1984", manager.GetDefinedDatumForZone("UTM", "33 North"));
+                Assert.Equal(new[] { "33 North" }, manager.GetZones("ETRS"));
+                Assert.Equal("ETRS 1989", manager.GetDefinedDatumForZone("ETRS", "33 North"));
+            }
+        }
+
+        [Fact]
         public void ManagerWithoutDatabaseIsInvalidAndBuildsNoBlock()
         {
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(CoordinateSystemDatabaseFixture.ShareKey))

@@ -600,6 +600,7 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 				{
 					_lastZoneGroupRecord = zoneGroupRecord;
 					zoneRecords = _lastZoneGroupRecord.Zones;
+					_lastZoneRecord = null;	// clear the zone record
 				}
 			}
 			else
