@@ -69,6 +69,8 @@ namespace Brimeto.MGISSDK.Tests
                 var store = new AntennaStore();
                 Assert.Equal(2, store.GetAntennaDefinitionsForReceiver("R10").Count);
                 Assert.Equal("Top of notch", store.GetMeasurementMethod("F0", "1").Value.Name);
+                // A cached antenna without methods has none to give.
+                Assert.Null(store.GetMeasurementMethod("F1", "0"));
                 Assert.Equal("F1", store.GetAntennaDefinitionsForReceiver("R2").Single().CharCode);
             }
             finally

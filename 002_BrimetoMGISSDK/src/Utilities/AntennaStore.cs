@@ -424,8 +424,8 @@ namespace Brimeto.MGISSDK.Utilities
         }
 
         /// <summary>
-        /// Unknown keys are ignored. MeasurementMethods is set only when at least one method
-        /// parses.
+        /// Unknown keys are ignored. MeasurementMethods holds the methods that parse, and is empty
+        /// when none does.
         /// </summary>
         private AntennaDefinition ExtractAntennaInfo(string name, List<string> properties)
         {
@@ -472,8 +472,7 @@ namespace Brimeto.MGISSDK.Utilities
                 }
             }
 
-            if (methods.Count > 0)
-                ad.MeasurementMethods = methods.ToArray();
+            ad.MeasurementMethods = methods.ToArray();
 
             return ad;
         }
