@@ -496,7 +496,7 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 				// Site
 				CSDLib.IZoneBasedSiteRecord siteRecord = ((CSDLib.IZoneBasedSiteRecord)csibRecord);
 				siteName = siteRecord.Name;
-                AddRequiredSupportFilesForRecord(geoidRecord, ref requiredSupportFiles);
+                AddRequiredSupportFilesForRecord(siteRecord, ref requiredSupportFiles);
 
 				CSDLib.IZoneRecord zoneRecord = siteRecord.Zone;
 				systemName = ((CSDLib.IZoneGroupRecord)zoneRecord.Group).Name;
