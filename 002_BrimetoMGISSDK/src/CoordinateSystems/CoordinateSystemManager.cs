@@ -679,7 +679,7 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 		{
 			CSDLib.IAZIParameters aziParameters = null;
 			if(LoadZone(zoneGroupName, zoneName))
-				if(_lastZoneRecord.Geoid != null) aziParameters = (CSDLib.IAZIParameters)_lastZoneRecord;
+				aziParameters = (CSDLib.IAZIParameters)_lastZoneRecord;
 			return aziParameters != null ? CsdLengthUnitsToDistanceUnits(aziParameters.HorizontalUnits) : DistanceUnits.Meters;
 		}
 
@@ -687,7 +687,7 @@ namespace Brimeto.MGISSDK.CoordinateSystems
 		{
 			CSDLib.IAZIParameters aziParameters = null;
 			if(LoadZone(zoneGroupName, zoneName))
-				if(_lastZoneRecord.Geoid != null) aziParameters = (CSDLib.IAZIParameters)_lastZoneRecord;
+				aziParameters = (CSDLib.IAZIParameters)_lastZoneRecord;
 			return aziParameters != null ? CsdLengthUnitsToDistanceUnits(aziParameters.VerticalUnits) : DistanceUnits.Meters;
 		}
 
