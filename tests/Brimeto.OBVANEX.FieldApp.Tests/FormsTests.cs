@@ -321,6 +321,24 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
+        public void Forms_ParentEditedThenASubInspectionOpened_TheParentResumedStillHasItsChanges()
+        {
+            SignInAndSync(Advanced, "advanced-pass");
+            ViewModel<ProjectListViewModel>().ItemSelected.Execute("Street Trees");
+            ApplicationController.Instance.CreateNewFeature(new Guid("6f1f7a2e-0104-4c5e-9a10-000000000002"));
+            var inspection = ViewModel<FormViewModel>();
+            ((EntryElement)inspection.GetElement("Result")).StringValue = "Sound";
+            var branches = (SubInspectionElement)inspection.GetElement("Branches");
+            branches.Value = branches.ObjectChoices.Last();
+            Assert.Equal("FISubInspectionView", View);
+            // The parent's view made anew (as the host may do) resumes the parent's state.
+            var resumed = Services.Get<FormViewModel>(Guid.NewGuid().ToString());
+            resumed.Initialize(new FormViewModelData { Guid = inspection.Entity.ID });
+            Assert.True(resumed.HasChanges);
+            resumed.Cleanup();
+        }
+
+        [Fact]
         public void RuleEvaluator_ShowsAndRequiresByTheRule_AMalformedRuleIsReportedAndHides()
         {
             var definition = new EntityDefinition { ID = Guid.NewGuid(), Name = "Rule" };

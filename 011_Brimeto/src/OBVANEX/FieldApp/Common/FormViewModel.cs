@@ -93,7 +93,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         // _editedValues is readonly on each instance and the earlier instance may still be cleaned
         // up.
         _editedValues.Clear();
-        _userValuesChanged = instanceToResume._userValuesChanged;
+        _valuesChangedDueToUserAction = instanceToResume._valuesChangedDueToUserAction;
         foreach (string key in instanceToResume._editedValues.Keys)
         {
           _editedValues.Add(key, instanceToResume._editedValues[key]);
