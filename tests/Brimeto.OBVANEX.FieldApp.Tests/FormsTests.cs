@@ -321,6 +321,22 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
+        public void Forms_RequiredGeometryNotCollected_FailsTheCheckOnAFormWithoutAPositionRow()
+        {
+            FormViewModel form = OpenNewTreeSurvey();
+            form.Entity.Definition.GeometryCollectionRequired = true;
+            form.Cancel();
+            form.Close();
+            ApplicationController.Instance.CreateNewFeature(form.Entity.DefinitionID);
+            form = ViewModel<FormViewModel>();
+            form.PositionElement = null;
+            ((EntryElement)form.GetElement("Name")).StringValue = "T-9";
+            var errors = new List<string>();
+            Assert.False(form.ValidateElementValues(errors));
+            Assert.Equal(new[] { TerraFlexStrings.PointMustBeCollected }, errors);
+        }
+
+        [Fact]
         public void Forms_ParentEditedThenASubInspectionOpened_TheParentResumedStillHasItsChanges()
         {
             SignInAndSync(Advanced, "advanced-pass");

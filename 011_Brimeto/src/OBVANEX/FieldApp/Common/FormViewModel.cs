@@ -366,11 +366,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
       if (!ValidateCollectedGeometry(out geometryErrorMessage))
       {
         errors.Add(geometryErrorMessage);
+        allValuesAreValid = false;
         if (_positionElement != null)
         {
           _positionElement.ScrollElementIntoView();
           scrollElementToViewNotYetDone = false;
-          allValuesAreValid = false;
           _positionElement.InError = true;
         }
       }
