@@ -695,6 +695,11 @@ namespace Brimeto.OBVANEX.FieldApp.Common
             try
             {
                 _sensor.EndDisconnect(ar);
+                if (_ssiPositioning != null && _satellites != null)
+                {
+                    _ssiPositioning.NewPositioningObservations -= ssiPositioning_NewPositioningObservations;
+                    _satellites.SatellitesUpdate -= Sensor_SatellitesUpdate;
+                }
                 _ssiPositioning = null;
                 _rtkSurvey = null;
                 _satellites = null;
