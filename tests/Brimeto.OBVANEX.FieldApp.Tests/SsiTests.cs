@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Brimeto.MGISSDK.Data.Common;
 using Brimeto.MGISSDK.Utilities;
 using Brimeto.OBVANEX.FieldApp.Common;
 using Brimeto.Ssi;
@@ -34,9 +35,11 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
         }
 
         [Fact]
-        public void ReconnectedSensor_EachObservationIsHandledOnce()
+        public void ReconnectedSensor_EachObservationIsHandledOnce_TheConfigurationIsReappliedOnTheMainThread()
         {
             Host.Start();
+            var configuration = new FieldSystemConfiguration { ID = Guid.NewGuid(), Name = "Caster east" };
+            ApplicationController.Instance.DataManager.StoreFieldSystemConfiguration(configuration);
             var receiver = new TestReceiver();
             SsiPositionSource.Initialize(new DriverManager(SsiPositionSource.IsvDetails), new List<IDriver> { receiver });
             SsiPositionSource source = SsiPositionSource.Instance;
@@ -50,11 +53,14 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 source.Connect();
                 receiver.Observe();
                 mainThread.RunQueued(0);
+                source.LoadConfiguration(configuration.ID);
                 source.Disconnect();
                 mainThread.RunQueued(0);
 
                 int positions = 0;
+                var threads = new List<Thread>();
                 source.NewPosition += p => positions++;
+                source.ConfiguredRealtimeSourcesChanged += s => threads.Add(Thread.CurrentThread);
                 source.Connect();
                 receiver.Observe();
                 mainThread.RunQueued(0);
@@ -62,6 +68,7 @@ namespace Brimeto.OBVANEX.FieldApp.Tests
                 mainThread.RunQueued(0);
 
                 Assert.Equal(1, positions);
+                Assert.Equal(new[] { Thread.CurrentThread }, threads);
             }
             finally
             {

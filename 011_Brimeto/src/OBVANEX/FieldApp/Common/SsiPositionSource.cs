@@ -644,7 +644,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
                 // new receiver supports its correction link.
                 if (_lastConfiguration != null && IsConfigurationSupported(_lastConfiguration))
                 {
-                    LoadConfiguration(_lastConfiguration);
+                    Services.Get<IMainThreadInvoker>().BeginInvokeOnMainThread(() => { LoadConfiguration(_lastConfiguration); });
                 }
 
                 // The 10-second status timer starts only after a successful connect. Disconnect
