@@ -614,7 +614,7 @@ namespace Brimeto.OBVANEX.FieldApp.Common
         /// <summary>
         /// Runs on the SSI callback thread. The interfaces must be resolved before positioning and
         /// streaming start, and any exception turns into a ConnectionFailed state on the main
-        /// thread.
+        /// thread. The last configuration is reapplied on the main thread.
         /// </summary>
         private void OnConnectionCompleted(IAsyncResult ar)
         {
