@@ -837,7 +837,8 @@ namespace Brimeto.Hardware
 
                         lock( this )
                         {
-                            foreach( SensorListenerHandler handler in m_ListenerVector )
+                            // A copy is walked, so a listener may unregister from within its callback.
+                            foreach( SensorListenerHandler handler in m_ListenerVector.ToArray() )
                             {
                                 // A listener's mask bits are by sensor index, so bit n selects
                                 // native sensor n.

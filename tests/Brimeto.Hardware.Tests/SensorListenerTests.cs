@@ -13,9 +13,12 @@ namespace Brimeto.Hardware.Tests
         {
             public readonly List<SensorEvent> Events = new List<SensorEvent>();
             public readonly List<int> Accuracies = new List<int>();
+            public bool UnregistersItself;
 
             public void OnSensorChanged(SensorEvent evt)
             {
+                if (UnregistersItself)
+                    SensorManager.Instance.UnregisterListener(this);
                 // The manager reuses one event object, so each delivery is copied.
                 lock (Events)
                 {
@@ -55,6 +58,9 @@ namespace Brimeto.Hardware.Tests
                 Sensor gyroscope = manager.GetDefaultSensor(SensorType.Gyroscope);
                 Listener listener = new Listener();
                 Listener gyroListener = new Listener();
+                // One that unregisters itself from within its first delivery, ahead of the others.
+                Listener oneShot = new Listener { UnregistersItself = true };
+                Assert.True(manager.RegisterListener(oneShot, accelerometer, SensorDelay.Fastest));
                 Assert.True(manager.RegisterListener(gyroListener, gyroscope, SensorDelay.Fastest));
                 Assert.True(manager.RegisterListener(listener, accelerometer, SensorDelay.Fastest));
                 lock (listener.Events)
@@ -76,6 +82,7 @@ namespace Brimeto.Hardware.Tests
                 Assert.Equal(new[] { 0.5f, -0.25f, 9.75f }, listener.Events[0].Values);
                 Assert.Equal(new[] { 1f, -0.75f, 9.25f }, listener.Events[2].Values);
                 Assert.Equal(new List<int> { (int)SensorStatus.AccuracyHigh }, listener.Accuracies);
+                Assert.Equal(new long[] { 3000 }, oneShot.Events.ConvertAll(e => e.Timestamp));
             }
             finally
             {
