@@ -389,6 +389,8 @@ namespace Brimeto.OBVANEX
                     if (!IsSupportedImageFormat(_cameraCaptureDlg.FileName))
                     {
                         MessageBox.Show("The captured file is not a supported image type.");
+                        this.Visible = false;
+                        _finishedEvent.Set();
                     }
                     else if (File.Exists(_cameraCaptureDlg.FileName))
                     {

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -77,6 +78,7 @@ namespace ImageCapture.Tests
             _finished.Dispose();
             _exit.Dispose();
             Environment.SetEnvironmentVariable("XDG_RUNTIME_DIR", _previousRuntimeDir);
+            Environment.SetEnvironmentVariable("CAMERA_CAPTURE_FILE", null);
             Directory.Delete(_folder, true);
         }
 
@@ -174,6 +176,44 @@ namespace ImageCapture.Tests
 
             _exit.Set();
             Assert.True(_ui.Join(15000));
+        }
+
+        // The camera of the form in this process gives a file of a type the form does not take.
+        [Fact]
+        public void ACaptureOfAnUnsupportedFileStillFinishes()
+        {
+            string camera = Path.Combine(_folder, "camera.txt");
+            File.WriteAllText(camera, "not a photo");
+            Environment.SetEnvironmentVariable("CAMERA_CAPTURE_FILE", camera);
+            SetParameters("useDeviceReview", _outputFolder, "");
+            Brimeto.OBVANEX.ImageCaptureForm form = null;
+            ManualResetEvent shown = new ManualResetEvent(false);
+            _ui = new Thread(() =>
+            {
+                form = new Brimeto.OBVANEX.ImageCaptureForm();
+                form.Shown += (sender, e) => shown.Set();
+                Application.Run(form);
+            });
+            _ui.IsBackground = true;
+            _ui.Start();
+            Assert.True(shown.WaitOne(30000));
+
+            _finished.Reset();
+            _start.Set();
+            // The form tells of the file type in a message box, which is closed as the user would.
+            Form box = null;
+            Stopwatch waited = Stopwatch.StartNew();
+            while (box == null && waited.ElapsedMilliseconds < 30000)
+            {
+                Thread.Sleep(50);
+                OnFormThread(form, () => box = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open != form));
+            }
+            Assert.NotNull(box);
+            OnFormThread(form, box.Close);
+
+            Assert.True(_finished.Wait(10000));
+            Assert.Equal("", ReadResult());
+            Assert.Empty(Directory.GetFiles(_outputFolder));
         }
 
         private static void OnFormThread(Control form, Action action)
