@@ -795,6 +795,8 @@ namespace Brimeto.Hardware
             // Start manager processing thread
             m_ThreadGo = true;
             m_ManagerThread = new Thread( ManagerThreadFunction );
+            // A background thread, so it does not keep the process alive when Dispose is never called.
+            m_ManagerThread.IsBackground = true;
             // The thread runs at the highest priority so the native queue is drained promptly.
             m_ManagerThread.Priority = ThreadPriority.Highest;
             m_ManagerThread.Start();

@@ -1,8 +1,11 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Brimeto.Hardware;
+using Microsoft.CSharp;
 using Xunit;
 
 namespace Brimeto.Hardware.Tests
@@ -88,6 +91,29 @@ namespace Brimeto.Hardware.Tests
             {
                 manager?.Dispose();
                 File.Delete(file);
+            }
+        }
+
+        // A program that takes the manager and ends without disposing it.
+        [Fact]
+        public void AProgramThatNeverDisposesTheManagerStillEnds()
+        {
+            string folder = Path.GetDirectoryName(typeof(SensorManager).Assembly.Location);
+            string exe = Path.Combine(folder, "undisposed-" + Guid.NewGuid().ToString("N") + ".exe");
+            CompilerParameters options = new CompilerParameters(new[] { Path.Combine(folder, "Brimeto.Hardware.dll") }, exe) { GenerateExecutable = true };
+            CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromSource(options,
+                "class Program { static void Main() { System.Console.WriteLine(Brimeto.Hardware.SensorManager.Instance); } }");
+            Assert.False(compiled.Errors.HasErrors);
+            Process program = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false });
+            try
+            {
+                Assert.True(program.WaitForExit(10000));
+            }
+            finally
+            {
+                if (!program.HasExited)
+                    program.Kill();
+                File.Delete(exe);
             }
         }
     }
