@@ -35,6 +35,16 @@ namespace Brimeto.BRANELOR.PuckApp.Tests
 
             string[] expired = memory.GetEvents().Select(e => e.RenderedMessage).Where(m => m.StartsWith("The following actions have expired")).ToArray();
             Assert.Contains(expired, m => m.Contains("second"));
+
+            // A running action is reported once its execution timeout passes, long before its time to live.
+            memory.Clear();
+            using (var queue = new SupervisedWorkQueue(log4net.LogManager.GetLogger(repository.Name, "queue")))
+            {
+                queue.Start();
+                queue.Enqueue(new object(), () => Thread.Sleep(1500), "hanging", TimeSpan.FromMilliseconds(100), TimeSpan.FromSeconds(30));
+                Thread.Sleep(1000);
+                Assert.Contains(memory.GetEvents(), e => e.RenderedMessage.StartsWith("The following actions have expired") && e.RenderedMessage.Contains("hanging"));
+            }
         }
 
         [Fact]

@@ -171,6 +171,9 @@ namespace Brimeto.BRANELOR.PuckApp.Core.Common
 
 			// lock the context
 			action.StartTime = _watch.Elapsed;
+			// Its deadline is now the execution timeout, so the expiry check is re-armed for it.
+			lock (_actionsLock)
+				ScheduleExpiryCheck();
 			if (_logger.IsTraceEnabled)
 				_logger.TraceFormat("About to execute {0}", action.DebugMessage(_watch.Elapsed));
 
