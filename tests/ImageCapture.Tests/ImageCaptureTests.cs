@@ -132,17 +132,7 @@ namespace ImageCapture.Tests
         {
             string existing = WriteImage(Path.Combine(_outputFolder, "IMG00007.jpg"));
             SetParameters("useReview", _outputFolder, existing);
-            Brimeto.OBVANEX.ImageCaptureForm form = null;
-            ManualResetEvent shown = new ManualResetEvent(false);
-            _ui = new Thread(() =>
-            {
-                form = new Brimeto.OBVANEX.ImageCaptureForm();
-                form.Shown += (sender, e) => shown.Set();
-                Application.Run(form);
-            });
-            _ui.IsBackground = true;
-            _ui.Start();
-            Assert.True(shown.WaitOne(30000));
+            Brimeto.OBVANEX.ImageCaptureForm form = ShowFormInThisProcess();
 
             _finished.Reset();
             _start.Set();
@@ -186,17 +176,7 @@ namespace ImageCapture.Tests
             File.WriteAllText(camera, "not a photo");
             Environment.SetEnvironmentVariable("CAMERA_CAPTURE_FILE", camera);
             SetParameters("useDeviceReview", _outputFolder, "");
-            Brimeto.OBVANEX.ImageCaptureForm form = null;
-            ManualResetEvent shown = new ManualResetEvent(false);
-            _ui = new Thread(() =>
-            {
-                form = new Brimeto.OBVANEX.ImageCaptureForm();
-                form.Shown += (sender, e) => shown.Set();
-                Application.Run(form);
-            });
-            _ui.IsBackground = true;
-            _ui.Start();
-            Assert.True(shown.WaitOne(30000));
+            Brimeto.OBVANEX.ImageCaptureForm form = ShowFormInThisProcess();
 
             _finished.Reset();
             _start.Set();
@@ -214,6 +194,22 @@ namespace ImageCapture.Tests
             Assert.True(_finished.Wait(10000));
             Assert.Equal("", ReadResult());
             Assert.Empty(Directory.GetFiles(_outputFolder));
+        }
+
+        private Brimeto.OBVANEX.ImageCaptureForm ShowFormInThisProcess()
+        {
+            Brimeto.OBVANEX.ImageCaptureForm form = null;
+            ManualResetEvent shown = new ManualResetEvent(false);
+            _ui = new Thread(() =>
+            {
+                form = new Brimeto.OBVANEX.ImageCaptureForm();
+                form.Shown += (sender, e) => shown.Set();
+                Application.Run(form);
+            });
+            _ui.IsBackground = true;
+            _ui.Start();
+            Assert.True(shown.WaitOne(30000));
+            return form;
         }
 
         private static void OnFormThread(Control form, Action action)
